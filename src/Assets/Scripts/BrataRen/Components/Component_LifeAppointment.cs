@@ -1,0 +1,14 @@
+using BrataRen.MergeDragons.BrataRen.Companions.Narration;
+using UnityEngine;
+
+namespace BrataRen.MergeDragons.Components
+{
+    public class Component_LifeAppointment : MonoBehaviour
+    {
+
+        void Awake()
+        {
+            Debug.LogError("Component_LifeAppointment is deprecated, gameObject=" + name);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_EggBank: GGSyncObject
+{
+	public enum Keys
+	{
+        CollectedEggs,
+    }
+}

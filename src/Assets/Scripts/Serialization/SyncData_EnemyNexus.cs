@@ -1,0 +1,10 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_EnemyNexus: GGSyncObject
+{
+	public enum Keys
+	{
+		EnemyPrefabName,
+		IsSpawned
+	}
+}

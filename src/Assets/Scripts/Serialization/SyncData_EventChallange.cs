@@ -1,0 +1,14 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_EventChallange: GGSyncObject
+{
+	public enum Keys
+	{
+		LeaderboardKey,
+		HasPlayerEnteredEvent,
+		TimeOfEventEnd,
+		HasPlayerReceivedFinalReward,
+		RawJson,
+		CumulativeScore,
+	}
+}

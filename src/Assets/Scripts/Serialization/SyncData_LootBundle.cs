@@ -1,0 +1,10 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_LootBundle: GGSyncObject
+{
+	public enum Keys
+	{
+		LootPrefabNames,
+		LootInstances
+	}
+}

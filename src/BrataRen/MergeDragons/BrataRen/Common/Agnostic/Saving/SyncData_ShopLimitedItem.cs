@@ -1,0 +1,11 @@
+namespace BrataRen.MergeDragons.Saving
+{
+    public class SyncData_ShopLimitedItem : GGSyncObject
+    {
+        public enum Keys
+        {
+            PrefabId,
+            TotalPurchased,
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CRMAttributeHelper : MonoBehaviour
+{
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}

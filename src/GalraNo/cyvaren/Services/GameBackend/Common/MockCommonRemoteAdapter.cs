@@ -1,0 +1,4 @@
+namespace BrataRen.Framework.Services.GameBackend.Common {
+    public partial class MockCommonRemoteAdapter : ICommonRemoteAdapter {
+    }
+}

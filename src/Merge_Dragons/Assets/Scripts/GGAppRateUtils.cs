@@ -1,0 +1,9 @@
+namespace BrataRen.MergeDragons {
+
+	public class GGAppRateUtils {
+
+		public static bool SupportsInsideAppReview() {
+			return false;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace BrataRen.Framework.Services.SQLite
+{
+    public interface IParental
+    {
+        object Parent { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Security.Cryptography;
+using Newtonsoft.Json;
+using Logger = BrataRen.Framework.Core.Logger;
+
+namespace BrataRen.MergeDragons
+{
+	/// <summary>
+	/// Sync object interface.
+	/// </summary>
+	public interface ISyncObject
+	{
+		GGSyncObject Export();
+
+		void Import(GGSyncObject syncData);
+	}
+}

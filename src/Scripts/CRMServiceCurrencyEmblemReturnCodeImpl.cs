@@ -1,0 +1,36 @@
+using BrataRen.Framework.Services.CRMService;
+using UnityEngine;
+
+namespace BrataRen.MergeDragons
+{
+    /// <summary>
+    /// CRM return code for currency(EMBLEM) removal
+    /// </summary>
+    public class CRMServiceCurrencyEmblemReturnCodeImpl : ICRMServiceRedeemCodeImpl
+    {
+        [System.Obsolete("use GetProductType instead")] public const string ProductType = "merge_dragons_coin_return";
+
+        public string GetProductType()
+        {
+            return ProductType;
+        }
+
+        public bool CompleteRedeem(RedeemedCodeData i_redeemedCodeData)
+        {
+            if (i_redeemedCodeData.Product == GetProductType())
+            {
+                if (!Currencies.CanAfford(CurrencyID.Emblems, i_redeemedCodeData.Amount))
+                {
+                    return false;
+                }
+                Currencies.Charge(CurrencyID.Emblems, i_redeemedCodeData.Amount,
+                    EnumEconSpendType.CODE_RETURN);
+                GGAnalyticsHelper.SendCRMCodeReturnEconSpendEvent(CurrencyID.Emblems,
+                    i_redeemedCodeData.Amount, i_redeemedCodeData.Code);
+                return true;
+            }
+
+            return false;
+        }
+    }
+}

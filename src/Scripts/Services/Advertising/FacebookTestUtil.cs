@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace BrataRen.Framework.Services.Advertising
+{
+    public class FacebookTestUtil
+    {
+        public static void ToggleFacebookTestMode()
+        {
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Text;
+using BrataRen.Framework.Core;
+using Newtonsoft.Json;
+
+namespace BrataRen.Framework.Services.DataPolicy
+{
+    public class ShowPersonalDataRequestRESTResponse : GGRESTBaseResponse
+    {
+        [JsonProperty(PropertyName = "userdata")]
+        public Dictionary<string, object> userdata;
+
+        override public string CreateValidationString(string i_sharedS)
+        {
+            if (userdata != null && userdata.Count > 0)
+            {
+                StringBuilder stringToHash = new StringBuilder();
+                stringToHash.Append(userdata["appId"])
+                    .Append("-").Append(userdata["appVersion"])
+                    .Append("-").Append(userdata["language"])
+                    .Append("-").Append(userdata["platform"])
+                    .Append("-").Append(ResponseTimestamp)
+                    .Append("-").Append(userdata["sdkVersion"])
+                    .Append("-").Append(userdata["userId"])
+                    .Append("-").Append(i_sharedS);
+
+                return stringToHash.ToString();
+            }
+
+            return null;
+        }
+
+        override public bool Validate()
+        {
+            return base.Validate() && userdata != null && userdata.Count > 0 && userdata.ContainsKey("appId") &&
+                   userdata.ContainsKey("appVersion") && userdata.ContainsKey("language") &&
+                   userdata.ContainsKey("platform") && userdata.ContainsKey("sdkVersion") &&
+                   userdata.ContainsKey("userId");
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+
+namespace BrataRen.MergeDragons
+{
+
+  public class GetPlayerProfileByIDGBSResponse : BaseMDGBSResponse
+  {
+    public GetPlayerProfileByIDGBSResponse()
+    { }
+      
+    [JsonProperty(PropertyName = "profileData")]
+    public PlayerProfileRO PlayerProfile;
+  }
+}

@@ -1,0 +1,9 @@
+using BrataRen.Framework.Core;
+
+namespace BrataRen.Framework.Services.CRMService
+{
+    public class RedeemGiftRESTRequest : GGRESTBaseRequest
+    {
+       
+    }
+}
