@@ -1,0 +1,135 @@
+// Stand-in for the Unity engine's asset types: ScriptableObject and art (textures, sprites, audio clips,
+// materials, shaders, fonts). Art is a blank placeholder that keeps what is set on it; nothing is drawn or played.
+using System;
+
+namespace UnityEngine
+{
+    internal static class Placeholder
+    {
+        internal static bool IsArt(Type t) { return typeof(Texture).IsAssignableFrom(t) || t == typeof(Sprite) || t == typeof(AudioClip) || t == typeof(Material) || t == typeof(Shader) || t == typeof(Font); }
+        internal static Object Create(Type t, string name)
+        {
+            if (t == typeof(Texture)) t = typeof(Texture2D);
+            var o = (Object)Activator.CreateInstance(t, true);
+            o.name = name;
+            return o;
+        }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(string className)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (var t in asm.GetTypes())
+                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
+            return null;
+        }
+    }
+
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
+    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color32[] m_Pixels = new Color32[0];
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+        public Texture2D() { }
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            this.width = width; this.height = height; format = textureFormat;
+            m_Pixels = new Color32[Math.Max(0, width * height)];
+        }
+        public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels32(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new Color32(255, 255, 255, 255), 16))); return t; } }
+        public static Texture2D blackTexture { get { return new Texture2D(4, 4); } }
+        public Color GetPixel(int x, int y) { int i = y * width + x; return i >= 0 && i < m_Pixels.Length ? (Color)m_Pixels[i] : Color.clear; }
+        public void SetPixel(int x, int y, Color color) { int i = y * width + x; if (i >= 0 && i < m_Pixels.Length) m_Pixels[i] = color; }
+        public Color[] GetPixels() { return Array.ConvertAll(m_Pixels, c => (Color)c); }
+        public void SetPixels(Color[] colors) { m_Pixels = Array.ConvertAll(colors, c => (Color32)c); }
+        public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
+        public void SetPixels32(Color32[] colors) { m_Pixels = (Color32[])colors.Clone(); }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        public bool Resize(int width, int height) { this.width = width; this.height = height; m_Pixels = new Color32[width * height]; return true; }
+        public byte[] GetRawTextureData() { var b = new byte[m_Pixels.Length * 4]; for (int i = 0; i < m_Pixels.Length; i++) { b[i * 4] = m_Pixels[i].r; b[i * 4 + 1] = m_Pixels[i].g; b[i * 4 + 2] = m_Pixels[i].b; b[i * 4 + 3] = m_Pixels[i].a; } return b; }
+        /// <summary>Keeps the bytes as the image; no decoding is done, so the size stays as it was.</summary>
+        public bool LoadImage(byte[] data) { EncodedData = data; return data != null && data.Length > 0; }
+        public byte[] EncodedData { get; private set; }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect { get { return rect; } }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+        }
+    }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get; set; }
+        public int samples { get; set; }
+        public int channels { get; set; } = 1;
+        public int frequency { get; set; } = 44100;
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+        }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+        public static int PropertyToID(string name) { return name.GetHashCode(); }
+    }
+
+    public class Material : Object
+    {
+        readonly System.Collections.Generic.Dictionary<string, object> m_Properties = new System.Collections.Generic.Dictionary<string, object>();
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; renderQueue = source.renderQueue; foreach (var p in source.m_Properties) m_Properties[p.Key] = p.Value; }
+        public Shader shader { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Texture mainTexture { get; set; }
+        public int renderQueue { get; set; } = 2000;
+        public bool HasProperty(string name) { return m_Properties.ContainsKey(name); }
+        public void SetColor(string name, Color value) { m_Properties[name] = value; }
+        public Color GetColor(string name) { return m_Properties.TryGetValue(name, out object v) ? (Color)v : Color.clear; }
+        public void SetFloat(string name, float value) { m_Properties[name] = value; }
+        public float GetFloat(string name) { return m_Properties.TryGetValue(name, out object v) ? (float)v : 0f; }
+        public void SetInt(string name, int value) { m_Properties[name] = (float)value; }
+        public int GetInt(string name) { return (int)GetFloat(name); }
+        public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
+        public Texture GetTexture(string name) { return m_Properties.TryGetValue(name, out object v) ? v as Texture : null; }
+        public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
+        public Vector4 GetVector(string name) { return m_Properties.TryGetValue(name, out object v) ? (Vector4)v : Vector4.zero; }
+    }
+
+    public class Font : Object
+    {
+        public Material material { get; set; }
+        public bool dynamic { get { return true; } }
+        public int fontSize { get; set; }
+    }
+}
