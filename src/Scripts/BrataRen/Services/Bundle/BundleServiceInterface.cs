@@ -2,7 +2,7 @@ using BrataRen.Framework.Services.SocialNetwork.Facebook;
 
 namespace BrataRen.MergeDragons
 {
-	public interface IBundleService : BrataRen.Framework.Services.IService
+	public interface IBundleService : global::BrataRen.Framework.Services.IService
 	{
 		void AddBundle(BundleData i_bundle);
 		BundleData GetBundle(string i_bundleId);

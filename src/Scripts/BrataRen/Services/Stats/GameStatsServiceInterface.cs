@@ -3,7 +3,7 @@ using BrataRen.Framework.Services;
 
 namespace BrataRen.MergeDragons
 {
-	public interface IGameStatsService : BrataRen.Framework.Services.IService
+	public interface IGameStatsService : global::BrataRen.Framework.Services.IService
 	{
 		void TrackStat(string i_statKey, Action<string, object> i_callback);
 		void Update(string i_statKey, object i_value);

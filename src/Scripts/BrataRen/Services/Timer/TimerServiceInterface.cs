@@ -4,7 +4,7 @@ using BrataRen.Framework.Services;
 
 namespace BrataRen.MergeDragons
 {
-	public interface ITimerService : BrataRen.Framework.Services.IService
+	public interface ITimerService : global::BrataRen.Framework.Services.IService
 	{
 		bool isDirty { get; }
 		double RemoteLastUpdatedTime { get; }
