@@ -1,0 +1,41 @@
+// Stand-in for Fabric.Crashlytics (crash reporting): nothing is sent. Logs, keys, the user id and the recorded
+// exceptions are kept here for a run to read, and written to the console (not through Debug.Log, whose handlers
+// may themselves call Crashlytics).
+using System;
+using System.Collections.Generic;
+
+namespace Fabric.Crashlytics
+{
+    public static class Crashlytics
+    {
+        public class RecordedException { public string Name; public string Reason; public string StackTrace; }
+
+        public static readonly List<string> Logs = new List<string>();
+        public static readonly Dictionary<string, string> Keys = new Dictionary<string, string>();
+        public static readonly List<RecordedException> Exceptions = new List<RecordedException>();
+        public static string UserIdentifier { get; private set; }
+
+        public static void Log(string message)
+        {
+            Logs.Add(message);
+            Console.Out.WriteLine("[Crashlytics] " + message);
+        }
+
+        public static void SetKeyValue(string key, string value)
+        {
+            Keys[key] = value;
+        }
+
+        public static void SetUserIdentifier(string identifier)
+        {
+            UserIdentifier = identifier;
+            Console.Out.WriteLine("[Crashlytics] user " + identifier);
+        }
+
+        public static void RecordCustomException(string name, string reason, string stackTraceString)
+        {
+            Exceptions.Add(new RecordedException { Name = name, Reason = reason, StackTrace = stackTraceString });
+            Console.Error.WriteLine("[Crashlytics] exception " + name + ": " + reason);
+        }
+    }
+}
