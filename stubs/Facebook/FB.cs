@@ -49,7 +49,6 @@ namespace Facebook.Unity
                 FBStandIn.UserData user = FBStandIn.User;
                 AccessToken.CurrentAccessToken = new AccessToken("standin-token-" + user.Id, user.Id, DateTime.UtcNow.AddDays(60), user.Permissions);
                 result = FBResult.Ok(new Dictionary<string, object> { { "user_id", user.Id }, { "access_token", AccessToken.CurrentAccessToken.TokenString } });
-                result.AccessToken = AccessToken.CurrentAccessToken;
             }
             Debug.Log("[Facebook stand-in] LogIn (" + kind + "): " + (result.Cancelled ? "cancelled" : result.Error ?? "user " + AccessToken.CurrentAccessToken.UserId));
             if (callback != null) callback(result);
@@ -84,7 +83,6 @@ namespace Facebook.Unity
             {
                 string requestId = "standin-request-" + FBStandIn.AppRequests.Count;
                 result = FBResult.Ok(new Dictionary<string, object> { { "request", requestId }, { "to", string.Join(",", recipients) } });
-                result.RequestID = requestId;
                 result.To = recipients;
             }
             Debug.Log("[Facebook stand-in] AppRequest '" + message + "' -> " + (result.Cancelled ? "cancelled" : string.Join(",", recipients)));

@@ -14,24 +14,20 @@ namespace Facebook.Unity
     public interface IResult
     {
         string Error { get; }
-        IDictionary<string, object> ResultDictionary { get; }
         string RawResult { get; }
         bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
     {
-        IList<object> ResultList { get; }
     }
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
         IEnumerable<string> To { get; }
     }
 
@@ -45,19 +41,7 @@ namespace Facebook.Unity
         public string Error { get; set; }
         public string RawResult { get; set; }
         public bool Cancelled { get; set; }
-        public AccessToken AccessToken { get; set; }
-        public string RequestID { get; set; }
         public IEnumerable<string> To { get; set; }
-
-        public IDictionary<string, object> ResultDictionary
-        {
-            get { return Json.Deserialize(RawResult) as IDictionary<string, object>; }
-        }
-
-        public IList<object> ResultList
-        {
-            get { return Json.Deserialize(RawResult) as IList<object>; }
-        }
 
         public static FBResult Cancel() { return new FBResult { Cancelled = true, RawResult = "{\"cancelled\":true}" }; }
         public static FBResult Fail(string error) { return new FBResult { Error = error, RawResult = Json.Serialize(new Dictionary<string, object> { { "error", error } }) }; }

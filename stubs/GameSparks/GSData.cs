@@ -18,7 +18,7 @@ namespace GameSparks.Core
 
         public bool ContainsKey(string key) { return _data.ContainsKey(key); }
 
-        public object GetObject(string key) { object v; return _data.TryGetValue(key, out v) ? v : null; }
+        object GetObject(string key) { object v; return _data.TryGetValue(key, out v) ? v : null; }
 
         public string GetString(string key)
         {
