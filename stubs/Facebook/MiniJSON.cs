@@ -64,7 +64,8 @@ namespace Facebook.MiniJSON
                     foreach (JToken t in (JArray)token) list.Add(ToPlain(t));
                     return list;
                 case JTokenType.Integer:
-                    return token.Value<long>();
+                    object n = ((JValue)token).Value;
+                    return n is System.Numerics.BigInteger ? (object)(double)(System.Numerics.BigInteger)n : Convert.ToInt64(n);
                 case JTokenType.Float:
                     return token.Value<double>();
                 case JTokenType.Boolean:
