@@ -21,6 +21,9 @@ namespace UnityEngine
 
         public const float DefaultDeltaTime = 1f / 60f;
 
+        /// <summary>Runs each frame after the Updates: the tween stand-ins (LeanTween, iTween, DOTween) step here.</summary>
+        internal static event Action Tweens;
+
         internal static void Register(MonoBehaviour mb) { if (s_Registered.Add(mb)) s_Behaviours.Add(mb); }
 
         static bool Runs(MonoBehaviour mb) { return !mb.m_Destroyed && mb.m_Enabled && mb.gameObject != null && mb.gameObject.activeInHierarchy; }
@@ -34,6 +37,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && !mb.m_Started) mb.RunStart();
             foreach (Timed t in s_Timed.Where(t => t.Due <= Time.time).ToArray()) { s_Timed.Remove(t); t.Action(); }
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) mb.InvokeMessage("Update", null);
+            Tweens?.Invoke();
             foreach (Invocation inv in s_Invokes.Where(i => i.Due <= Time.time).ToArray())
             {
                 if (inv.Repeat > 0f) inv.Due += Math.Max(inv.Repeat, 1e-4f); else s_Invokes.Remove(inv);
