@@ -58,6 +58,7 @@ namespace I2.Loc
             public static string Button_Okay { get { return Get("Script/Button_Okay"); } }
             public static string Button_OkayExclaim { get { return Get("Script/Button_OkayExclaim"); } }
             public static string Button_PlayCamp { get { return Get("Script/Button_PlayCamp"); } }
+            public static string Button_Reset { get { return Get("Script/Button_Reset"); } }
             public static string Button_ResetTutorial { get { return Get("Script/Button_ResetTutorial"); } }
             public static string Button_ResetTutorialQuestion { get { return Get("Script/Button_ResetTutorialQuestion"); } }
             public static string Button_Right { get { return Get("Script/Button_Right"); } }
@@ -97,6 +98,7 @@ namespace I2.Loc
             public static string Competition_Dec_2017_Tier_Gold { get { return Get("Script/Competition_Dec_2017_Tier_Gold"); } }
             public static string Competition_Dec_2017_Tier_Platinum { get { return Get("Script/Competition_Dec_2017_Tier_Platinum"); } }
             public static string Competition_Dec_2017_Tier_Silver { get { return Get("Script/Competition_Dec_2017_Tier_Silver"); } }
+            public static string ContentsPerished { get { return Get("Script/ContentsPerished"); } }
             public static string CurrentGame { get { return Get("Script/CurrentGame"); } }
             public static string Daily_Quest_Complete { get { return Get("Script/Daily_Quest_Complete"); } }
             public static string Daily_Quest__Giver_UI_TimeLeft { get { return Get("Script/Daily_Quest__Giver_UI_TimeLeft"); } }
@@ -152,6 +154,8 @@ namespace I2.Loc
             public static string Dialog_PreRate_Lots { get { return Get("Script/Dialog_PreRate_Lots"); } }
             public static string Dialog_PreRate_Meh { get { return Get("Script/Dialog_PreRate_Meh"); } }
             public static string Dialog_PreRate_Title { get { return Get("Script/Dialog_PreRate_Title"); } }
+            public static string Dialog_ProfaneName_Body { get { return Get("Script/Dialog_ProfaneName_Body"); } }
+            public static string Dialog_ProfaneName_Header { get { return Get("Script/Dialog_ProfaneName_Header"); } }
             public static string Dialog_Purcahase_Cancelled_Title { get { return Get("Script/Dialog_Purcahase_Cancelled_Title"); } }
             public static string Dialog_Purcahase_Declined_Title { get { return Get("Script/Dialog_Purcahase_Declined_Title"); } }
             public static string Dialog_Purcahase_NotAvailable_Body { get { return Get("Script/Dialog_Purcahase_NotAvailable_Body"); } }
@@ -177,6 +181,8 @@ namespace I2.Loc
             public static string Dialog_Rate_Success_Title { get { return Get("Script/Dialog_Rate_Success_Title"); } }
             public static string Dialog_RefillChalices_Body { get { return Get("Script/Dialog_RefillChalices_Body"); } }
             public static string Dialog_RefillChalices_Title { get { return Get("Script/Dialog_RefillChalices_Title"); } }
+            public static string Dialog_ResetLevel_Body { get { return Get("Script/Dialog_ResetLevel_Body"); } }
+            public static string Dialog_ResetLevel_Title { get { return Get("Script/Dialog_ResetLevel_Title"); } }
             public static string Dialog_ResetTutorialSuccess_Body { get { return Get("Script/Dialog_ResetTutorialSuccess_Body"); } }
             public static string Dialog_ResetTutorial_Body { get { return Get("Script/Dialog_ResetTutorial_Body"); } }
             public static string Dialog_RestorePurchases_Body { get { return Get("Script/Dialog_RestorePurchases_Body"); } }
@@ -203,9 +209,13 @@ namespace I2.Loc
             public static string Event_Camp_Side_Button_Before { get { return Get("Script/Event_Camp_Side_Button_Before"); } }
             public static string Event_Gacha_Free_In { get { return Get("Script/Event_Gacha_Free_In"); } }
             public static string Event_Gacha_Free_Label { get { return Get("Script/Event_Gacha_Free_Label"); } }
+            public static string Event_HowTo_Grind { get { return Get("Script/Event_HowTo_Grind"); } }
+            public static string Event_HowTo_Merge5 { get { return Get("Script/Event_HowTo_Merge5"); } }
+            public static string Event_Popup_Requirements_Not_Met { get { return Get("Script/Event_Popup_Requirements_Not_Met"); } }
             public static string Event_Reward_Description { get { return Get("Script/Event_Reward_Description"); } }
             public static string Event_Reward_Title { get { return Get("Script/Event_Reward_Title"); } }
             public static string Event_Title { get { return Get("Script/Event_Title"); } }
+            public static string Expired { get { return Get("Script/Expired"); } }
             public static string FirstDragon_Header { get { return Get("Script/FirstDragon_Header"); } }
             public static string FreeExclamation { get { return Get("Script/FreeExclamation"); } }
             public static string Friend_Count { get { return Get("Script/Friend_Count"); } }
@@ -324,6 +334,7 @@ namespace I2.Loc
             public static string TapToUnlock { get { return Get("Script/TapToUnlock"); } }
             public static string Thanksgiving_End_of_Event_Offer1 { get { return Get("Script/Thanksgiving_End_of_Event_Offer1"); } }
             public static string Thanksgiving_End_of_Event_Offer2_Confirm_Exit { get { return Get("Script/Thanksgiving_End_of_Event_Offer2_Confirm_Exit"); } }
+            public static string Thanksgiving_End_of_Event_Offer2_Title { get { return Get("Script/Thanksgiving_End_of_Event_Offer2_Title"); } }
             public static string Thanksgiving_End_of_Event_Title { get { return Get("Script/Thanksgiving_End_of_Event_Title"); } }
             public static string Thanksgiving_Event_Gacha_Title { get { return Get("Script/Thanksgiving_Event_Gacha_Title"); } }
             public static string Time_Day_Plural { get { return Get("Script/Time_Day_Plural"); } }
