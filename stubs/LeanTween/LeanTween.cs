@@ -35,7 +35,8 @@ public class LTDescr
     public LTDescr setEaseLinear() { return setEase(LeanTweenType.linear); }
     public LTDescr setDelay(float delay) { m_Run.Delay = delay; return this; }
     public LTDescr setOnComplete(Action onComplete) { m_Run.OnComplete = onComplete; return this; }
-    public LTDescr setOnUpdate(Action<float> onUpdate) { Action<float> apply = m_Run.Apply; m_Run.Apply = v => { apply?.Invoke(v); onUpdate(m_Value); }; return this; }
+    /// <summary>Called each frame with the tween's value (for value tweens the eased number, else the eased 0..1 progress).</summary>
+    public LTDescr setOnUpdate(Action<float> onUpdate) { m_OnUpdate = onUpdate; return this; }
     /// <summary>Plays forwards and back for ever (loops &lt;= 0) or the given number of times.</summary>
     public LTDescr setLoopPingPong(int loops = -1) { m_Run.PingPong = true; m_Run.Loops = loops <= 0 ? -1 : loops * 2; return this; }
     public LTDescr setLoopCount(int loops) { m_Run.Loops = loops <= 0 ? -1 : loops; return this; }
@@ -47,6 +48,7 @@ public class LTDescr
     }
 
     internal float m_Value;
+    internal Action<float> m_OnUpdate;
 }
 
 public static class LeanTween
@@ -57,7 +59,8 @@ public static class LeanTween
     {
         var run = new TweenRun { Owner = Owner, Target = target, Duration = time, Begin = begin };
         var descr = new LTDescr(run);
-        run.Apply = apply(descr);
+        Action<float> step = apply(descr);
+        run.Apply = t => { step(t); descr.m_OnUpdate?.Invoke(descr.m_Value); };
         TweenEngine.Add(run);
         return descr;
     }
@@ -116,6 +119,9 @@ public static class LeanTween
     public static void cancel(int uniqueId) { TweenEngine.Kill(TweenEngine.Find(uniqueId), false); }
     public static void cancel(GameObject gameObject) { foreach (TweenRun r in TweenEngine.All.Where(r => r.Owner == Owner && ReferenceEquals(r.Target, gameObject))) TweenEngine.Kill(r, false); }
     public static bool isTweening(GameObject gameObject) { return TweenEngine.All.Any(r => r.Owner == Owner && ReferenceEquals(r.Target, gameObject)); }
+
+    /// <summary>Drops every LeanTween tween without calling back (a fresh start, for tests).</summary>
+    public static void reset() { cancelAll(false); }
 
     /// <summary>Stops every LeanTween tween; with callComplete, each is taken to its end and calls back.</summary>
     public static void cancelAll(bool callComplete = false)
