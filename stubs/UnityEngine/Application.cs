@@ -24,6 +24,8 @@ namespace UnityEngine
         Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
     }
 
+    public enum StackTraceLogType { None = 0, ScriptOnly = 1, Full = 2 }
+
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
     public static class Application
@@ -93,6 +95,9 @@ namespace UnityEngine
             FrameDriver.Quit();
             quitting?.Invoke();
         }
+        static readonly Dictionary<LogType, StackTraceLogType> s_StackTraceLogTypes = new Dictionary<LogType, StackTraceLogType>();
+        public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) { s_StackTraceLogTypes[logType] = stackTraceType; }
+        public static StackTraceLogType GetStackTraceLogType(LogType logType) { return s_StackTraceLogTypes.TryGetValue(logType, out StackTraceLogType t) ? t : StackTraceLogType.ScriptOnly; }
         internal static void RaiseFocus(bool focused) { isFocused = focused; focusChanged?.Invoke(focused); }
     }
 }

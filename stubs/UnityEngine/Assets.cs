@@ -66,8 +66,44 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public bool Resize(int width, int height) { this.width = width; this.height = height; m_Pixels = new Color32[width * height]; return true; }
         public byte[] GetRawTextureData() { var b = new byte[m_Pixels.Length * 4]; for (int i = 0; i < m_Pixels.Length; i++) { b[i * 4] = m_Pixels[i].r; b[i * 4 + 1] = m_Pixels[i].g; b[i * 4 + 2] = m_Pixels[i].b; b[i * 4 + 3] = m_Pixels[i].a; } return b; }
-        /// <summary>Keeps the bytes as the image; no decoding is done, so the size stays as it was.</summary>
-        public bool LoadImage(byte[] data) { EncodedData = data; return data != null && data.Length > 0; }
+        /// <summary>Keeps the bytes as the image and takes the size from a PNG or JPEG header (the pixels stay
+        /// blank); other data is refused and, as in Unity, leaves the 8x8 "missing image" texture.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            EncodedData = data;
+            bool ok = ImageSize(data, out int w, out int h);
+            if (!ok) { w = 8; h = 8; }
+            width = w; height = h;
+            m_Pixels = new Color32[w * h];
+            return ok;
+        }
+
+        static bool ImageSize(byte[] d, out int w, out int h)
+        {
+            w = h = 0;
+            if (d == null) return false;
+            if (d.Length >= 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
+            {
+                w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
+                h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
+                return w > 0 && h > 0;
+            }
+            if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8) return false;
+            for (int i = 2; i + 9 < d.Length;)
+            {
+                if (d[i] != 0xFF) { i++; continue; }
+                byte marker = d[i + 1];
+                int length = (d[i + 2] << 8) | d[i + 3];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    h = (d[i + 5] << 8) | d[i + 6];
+                    w = (d[i + 7] << 8) | d[i + 8];
+                    return w > 0 && h > 0;
+                }
+                i += 2 + length;
+            }
+            return false;
+        }
         public byte[] EncodedData { get; private set; }
     }
 

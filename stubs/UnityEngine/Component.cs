@@ -47,6 +47,9 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
 
+        /// <summary>Called when the prefab loader made this component as a blank object for a field.</summary>
+        internal virtual void OnBlankCreated() { }
+
         internal override void OnDestroyObject()
         {
             if (this is MonoBehaviour mb) mb.OnDestroyed(m_GameObject != null && m_GameObject.activeInHierarchy);

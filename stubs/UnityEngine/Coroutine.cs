@@ -111,7 +111,14 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; } = true;
+        bool m_IsDone = true;
+        /// <summary>Where set, the operation is done once this returns true (polled by isDone and each frame).</summary>
+        internal Func<bool> m_DonePoll;
+        public bool isDone
+        {
+            get { if (!m_IsDone && m_DonePoll != null && m_DonePoll()) Complete(); return m_IsDone; }
+            internal set { m_IsDone = value; }
+        }
         public float progress { get { return isDone ? 1f : 0f; } }
         public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
@@ -121,6 +128,8 @@ namespace UnityEngine
             remove { m_Completed -= value; }
         }
         Action<AsyncOperation> m_Completed;
-        internal void Complete() { isDone = true; m_Completed?.Invoke(this); m_Completed = null; }
+        internal void Complete() { if (m_IsDone) return; m_IsDone = true; m_DonePoll = null; m_Completed?.Invoke(this); m_Completed = null; }
+        /// <summary>Makes the operation pending until poll returns true; the frame driver polls it each frame.</summary>
+        internal void CompleteWhen(Func<bool> poll) { m_IsDone = false; m_DonePoll = poll; FrameDriver.Poll(() => isDone); }
     }
 }

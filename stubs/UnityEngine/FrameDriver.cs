@@ -18,6 +18,7 @@ namespace UnityEngine
         static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<Timed> s_Timed = new List<Timed>();
         static readonly List<Action> s_EndOfFrame = new List<Action>();
+        static readonly List<Func<bool>> s_Polls = new List<Func<bool>>();
 
         public const float DefaultDeltaTime = 1f / 60f;
 
@@ -33,6 +34,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && !mb.m_Started) mb.RunStart();
             foreach (Timed t in s_Timed.Where(t => t.Due <= Time.time).ToArray()) { s_Timed.Remove(t); t.Action(); }
+            foreach (Func<bool> poll in s_Polls.ToArray()) if (poll()) s_Polls.Remove(poll);
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) mb.InvokeMessage("Update", null);
             foreach (Invocation inv in s_Invokes.Where(i => i.Due <= Time.time).ToArray())
             {
@@ -76,11 +78,12 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in GameObject.s_Live.Where(g => g.transform.parent == null).ToArray()) Object.DestroyImmediate(go);
-            s_Behaviours.Clear(); s_Registered.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Timed.Clear(); s_EndOfFrame.Clear();
+            s_Behaviours.Clear(); s_Registered.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Timed.Clear(); s_EndOfFrame.Clear(); s_Polls.Clear();
         }
 
         internal static void Schedule(float delay, Action action) { s_Timed.Add(new Timed { Due = Time.time + delay, Action = action }); }
         internal static void EndOfFrame(Action action) { s_EndOfFrame.Add(action); }
+        internal static void Poll(Func<bool> done) { s_Polls.Add(done); }
 
         internal static void StartCoroutine(Coroutine c)
         {

@@ -15,6 +15,8 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_Live = new List<GameObject>();
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_DontDestroyOnLoad;
+        /// <summary>A prefab asset: kept out of the live objects and never active; Instantiate makes live copies.</summary>
+        internal bool m_IsAsset;
         bool m_ActiveSelf = true;
 
         public GameObject() : this("New Game Object") { }
@@ -42,12 +44,14 @@ namespace UnityEngine
             {
                 if (m_Destroyed) return false;
                 for (Transform t = transform; t != null; t = t.parent)
-                    if (!t.gameObject.m_ActiveSelf) return false;
+                    if (!t.gameObject.m_ActiveSelf || t.gameObject.m_IsAsset) return false;
                 return true;
             }
         }
 
         public bool CompareTag(string tag) { return this.tag == tag; }
+
+        internal void MarkAsset() { m_IsAsset = true; transform.ForEachInHierarchy(go => s_Live.Remove(go)); }
 
         public void SetActive(bool value)
         {
@@ -82,7 +86,14 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type componentType)
         {
-            if (componentType == typeof(Transform)) return transform;
+            if (componentType == typeof(Transform) || (componentType == typeof(RectTransform) && transform is RectTransform)) return transform;
+            if (componentType == typeof(RectTransform))
+            {
+                var rt = new RectTransform { m_GameObject = this };
+                rt.TakeOver(transform);
+                m_Components[0] = rt;
+                return rt;
+            }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
@@ -210,6 +221,7 @@ namespace UnityEngine
         GameObject CloneHierarchy(Dictionary<Object, Object> map)
         {
             var copy = new GameObject(name) { tag = tag, layer = layer, m_ActiveSelf = m_ActiveSelf };
+            if (transform is RectTransform rt) ((RectTransform)copy.AddComponent(typeof(RectTransform))).CopyRect(rt);
             map[this] = copy;
             map[transform] = copy.transform;
             foreach (Component c in m_Components.Skip(1))

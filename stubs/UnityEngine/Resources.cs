@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Resources: Load reads the files under src/Resources/ (found from the
 // environment variable UNITY_RESOURCES_PATH, else by looking up from the program's folder). Text and
-// data files come back as TextAsset; art that is not there comes back as a blank placeholder.
+// data files come back as TextAsset; prefabs are built from their line in prefabs.txt (see Prefabs);
+// art that is not there comes back as a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +46,12 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance)
         {
+            bool wantsObject = systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance);
+            if ((wantsObject || systemTypeInstance == typeof(Object)) && Prefabs.Has(path))
+            {
+                GameObject prefab = Prefabs.Load(path);
+                return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : prefab;
+            }
             string file = FindFile(path);
             if (file != null && (systemTypeInstance == typeof(Object) || systemTypeInstance.IsAssignableFrom(typeof(TextAsset))))
                 return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };

@@ -121,6 +121,16 @@ namespace UnityEngine
             }
         }
         internal void DetachFromParent() { m_Parent?.m_Children.Remove(this); m_Parent = null; }
+        /// <summary>Takes the place of old in the hierarchy, as a RectTransform replaces the Transform in Unity.</summary>
+        internal void TakeOver(Transform old)
+        {
+            m_Parent = old.m_Parent;
+            if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(old)] = this;
+            m_Children.AddRange(old.m_Children);
+            foreach (Transform c in m_Children) c.m_Parent = this;
+            old.m_Children.Clear(); old.m_Parent = null;
+            m_LocalPosition = old.m_LocalPosition; m_LocalRotation = old.m_LocalRotation; m_LocalScale = old.m_LocalScale;
+        }
 
         public Transform GetChild(int index) { return m_Children[index]; }
         public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
@@ -172,5 +182,10 @@ namespace UnityEngine
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
+        internal void CopyRect(RectTransform o)
+        {
+            anchoredPosition = o.anchoredPosition; sizeDelta = o.sizeDelta; anchorMin = o.anchorMin; anchorMax = o.anchorMax;
+            pivot = o.pivot; offsetMin = o.offsetMin; offsetMax = o.offsetMax;
+        }
     }
 }
