@@ -105,6 +105,75 @@ namespace UnityEngine
             return false;
         }
         public byte[] EncodedData { get; private set; }
+
+        /// <summary>The loaded PNG as it was; else the pixels encoded as a PNG.</summary>
+        public byte[] EncodeToPNG()
+        {
+            if (EncodedData != null && EncodedData.Length > 4 && EncodedData[0] == 0x89 && EncodedData[1] == 'P') return (byte[])EncodedData.Clone();
+            return Png.Encode(width, height, m_Pixels);
+        }
+        /// <summary>The loaded JPEG as it was. The stand-in has no JPEG encoder: other textures are written as
+        /// PNG, which LoadImage reads back alike.</summary>
+        public byte[] EncodeToJPG()
+        {
+            if (EncodedData != null && EncodedData.Length > 2 && EncodedData[0] == 0xFF && EncodedData[1] == 0xD8) return (byte[])EncodedData.Clone();
+            return EncodeToPNG();
+        }
+    }
+
+    /// <summary>A plain PNG writer (RGBA, 8 bits, no filtering) for EncodeToPNG.</summary>
+    internal static class Png
+    {
+        static uint[] s_Crc;
+
+        internal static byte[] Encode(int width, int height, Color32[] pixels)
+        {
+            var raw = new System.IO.MemoryStream();
+            for (int y = height - 1; y >= 0; y--)   // Unity's rows go bottom-up, PNG's top-down
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < width; x++)
+                {
+                    Color32 c = y * width + x < pixels.Length ? pixels[y * width + x] : default(Color32);
+                    raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(c.a);
+                }
+            }
+            var z = new System.IO.MemoryStream();
+            using (var zlib = new System.IO.Compression.ZLibStream(z, System.IO.Compression.CompressionLevel.Optimal, true)) raw.WriteTo(zlib);
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
+            var ihdr = new byte[13];
+            Put(ihdr, 0, (uint)width); Put(ihdr, 4, (uint)height);
+            ihdr[8] = 8; ihdr[9] = 6;
+            Chunk(png, "IHDR", ihdr); Chunk(png, "IDAT", z.ToArray()); Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void Put(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
+
+        static void Chunk(System.IO.Stream s, string type, byte[] data)
+        {
+            var head = new byte[8];
+            Put(head, 0, (uint)data.Length);
+            for (int i = 0; i < 4; i++) head[4 + i] = (byte)type[i];
+            s.Write(head, 0, 8); s.Write(data, 0, data.Length);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8; i++) crc = Crc(crc, head[i]);
+            foreach (byte b in data) crc = Crc(crc, b);
+            var tail = new byte[4];
+            Put(tail, 0, crc ^ 0xFFFFFFFF);
+            s.Write(tail, 0, 4);
+        }
+
+        static uint Crc(uint crc, byte b)
+        {
+            if (s_Crc == null)
+            {
+                s_Crc = new uint[256];
+                for (uint n = 0; n < 256; n++) { uint c = n; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1; s_Crc[n] = c; }
+            }
+            return s_Crc[(crc ^ b) & 0xFF] ^ (crc >> 8);
+        }
     }
 
     public sealed class Sprite : Object
