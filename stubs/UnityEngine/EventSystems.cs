@@ -4,16 +4,11 @@
 namespace UnityEngine.EventSystems
 {
     [RequireComponent(typeof(RectTransform))]
-    public abstract class UIBehaviour : MonoBehaviour
-    {
-        public bool IsActive() { return isActiveAndEnabled; }
-    }
+    public abstract class UIBehaviour : MonoBehaviour { }
 
-    public class EventSystem : MonoBehaviour
+    public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public static EventSystem current { get; private set; }
         void OnEnable() { if (current == null) current = this; }
         void OnDisable() { if (current == this) current = null; }
     }

@@ -1,6 +1,6 @@
 // The stand-in's own frame driver (not a Unity API): it does the engine's part of each frame.
 // Frame() advances Time, runs Start before a behaviour's first Update, Update, the coroutines,
-// Invoke/InvokeRepeating, LateUpdate and the end-of-frame work (WaitForEndOfFrame, Destroy).
+// Invoke/InvokeRepeating, LateUpdate, OnGUI and the end-of-frame work (WaitForEndOfFrame, Destroy).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +44,7 @@ namespace UnityEngine
             }
             foreach (Coroutine c in s_Coroutines.ToArray()) if (!c.m_EndOfFrame) c.Step();
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) mb.InvokeMessage("LateUpdate", null);
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) mb.InvokeMessage("OnGUI", null);
             foreach (Coroutine c in s_Coroutines.ToArray()) if (c.m_EndOfFrame) c.Step();
             Action[] end = s_EndOfFrame.ToArray();
             s_EndOfFrame.Clear();

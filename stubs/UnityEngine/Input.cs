@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Input: no keyboard, mouse or touch is read. A run may press keys and
-// buttons (Input.SetKey, Input.SetMouseButton) and set touches (Input.SetTouches); GetKeyDown/GetKeyUp and
-// GetMouseButtonDown/Up are true in the frame in which the change was made, as Unity's are.
+// buttons (Input.SetKey, Input.SetMouseButton) and set touches (Input.SetTouches); GetKeyUp and
+// GetMouseButtonDown are true in the frame in which the change was made, as Unity's are.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,7 +35,6 @@ namespace UnityEngine
         static readonly Dictionary<KeyCode, Change> s_Keys = new Dictionary<KeyCode, Change>();
         static Touch[] s_Touches = new Touch[0];
 
-        public static Vector3 mousePosition { get; set; }
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
@@ -46,15 +45,9 @@ namespace UnityEngine
         /// <summary>The stand-in's own: the touches that touchCount and GetTouch report until changed.</summary>
         public static void SetTouches(params Touch[] touches) { s_Touches = touches ?? new Touch[0]; }
 
-        static bool Is(KeyCode key, bool down, bool thisFrame)
-        {
-            return s_Keys.TryGetValue(key, out Change c) && c.Down == down && (!thisFrame || c.Frame == Time.frameCount);
-        }
-        public static bool GetKey(KeyCode key) { return Is(key, true, false); }
-        public static bool GetKeyDown(KeyCode key) { return Is(key, true, true); }
-        public static bool GetKeyUp(KeyCode key) { return Is(key, false, true); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        /// <summary>Whether the key went down (or up) in this frame.</summary>
+        static bool ChangedThisFrame(KeyCode key, bool down) { return s_Keys.TryGetValue(key, out Change c) && c.Down == down && c.Frame == Time.frameCount; }
+        public static bool GetKeyUp(KeyCode key) { return ChangedThisFrame(key, false); }
+        public static bool GetMouseButtonDown(int button) { return ChangedThisFrame(KeyCode.Mouse0 + button, true); }
     }
 }

@@ -44,6 +44,7 @@ namespace UnityEngine.Profiling
 
 namespace UnityEngine.SocialPlatforms
 {
+    /// <summary>The callers import the namespace and call none of its members.</summary>
     public interface ILocalUser
     {
         bool authenticated { get; }
@@ -52,8 +53,6 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.iOS
 {
-    public static class Device
-    {
-        public static string systemVersion { get { return Environment.OSVersion.Version.ToString(); } }
-    }
+    /// <summary>The callers import the namespace and call none of its members.</summary>
+    public static class Device { }
 }

@@ -9,12 +9,10 @@ namespace UnityEngine
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
         public static float dpi { get; set; } = 440f;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width; Screen.height = height;
-            orientation = width > height ? ScreenOrientation.Landscape : ScreenOrientation.Portrait;
         }
     }
 

@@ -15,7 +15,6 @@ namespace UnityEngine
             m_Request.SendWebRequest();
         }
 
-        public string url { get { return m_Request.url; } }
         public bool isDone { get { return m_Request.isDone; } }
         public override bool keepWaiting { get { return !isDone; } }
         public string error { get { return isDone ? m_Request.error : null; } }
@@ -38,7 +37,5 @@ namespace UnityEngine
         public Ping(string address) { ip = address; m_Reachable = Application.internetReachability != NetworkReachability.NotReachable; }
         public string ip { get; }
         public bool isDone { get { return m_Reachable; } }
-        public int time { get { return m_Reachable ? 0 : -1; } }
-        public void DestroyPing() { }
     }
 }

@@ -32,8 +32,6 @@ namespace UnityEngine.Networking
         public bool isHttpError { get { return responseCode >= 400; } }
         public bool isDone { get { return m_Task != null && m_Task.IsCompleted; } }
 
-        public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
@@ -107,7 +105,6 @@ namespace UnityEngine.Networking
         internal virtual void Receive(byte[] data) { m_Data = data; }
         public byte[] data { get { return m_Data; } }
         public string text { get { return m_Data == null ? null : Encoding.UTF8.GetString(m_Data); } }
-        public bool isDone { get { return m_Data != null; } }
         public void Dispose() { }
     }
 

@@ -5,10 +5,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : EventSystems.UIBehaviour
-    {
-        public bool interactable { get; set; } = true;
-    }
+    public class Selectable : EventSystems.UIBehaviour { }
 
     public class Button : Selectable
     {
@@ -28,11 +25,7 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
         string m_Text = "";
-        public string text { get { return m_Text; } set { value = value ?? ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); } }
-        public int characterLimit { get; set; }
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 }
