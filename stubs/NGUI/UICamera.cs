@@ -1,0 +1,42 @@
+// Stand-in for NGUI's UICamera: the event system of NGUI. It sends events (OnClick, OnPress, ...) to UI objects
+// by name, as the touch input would; Notify is how a run (or a test) clicks a button.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    public static List<UICamera> list = new List<UICamera>();
+    public static GameObject hoveredObject;
+    public static GameObject selectedObject;
+    public static GameObject currentTouchObject;
+    public static Vector2 lastEventPosition;
+
+    public bool useMouse = true;
+    public bool useTouch = true;
+
+    public Camera cachedCamera { get { return GetComponent<Camera>(); } }
+
+    /// <summary>The camera of the first UICamera, else the main camera.</summary>
+    public static Camera mainCamera
+    {
+        get
+        {
+            foreach (UICamera c in list) if (c != null && c.cachedCamera != null) return c.cachedCamera;
+            return Camera.main;
+        }
+    }
+
+    public static bool isDragging { get; private set; }
+
+    void OnEnable() { if (!list.Contains(this)) list.Add(this); }
+    void OnDisable() { list.Remove(this); }
+
+    /// <summary>Sends the event to the object's scripts, as NGUI does for a touch (OnClick, OnPress(bool), OnDrag(Vector2)...).</summary>
+    public static void Notify(GameObject go, string funcName, object obj)
+    {
+        if (go == null || !go.activeInHierarchy) return;
+        currentTouchObject = go;
+        go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+        currentTouchObject = null;
+    }
+}
