@@ -72,7 +72,6 @@ public class EventDelegate
     }
 
     public bool isValid { get { return mCachedCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
-    public bool isEnabled { get { return mCachedCallback != null || (mTarget != null && mTarget.enabled); } }
 
     void Set(Callback call)
     {
@@ -122,8 +121,6 @@ public class EventDelegate
         return true;
     }
 
-    public void Clear() { mTarget = null; mMethodName = null; mCachedCallback = null; mParameters = null; }
-
     public override string ToString()
     {
         if (mCachedCallback != null && mTarget == null) return mCachedCallback.Method.Name;
@@ -163,15 +160,6 @@ public class EventDelegate
         return false;
     }
 
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return null;
-        var del = new EventDelegate(callback);
-        list.Clear();
-        list.Add(del);
-        return del;
-    }
-
     public static void Set(List<EventDelegate> list, EventDelegate del)
     {
         if (list == null) return;
@@ -189,15 +177,6 @@ public class EventDelegate
         return del;
     }
 
-    public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev.oneShot); }
-    public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
-    {
-        if (list == null || ev == null) return;
-        foreach (EventDelegate existing in list) if (existing != null && existing.Equals(ev)) return;
-        ev.oneShot = oneShot;
-        list.Add(ev);
-    }
-
     public static bool Remove(List<EventDelegate> list, Callback callback)
     {
         if (list == null) return false;
@@ -206,12 +185,5 @@ public class EventDelegate
         return false;
     }
 
-    public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-    {
-        if (list == null) return false;
-        for (int i = 0; i < list.Count; i++)
-            if (list[i] != null && list[i].Equals(ev)) { list.RemoveAt(i); return true; }
-        return false;
-    }
     #endregion
 }

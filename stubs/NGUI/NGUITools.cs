@@ -5,8 +5,7 @@ using UnityEngine;
 public static class NGUITools
 {
     /// <summary>A new empty child of the parent, on the parent's layer.</summary>
-    public static GameObject AddChild(GameObject parent) { return AddChild(parent, true); }
-    public static GameObject AddChild(GameObject parent, bool undo)
+    public static GameObject AddChild(GameObject parent)
     {
         var go = new GameObject();
         if (parent != null)
@@ -38,25 +37,10 @@ public static class NGUITools
         return go;
     }
 
-    public static T AddChild<T>(GameObject parent) where T : Component
-    {
-        GameObject go = AddChild(parent);
-        go.name = typeof(T).Name;
-        return go.AddComponent<T>();
-    }
-
     /// <summary>Activates or deactivates the object (and so its children).</summary>
-    public static void SetActive(GameObject go, bool state) { SetActive(go, state, true); }
-    public static void SetActive(GameObject go, bool state, bool compatibilityMode)
+    public static void SetActive(GameObject go, bool state)
     {
-        if (go == null) return;
-        go.SetActive(state);
-    }
-
-    public static void SetActiveChildren(GameObject go, bool state)
-    {
-        if (go == null) return;
-        foreach (Transform child in go.transform) child.gameObject.SetActive(state);
+        if (go != null) go.SetActive(state);
     }
 
     /// <summary>Destroys the object; a transform or GameObject is first taken out of its parent, as NGUI does.</summary>
@@ -66,12 +50,6 @@ public static class NGUITools
         if (obj is Transform t) obj = t.gameObject;
         if (obj is GameObject go) go.transform.SetParent(null, false);
         Object.Destroy(obj);
-    }
-
-    public static void DestroyImmediate(Object obj)
-    {
-        if (obj == null) return;
-        Object.DestroyImmediate(obj);
     }
 
     /// <summary>Sizes the BoxCollider of the object to its widget's rectangle.</summary>

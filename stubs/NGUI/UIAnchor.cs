@@ -11,7 +11,6 @@ public class UIAnchor : MonoBehaviour
     public Side side = Side.Center;
     public bool runOnlyOnce = true;
     public Vector2 relativeOffset = Vector2.zero;
-    public Vector2 pixelOffset = Vector2.zero;
 
     /// <summary>The side as a fraction of the rectangle, 0..1 on each axis.</summary>
     Vector2 SideFraction()

@@ -6,13 +6,7 @@ using UnityEngine;
 public class UICamera : MonoBehaviour
 {
     public static List<UICamera> list = new List<UICamera>();
-    public static GameObject hoveredObject;
-    public static GameObject selectedObject;
     public static GameObject currentTouchObject;
-    public static Vector2 lastEventPosition;
-
-    public bool useMouse = true;
-    public bool useTouch = true;
 
     public Camera cachedCamera { get { return GetComponent<Camera>(); } }
 
@@ -25,8 +19,6 @@ public class UICamera : MonoBehaviour
             return Camera.main;
         }
     }
-
-    public static bool isDragging { get; private set; }
 
     void OnEnable() { if (!list.Contains(this)) list.Add(this); }
     void OnDisable() { list.Remove(this); }

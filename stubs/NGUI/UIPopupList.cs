@@ -8,7 +8,6 @@ public class UIPopupList : MonoBehaviour
     public static UIPopupList current;
 
     public List<string> items = new List<string>();
-    public List<object> itemData = new List<object>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [HideInInspector] [SerializeField] protected string mSelectedItem;
@@ -27,9 +26,5 @@ public class UIPopupList : MonoBehaviour
         }
     }
 
-    public object data { get { int i = items.IndexOf(mSelectedItem); return i >= 0 && i < itemData.Count ? itemData[i] : null; } }
-
-    public void Clear() { items.Clear(); itemData.Clear(); }
-    public void AddItem(string text) { items.Add(text); itemData.Add(text); }
-    public void AddItem(string text, object data) { items.Add(text); itemData.Add(data); }
+    public void Clear() { items.Clear(); }
 }

@@ -26,8 +26,6 @@ public abstract class UIRect : MonoBehaviour
     [NonSerialized] public AnchorPoint topAnchor = new AnchorPoint(1f);
 
     public abstract float alpha { get; set; }
-    public virtual float finalAlpha { get { UIRect parent = parentRect; return parent != null ? parent.finalAlpha * alpha : alpha; } }
-    public UIRect parentRect { get { Transform p = transform.parent; return p != null ? p.GetComponentInParent<UIRect>() : null; } }
     public bool isAnchored { get { return leftAnchor.target || rightAnchor.target || topAnchor.target || bottomAnchor.target; } }
 
     /// <summary>Forgets what was worked out from the anchor targets, so the next UpdateAnchors reads them again.</summary>

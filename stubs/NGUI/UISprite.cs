@@ -8,6 +8,5 @@ public class UISprite : UIBasicSprite
 
     public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
     public string spriteName { get { return mSpriteName; } set { mSpriteName = value; MarkAsChanged(); } }
-    public bool isValid { get { return mAtlas != null && !string.IsNullOrEmpty(mSpriteName); } }
     public override Texture mainTexture { get { return mAtlas != null ? mAtlas.texture : null; } set { } }
 }

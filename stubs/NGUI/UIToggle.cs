@@ -1,51 +1,40 @@
-// Stand-in for NGUI's UIToggle: an on/off check box, one of a group when group is set; runs onChange when it changes.
+// Stand-in for NGUI's UIToggle: an on/off check box, one of a group when group is set; shows its state on its
+// active sprite and runs onChange when it changes (if asked to).
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIToggle : MonoBehaviour
 {
-    public static List<UIToggle> list = new List<UIToggle>();
+    static readonly List<UIToggle> s_List = new List<UIToggle>();
     public static UIToggle current;
 
     public int group = 0;
     public UIWidget activeSprite;
-    public bool startsActive = false;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [System.NonSerialized] bool mIsActive;
-    [System.NonSerialized] bool mStarted;
 
-    public bool value { get { return mStarted ? mIsActive : startsActive; } set { if (!mStarted) startsActive = value; else Set(value, true); } }
+    public bool value { get { return mIsActive; } }
 
-    void OnEnable() { if (!list.Contains(this)) list.Add(this); }
-    void OnDisable() { list.Remove(this); }
+    void OnEnable() { if (!s_List.Contains(this)) s_List.Add(this); }
+    void OnDisable() { s_List.Remove(this); }
 
-    void Start()
-    {
-        if (mStarted) return;
-        mStarted = true;
-        mIsActive = !startsActive;
-        Set(startsActive, false);
-    }
-
-    /// <summary>Sets the state; turns the others of its group off when turned on; runs onChange if notify.</summary>
+    /// <summary>Sets the state; turning on turns the others of its group off; runs onChange if notify.</summary>
     public void Set(bool state, bool notify = true)
     {
-        if (!mStarted) { mStarted = true; mIsActive = !state; }
+        if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
         if (mIsActive == state) return;
         mIsActive = state;
         if (state && group != 0)
-            foreach (UIToggle t in list.ToArray())
+            foreach (UIToggle t in s_List.ToArray())
                 if (t != this && t.group == group && t.mIsActive) t.Set(false, notify);
-        if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
         if (notify && current == null)
         {
-            UIToggle tog = current;
             current = this;
             try { EventDelegate.Execute(onChange); }
-            finally { current = tog; }
+            finally { current = null; }
         }
     }
 
-    void OnClick() { if (enabled) value = !value; }
+    void OnClick() { if (enabled) Set(!mIsActive); }
 }

@@ -19,9 +19,6 @@ public class UIWidget : UIRect
     public virtual int height { get { return mHeight; } set { mHeight = Math.Max(0, value); MarkAsChanged(); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
     public virtual Texture mainTexture { get; set; }
-    public virtual Material material { get; set; }
-    public bool isVisible { get { return finalAlpha > 0.001f && enabled && gameObject.activeInHierarchy; } }
-    public Vector2 localSize { get { return new Vector2(width, height); } }
 
     /// <summary>Offset of the pivot within the rectangle, 0..1 on each axis.</summary>
     public Vector2 pivotOffset
@@ -34,7 +31,6 @@ public class UIWidget : UIRect
     }
 
     public virtual void MarkAsChanged() { }
-    public virtual void MakePixelPerfect() { }
     public void SetDimensions(int w, int h) { width = w; height = h; }
 
     /// <summary>Sizes the BoxCollider on the widget, if any, to the widget's rectangle.</summary>
