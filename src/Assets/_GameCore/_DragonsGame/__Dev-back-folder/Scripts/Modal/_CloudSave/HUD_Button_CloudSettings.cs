@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// The world map's cloud save button: shows whether cloud saving is on, and a busy mark while it syncs.
+/// </summary>
+public class HUD_Button_CloudSettings : Singleton<HUD_Button_CloudSettings>
+{
+    public GameObject Icon_Connected;
+    public GameObject Icon_NotConnected;
+    public GameObject Icon_Syncing;
+
+    public void RefreshVisualState()
+    {
+        var cloudSave = Game.Instance != null ? Game.Instance.CloudSaveManager : null;
+        bool connected = cloudSave != null && cloudSave.isActive;
+        if (Icon_Connected != null)
+        {
+            Icon_Connected.SetActive(connected);
+        }
+        if (Icon_NotConnected != null)
+        {
+            Icon_NotConnected.SetActive(!connected);
+        }
+        if (Icon_Syncing != null)
+        {
+            Icon_Syncing.SetActive(cloudSave != null && cloudSave.isSyncing);
+        }
+    }
+}
