@@ -37,10 +37,10 @@ public class ModalGeneric2ButtonDefinition : ModalGeneric1ButtonDefinition
                                                 string          greenButtonText,
                                                 string          redButtonText,
                                                 System.Action   greenButtonCallback,
-                                                System.Action   redButtonCallback,
-                                                System.Action   closedCallback,
-                                                bool            closeWithExternalTap,
-                                                bool            obscureScreen
+                                                System.Action   redButtonCallback = null,
+                                                System.Action   closedCallback = null,
+                                                bool            closeWithExternalTap = true,
+                                                bool            obscureScreen = true
                                                 )
         {
             return ModalGeneric2ButtonDefinition.Create()
@@ -64,7 +64,7 @@ public class ModalGeneric2ButtonDefinition : ModalGeneric1ButtonDefinition
                                                 bool                closeWithExternalTap,
                                                 bool                obscureScreen,
                                                 MatchObjectDefinition   focalObject,
-                                                bool                showSpinningRaysForFocalObject
+                                                bool                showSpinningRaysForFocalObject = true
                                                 )
         {
             return ModalGeneric2ButtonDefinition.Create()
