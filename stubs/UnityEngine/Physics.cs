@@ -14,6 +14,7 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
+        public Vector3 center { get; set; }
     }
 
     public class Collider2D : Behaviour
