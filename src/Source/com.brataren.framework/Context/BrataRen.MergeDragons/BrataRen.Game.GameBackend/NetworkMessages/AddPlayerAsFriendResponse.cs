@@ -1,0 +1,8 @@
+using Newtonsoft.Json;
+
+namespace BrataRen.MergeDragons
+{
+  public class AddPlayerAsFriendResponse : BaseMDGBSResponse
+  {
+  }
+}
