@@ -1,0 +1,17 @@
+using System.Text;
+using BrataRen.Framework.Core;
+using Newtonsoft.Json;
+
+namespace BrataRen.Framework.Services.Instogram.RestApi
+{
+    /// <summary>
+    /// Answer of a report.
+    /// </summary>
+    public class ReportUserResponse : GGRESTBaseResponse
+    {
+        public override string CreateValidationString(string i_sharedS)
+        {
+            return new StringBuilder().Append(ResponseTimestamp).Append("-").Append(i_sharedS).ToString();
+        }
+    }
+}
