@@ -7,7 +7,7 @@ namespace BrataRen.MergeDragons
 	/// The friends feature's service: own profile, friend lists, invites, gifts, blocks and camp visits.
 	/// Implemented over GameSparks (GGSocialFriendsService) and over Nakama (GGNakamaFriendService).
 	/// </summary>
-	public interface ISocialModuleFriendService : BrataRen.Framework.Services.IService
+	public interface ISocialModuleFriendService : global::BrataRen.Framework.Services.IService
 	{
 		bool IsAuthenticated();
 		void Authenticate(Action<bool> callback);
