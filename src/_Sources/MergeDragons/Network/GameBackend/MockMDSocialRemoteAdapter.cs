@@ -8,7 +8,7 @@ namespace BrataRen.MergeDragons {
 
         public void GetPlayerProfileByID(GetPlayerProfileByIDGBSRequest i_request) {
             i_request.SuccessCallback(new GetPlayerProfileByIDGBSResponse {
-                Profile = null
+                PlayerProfile = null
             });
         }
 
@@ -18,7 +18,7 @@ namespace BrataRen.MergeDragons {
 
         public void GetPlayerProfileByTag(GetPlayerProfileByTagGBSRequest i_request) {
             i_request.SuccessCallback(new GetPlayerProfileByTagGBSResponse {
-                Profile = null
+                PlayerProfile = null
             });
         }
 
@@ -40,7 +40,7 @@ namespace BrataRen.MergeDragons {
 
         public void GetPlayerCampData(GetPlayerCampDataRequest i_request) {
             i_request.SuccessCallback(new GetPlayerCampDataResponse {
-                CampData = null
+                PlayerHomeSaveData = null
             });
         }
 
