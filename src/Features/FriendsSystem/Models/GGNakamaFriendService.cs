@@ -85,20 +85,58 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
                                   string i_bestLevelId                                                     , Action i_successCallback,
                                   Action i_errorCallback )
         {
+            _friendApi.UpdateStats( new GGNakamaFriendApi.Payload.Stats
+            {
+                score = i_score, stars = i_starCount, dragons_discovered = i_dragonsDiscovered,
+                dragon_power = i_dragonPower, best_level = i_bestLevelId
+            }, success =>
+            {
+                if ( success && _myUser != null )
+                {
+                    _myUser.DragonPower = i_dragonPower;
+                    _myUser.StarCount = i_starCount;
+                    _myUser.Score = i_score;
+                    _myUser.DragonsDiscovered = i_dragonsDiscovered;
+                    _myUser.BestLevelId = i_bestLevelId;
+                }
+                if ( success ) i_successCallback?.Invoke(); else i_errorCallback?.Invoke();
+            } );
         }
 
         public void SetProfileInfo( string      i_campName, string i_profilePicUrl,
                                     Action      i_successCallback,
                                     Action i_errorCallback )
         {
+            _friendApi.UpdateInfo( i_campName, i_profilePicUrl, success =>
+            {
+                if ( success && _myUser != null )
+                {
+                    _myUser.Name = i_campName;
+                    _myUser.CampName = i_campName;
+                    _myUser.ProfilePicUrl = i_profilePicUrl;
+                }
+                if ( success ) i_successCallback?.Invoke(); else i_errorCallback?.Invoke();
+            } );
         }
 
         public void VisitCamp( GGUserModel i_user, Action i_successCallback, Action i_errorCallback )
         {
+            VisitCampNakama( i_user, i_successCallback, i_errorCallback );
         }
 
-        private void VisitCampNakama( GGUserModel i_user, Action i_successCallback, Action i_errorCallback )
+        private async void VisitCampNakama( GGUserModel i_user, Action i_successCallback, Action i_errorCallback )
         {
+            var response = await _friendApi.VisitFriend( i_user.Id );
+            var friendCamp = response.success ? ProcessFriendCamp( response.data.camp, response.data.dragons ) : null;
+            if ( friendCamp != null )
+            {
+                Game.Instance.LoadFriendCamp( i_user, friendCamp );
+                i_successCallback?.Invoke();
+            }
+            else
+            {
+                i_errorCallback?.Invoke();
+            }
         }
 
         private void VisitCampGS( GGUserModel i_user, Action i_successCallback, Action i_errorCallback )
@@ -164,24 +202,97 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 
         public void GetUserByTag( string tag, Action<GGUserModel> i_successCallback, Action i_errorCallback )
         {
+            _friendApi.FindUser( tag, ( success, user ) =>
+            {
+                if ( success && user != null ) i_successCallback?.Invoke( user ); else i_errorCallback?.Invoke();
+            } );
         }
 
         public void SendGiftToUser( GGUserModel       i_user, GGGiftModel i_gift,
                                     Action            i_successCallback,
                                     Action<int> i_errorCallback )
         {
+            // -2: this gift cannot be sent (no gift left in this period, or this friend already got one)
+            if ( i_user == null || i_gift == null || _myUser == null || GetNumberOfGiftsLeftToSend() <= 0 || HasUserBeenSentGift( i_user ) )
+            {
+                i_errorCallback?.Invoke( -2 );
+                return;
+            }
+
+            _friendApi.SendGift( i_user.Id, i_gift.GiftId, response =>
+            {
+                if ( response.status_code != 0 )
+                {
+                    i_errorCallback?.Invoke( response.status_code );
+                    return;
+                }
+                if ( IsGiftingCooldownExpired() )
+                {
+                    // A new gifting period starts with this gift
+                    _myUser.GiftRecipients.Clear();
+                    var resetTimestamp = response.payload?["reset_timestamp"];
+                    _myUser.GiftResetTimestamp = resetTimestamp != null
+                        ? (long) ((long) resetTimestamp / 1000f)
+                        : (long) (GGDate.UtcNow().AddDays( 1 ) - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc )).TotalSeconds;
+                }
+                _myUser.GiftRecipients.Add( i_user.Id );
+                i_successCallback?.Invoke();
+            } );
         }
 
         public void InviteFriend(GGUserModel i_toUser, string i_friendSource, Action<GGFriendRequestModel> i_successCallback, Action i_errorCallback)
         {
+            if ( i_toUser == null || string.IsNullOrEmpty( i_toUser.Id ) )
+            {
+                i_errorCallback?.Invoke();
+                return;
+            }
+            _friendApi.AddFriend( i_toUser.Id, success =>
+            {
+                if ( !success )
+                {
+                    i_errorCallback?.Invoke();
+                    return;
+                }
+                if ( !_friendsBook.IsPending( i_toUser.Id ) )
+                    _friendsBook.AddPending( i_toUser );
+                RemoveCachedSuggestion( i_toUser.Id );
+                i_successCallback?.Invoke( new GGFriendRequestModel( _myUser, i_toUser, string.Empty, i_friendSource, 0 ) );
+            } );
         }
         
         public void BlockPlayer( GGUserModel i_userModel, Action i_successCallback, Action i_errorCallback )
         {
+            SetBlocked( i_userModel, true, i_successCallback, i_errorCallback );
         }
 
         public void UnblockPlayer( GGUserModel i_userModel, Action i_successCallback, Action i_errorCallback )
         {
+            SetBlocked( i_userModel, false, i_successCallback, i_errorCallback );
+        }
+
+        private void SetBlocked( GGUserModel i_userModel, bool i_blocked, Action i_successCallback, Action i_errorCallback )
+        {
+            if ( i_userModel == null )
+            {
+                i_errorCallback?.Invoke();
+                return;
+            }
+            Action<bool> done = success =>
+            {
+                if ( success )
+                {
+                    var friend = _friendsBook.GetFriendById( i_userModel.Id );
+                    if ( friend != null )
+                        friend.IsBlocked = i_blocked;
+                    i_successCallback?.Invoke();
+                }
+                else
+                {
+                    i_errorCallback?.Invoke();
+                }
+            };
+            if ( i_blocked ) _friendApi.BlockUser( i_userModel.Id, done ); else _friendApi.UnblockUser( i_userModel.Id, done );
         }
 
         public void GetNPCs( Action<List<GGUserModel.Friend>> i_successCallback, Action i_errorCallback )
@@ -224,6 +335,25 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
         public void GetFindFriendsList( int i_count, Action<List<GGUserModel>> i_successCallback,
                                         Action     i_errorCallback )
         {
+            if ( !IsSuggestionsCacheExpired() )
+            {
+                i_successCallback?.Invoke( ReadCachedSuggestions().Take( i_count ).ToList() );
+                return;
+            }
+            _friendApi.FindSuggestions( ( success, users ) =>
+            {
+                if ( !success || users == null )
+                {
+                    i_errorCallback?.Invoke();
+                    return;
+                }
+                GGUserModel[] suggestions = users.Where( u => u != null && !u.Disabled && u.Id != _myUser?.Id &&
+                                                              !_friendsBook.IsFriend( u.Id ) && !_friendsBook.IsPending( u.Id ) )
+                                                 .Take( i_count ).ToArray();
+                CacheSuggestions( suggestions );
+                ResetSuggestionsCampTimestamp();
+                i_successCallback?.Invoke( suggestions.ToList() );
+            } );
         }
 
 
@@ -268,12 +398,33 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 
         public void SetUserShowHideStatus(GGUserModel user, bool isHidden, Action i_successCallback, Action i_errorCallback)
         {
-            
+            if ( user == null || string.IsNullOrEmpty( user.Id ) )
+            {
+                i_errorCallback?.Invoke();
+                return;
+            }
+            // Hiding is the player's own choice, kept on the device
+            List<string> hidden = ReadHiddenFriends();
+            hidden.Remove( user.Id );
+            if ( isHidden )
+                hidden.Add( user.Id );
+            PlayerPrefs.SetString( "__friends_hidden", JsonConvert.SerializeObject( hidden ) );
+            PlayerPrefs.Save();
+            var friend = _friendsBook.GetFriendById( user.Id );
+            if ( friend != null )
+                friend.IsHidden = isHidden;
+            i_successCallback?.Invoke();
         }
 
         public bool IsUserHidden( GGUserModel user )
         {
-            return false;
+            return user != null && ReadHiddenFriends().Contains( user.Id );
+        }
+
+        private List<string> ReadHiddenFriends()
+        {
+            string json = PlayerPrefs.GetString( "__friends_hidden", null );
+            return string.IsNullOrEmpty( json ) ? new List<string>() : JsonConvert.DeserializeObject<List<string>>( json );
         }
 
         public bool HasUserBeenSentGift( GGUserModel user )
@@ -375,6 +526,20 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 
         public void TryClaimSocialDragon( Action<bool> callback )
         {
+            if ( !CanClaimSocialDragon() )
+            {
+                callback?.Invoke( false );
+                return;
+            }
+            _friendApi.ClaimSocialReward( success =>
+            {
+                if ( success && _myUser != null )
+                {
+                    _myUser.RewardsClaimed++;
+                    _myUser.InvitesSent = Math.Max( 0, _myUser.InvitesSent - INVITE_LIMIT );
+                }
+                callback?.Invoke( success );
+            } );
         }
         
         
@@ -680,30 +845,87 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
             this._friendsBook.Populate( category );
             return true;
         }
-        public void GetFriendLists(Action<List<GGUserModel.Friend>> i_successCallback, Action i_errorCallback)
+        public async void GetFriendLists(Action<List<GGUserModel.Friend>> i_successCallback, Action i_errorCallback)
         {
+            if ( _friendsBook.IsPopulated() || await FetchFriends() )
+            {
+                List<string> hidden = ReadHiddenFriends();
+                foreach ( var friend in _friendsBook.GetList() )
+                    friend.IsHidden = hidden.Contains( friend.Id );
+                i_successCallback?.Invoke( _friendsBook.GetList() );
+            }
+            else
+            {
+                i_errorCallback?.Invoke();
+            }
         }
 
-        public void GetRequestsList( Action<List<GGBaseRequestModel>> i_successCallback, Action i_errorCallback )
+        public async void GetRequestsList( Action<List<GGBaseRequestModel>> i_successCallback, Action i_errorCallback )
         {
+            if ( _notifications.IsStale() )
+            {
+                // Gifts are matched with friends, so the friend list comes first
+                if ( !_friendsBook.IsPopulated() && !await FetchFriends() )
+                {
+                    i_errorCallback?.Invoke();
+                    return;
+                }
+                var response = await _friendApi.GetNotifications( 100, _notificationCursor );
+                if ( !response.success || !await ParseNotifications( response.notifications ) )
+                {
+                    i_errorCallback?.Invoke();
+                    return;
+                }
+                _notificationCursor = response.cursor;
+            }
+            i_successCallback?.Invoke( _notifications.GetList( 100 ) );
         }
 
         public void RespondGiftRequest( string       i_giftKey,
                                         int    i_responseType, Action<List<string>> i_successCallback,
                                         Action i_errorCallback )
         {
+            RespondGiftRequestBulk( new List<string> { i_giftKey }, i_responseType, i_successCallback, i_errorCallback );
         }
 
         public void RespondGiftRequestBulk( List<string> i_giftKeys,                          int i_responseType,
                                             Action<List<string>> i_successCallback,
                                             Action               i_errorCallback )
         {
+            // Accepting is the only answer to a gift: the gift notifications are consumed
+            _friendApi.ConsumeGifts( i_giftKeys, success =>
+            {
+                if ( !success )
+                {
+                    i_errorCallback?.Invoke();
+                    return;
+                }
+                foreach ( var key in i_giftKeys )
+                    _notifications.Remove( key );
+                i_successCallback?.Invoke( new List<string>( i_giftKeys ) );
+            } );
         }
 
-        public void RespondFriendRequest( GGFriendRequestModel i_friendRequest,
+        public async void RespondFriendRequest( GGFriendRequestModel i_friendRequest,
                                           int                  i_responseType, Action<string> i_successCallback,
                                           Action        i_errorCallback )
         {
+            // 0 accepts the request, any other answer declines it
+            string senderId = i_friendRequest.SenderId ?? i_friendRequest.From?.Id;
+            bool done = i_responseType == 0
+                ? await _friendApi.AcceptInvitation( senderId, i_friendRequest.RequestKey )
+                : await _friendApi.RemoveFriend( senderId ) && await _friendApi.ConsumeNotifications( new[] { i_friendRequest.RequestKey } );
+            if ( !done )
+            {
+                i_errorCallback?.Invoke();
+                return;
+            }
+            if ( i_responseType == 0 )
+                _friendsBook.AcceptPending( senderId );
+            else
+                _friendsBook.RemovePending( senderId );
+            _notifications.Remove( i_friendRequest.RequestKey );
+            i_successCallback?.Invoke( i_friendRequest.RequestKey );
         }
 
         public void SetAsSecondaryDevice( string tag, Action<bool> callback )

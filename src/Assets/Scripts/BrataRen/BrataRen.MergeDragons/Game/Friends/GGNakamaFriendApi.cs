@@ -135,12 +135,13 @@ namespace BrataRen.MergeDragons.BrataRen.Friends {
                     return;
                 }
                 var users = response.payload as JObject;
+                GGUserModel[] found = new GGUserModel[0];
                 if (users != null && users.TryGetValue("users", out var listJSon))
                 {
-                    listJSon.ToObject<Payload.User[]>();
+                    found = listJSon.ToObject<Payload.User[]>().Select(u => GGUserModel.FromNakamaUser<GGUserModel>(u)).ToArray();
                 }
 
-                callback?.Invoke(true, new GGUserModel[0]{});
+                callback?.Invoke(true, found);
             } catch (Exception e) {
                 Debug.LogError($"[Nakama] find suggestions failed: " + e);
                 callback?.Invoke(false, null);
