@@ -130,7 +130,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
             var friendCamp = response.success ? ProcessFriendCamp( response.data.camp, response.data.dragons ) : null;
             if ( friendCamp != null )
             {
-                Game.Instance.LoadFriendCamp( i_user, friendCamp );
+                global::Game.Instance.LoadFriendCamp( i_user, friendCamp );
                 i_successCallback?.Invoke();
             }
             else
@@ -147,7 +147,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
                     var friendCamp = ProcessFriendCamp( response.PlayerHomeSaveData, response.PlayerMonstersSaveData );
                     if (friendCamp != null)
                     {
-                        Game.Instance.LoadFriendCamp( i_user, friendCamp );
+                        global::Game.Instance.LoadFriendCamp( i_user, friendCamp );
                         i_successCallback ();
                     }
                     else
