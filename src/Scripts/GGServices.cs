@@ -117,7 +117,7 @@ namespace BrataRen.MergeDragons
 					{typeof(IFacebook), new FacebookAdapterService(new string[] {"public_profile", "user_friends"})},
 					{typeof(IAdvertising), moPubAdapter},
 					{typeof(IGameBackendService), new GameBackendService()},
-					{typeof(BrataRen.Framework.PushNotification.IPushNotification), PushNotificationService.GetPlatformService()},
+					{typeof(global::BrataRen.Framework.PushNotification.IPushNotification), PushNotificationService.GetPlatformService()},
 					{typeof(ICRMService), new CRMService()},
 					{typeof(IGameStatsService), new GameStatsService()},
 					{typeof(IBundleService), new BundleService()},

@@ -90,7 +90,7 @@ namespace BrataRen.MergeDragons
                 pendingData = pendingDataFromDb;
             }
 
-            var authModule = backend.GetModule<BrataRen.Framework.Services.GameBackend.Authentication.AuthenticationGBSModule>();
+            var authModule = backend.GetModule<global::BrataRen.Framework.Services.GameBackend.Authentication.AuthenticationGBSModule>();
             if (authModule != null)
             {
                 authModule.Authenticate(() =>

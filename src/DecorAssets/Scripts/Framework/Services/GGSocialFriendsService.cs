@@ -18,13 +18,13 @@ namespace BrataRen.MergeDragons
 	/// <summary>
 	/// Updated for MD
 	/// </summary>
-	public class GGSocialFriendsService : BrataRen.Framework.Services.AbstractService, ISocialModuleFriendService
+	public class GGSocialFriendsService : global::BrataRen.Framework.Services.AbstractService, ISocialModuleFriendService
 	{
 
     /// <summary>
     /// Service Dependencies
     /// </summary>
-    [BrataRen.Framework.Services.ServiceDependency (typeof (IPersistencyService))]
+    [global::BrataRen.Framework.Services.ServiceDependency (typeof (IPersistencyService))]
 		private IPersistencyService persistencyService;
 
     #region PERSISTED ACROSS APP RESTART
@@ -131,7 +131,7 @@ namespace BrataRen.MergeDragons
 	public void Start()
 	{
 #region REACT TO GAMESPARKS_AUTH_SUCCESS EVENT
-		BrataRen.Framework.Core.EventSystem.EventDispatcher.AddEventListener ("ggevent-gbs-auth-success", gbsAuthenticatedEventHandler);
+		global::BrataRen.Framework.Core.EventSystem.EventDispatcher.AddEventListener ("ggevent-gbs-auth-success", gbsAuthenticatedEventHandler);
 #endregion
 	}
 	
@@ -162,7 +162,7 @@ namespace BrataRen.MergeDragons
 			delegate(EnableSocialModuleForPlayerResponse i_response)
 			{
 				//Finish processing...
-				BrataRen.Framework.Core.EventSystem.EventDispatcher.RemoveEventListener ("ggevent-gbs-auth-success", gbsAuthenticatedEventHandler);
+				global::BrataRen.Framework.Core.EventSystem.EventDispatcher.RemoveEventListener ("ggevent-gbs-auth-success", gbsAuthenticatedEventHandler);
 				
 				this.socialModuleEnabledForUserFlag = true;
 
@@ -175,7 +175,7 @@ namespace BrataRen.MergeDragons
 			delegate(GameBackendServiceException ex)
 			{
 				//Finish processing...
-				BrataRen.Framework.Core.EventSystem.EventDispatcher.RemoveEventListener ("ggevent-gbs-auth-success", gbsAuthenticatedEventHandler);
+				global::BrataRen.Framework.Core.EventSystem.EventDispatcher.RemoveEventListener ("ggevent-gbs-auth-success", gbsAuthenticatedEventHandler);
 				
 				this.socialModuleEnabledForUserFlag = false;
 
@@ -738,7 +738,7 @@ namespace BrataRen.MergeDragons
 			i_friendSource,
 			delegate(SendFriendRequestResponse i_response)
 			{
-				GGAnalyticsHelper.SendFriendsEvent("add_friend", i_toUser.GarvomexId, i_toUser.Tag);
+				GGAnalyticsHelper.SendFriendsEvent("add_friend", i_toUser.ServogramId, i_toUser.Tag);
 				//Return generated request data
 				i_successCallback (convertFriendRequestROToGGFriendRequestModel(i_response.SendFriendRequest, GetMyUserModel(), i_toUser));
 

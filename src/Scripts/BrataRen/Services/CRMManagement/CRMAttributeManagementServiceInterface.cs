@@ -2,7 +2,7 @@ using SimpleJSON;
 
 namespace BrataRen.MergeDragons
 {
-	public interface ICRMAttributeManagementService: BrataRen.Framework.Services.IService
+	public interface ICRMAttributeManagementService: global::BrataRen.Framework.Services.IService
 	{
 		void SetAttribute(string key, string value);
 	}

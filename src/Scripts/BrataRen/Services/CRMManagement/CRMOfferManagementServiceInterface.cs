@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace BrataRen.MergeDragons
 {
-	public interface ICRMOfferManagementService: BrataRen.Framework.Services.IService
+	public interface ICRMOfferManagementService: global::BrataRen.Framework.Services.IService
 	{
 		void RequestOffer(string experimentID, Dictionary<string, object> attributes, bool overwrite = false);
 

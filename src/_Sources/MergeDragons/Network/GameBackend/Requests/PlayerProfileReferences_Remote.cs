@@ -14,7 +14,7 @@ namespace BrataRen.MergeDragons {
 
         }
 
-        public RemoveFriendRequest(string i_ggClientIDToRemove, System.Action<RemoveFriendResponse> i_successCallback, System.Action<BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
+        public RemoveFriendRequest(string i_ggClientIDToRemove, System.Action<RemoveFriendResponse> i_successCallback, System.Action<global::BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
             GGClientIDToRemove = i_ggClientIDToRemove;
             SuccessCallback = i_successCallback;
         }
@@ -47,7 +47,7 @@ namespace BrataRen.MergeDragons {
 
         }
 
-        public RespondFriendRequestRequest(string i_requestKey, int i_responseType, System.Action<RespondFriendRequestResponse> i_successCallback, System.Action<BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
+        public RespondFriendRequestRequest(string i_requestKey, int i_responseType, System.Action<RespondFriendRequestResponse> i_successCallback, System.Action<global::BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
             RequestKey = i_requestKey;
             ResponseType = i_responseType;
             SuccessCallback = i_successCallback;
@@ -85,7 +85,7 @@ namespace BrataRen.MergeDragons {
 
         }
 
-        public RespondGiftRequestRequest(string i_giftKey, int i_responseType, System.Action<RespondGiftRequestResponse> i_successCallback, System.Action<BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
+        public RespondGiftRequestRequest(string i_giftKey, int i_responseType, System.Action<RespondGiftRequestResponse> i_successCallback, System.Action<global::BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
             GiftKey = i_giftKey;
             ResponseType = i_responseType;
             SuccessCallback = i_successCallback;
@@ -119,7 +119,7 @@ namespace BrataRen.MergeDragons {
 
         #endregion
         
-        public RespondGiftRequestBulkRequest(int i_responseType, System.Action<RespondGiftRequestBulkResponse> i_successCallback, System.Action<BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
+        public RespondGiftRequestBulkRequest(int i_responseType, System.Action<RespondGiftRequestBulkResponse> i_successCallback, System.Action<global::BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
             ResponseType = i_responseType;
             SuccessCallback = i_successCallback;
         }
