@@ -56,6 +56,8 @@ namespace BrataRen.MergeDragons
 
         public static void OnSuccessfullRequest()
         {
+            // The servogram id is mapped: a later "user data not found" is the mapping bug the fix repairs
+            SetCanApplyFix(true);
         }
 
 		/// <summary>
@@ -65,7 +67,7 @@ namespace BrataRen.MergeDragons
 		/// <param name="ex">Exception.</param>
 		public static bool ShouldApplyFix(GameBackendServiceException ex)
 		{
-            return false;
+            return canApplyFix && !didApplyFix && ex != null && IsUserDataNotFoundException(ex);
 		}
 
         public static void ApplyFix(Action<bool> callback)
