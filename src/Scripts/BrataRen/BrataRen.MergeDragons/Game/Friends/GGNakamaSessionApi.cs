@@ -60,7 +60,8 @@ namespace BrataRen.MergeDragons.BrataRen.Friends {
 
         private async Task<bool> AuthenticateInternal() {
             try {
-                ISession restored = Session.Restore(PlayerPrefs.GetString(SESSION_TOKEN_PREF, null), PlayerPrefs.GetString(REFRESH_TOKEN_PREF, null));
+                string savedToken = PlayerPrefs.GetString(SESSION_TOKEN_PREF, null);
+                ISession restored = string.IsNullOrEmpty(savedToken) ? null : Session.Restore(savedToken, PlayerPrefs.GetString(REFRESH_TOKEN_PREF, null));
                 if (restored != null && !restored.HasExpired(DateTime.UtcNow.AddMinutes(1))) {
                     session = restored;
                 } else {
