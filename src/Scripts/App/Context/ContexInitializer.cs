@@ -1,9 +1,43 @@
+using System.Collections.Generic;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Core;
+using BrataRen.Framework.Services.ABTest;
+using BrataRen.Framework.Services.CRMService;
+using BrataRen.MergeDragons;
 
 namespace BrataRen.Framework.Core.App {
-    internal static class CoreAppContextInitializer {
+    public static class ContextInitializer {
         #region Public methods
+        /// <summary>
+        /// The game's contexts, put before GGApp.Init: the shared secret of the studio's REST services
+        /// (the GG_SHARED_S setting), the CRM code and gift handlers and the A/B test implementations.
+        /// </summary>
+        public static void Initialize() {
+            string sharedS = System.Environment.GetEnvironmentVariable("GG_SHARED_S");
+            ContextBuilder.Create()
+            .BeginContext("ctx/common")
+            .PutData("shared_s", string.IsNullOrEmpty(sharedS) ? "YOUR_SHARED_SECRET" : sharedS)
+            .EndContext()
+            .BeginContext("ctx/crmservice")
+            .PutData("redeemcodeimpl", createRedeemCodeImplementations())
+            .PutData("redeemgiftimpl", new CRMServiceRedeemGiftImpl())
+            .EndContext()
+            .BeginContext("ctx/abservice")
+            .PutData("testimplementations", new List<ITestImpl>())
+            .EndContext();
+        }
+
+        static Dictionary<string, ICRMServiceRedeemCodeImpl> createRedeemCodeImplementations() {
+            Dictionary<string, ICRMServiceRedeemCodeImpl> map = new Dictionary<string, ICRMServiceRedeemCodeImpl>();
+            foreach(ICRMServiceRedeemCodeImpl impl in new ICRMServiceRedeemCodeImpl[] {
+                new CRMServiceCurrencyGemRedeemCodeImpl(), new CRMServiceCurrencyGemReturnCodeImpl(),
+                new CRMServiceCurrencyEmblemRedeemCodeImpl(), new CRMServiceCurrencyEmblemReturnCodeImpl(),
+                new CRMServiceCurrencyStoneRedeemCodeImpl(), new CRMServiceCurrencyStoneReturnCodeImpl() }) {
+                map[impl.GetProductType()] = impl;
+            }
+            return map;
+        }
+
         public static void Run(GGAppConfig i_config) {
             ContextBuilder.Create()
             .BeginContext("ctx/coreapp")
