@@ -2,7 +2,7 @@ using System;
 
 namespace BrataRen.Framework.Services.SQLite
 {
-    public interface IConditionalExprDelegate
+    public interface IConditionalExprDelegate : IExprDelegate
     {
         void ApplyConditionalExpr(Type sender, string token);
     }
