@@ -10,10 +10,12 @@ namespace BrataRen.Framework.Core.App {
         #region Public methods
         /// <summary>
         /// The game's contexts, put before GGApp.Init: the shared secret of the studio's REST services
-        /// (the GG_SHARED_S setting), the CRM code and gift handlers and the A/B test implementations.
+        /// (the GG_SHARED_S setting), the CRM code and gift handlers, the A/B test implementations and the
+        /// Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting).
         /// </summary>
         public static void Initialize() {
             string sharedS = System.Environment.GetEnvironmentVariable("GG_SHARED_S");
+            string adjustAppToken = System.Environment.GetEnvironmentVariable("GG_ADJUST_APP_TOKEN");
             ContextBuilder.Create()
             .BeginContext("ctx/common")
             .PutData("shared_s", string.IsNullOrEmpty(sharedS) ? "YOUR_SHARED_SECRET" : sharedS)
@@ -24,6 +26,10 @@ namespace BrataRen.Framework.Core.App {
             .EndContext()
             .BeginContext("ctx/abservice")
             .PutData("testimplementations", new List<ITestImpl>())
+            .EndContext()
+            .BeginContext("AnalyticsService")
+            .PutData("AdjustAppToken", string.IsNullOrEmpty(adjustAppToken) ? "YOUR_ADJUST_APP_TOKEN" : adjustAppToken)
+            .PutData("AdjustCustomEventTokenMap", new Dictionary<string, string>())
             .EndContext();
         }
 

@@ -1,7 +1,7 @@
 namespace BrataRen.Framework.Core.App
 {
     /// <summary>
-    /// Called once the app's services are configured and running.
+    /// Called once the app's services are configured and running; answers whether its own set-up succeeded.
     /// </summary>
-    public delegate void ConfigurationFunction();
+    public delegate bool ConfigurationFunction();
 }
