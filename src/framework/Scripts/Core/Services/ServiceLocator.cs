@@ -45,11 +45,11 @@ namespace BrataRen.Framework.Services
 			}
 			foreach(Type type in ordered) {
 				logger.Debug("Awake " + type.Name);
-				services[type].Awake();
+				run(type, services[type].Awake);
 			}
 			foreach(Type type in ordered) {
 				logger.Debug("Start " + type.Name);
-				services[type].Start();
+				run(type, services[type].Start);
 				loadOrder.Add(type);
 			}
 		}
@@ -84,6 +84,18 @@ namespace BrataRen.Framework.Services
 		#endregion
 
 		#region Private methods
+		/// <summary>
+		/// A service that throws while booting is logged and the others still boot.
+		/// </summary>
+		void run(Type i_type, Action i_step) {
+			try {
+				i_step();
+			}
+			catch(Exception e) {
+				logger.Critical(i_type.Name + " failed to boot: " + e);
+			}
+		}
+
 		List<Type> orderByDependencies(Dictionary<Type, IService> i_batch)
 		{
 			List<Type> result = new List<Type>();
