@@ -1,6 +1,5 @@
 using BrataRen.Framework.Core;
 using Newtonsoft.Json;
-using JsonIgnore = Newtonsoft.Json.JsonIgnoreAttribute;
 
 namespace BrataRen.Framework.Services.OFACIntegrationSDK
 {

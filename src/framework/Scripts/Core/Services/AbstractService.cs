@@ -18,6 +18,10 @@ namespace BrataRen.Framework.Services
 		#endregion
 
 		#region Constructor
+		protected AbstractService() : this(null)
+		{
+		}
+
 		protected AbstractService(ISubContextDef i_subContextDef)
 		{
 			SubContextDef = i_subContextDef;
@@ -28,6 +32,22 @@ namespace BrataRen.Framework.Services
 
 		#region Protected properties
 		protected LogWriter logger => bjc;
+		protected LogWriter debug => bjc;
+		#endregion
+
+		#region IService
+		/// <summary>Lifecycle hooks that services override; ServiceLocator calls them through IService.</summary>
+		public virtual void Awake()
+		{
+		}
+
+		public virtual void Start()
+		{
+		}
+
+		public virtual void Destroy()
+		{
+		}
 		#endregion
 
 		/// <summary>
