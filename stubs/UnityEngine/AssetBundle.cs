@@ -63,9 +63,9 @@ namespace UnityEngine
             if (m_Destroyed) return null;
             if (m_Assets.TryGetValue(name + "|" + type.FullName, out Object cached) && cached != null) return cached;
             Object asset = null;
-            if ((type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && m_Prefabs.TryGetValue(name, out string[] components))
+            if ((type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && Prefabs.FindLine(m_Prefabs, name) != null)
             {
-                GameObject prefab = Prefabs.Build(Path.GetFileName(name), components);
+                GameObject prefab = Prefabs.Build(name, m_Prefabs);
                 asset = typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
             }
             else if (FindFile(name) is string file && (type == typeof(Object) || type.IsAssignableFrom(typeof(TextAsset))))

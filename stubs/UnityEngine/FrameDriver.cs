@@ -70,7 +70,7 @@ namespace UnityEngine
         /// <summary>Sends OnApplicationQuit to every live behaviour.</summary>
         public static void Quit() { Broadcast("OnApplicationQuit", null); }
 
-        static void Broadcast(string message, object arg)
+        internal static void Broadcast(string message, object arg)
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb)) mb.InvokeMessage(message, arg);
         }

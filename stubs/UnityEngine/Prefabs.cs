@@ -1,10 +1,14 @@
 // The stand-in's own prefab loader (not a Unity API). Prefabs are engine assets and are not written;
 // a prefab's plainest working form is a line in src/Resources/prefabs.txt naming its components:
 //     <resource path> = <Component>, <Component>, ...
-// ('#' starts a comment; a component is named by its class name or full name). Resources.Load and asset
-// bundles build the GameObject from it and, as Unity's loader would, give each serialized field of a
-// Component or GameObject type a blank object (a child named after the field holding that component;
-// arrays and lists of them start empty), so that code can set and read a label.
+// and, where its code needs them, lines for named child objects (nested with more '>'):
+//     <resource path> > <child name> = <Component>, ...
+// A name written with a leading '!' starts inactive; '#' starts a comment; a component is named by its
+// class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
+// Unity's loader would, give each serialized field of a Component or GameObject type its child of the
+// field's name where there is one, else a blank object (a new child named after the field holding that
+// component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
+// arrays and lists of these start empty. So code can set and read a label.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,31 +55,72 @@ namespace UnityEngine
             return result;
         }
 
-        public static bool Has(string path) { return Lines.ContainsKey(path.Replace('\\', '/')); }
+        public static bool Has(string path) { return FindLine(Lines, path) != null; }
+
+        /// <summary>The key of the line of the path among lines (names compared without '!' marks and case), or null.</summary>
+        internal static string FindLine(Dictionary<string, string[]> lines, string path)
+        {
+            string key = Key(path);
+            return lines.Keys.FirstOrDefault(k => string.Equals(Key(k), key, StringComparison.OrdinalIgnoreCase));
+        }
 
         /// <summary>The prefab asset of the resource path (built once), or null where no line names it.</summary>
         public static GameObject Load(string path)
         {
-            path = path.Replace('\\', '/');
+            path = Key(path);
             if (s_Assets.TryGetValue(path, out GameObject asset) && asset != null) return asset;
-            if (!Lines.TryGetValue(path, out string[] components)) return null;
-            return s_Assets[path] = Build(Path.GetFileName(path), components);
+            return FindLine(Lines, path) != null ? s_Assets[path] = Build(path, Lines) : null;
         }
 
-        /// <summary>Builds a prefab asset named name with the named components.</summary>
-        public static GameObject Build(string name, IEnumerable<string> componentNames)
+        /// <summary>The lookup key of a path: '/' separators, ' > ' between child names, no '!' marks.</summary>
+        static string Key(string path)
         {
-            var go = new GameObject(name);
-            go.MarkAsset();
+            return string.Join(" > ", path.Replace('\\', '/').Split('>').Select(p => p.Trim().TrimStart('!')));
+        }
+
+        /// <summary>Builds the prefab asset of the line keyed path among lines, with its child lines.</summary>
+        public static GameObject Build(string path, Dictionary<string, string[]> lines)
+        {
+            var byKey = lines.ToDictionary(l => Key(l.Key), l => l, StringComparer.OrdinalIgnoreCase);
+            var rootLine = byKey[Key(path)];
+            string rootName = rootLine.Key.Split('>')[0].Trim();
+            var root = new GameObject(Path.GetFileName(rootName.TrimStart('!')));
+            root.MarkAsset();
+            if (rootName.StartsWith("!")) root.SetActive(false);
+            AddComponents(root, rootLine.Value);
+            string prefix = Key(path) + " > ";
+            foreach (var line in byKey.Where(l => l.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)).OrderBy(l => l.Key.Count(c => c == '>')))
+            {
+                Transform t = root.transform;
+                foreach (string part in line.Value.Key.Split('>').Skip(1).Select(p => p.Trim()))
+                {
+                    Transform child = t.Find(part.TrimStart('!'));
+                    if (child == null)
+                    {
+                        var go = new GameObject(part.TrimStart('!'));
+                        go.transform.SetParent(t, false);
+                        go.MarkAsset();
+                        if (part.StartsWith("!")) go.SetActive(false);
+                        child = go.transform;
+                    }
+                    t = child;
+                }
+                AddComponents(t.gameObject, line.Value.Value);
+            }
+            var parts = new List<Component>();
+            root.transform.ForEachInHierarchy(go => parts.AddRange(go.m_Components));
+            foreach (Component c in parts) FillFields(c, 0);
+            return root;
+        }
+
+        static void AddComponents(GameObject go, IEnumerable<string> componentNames)
+        {
             foreach (string c in componentNames)
             {
                 Type t = FindType(c);
-                if (t == null) { Debug.LogWarning("Prefab '" + name + "': no component class named " + c); continue; }
-                go.AddComponent(t);
+                if (t == null) Debug.LogWarning("Prefab '" + go.name + "': no component class named " + c);
+                else if (go.GetComponent(t) == null || t.GetCustomAttribute<DisallowMultipleComponent>() == null) go.AddComponent(t);
             }
-            foreach (Component c in go.m_Components.ToArray()) FillFields(c, 0);
-            go.MarkAsset();
-            return go;
         }
 
         static Type FindType(string name)
@@ -103,11 +148,20 @@ namespace UnityEngine
                     Type ft = f.FieldType;
                     if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (Placeholder.IsArt(ft)) f.SetValue(c, Placeholder.Create(ft, f.Name));
+                    else if (IsObjectType(ft) && c.transform.Find(f.Name) is Transform named) f.SetValue(c, Named(named, ft));
                     else if (depth < k_MaxDepth && IsObjectType(ft) && !ft.IsAbstract && !ft.IsInterface) f.SetValue(c, Blank(c.transform, f.Name, ft, depth));
                 }
         }
 
-        static bool IsObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
+        static bool IsObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || Placeholder.IsArt(t); }
+
+        static object Named(Transform child, Type type)
+        {
+            if (type == typeof(GameObject)) return child.gameObject;
+            if (type == typeof(Transform)) return child;
+            return child.GetComponent(type) ?? (type.IsAbstract ? null : child.gameObject.AddComponent(type));
+        }
 
         static object Blank(Transform parent, string name, Type type, int depth)
         {

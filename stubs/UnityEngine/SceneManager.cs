@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's SceneManagement: LoadScene makes the named scene active, unloads the
-// objects of the scene before (all but DontDestroyOnLoad ones, for a single load) and raises sceneLoaded.
+// objects of the scene before (all but DontDestroyOnLoad ones, for a single load), raises sceneLoaded and,
+// for a single load, sends OnLevelWasLoaded(buildIndex) to the live behaviours as Unity does.
 // Scene files are engine assets and are not read.
 using System;
 using System.Collections.Generic;
@@ -63,6 +64,7 @@ namespace UnityEngine.SceneManagement
             Time.levelLoadTime = Time.time;
             if (mode == LoadSceneMode.Single) SetActiveScene(scene);
             sceneLoaded?.Invoke(scene, mode);
+            if (mode == LoadSceneMode.Single) FrameDriver.Broadcast("OnLevelWasLoaded", scene.buildIndex);
         }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
