@@ -69,7 +69,8 @@ namespace UnityEngine
         public ShapeModule shape { get { return new ShapeModule(this); } }
         public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(this); } }
 
-        public bool isPlaying { get; private set; }
+        /// <summary>Playing from the start, as Unity's playOnAwake default has it.</summary>
+        public bool isPlaying { get; private set; } = true;
         public bool isStopped { get { return !isPlaying; } }
 
         public void Play() { isPlaying = true; }

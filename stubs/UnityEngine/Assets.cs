@@ -213,7 +213,7 @@ namespace UnityEngine
     {
         readonly System.Collections.Generic.Dictionary<string, object> m_Properties = new System.Collections.Generic.Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; renderQueue = source.renderQueue; foreach (var p in source.m_Properties) m_Properties[p.Key] = p.Value; }
+        public Material(Material source) { name = source.name + " (Instance)"; shader = source.shader; color = source.color; mainTexture = source.mainTexture; renderQueue = source.renderQueue; foreach (var p in source.m_Properties) m_Properties[p.Key] = p.Value; }
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }

@@ -1,22 +1,23 @@
 // Stand-in for the Unity engine's renderers: placeholders that draw nothing and keep what is set on
-// them (enabled, sorting, material, sprite, color). bounds is the sprite's size (else none) placed and
+// them (enabled, sorting, material, sprite, color); each starts with a blank default material. bounds is the sprite's size (else none) placed and
 // scaled by the Transform, so code that lays objects out by their bounds gets sizes to work with.
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        Material m_Material;
+        Material m_Material = new Material(Shader.Find("Sprites/Default")) { name = "Default-Material" };
+        bool m_OwnMaterial;
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        /// <summary>The material of this renderer alone: the shared one is copied the first time it is asked for, as Unity does.</summary>
+        /// <summary>The material of this renderer alone: the shared one is copied the first time it is asked for,
+        /// as Unity does; one that is set is the renderer's own.</summary>
         public Material material
         {
             get { if (m_Material != null && !m_OwnMaterial) { m_Material = new Material(m_Material); m_OwnMaterial = true; } return m_Material; }
-            set { m_Material = value; m_OwnMaterial = false; }
+            set { m_Material = value; m_OwnMaterial = true; }
         }
-        bool m_OwnMaterial;
         public Material sharedMaterial { get { return m_Material; } set { m_Material = value; m_OwnMaterial = false; } }
 
         /// <summary>Local size of what is drawn, before the Transform's scale.</summary>
