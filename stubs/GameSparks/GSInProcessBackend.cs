@@ -1,8 +1,10 @@
 // Part of the GameSparks stand-in (no GameSparks server): the default GS.Handler, answering in process, in the
 // shape of the game's cloud code ("scriptData.result" = { status, type, data }) for the event keys that the code
-// sends. Players and their saved data live in memory for the run. A server stand-in replaces GS.Handler.
+// sends. Players and their saved data live in memory for the run; the application settings come from
+// ApplicationSettings.json beside this file. A server stand-in replaces GS.Handler.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Facebook.MiniJSON;
 using UnityEngine;
 
@@ -107,7 +109,11 @@ namespace GameSparks.Core
                     data["clientIP"] = "127.0.0.1";
                     break;
                 case "commonGetApplicationSettings":
-                    data["settings"] = new Dictionary<string, object> { { "CurrentVersion", Application.version }, { "ForceUpdate", false }, { "DataMap", new Dictionary<string, object>() } };
+                    {
+                        Dictionary<string, object> settings = ApplicationSettingsOf(request.GetString("appID"));
+                        if (settings == null) { response["error"] = Error("appID", "NOT_FOUND"); return; }
+                        data["settings"] = settings;
+                    }
                     break;
                 case "liveEventIsActive":
                     data["isActive"] = false;
@@ -125,6 +131,30 @@ namespace GameSparks.Core
             }
             var result = new Dictionary<string, object> { { "status", "ok" }, { "type", type }, { "data", data } };
             response["scriptData"] = new Dictionary<string, object> { { "result", result } };
+        }
+
+        /// <summary>The remote settings of an application, from ApplicationSettings.json beside this file (or the file named by
+        /// GAMESPARKS_SETTINGS_FILE): CurrentVersion, DataMap, and ForceUpdate when this build is older than MinimumVersion.</summary>
+        static Dictionary<string, object> ApplicationSettingsOf(string appId)
+        {
+            string path = Environment.GetEnvironmentVariable("GAMESPARKS_SETTINGS_FILE");
+            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); string.IsNullOrEmpty(path) && d != null; d = d.Parent)
+            {
+                string candidate = Path.Combine(d.FullName, "stubs", "GameSparks", "ApplicationSettings.json");
+                if (File.Exists(candidate)) path = candidate;
+            }
+            var all = path != null && File.Exists(path) ? Json.Deserialize(File.ReadAllText(path)) as Dictionary<string, object> : null;
+            object app;
+            if (all == null || appId == null || !all.TryGetValue(appId, out app) || !(app is Dictionary<string, object>)) return null;
+            var entry = (Dictionary<string, object>)app;
+            object current, minimum, dataMap;
+            entry.TryGetValue("MinimumVersion", out minimum);
+            return new Dictionary<string, object>
+            {
+                { "CurrentVersion", entry.TryGetValue("CurrentVersion", out current) ? current : Application.version },
+                { "ForceUpdate", minimum != null && Stubs.Servers.StudioRest.CompareVersions(Application.version, minimum.ToString()) < 0 },
+                { "DataMap", entry.TryGetValue("DataMap", out dataMap) ? dataMap : new Dictionary<string, object>() },
+            };
         }
 
         static Dictionary<string, object> Error(string field, string reason) { return new Dictionary<string, object> { { field, reason } }; }

@@ -3,6 +3,7 @@
 // looking up from the program's folder as the Resources stand-in finds src/Resources.
 using System;
 using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
@@ -42,7 +43,18 @@ namespace Stubs.Servers
         public static JObject Json(string relative)
         {
             string path = PathOf(relative);
-            return path == null ? new JObject() : JObject.Parse(File.ReadAllText(path));
+            return path == null ? new JObject() : Parse(File.ReadAllText(path)) as JObject ?? new JObject();
+        }
+
+        /// <summary>JSON text as a token, strings kept as sent (no date conversion).</summary>
+        public static JToken Parse(string json)
+        {
+            using (var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
+            {
+                JToken token = JToken.Load(reader);
+                while (reader.Read()) { if (reader.TokenType != JsonToken.Comment) throw new JsonReaderException("Additional text after JSON"); }
+                return token;
+            }
         }
     }
 }

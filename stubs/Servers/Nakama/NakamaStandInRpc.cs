@@ -17,13 +17,13 @@ namespace Stubs.Servers
             string payloadText = request.Method == "GET" ? request.QueryValue("payload") : request.BodyText;
             if (request.QueryValue("unwrap") == null && !string.IsNullOrWhiteSpace(payloadText))
             {
-                JToken wrapped = JToken.Parse(payloadText);
+                JToken wrapped = StandInData.Parse(payloadText);
                 payloadText = wrapped.Type == JTokenType.String ? (string)wrapped : wrapped.ToString(Formatting.None);
             }
             JObject args = new JObject();
             if (!string.IsNullOrWhiteSpace(payloadText))
             {
-                try { args = JToken.Parse(payloadText) as JObject ?? new JObject(); }
+                try { args = StandInData.Parse(payloadText) as JObject ?? new JObject(); }
                 catch (JsonReaderException) { return Error(400, 3, "Payload is not JSON"); }
             }
             ResetDaily(me);
@@ -176,7 +176,7 @@ namespace Stubs.Servers
             StorageObject o = m_Storage.Values.Where(s => s.UserId == userId && s.Key == key)
                 .OrderBy(s => s.Collection == "cloud_save" ? 0 : 1).FirstOrDefault();
             if (o == null) return null;
-            JObject value = JObject.Parse(o.Value);
+            JObject value = (JObject)StandInData.Parse(o.Value);
             JToken data = value["data"] ?? value;
             return data.Type == JTokenType.String ? (string)data : data.ToString(Formatting.None);
         }

@@ -112,7 +112,7 @@ namespace Stubs.Servers
         {
             string text = request.BodyText;
             if (string.IsNullOrWhiteSpace(text)) return new JObject();
-            return JToken.Parse(text) as JObject ?? new JObject();
+            return StandInData.Parse(text) as JObject ?? new JObject();
         }
 
         static HttpResponseData Ok(JToken json) { return HttpResponseData.Text(200, json.ToString(Formatting.None)); }
@@ -225,7 +225,7 @@ namespace Stubs.Servers
             if (parts.Length != 3) return null;
             using (var hmac = new HMACSHA256(m_TokenKey))
                 if (B64(hmac.ComputeHash(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]))) != parts[2]) return null;
-            JObject claims = JObject.Parse(Encoding.UTF8.GetString(UnB64(parts[1])));
+            JObject claims = (JObject)StandInData.Parse(Encoding.UTF8.GetString(UnB64(parts[1])));
             if ((string)claims["typ"] != type) return null;
             if ((long)claims["exp"] < DateTimeOffset.UtcNow.ToUnixTimeSeconds()) return null;
             return claims;

@@ -171,7 +171,7 @@ namespace Stubs.Servers
             {
                 string collection = (string)o["collection"], key = (string)o["key"], value = (string)o["value"], version = (string)o["version"];
                 if (string.IsNullOrEmpty(collection) || string.IsNullOrEmpty(key)) return Error(400, 3, "Invalid collection or key.");
-                try { if (!(JToken.Parse(value ?? "") is JObject)) return Error(400, 3, "Value must be a JSON object."); }
+                try { if (!(StandInData.Parse(value ?? "") is JObject)) return Error(400, 3, "Value must be a JSON object."); }
                 catch (JsonReaderException) { return Error(400, 3, "Value must be a JSON object."); }
                 StorageObject existing;
                 m_Storage.TryGetValue(StorageKey(collection, key, me.Id), out existing);

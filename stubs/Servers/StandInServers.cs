@@ -1,0 +1,78 @@
+// Starts the servers' stand-ins (the Nakama server and the studio's REST services; GameSparks answers in process)
+// on 127.0.0.1, on free ports, and names their base URLs and secrets, both as properties and as the environment
+// variables (MD_*_URL, ...) through which the game's code is pointed at them. For examples/Play and the tests.
+using System;
+using System.Collections.Generic;
+
+namespace Stubs.Servers
+{
+    public sealed class StandInServerSet : IDisposable
+    {
+        public NakamaStandInServer Nakama { get; private set; }
+        public StudioStandInServer Studio { get; private set; }
+
+        internal StandInServerSet(NakamaStandInServer nakama, StudioStandInServer studio)
+        {
+            Nakama = nakama;
+            Studio = studio;
+        }
+
+        public string NakamaHost { get { return Nakama.Host; } }
+        public int NakamaPort { get { return Nakama.Port; } }
+        public string NakamaUrl { get { return Nakama.BaseUrl; } }
+        public string NakamaServerKey { get { return Nakama.ServerKey; } }
+        public string CrmUrl { get { return Studio.UrlOf(Studio.Crm); } }
+        public string CrmSharedSecret { get { return Studio.Crm.SharedSecret; } }
+        public string GdprUrl { get { return Studio.UrlOf(Studio.Gdpr); } }
+        public string GdprSecret { get { return Studio.Gdpr.SharedSecret; } }
+        public string OfacUrl { get { return Studio.UrlOf(Studio.Ofac); } }
+        public string ZidUrl { get { return Studio.UrlOf(Studio.Zid); } }
+        public string AbTestUrl { get { return Studio.UrlOf(Studio.AbTests); } }
+        public string VerifierUrl { get { return Studio.UrlOf(Studio.Verifier); } }
+        public string ModerationUrl { get { return Studio.UrlOf(Studio.Moderation); } }
+        public string ModerationSecret { get { return Studio.Moderation.SharedSecret; } }
+        public string EosUrl { get { return Studio.UrlOf(Studio.Eos); } }
+        public string CdnUrl { get { return Studio.UrlOf(Studio.Cdn); } }
+
+        /// <summary>The settings that point the game at the stand-ins, by environment variable name.</summary>
+        public Dictionary<string, string> Settings
+        {
+            get
+            {
+                return new Dictionary<string, string>
+                {
+                    { "MD_NAKAMA_URL", NakamaUrl }, { "MD_NAKAMA_SERVER_KEY", NakamaServerKey },
+                    { "MD_CRM_URL", CrmUrl }, { "MD_CRM_SHARED_SECRET", CrmSharedSecret },
+                    { "MD_GDPR_URL", GdprUrl }, { "MD_GDPR_SECRET", GdprSecret },
+                    { "MD_OFAC_URL", OfacUrl }, { "MD_ZID_URL", ZidUrl }, { "MD_ABTEST_URL", AbTestUrl },
+                    { "MD_IAP_VERIFIER_URL", VerifierUrl }, { "MD_MODERATION_URL", ModerationUrl }, { "MD_MODERATION_SECRET", ModerationSecret },
+                    { "MD_EOS_URL", EosUrl }, { "MD_CDN_URL", CdnUrl },
+                };
+            }
+        }
+
+        /// <summary>Sets the environment variables of Settings in this process.</summary>
+        public void ExportEnvironment()
+        {
+            foreach (KeyValuePair<string, string> kv in Settings) Environment.SetEnvironmentVariable(kv.Key, kv.Value);
+        }
+
+        public void Dispose()
+        {
+            Nakama.Dispose();
+            Studio.Dispose();
+        }
+    }
+
+    public static class StandInServers
+    {
+        /// <summary>Starts every server stand-in on a free port of 127.0.0.1 and, unless told not to, exports their
+        /// settings as environment variables of this process.</summary>
+        public static StandInServerSet StartAll(bool exportEnvironment = true)
+        {
+            var set = new StandInServerSet(new NakamaStandInServer().Start(), new StudioStandInServer().Start());
+            if (exportEnvironment) set.ExportEnvironment();
+            return set;
+        }
+    }
+}
