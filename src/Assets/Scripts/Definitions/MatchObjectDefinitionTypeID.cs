@@ -1,0 +1,6 @@
+public enum MatchObjectDefinitionTypeID
+{
+    Object = 0,
+    Monster = 1,
+    Enemy = 2,
+}

@@ -1,0 +1,9 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_TimeStamp: GGSyncObject
+{
+	public enum Keys
+	{
+		Timestamp,
+	}
+}

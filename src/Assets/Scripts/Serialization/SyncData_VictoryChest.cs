@@ -1,0 +1,11 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_VictoryChest: GGSyncObject
+{
+	public enum Keys
+	{
+		ChestPrefabName,
+		TimeUnlockStarted,
+		HasStartedUnlocking,
+	}
+}

@@ -1,0 +1,21 @@
+// An int range [Min, Max] (both inclusive), read from the sheets as "min-max".
+public class RangeI
+{
+    public int Min;
+    public int Max;
+
+    public RangeI() { }
+    public RangeI(int min, int max) { Min = min; Max = max; }
+
+    public int Random()
+    {
+        return UnityEngine.Random.Range(Min, Max + 1);
+    }
+
+    public bool Contains(int value)
+    {
+        return value >= Min && value <= Max;
+    }
+
+    public override string ToString() { return Min + "-" + Max; }
+}
