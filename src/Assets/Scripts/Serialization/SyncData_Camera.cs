@@ -1,0 +1,12 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_Camera: GGSyncObject
+{
+	public enum Keys
+	{
+		PositionX,
+		PositionY,
+		PositionZ,
+		OrthographicSize,
+	}
+}
