@@ -57,7 +57,7 @@ public struct ExcelCell
         return result.ToArray();
     }
 
-    public RangeF RangeF()
+    public RangeF ToRangeF()
     {
         if (!HasValue) return new global::RangeF(0f, 0f);
         Match m = s_range.Match(m_text);
@@ -67,9 +67,9 @@ public struct ExcelCell
         return new global::RangeF(f, f);
     }
 
-    public RangeI RangeI()
+    public RangeI ToRangeI()
     {
-        RangeF r = RangeF();
+        RangeF r = ToRangeF();
         return new global::RangeI((int)Math.Round(r.Min), (int)Math.Round(r.Max));
     }
 
@@ -86,6 +86,6 @@ public struct ExcelCell
     public static implicit operator float(ExcelCell c) { return c.Single(); }
     public static implicit operator bool(ExcelCell c) { return c.Boolean(); }
     public static implicit operator string[](ExcelCell c) { return c.StringArray(); }
-    public static implicit operator RangeF(ExcelCell c) { return c.RangeF(); }
-    public static implicit operator RangeI(ExcelCell c) { return c.RangeI(); }
+    public static implicit operator RangeF(ExcelCell c) { return c.ToRangeF(); }
+    public static implicit operator RangeI(ExcelCell c) { return c.ToRangeI(); }
 }

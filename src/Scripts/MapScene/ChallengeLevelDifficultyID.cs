@@ -1,0 +1,6 @@
+public enum ChallengeLevelDifficultyID
+{
+    Level1 = 0,
+    Level2 = 1,
+    Level3 = 2,
+}
