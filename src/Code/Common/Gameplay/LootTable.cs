@@ -128,5 +128,14 @@ public class LootTable
         return obj;
     }
 
+    // Creates one drop (the caller places it), or null when the board has no room for it.
+    public DrawnObject TryDrop_CheckFreeCells(DrawnObject owner)
+    {
+        string prefab = DropPrefab();
+        if (string.IsNullOrEmpty(prefab)) return null;
+        if (Board.Instance != null && Board.Instance.BoardTooFullFor(prefab)) return null;
+        return DrawnObject.Create(prefab);
+    }
+
     public override string ToString() { return ID; }
 }

@@ -17,5 +17,11 @@ public class RangeI
         return value >= Min && value <= Max;
     }
 
+    // "3" or "1-5", for the loot rates text.
+    public string ToReadableString()
+    {
+        return Min == Max ? Min.ToString() : Min + "-" + Max;
+    }
+
     public override string ToString() { return Min + "-" + Max; }
 }
