@@ -10,6 +10,7 @@ public class RangeF
     public RangeF(float min, float max) { Min = min; Max = max; }
     public RangeF(SaveData_RangeF data) { Min = data.m_min; Max = data.m_max; }
 
+    public float Midpoint { get { return (Min + Max) / 2f; } }
     public float Length { get { return Max - Min; } }
 
     public float Random()

@@ -7,6 +7,8 @@ public class RangeI
     public RangeI() { }
     public RangeI(int min, int max) { Min = min; Max = max; }
 
+    public float Midpoint { get { return (Min + Max) / 2f; } }
+
     public int Random()
     {
         return UnityEngine.Random.Range(Min, Max + 1);
