@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.BrataRen.Friends.GGNakamaFriendApi.Payload;
+using static BrataRen.MergeDragons.BrataRen.Friends.GGNakamaFriendApi.Payload;
 
 public class GGUserModel
 {
