@@ -2,7 +2,7 @@ using BrataRen.MergeDragons;
 
 public class SyncData_EnemyDirector: GGSyncObject
 {
-	public enum Keys
+	public enum SyncKey
 	{
 		SpawnState,
 		OnslaughtState,
@@ -18,5 +18,12 @@ public class SyncData_EnemyDirector: GGSyncObject
 		OnslaughtTimer,
 		OnslaughtRapidSpawnTimer,
 		InitialSpawnPointItemLevelTotal,
+		// the names the SaveData code uses (same keys)
+		NormalSpawnIntervalSeconds = SpawnInterval,
+		TotalSpawnedNormal = TotalSpawned,
+		TimeRange = OnslaughtTimeRange,
+		Timer_Spawn = SpawnTimer,
+		Timer_Onslaught = OnslaughtTimer,
+		Timer_OnslaughtRapidSpawnTimer = OnslaughtRapidSpawnTimer,
 	}
 }

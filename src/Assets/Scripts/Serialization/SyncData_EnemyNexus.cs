@@ -2,9 +2,11 @@ using BrataRen.MergeDragons;
 
 public class SyncData_EnemyNexus: GGSyncObject
 {
-	public enum Keys
+	public enum SyncKey
 	{
 		EnemyPrefabName,
-		IsSpawned
+		IsSpawned,
+		// the names the SaveData code uses (same keys)
+		Spawned = IsSpawned,
 	}
 }

@@ -2,7 +2,7 @@ using BrataRen.MergeDragons;
 
 public class SyncData_Event: GGSyncObject
 {
-	public enum Keys
+	public enum Index
 	{
 		EventId,
 		EventProgress,
@@ -18,5 +18,19 @@ public class SyncData_Event: GGSyncObject
 		HasUserSeenDoubleOffer,
 		EventAtlasName,
 		EventIconName,
+		// the names the SaveData code uses (same keys)
+		Progress = EventProgress,
+		Started = HasUserStartedEvent,
+		Free = TimeOfLastFreeGacha,
+		End = TimeOfEventEnd,
+		Teaser = HasTeaserBeenShown,
+		Enter = HasEventStartedBeenShown,
+		Name = EventName,
+		Rewards = RewardIds,
+		Progs = RewardProgressThresholds,
+		UpSlPop = HasUserSeenEventOverPopup,
+		DbOffer = HasUserSeenDoubleOffer,
+		AtlasName = EventAtlasName,
+		IconName = EventIconName,
 	}
 }

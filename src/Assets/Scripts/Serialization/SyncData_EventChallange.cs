@@ -2,7 +2,7 @@ using BrataRen.MergeDragons;
 
 public class SyncData_EventChallange: GGSyncObject
 {
-	public enum Keys
+	public enum Index
 	{
 		LeaderboardKey,
 		HasPlayerEnteredEvent,
@@ -10,5 +10,7 @@ public class SyncData_EventChallange: GGSyncObject
 		HasPlayerReceivedFinalReward,
 		RawJson,
 		CumulativeScore,
+		// the names the SaveData code uses (same keys)
+		RawLeaderboardJson = RawJson,
 	}
 }

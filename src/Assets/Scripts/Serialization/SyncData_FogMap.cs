@@ -2,8 +2,10 @@ using BrataRen.MergeDragons;
 
 public class SyncData_FogMap: GGSyncObject
 {
-	public enum Keys
+	public enum Index
 	{
 		Map,
+		// the names the SaveData code uses (same keys)
+		FogMapIDs = Map,
 	}
 }

@@ -2,7 +2,7 @@ using BrataRen.MergeDragons;
 
 public class SyncData_HomeStats: GGSyncObject
 {
-	public enum Keys
+	public enum Index
 	{
 		DragonPower,
 		UnhealedLand,
@@ -14,6 +14,8 @@ public class SyncData_HomeStats: GGSyncObject
 		BestDragon3,
 		StarsEarned,
 		HomeSleepDiscount,
-		BestHomeId
+		BestHomeId,
+		// the names the SaveData code uses (same keys)
+		HomeSleepDis = HomeSleepDiscount,
 	}
 }
