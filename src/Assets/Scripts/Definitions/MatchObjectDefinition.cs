@@ -135,7 +135,7 @@ public class MatchObjectDefinition
             if (def.ChainPosition == 1 || DiscoveryChain.DiscoveryChains.ContainsKey(def.EnglishChainName))
                 DiscoveryChain.AddToChain(def);
             else
-                Debug.LogError("Object " + def.PrefabName + " is in chain " + def.EnglishChainName + " which has no first object");
+                UnityEngine.Debug.LogError("Object " + def.PrefabName + " is in chain " + def.EnglishChainName + " which has no first object");
         }
     }
 

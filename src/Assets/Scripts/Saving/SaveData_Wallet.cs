@@ -1,6 +1,5 @@
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Saving;
-using Debug.log;
 
 
 public class SaveData_Wallet : IBinarySerialization, ISyncObject

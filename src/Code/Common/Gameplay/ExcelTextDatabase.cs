@@ -18,7 +18,7 @@ public class ExcelTextDatabase
             TextAsset asset = Resources.Load<TextAsset>(name);
             if (asset == null)
             {
-                Debug.LogError("ExcelTextDatabase: data sheet '" + name + "' not found in Resources");
+                UnityEngine.Debug.LogError("ExcelTextDatabase: data sheet '" + name + "' not found in Resources");
                 continue;
             }
             Parse(asset.text);

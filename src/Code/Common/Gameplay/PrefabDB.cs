@@ -47,7 +47,7 @@ public static class PrefabDB
     public static void GetPrefabAsync<T>(string name, Action<T> onLoaded) where T : UnityEngine.Object
     {
         T asset = GetPrefab<T>(name);
-        if (asset == null) Debug.LogWarning("PrefabDB: no asset named " + name);
+        if (asset == null) UnityEngine.Debug.LogWarning("PrefabDB: no asset named " + name);
         if (onLoaded != null) onLoaded(asset);
     }
 

@@ -37,7 +37,7 @@ public class OnTapBehaviorDefinition
             string name = row["Tap: Custom Function"].String();
             def.Event_CustomTapFunction = typeof(Component_OnTapBehavior).GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
             if (def.Event_CustomTapFunction == null)
-                Debug.LogError("OnTapBehaviorDefinition: Component_OnTapBehavior has no method " + name);
+                UnityEngine.Debug.LogError("OnTapBehaviorDefinition: Component_OnTapBehavior has no method " + name);
         }
         def.BonusLoot = Globals.TryGetLoot(row["Tap: Bonus Loot"].String());
         if (row["Tap: Bonus Loot Count"].HasValue) def.BonusLootCount_Range = row["Tap: Bonus Loot Count"];

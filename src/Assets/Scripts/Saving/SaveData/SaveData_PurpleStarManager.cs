@@ -1,5 +1,4 @@
 using System;
-using Debug.log;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.MergeDragon.Star;
 using BrataRen.MergeDragons.Saving;

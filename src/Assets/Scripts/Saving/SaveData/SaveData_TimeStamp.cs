@@ -1,4 +1,3 @@
-using Debug.log;
 using BrataRen.MergeDragons;
 
 
