@@ -6,7 +6,7 @@ using UnityEngine;
 // The definition of an object that can stand on a board (eggs, dragons, chests, coins, trees, ...), one per prefab,
 // read from the sheet "_Data_Object Definitions" (one row per prefab; monsters and enemies add their own sheets).
 // Columns (an empty cell keeps the default):
-//   Prefab, Key - Name, English Name, Key - Name Plural, Key - Description, Key - Chain Name, English Chain Name,
+//   Prefab, Key - Name, Key - Action, English Name, Key - Name Plural, Key - Description, Key - Chain Name, English Chain Name,
 //   Chain Position, Level, Visible Level, Rarity, Categories (comma list of CategoryID), Width, Height,
 //   Requires Cell Placement, Draggable, Matchable, Taps (range), Infinite Taps?, Tap Gem Cost, Take Home Cost,
 //   Timed Unlock Seconds, Dragon Power, Strength, Harvest Seconds, Harvest Is Exhaustible?, Upgrade Cost,
@@ -77,6 +77,7 @@ public class MatchObjectDefinition
     private string m_locKey_name = string.Empty;
     private string m_locKey_namePlural = string.Empty;
     private string m_locKey_description = string.Empty;
+    private string m_locKey_action = string.Empty;
     private int m_sellValue;
     private int m_eventSellValue = -1;
     private bool m_sellable = true;
@@ -153,6 +154,7 @@ public class MatchObjectDefinition
         EnglishName = row["English Name"].HasValue ? row["English Name"].String() : PrefabName;
         m_locKey_namePlural = row["Key - Name Plural"].String();
         m_locKey_description = row["Key - Description"].String();
+        m_locKey_action = row["Key - Action"].String();
         ChainLocID = row["Key - Chain Name"].String();
         EnglishChainName = row["English Chain Name"].String();
         ChainPosition = row["Chain Position"];
@@ -255,6 +257,8 @@ public class MatchObjectDefinition
     public string NamePlural { get { return Translate(m_locKey_namePlural, Name); } }
     public string ChainName { get { return Translate(ChainLocID, EnglishChainName); } }
     public string DescriptionShort_Base { get { return Translate(m_locKey_description, string.Empty); } }
+    // The label of the info bar's action button (empty: the object has no action).
+    public string ActionText { get { return Translate(m_locKey_action, string.Empty); } }
 
     // The object's name with its level, as the info bar's headline shows it.
     public string InfoPanelHeadlineText
