@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
+using BrataRen.MergeDragons.BrataRen.Game.MergeDragon.Star;
 
 
 
