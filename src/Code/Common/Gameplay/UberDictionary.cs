@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
-// A Dictionary that knows its own name and the file that declares it, so that a missing key names the table.
+// A Dictionary that knows its own name and the file that declares it: reading a missing key logs an error naming the
+// table and the key, and gives the default value (null for objects), as callers that test the result with ?. expect.
 public class UberDictionary<TKey, TValue> : Dictionary<TKey, TValue>
 {
     public readonly string Name;
@@ -20,7 +21,8 @@ public class UberDictionary<TKey, TValue> : Dictionary<TKey, TValue>
         {
             TValue value;
             if (key != null && TryGetValue(key, out value)) return value;
-            throw new KeyNotFoundException("UberDictionary '" + Name + "' (" + DeclaringFile + ") has no key '" + key + "'");
+            UnityEngine.Debug.LogError("UberDictionary '" + Name + "' (" + DeclaringFile + ") has no key '" + key + "'");
+            return default(TValue);
         }
         set { base[key] = value; }
     }
