@@ -593,7 +593,7 @@ public class Component_NGUI_LevelInfoPanel : MonoBehaviour
 			return;
 		}
 
-		bool showRareBg = (int)drawnObj.Definition.Rarity.Rareness > (int)Rareness.COMMON;
+		bool showRareBg = (int)drawnObj.Definition.Rarity.Rareness > (int)RarityID.Common;
 		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(drawnObj.Definition.Name, drawnObj.Definition.DescriptionShort_Base, ScriptLocalization.Script.Button_Okay, true, drawnObj.Definition, showRareBg), PopupAdditionMode.STACK);
 	}
 }

@@ -191,7 +191,7 @@ public class Component_NGUI_TimedShopMenu_Scroll_Item : MonoBehaviour {
 
         DrawnObject.CreateIcon_ForNGUI(Currencies.CurrencyIconPrefabs[m_itemDefinition.CurrencyType], m_drawnCurrencyIcon);
 
-        m_rays.SetActive(m_itemDefinition.Unlocked && (int)m_itemDefinition.ObjectDef.Rarity.Rareness >= (int)ObjectRarityID.Mythic);
+        m_rays.SetActive(m_itemDefinition.Unlocked && (int)m_itemDefinition.ObjectDef.Rarity.Rareness >= (int)RarityID.Mythical);
 
         UpdateInfo();
     }
