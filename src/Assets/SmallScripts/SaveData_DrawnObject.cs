@@ -82,7 +82,11 @@ public class SaveData_DrawnObject : ISyncObject
         d.SetValue((int)SyncData_DrawnObject.Keys.Version, Format);
         d.SetValue((int)SyncData_DrawnObject.Keys.Guid, m_guid.ToString());
         d.SetValue((int)SyncData_DrawnObject.Keys.PrefabName, m_prefabName);
-        d.SetValue((int)SyncData_DrawnObject.Keys.Position, GGSyncUtils.SerializeArray(new[] { m_position.x, m_position.y, m_position.z }));
+        var position = new GGSyncObject();
+        position.SetValue(0, m_position.x);
+        position.SetValue(1, m_position.y);
+        position.SetValue(2, m_position.z);
+        d.SetValue((int)SyncData_DrawnObject.Keys.Position, position);
         d.SetValue((int)SyncData_DrawnObject.Keys.TapsLeft, m_tapsLeft);
         d.SetValue((int)SyncData_DrawnObject.Keys.StartingTaps, m_startingTaps);
         d.SetValue((int)SyncData_DrawnObject.Keys.TapCostPaid, m_onTapCostPaid);
@@ -113,8 +117,9 @@ public class SaveData_DrawnObject : ISyncObject
     {
         m_guid = s.ContainsKey((int)SyncData_DrawnObject.Keys.Guid) ? s.GetULong((int)SyncData_DrawnObject.Keys.Guid) : 0;
         m_prefabName = s.ContainsKey((int)SyncData_DrawnObject.Keys.PrefabName) ? s.GetString((int)SyncData_DrawnObject.Keys.PrefabName) : string.Empty;
-        float[] pos = GGSyncUtils.TryDeserializeArray<float>(s, (int)SyncData_DrawnObject.Keys.Position);
-        m_position = pos.Length >= 3 ? new Vector3(pos[0], pos[1], pos[2]) : Vector3.zero;
+        GGSyncObject position;
+        m_position = s.TryGetSyncObject((int)SyncData_DrawnObject.Keys.Position, out position) && position != null && position.ContainsKey(2)
+            ? new Vector3(position.GetFloat(0), position.GetFloat(1), position.GetFloat(2)) : Vector3.zero;
         m_tapsLeft = GetInt(s, SyncData_DrawnObject.Keys.TapsLeft);
         m_startingTaps = GetInt(s, SyncData_DrawnObject.Keys.StartingTaps);
         m_onTapCostPaid = GetBool(s, SyncData_DrawnObject.Keys.TapCostPaid);
