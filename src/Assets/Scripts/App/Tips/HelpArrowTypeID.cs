@@ -1,0 +1,7 @@
+public enum HelpArrowTypeID
+{
+    NONE,
+    TomeTipPointer,
+    QuestStar,
+    LevelWinGoal,
+}

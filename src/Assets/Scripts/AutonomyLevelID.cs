@@ -1,0 +1,5 @@
+public enum AutonomyLevelID
+{
+    Autonomous,
+    UserDirected,
+}

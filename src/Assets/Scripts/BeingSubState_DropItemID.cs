@@ -1,0 +1,7 @@
+public enum BeingSubState_DropItemID
+{
+    NONE,
+    EnRoute,
+    JustArrived,
+    PausingToThink,
+}

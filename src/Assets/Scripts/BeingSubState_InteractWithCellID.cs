@@ -1,0 +1,7 @@
+public enum BeingSubState_InteractWithCellID
+{
+    NONE,
+    EnRoute,
+    JustArrived,
+    Interacting,
+}

@@ -1,0 +1,8 @@
+public enum BeingSubState_UseObjectStateID
+{
+    NONE,
+    EnRoute,
+    JustArrivedAtObject,
+    StartUsingObject,
+    UsingObject,
+}

@@ -1,0 +1,7 @@
+public enum BeingSubstate_InBattleID
+{
+    NONE,
+    GetIntoPosition,
+    JustArrivedAtTarget,
+    Attacking,
+}

@@ -1,0 +1,9 @@
+namespace BrataRen.MergeDragons.GameTypes
+{
+    public enum YesNoUnsetID
+    {
+        Unset,
+        Yes,
+        No,
+    }
+}

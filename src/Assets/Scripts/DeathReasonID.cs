@@ -1,0 +1,9 @@
+public enum DeathReasonID
+{
+    Error,
+    Tapped,
+    ReachedTarget,
+    PurposeFulfilled,
+    UnSummoned,
+    CheatUsed,
+}

@@ -1,0 +1,10 @@
+public enum EnemyStateID
+{
+    Spawning,
+    Idle,
+    Wander,
+    DropItem,
+    KillTile,
+    BreakSomething,
+    StealSomething,
+}

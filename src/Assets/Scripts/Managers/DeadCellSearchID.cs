@@ -1,0 +1,5 @@
+public enum DeadCellSearchID
+{
+    Any,
+    NeedsHealing,
+}

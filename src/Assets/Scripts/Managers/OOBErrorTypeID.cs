@@ -1,0 +1,7 @@
+public enum OOBErrorTypeID
+{
+    SuppressErrors,
+    ShowIfAnyOOB,
+    ShowIfLowerLeftAnchorIsOOB,
+    ShowIfOverNullCell,
+}

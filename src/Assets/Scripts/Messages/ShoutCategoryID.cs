@@ -1,0 +1,7 @@
+public enum ShoutCategoryID
+{
+    Hi,
+    BattleCry,
+    EnemyAppear,
+    UserDirect,
+}

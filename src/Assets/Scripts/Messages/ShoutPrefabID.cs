@@ -1,0 +1,5 @@
+public enum ShoutPrefabID
+{
+    FloatingTextPro_ShoutYelloPurple,
+    FloatingTextPro_ShoutRed,
+}

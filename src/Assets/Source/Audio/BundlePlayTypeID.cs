@@ -1,0 +1,5 @@
+public enum BundlePlayTypeID
+{
+    Random,
+    Sequential,
+}

@@ -1,0 +1,5 @@
+public enum RenderQueueModifierID
+{
+    BACK,
+    FRONT,
+}

@@ -1,0 +1,5 @@
+public enum SortOrderTransferTypeID
+{
+    CollapseToZ,
+    RemapTo1AsMinimum,
+}

@@ -1,0 +1,7 @@
+public enum MassRemovalTypeID
+{
+    NONE,
+    ChestParticles,
+    MiscParticles,
+    OrbFloatingAnim,
+}

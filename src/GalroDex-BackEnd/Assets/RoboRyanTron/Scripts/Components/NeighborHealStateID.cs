@@ -1,0 +1,8 @@
+public enum NeighborHealStateID
+{
+    Idle,
+    CountDownToHeal,
+    CountDownBeforeVFX,
+    PlayVFX,
+    Done,
+}

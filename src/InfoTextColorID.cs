@@ -1,0 +1,9 @@
+namespace BrataRen.MergeDragons.Goals
+{
+    public enum InfoTextColorID
+    {
+        Red,
+        Green,
+        Blue,
+    }
+}

@@ -1,0 +1,8 @@
+public enum LevelDefeatedStateID
+{
+    NONE,
+    SummonOnslaught,
+    ShowDefeatHeadline,
+    CameraFade,
+    ReturnToWorldMap,
+}

@@ -1,0 +1,10 @@
+public enum PointsTallyStateID
+{
+    NONE,
+    PlayerScoreTickUp,
+    PlayerScoreQualityStamp,
+    SpeedBonusTickUp,
+    SpeedBonusQualityStamp,
+    NewHighScoreRecord,
+    WaitForContinueTap,
+}

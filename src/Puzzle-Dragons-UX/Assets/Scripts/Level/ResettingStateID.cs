@@ -1,0 +1,7 @@
+public enum ResettingStateID
+{
+    NONE,
+    StartReset,
+    PauseBeforeExit,
+    ResetAndExit,
+}

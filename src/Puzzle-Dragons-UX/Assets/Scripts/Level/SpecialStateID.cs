@@ -1,0 +1,5 @@
+public enum SpecialStateID
+{
+    NONE,
+    ResetIsASuccess,
+}

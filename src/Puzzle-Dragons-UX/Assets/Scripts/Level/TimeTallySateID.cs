@@ -1,0 +1,8 @@
+public enum TimeTallySateID
+{
+    NONE,
+    PlayerTimeTickUp,
+    TimeQualityStamp,
+    NewTimeRecord,
+    DelayBeforeTransToPoints,
+}

@@ -1,0 +1,9 @@
+public enum SceneID
+{
+    APP_LOADER = 0,
+    GAME_LOADER = 1,
+    SCENE_SWITCH = 2,
+    Scene_WorldMap = 3,
+    Scene_WorldMap_v2 = 4,
+    Scene_Level = 5,
+}

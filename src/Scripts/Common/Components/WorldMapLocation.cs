@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// A level's place on the world map.
+public class WorldMapLocation : MonoBehaviour
+{
+}

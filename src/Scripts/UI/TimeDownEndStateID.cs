@@ -1,0 +1,5 @@
+public enum TimeDownEndStateID
+{
+    ShowExpired,
+    Destroy,
+}

@@ -1,0 +1,10 @@
+namespace BrataRen.MergeDragons.Goals
+{
+    public enum TextAppearLocationID
+    {
+        Above,
+        Below,
+        Left,
+        Right,
+    }
+}

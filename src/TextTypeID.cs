@@ -1,0 +1,8 @@
+namespace BrataRen.MergeDragons.Goals
+{
+    public enum TextTypeID
+    {
+        Text,
+        LocKey,
+    }
+}

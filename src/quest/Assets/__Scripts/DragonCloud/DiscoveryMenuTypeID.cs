@@ -1,0 +1,7 @@
+namespace BrataRen.MergeDragons.UI
+{
+    public enum DiscoveryMenuTypeID
+    {
+        ChainInfo,
+    }
+}
