@@ -1,18 +1,138 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using BrataRen.MergeDragons;
 
 /// Base of everything that stands on the board (objects, Being, Monster, Enemy): its definition,
 /// match state, cell, lock, label, loot bundle, progress bar, saving and destruction.
+/// The static part keeps the lists of the live objects (by category, by definition, by GUID).
 public class DrawnObject : MonoBehaviour
 {
-    #region Lifecycle
+    #region Static lists and events
+
+    public static Dictionary<CategoryID, List<DrawnObject>> CategoryObjects = new Dictionary<CategoryID, List<DrawnObject>>();
+    public static Dictionary<MatchObjectDefinition, List<DrawnObject>> DrawnObjectLists = new Dictionary<MatchObjectDefinition, List<DrawnObject>>();
+    public static Dictionary<ulong, DrawnObject> GuidMap = new Dictionary<ulong, DrawnObject>();
+    public static List<DrawnObject> Harvestables = new List<DrawnObject>();
+    public static List<DrawnObject> EnemyBreakables = new List<DrawnObject>();
+    public static List<DrawnObject> LivingDragonBreakables = new List<DrawnObject>();
+    public static ulong s_guidCounter = 1;
+    public static int TotalDragonPower = 0;
+    public static DragonPowerHeadlineStyleID DragonPowerHeadlineStyle = DragonPowerHeadlineStyleID.OverallDelta;
+
+    public static event Action<DrawnObject> OnBecomeAlive;
+    public static event Action<DrawnObject> OnMergeStart;
+    public static event Action<DrawnObject> OnObjectDestroy;
+    public static event Action<DrawnObject> OnObjectSpawn;
+
+    #endregion
+
+    #region Members
+
+    public MatchObjectDefinition Definition;
+    public MatchStateID State = MatchStateID.InLevel;
+    public ulong GUID;
+    public MetaCell m_metaCell;
+    public GameObject m_root;
+    public float Strength = 1f;
+    public int HP = 1;
+    public int m_tapsLeft;
+    public int m_spawnChargesLeft;
+    public bool m_userDirectedOnGridSwoop;
+    public bool MakeImmuneToDeathOnCreation = true;
+    public bool LoadedFromSave;
+    public bool Selected;
+    public bool Highlighted;
+    public bool Killed;
+    public string AssignedBundleID;
+    public LootBundle CustomLootBundle;
+    public AudioClip OnTapAudioOverride;
+    public Component_ObjectContainer ObjContainer;
+    public Component_TapVisualizer m_tapVisualizer;
+    public Component_ProjectileLauncher m_projectileLauncher;
+    public float m_originalHeightOffsetToTop;
+    public Vector3 m_originalScale = Vector3.one;
+    public Vector3 m_restingScale = Vector3.one;
 
     protected bool m_initialized;
+    protected bool m_destroyedImmediately;
+    protected bool m_isDying;
+    protected bool m_isFlyingToUI;
+    protected bool m_claimedByEnemy;
+    protected bool m_isLocked;
+    protected Component_ProgressMeter m_progressMeter;
+    protected string m_label;
+    protected Vector2 m_dragTargetPosition;
+    protected Vector2 m_swoopTarget;
+    protected bool m_swoopTargetIsCell;
+    protected readonly List<DrawnObject> m_users = new List<DrawnObject>();
+    protected readonly List<DrawnObject> m_harvesters = new List<DrawnObject>();
+    protected int m_dragonAttackers;
+
+    private const float k_swoopSpeed = 12f;
+
+    #endregion
+
+    #region Accessors
+
+    public GameObject Root { get { return m_root != null ? m_root : gameObject; } }
+    public GameObject LocalPositionAnimTarget { get { return Root.transform.childCount > 0 ? Root.transform.GetChild( 0 ).gameObject : Root; } }
+    public Renderer Renderer { get { return Root.GetComponentInChildren<Renderer>(); } }
+    public MatchStateID MatchState { get { return State; } set { State = value; } }
+
+    public float X { get { return Root.transform.position.x; } }
+    public float Y { get { return Root.transform.position.y; } }
+    public float Z { get { return Root.transform.position.z; } }
+    public Vector2 Position2D { get { return new Vector2( X, Y ); } }
+    public Vector3 DrawnObjectPosition { get { return Root.transform.position; } }
+    public float DrawnX { get { return DrawnCenter.x; } }
+    public float DrawnY { get { return DrawnCenter.y; } }
+    public Vector2 DrawnCenter
+    {
+        get
+        {
+            Renderer r = Renderer;
+            return r != null ? (Vector2)r.bounds.center : Position2D;
+        }
+    }
+    public Vector3 PositionTopCenter
+    {
+        get
+        {
+            Renderer r = Renderer;
+            float top = r != null ? r.bounds.max.y : Y + m_originalHeightOffsetToTop;
+            return new Vector3( DrawnCenter.x, top, Z );
+        }
+    }
+
+    public string GUID_String { get { return GUID.ToString(); } }
+    public bool IsIcon { get { return State == MatchStateID.Icon; } }
+    public bool IsABeing { get { return this is Being; } }
+    public bool IsAMonster { get { return this is Monster; } }
+    public bool IsAnEnemy { get { return this is Enemy; } }
+    public Monster AsMonster { get { return this as Monster; } }
+    public Enemy AsEnemy { get { return this as Enemy; } }
+    public bool Dead { get { return m_isDying || Killed; } }
+    public bool HasCustomLoot { get { return CustomLootBundle != null; } }
+    public bool HasProgressMeter { get { return m_progressMeter != null; } }
+    public bool HasTapsAvailable { get { return m_tapsLeft > 0; } }
+    public bool HasUsers { get { return m_users.Count > 0; } }
+    public bool HasDragonAttackers { get { return m_dragonAttackers > 0; } }
+    public bool RequiresCellPlacement { get { return Definition != null && Definition.RequiresCellPlacement; } }
+    public int SellValue { get { return Definition != null ? Definition.SellValue : 0; } }
+    public Component_MonsterHome Home { get { return GetComponent<Component_MonsterHome>(); } }
+    public Component_Constructible Constructible { get { return GetComponent<Component_Constructible>(); } }
+    public WorkableOn WorkableComponent { get { return GetComponent<WorkableOn>(); } }
+
+    #endregion
+
+    #region Lifecycle
 
     protected virtual void Awake()
     {
+        m_originalScale = transform.localScale;
+        m_restingScale = transform.localScale;
     }
 
     protected virtual void Start()
@@ -22,69 +142,875 @@ public class DrawnObject : MonoBehaviour
 
     public virtual void MainInitialization()
     {
+        if( m_initialized )
+        {
+            return;
+        }
         m_initialized = true;
+        if( Definition != null && m_tapsLeft == 0 )
+        {
+            m_tapsLeft = Definition.TapCount;
+        }
+        if( State == MatchStateID.InLevel || State == MatchStateID.Match )
+        {
+            Register();
+            OnBecomeAlive?.Invoke( this );
+        }
     }
 
     protected virtual void Update()
     {
+        if( State == MatchStateID.SwoopingToCell )
+        {
+            MoveRootTowardAtSpeed( m_swoopTarget, k_swoopSpeed );
+            if( ( Position2D - m_swoopTarget ).sqrMagnitude < 0.0001f )
+            {
+                State = MatchStateID.InLevel;
+                m_userDirectedOnGridSwoop = false;
+                UpdateZ();
+            }
+        }
+    }
+
+    protected virtual void OnDestroy()
+    {
+        Unregister();
     }
 
     #endregion
 
-    #region Overridable behaviour
+    #region Registration
 
-    public virtual void Select()
+    void Register()
     {
+        if( GUID == 0 )
+        {
+            GUID = s_guidCounter++;
+        }
+        GuidMap[GUID] = this;
+        if( Definition == null )
+        {
+            return;
+        }
+        if( !DrawnObjectLists.TryGetValue( Definition, out List<DrawnObject> sameDef ) )
+        {
+            DrawnObjectLists[Definition] = sameDef = new List<DrawnObject>();
+        }
+        if( !sameDef.Contains( this ) ) sameDef.Add( this );
+        foreach( CategoryID category in Definition.Categories )
+        {
+            if( !CategoryObjects.TryGetValue( category, out List<DrawnObject> list ) )
+            {
+                CategoryObjects[category] = list = new List<DrawnObject>();
+            }
+            if( !list.Contains( this ) ) list.Add( this );
+        }
+        if( Definition.HarvestIsAvailable && !Harvestables.Contains( this ) ) Harvestables.Add( this );
+        if( Definition.EnemyBreakable && !EnemyBreakables.Contains( this ) ) EnemyBreakables.Add( this );
+        if( Definition.DragonBreakable && !LivingDragonBreakables.Contains( this ) ) LivingDragonBreakables.Add( this );
+        if( IsAMonster ) TotalDragonPower += Definition.DragonPower;
     }
 
-    public virtual void Deselect()
+    void Unregister()
     {
+        if( GUID != 0 && GuidMap.TryGetValue( GUID, out DrawnObject mapped ) && mapped == this )
+        {
+            GuidMap.Remove( GUID );
+            if( IsAMonster && Definition != null ) TotalDragonPower = Math.Max( 0, TotalDragonPower - Definition.DragonPower );
+        }
+        if( Definition != null && DrawnObjectLists.TryGetValue( Definition, out List<DrawnObject> sameDef ) )
+        {
+            sameDef.Remove( this );
+        }
+        foreach( List<DrawnObject> list in CategoryObjects.Values ) list.Remove( this );
+        Harvestables.Remove( this );
+        EnemyBreakables.Remove( this );
+        LivingDragonBreakables.Remove( this );
+        if( m_metaCell != null ) m_metaCell.Vacate( this );
     }
 
-    protected virtual void DieFromNoHP()
+    public static List<DrawnObject> GetAllDrawnObjects()
     {
-        DestroyDrawnObject( DeathReasonID.PurposeFulfilled );
+        return GuidMap.Values.Where( o => o != null ).ToList();
     }
 
-    public virtual string GetDescriptionForInfoBar()
+    public static DrawnObject TryGetFromGuidMap( ulong guid )
     {
-        return Definition != null ? Definition.Name : name;
+        GuidMap.TryGetValue( guid, out DrawnObject obj );
+        return obj;
     }
 
-    public virtual void DestroyDrawnObject( DeathReasonID deathReason )
+    public bool HasCategory( CategoryID category )
     {
-        Destroy( gameObject );
+        return Definition != null && Definition.Categories.Contains( category );
+    }
+
+    public static int GetCampDragonPower()
+    {
+        return TotalDragonPower;
+    }
+
+    public static void CheatDragonPowerTo( int power )
+    {
+        TotalDragonPower = power;
+    }
+
+    public static List<DrawnObject> GetCanBringHomeList()
+    {
+        return GetAllDrawnObjects().Where( o => !o.IsIcon && o.CanBringHome() ).ToList();
+    }
+
+    public static bool IsTypeMergeableFromDragonBook( MatchObjectDefinition def )
+    {
+        return def != null && def.HasMatchRecipe && !def.IsFog;
+    }
+
+    public static int CountMergesForDragonBookPIP()
+    {
+        return GetAllDrawnObjects().Count( o => !o.IsIcon && o.IsMergeableFromDragonBookUI()
+                                                && IsTypeMergeableFromDragonBook( o.Definition )
+                                                && DrawnObjectLists[o.Definition].Count( p => !p.IsIcon ) >= 3 );
+    }
+
+    public static void SceneChangeCleanup()
+    {
+        CategoryObjects.Clear();
+        DrawnObjectLists.Clear();
+        GuidMap.Clear();
+        Harvestables.Clear();
+        EnemyBreakables.Clear();
+        LivingDragonBreakables.Clear();
+        TotalDragonPower = 0;
+    }
+
+    #endregion
+
+    #region Creation
+
+    public static bool CanCreateObjectPrefab( string prefabName )
+    {
+        return !string.IsNullOrEmpty( prefabName ) && PrefabDB.GetPrefab( prefabName ) != null;
+    }
+
+    public static DrawnObject Create( string prefabName, GameObject particlesPrefab = null, float zOffset = 0f )
+    {
+        GameObject go = Globals.CreateFromPrefab( prefabName );
+        if( go == null )
+        {
+            GuiManager.ErrorMessage( "DrawnObject.Create could not create prefab: " + prefabName );
+            return null;
+        }
+        DrawnObject obj = go.GetComponent<DrawnObject>() ?? go.AddComponent<DrawnObject>();
+        if( obj.Definition == null && MatchObjectDefinition.Definitions.ContainsKey( prefabName ) )
+        {
+            obj.Definition = MatchObjectDefinition.Definitions[prefabName];
+        }
+        Vector3 p = go.transform.position;
+        go.transform.position = new Vector3( p.x, p.y, p.z + zOffset );
+        if( particlesPrefab != null )
+        {
+            obj.AttachParticles( particlesPrefab, 1.5f );
+        }
+        OnObjectSpawn?.Invoke( obj );
+        return obj;
+    }
+
+    public static DrawnObject CreateIcon_ForNGUI( string prefabName, Component_NGUI_DrawnObjectIcon icon, bool platform = false,
+        bool isButtonState = false, RenderQueueModifierID renderOrder = RenderQueueModifierID.FRONT, bool dimOnDeactivate = false,
+        SortOrderTransferTypeID sortOrderTransferType = SortOrderTransferTypeID.CollapseToZ, bool collider = true )
+    {
+        GameObject go = Globals.CreateFromPrefab( prefabName );
+        if( go == null )
+        {
+            return null;
+        }
+        DrawnObject obj = go.GetComponent<DrawnObject>() ?? go.AddComponent<DrawnObject>();
+        obj.State = MatchStateID.Icon;
+        if( obj.Definition == null && MatchObjectDefinition.Definitions.ContainsKey( prefabName ) )
+        {
+            obj.Definition = MatchObjectDefinition.Definitions[prefabName];
+        }
+        if( !collider )
+        {
+            foreach( Collider c in go.GetComponentsInChildren<Collider>() ) c.enabled = false;
+        }
+        if( icon != null )
+        {
+            icon.AttachDrawnObject( obj, platform, renderOrder );
+        }
+        return obj;
+    }
+
+    public static DrawnObject CreateInFreeCell( string prefabID, GameObject availablePrefab = null, bool parentParticles = true,
+        bool shakeCameraVerticalImpact = true, bool useProvidedPosition = false, Vector3 position = default( Vector3 ),
+        float zOffset = 0f, bool idIsFromDrop = true )
+    {
+        DrawnObject obj = Create( prefabID, null, zOffset );
+        if( obj == null )
+        {
+            return null;
+        }
+        Vector3 start = ( useProvidedPosition || position != Vector3.zero )
+            ? position
+            : new Vector3( Board.Instance.CenterX, Board.Instance.CenterY, 0f );
+        obj.SetRootPosition( start.x, start.y );
+        return Globals.JumpDropToFreeMetaCell_OrShoveIntoOrb( obj, true, availablePrefab, parentParticles, shakeCameraVerticalImpact );
+    }
+
+    public static DrawnObject CreateAtPointAndSwoopToFreeCell( string prefabName, Vector2 point, string customLootPrefab = null,
+        GameObject particlesPrefab = null, bool shakeCameraVerticalImpact = false, float zOffset = 0f )
+    {
+        DrawnObject obj = Create( prefabName, particlesPrefab, zOffset );
+        if( obj == null )
+        {
+            return null;
+        }
+        obj.SetRootPosition( point.x, point.y );
+        if( customLootPrefab != null )
+        {
+            obj.CustomLootBundle = new LootBundle();
+            obj.CustomLootBundle.AddLoot( Create_SaveData( MatchObjectDefinition.Definitions[customLootPrefab] ) );
+        }
+        if( shakeCameraVerticalImpact )
+        {
+            return Globals.JumpDropToFreeMetaCell_OrShoveIntoOrb( obj, true, null, false, true );
+        }
+        return Globals.SwoopDropToFreeMetaCell_OrShoveIntoOrb( obj, true );
+    }
+
+    public static DrawnObject CreateAndSwoopAndSetCustomLootBundle( string prefabName, Vector2 point, string lootPrefab,
+        GameObject particlesPrefab, bool shakeCameraVerticalImpact, float zOffset )
+    {
+        return CreateAtPointAndSwoopToFreeCell( prefabName, point, lootPrefab, particlesPrefab, shakeCameraVerticalImpact, zOffset );
+    }
+
+    public DrawnObject DestroyAndReplaceWith( MatchObjectDefinition def )
+    {
+        Vector2 pos = Position2D;
+        DestroyDrawnObject_Immediate( DeathReasonID.PurposeFulfilled );
+        DrawnObject replacement = Create( def.PrefabName );
+        if( replacement == null )
+        {
+            return null;
+        }
+        replacement.SetRootPosition( pos.x, pos.y );
+        if( replacement.RequiresCellPlacement )
+        {
+            MetaCell cell = Board.Instance.GetMetaCell_CenteredOn( pos.x, pos.y, def.WidthInTiles, def.HeightInTiles, false );
+            if( cell != null ) replacement.OccupyMetaCell( cell );
+        }
+        return replacement;
+    }
+
+    public void InitAsDrawOnly()
+    {
+        State = MatchStateID.DrawOnly;
+        Unregister();
+    }
+
+    #endregion
+
+    #region Saving
+
+    public static SaveData_DrawnObject Create_SaveData( MatchObjectDefinition def )
+    {
+        SaveData_DrawnObject data = new SaveData_DrawnObject();
+        data.m_prefabName = def.PrefabName;
+        data.m_widthInTiles = def.WidthInTiles;
+        data.m_heightInTiles = def.HeightInTiles;
+        return data;
+    }
+
+    public virtual SaveData_DrawnObject GetSaveDataObject()
+    {
+        SaveData_DrawnObject data = Create_SaveData( Definition );
+        data.m_position = Root.transform.position;
+        data.m_wasDeadWhenSaved = Dead;
+        if( CustomLootBundle != null )
+        {
+            data.m_customLootData = CustomLootBundle.GetSaveDataObject();
+        }
+        return data;
+    }
+
+    public static List<SaveData_DrawnObject> GetSaveDataForAllDrawnObjects()
+    {
+        return GetAllDrawnObjects().Where( o => !o.IsIcon && o.State != MatchStateID.DrawOnly && !o.Dead && o.ShouldSave() )
+                                   .Select( o => o.GetSaveDataObject() ).ToList();
+    }
+
+    public static DrawnObject LoadFromSave_Entity( SaveData_DrawnObject data, bool swoopToFreeCell = true )
+    {
+        if( data == null || !CanCreateObjectPrefab( data.m_prefabName ) )
+        {
+            return null;
+        }
+        DrawnObject obj = Create( data.m_prefabName );
+        if( obj == null )
+        {
+            return null;
+        }
+        obj.LoadedFromSave = true;
+        obj.SetRootPosition( data.m_position );
+        if( data.m_customLootData != null )
+        {
+            obj.CustomLootBundle = LootBundle.LoadFromSave( data.m_customLootData );
+        }
+        if( obj.RequiresCellPlacement )
+        {
+            MetaCell cell = Board.Instance.GetMetaCell_CenteredOn( data.m_position.x, data.m_position.y,
+                                                                  obj.Definition.WidthInTiles, obj.Definition.HeightInTiles, false );
+            if( cell != null && cell.CanBeOccupiedBy( obj ) )
+            {
+                obj.OccupyMetaCell( cell );
+            }
+            else if( swoopToFreeCell )
+            {
+                Globals.SwoopDropToFreeMetaCell( obj );
+            }
+        }
+        return obj;
     }
 
     public virtual bool ShouldSave()
     {
+        return Definition != null;
+    }
+
+    #endregion
+
+    #region Position
+
+    public void SetRootPosition( float x, float y )
+    {
+        SetRootPosition( x, y, Z );
+    }
+
+    public void SetRootPosition( float x, float y, float z )
+    {
+        Root.transform.position = new Vector3( x, y, z );
+    }
+
+    public void SetRootPosition( Vector2 pos )
+    {
+        SetRootPosition( pos.x, pos.y );
+    }
+
+    public void SetRootPosition( Vector3 pos )
+    {
+        Root.transform.position = pos;
+    }
+
+    public void SetLocalRootPosition( float x, float y, float z )
+    {
+        Root.transform.localPosition = new Vector3( x, y, z );
+    }
+
+    public void SetDrawnPosition( Vector3 pos )
+    {
+        Vector2 offset = DrawnCenter - Position2D;
+        SetRootPosition( pos.x - offset.x, pos.y - offset.y );
+    }
+
+    public float GetProperZDepth()
+    {
+        // lower objects draw in front
+        return Y * 0.01f;
+    }
+
+    public void UpdateZ( bool force = false )
+    {
+        if( force || State != MatchStateID.Icon )
+        {
+            SetRootPosition( X, Y, GetProperZDepth() );
+        }
+    }
+
+    public void MoveRootTowardAtSpeed( Vector2 target, float speed )
+    {
+        Vector2 next = Vector2.MoveTowards( Position2D, target, speed * Time.deltaTime );
+        SetRootPosition( next.x, next.y );
+    }
+
+    public void MoveRootToward_WithRubberBand( Vector2 target, float tolerance, float maxSpeed )
+    {
+        float distance = ( target - Position2D ).magnitude;
+        if( distance <= tolerance )
+        {
+            return;
+        }
+        MoveRootTowardAtSpeed( target, Mathf.Min( maxSpeed, distance * 2f ) );
+    }
+
+    public void MoveRootPositionAtSpeedInDirection( Vector2 direction, float speed )
+    {
+        Vector2 next = Position2D + direction.normalized * speed * Time.deltaTime;
+        SetRootPosition( next.x, next.y );
+    }
+
+    public void MoveOffGridObjInBoundsIfNeeded()
+    {
+        if( RequiresCellPlacement )
+        {
+            return;
+        }
+        Bounds b = Board.Instance.m_boundsWideForOffGridObjects;
+        if( b.size == Vector3.zero )
+        {
+            return;
+        }
+        SetRootPosition( Mathf.Clamp( X, b.min.x, b.max.x ), Mathf.Clamp( Y, b.min.y, b.max.y ) );
+    }
+
+    public void OccupyMetaCell( MetaCell cell )
+    {
+        if( m_metaCell != null )
+        {
+            m_metaCell.Vacate( this );
+        }
+        m_metaCell = cell;
+        cell.Occupy( this );
+    }
+
+    public void TrySwitchToSwooping()
+    {
+        if( m_metaCell == null )
+        {
+            return;
+        }
+        m_swoopTarget = m_metaCell.Center;
+        m_swoopTargetIsCell = true;
+        State = MatchStateID.SwoopingToCell;
+    }
+
+    public void SwoopOffGridTo( float x, float y, bool userDirected )
+    {
+        m_swoopTarget = new Vector2( x, y );
+        m_swoopTargetIsCell = false;
+        m_userDirectedOnGridSwoop = userDirected;
+        State = MatchStateID.SwoopingToCell;
+    }
+
+    public void UpdateDragOrClickTargetCell( MetaCell metaCell, bool swoopNow = false )
+    {
+        if( metaCell == null )
+        {
+            return;
+        }
+        m_dragTargetPosition = metaCell.Center;
+        if( swoopNow )
+        {
+            OccupyMetaCell( metaCell );
+            TrySwitchToSwooping();
+        }
+    }
+
+    public bool ShouldCheckForSpriteFlip()
+    {
+        return State != MatchStateID.Icon && State != MatchStateID.DrawOnly && !Selected;
+    }
+
+    #endregion
+
+    #region Scale
+
+    public void RestoreLocalScale()
+    {
+        Root.transform.localScale = m_restingScale;
+    }
+
+    public void ScaleRestingScale( float factor )
+    {
+        m_restingScale *= factor;
+        Root.transform.localScale = m_restingScale;
+    }
+
+    public void RefreshShrinkScaleFromTapOrHarvest()
+    {
+        if( Definition == null || Definition.TapCount <= 0 )
+        {
+            return;
+        }
+        float ratio = Mathf.Clamp01( 0.5f + 0.5f * m_tapsLeft / (float)Definition.TapCount );
+        m_restingScale = m_originalScale * ratio;
+        Root.transform.localScale = m_restingScale;
+    }
+
+    #endregion
+
+    #region State queries
+
+    public bool IsNotNull()
+    {
+        return this != null && gameObject != null;
+    }
+
+    public bool IsNull()
+    {
+        return !IsNotNull();
+    }
+
+    public bool Verify()
+    {
+        return IsNotNull() && !m_destroyedImmediately;
+    }
+
+    public bool Idle()
+    {
+        return State == MatchStateID.InLevel && !Selected && !m_isDying;
+    }
+
+    public bool IsDying()
+    {
+        return m_isDying;
+    }
+
+    public bool IsFlyingToUI()
+    {
+        return m_isFlyingToUI;
+    }
+
+    public bool IsInAKillableState()
+    {
+        return !m_isDying && !Killed && ( State == MatchStateID.InLevel || State == MatchStateID.SwoopingToCell );
+    }
+
+    public bool IsInASelectableState()
+    {
+        return !m_isDying && !m_isFlyingToUI && ( State == MatchStateID.InLevel || State == MatchStateID.SwoopingToCell );
+    }
+
+    public bool IsInADraggableState()
+    {
+        return IsInASelectableState() && !m_isLocked && !m_claimedByEnemy;
+    }
+
+    public bool IsInASellableState( bool showErrors )
+    {
+        bool sellable = IsInASelectableState() && !m_isLocked && Definition != null && Definition.SellValue > 0;
+        if( !sellable && showErrors )
+        {
+            GuiManager.ErrorMessage( "Object can't be sold right now: " + name );
+        }
+        return sellable;
+    }
+
+    public bool Dragging_CanBeMovedMOM()
+    {
+        return Definition == null || !Definition.KeepAtBirthPoint;
+    }
+
+    public bool AvailableForGeneralUse()
+    {
+        return IsInAKillableState() && !HasUsers && !m_claimedByEnemy;
+    }
+
+    public bool EnemeyCanTargetForUse()
+    {
+        return AvailableForGeneralUse() && !Selected;
+    }
+
+    public bool CanSpawnObjectsRightNow()
+    {
+        return IsInAKillableState() && !Selected && !m_isLocked;
+    }
+
+    public virtual bool IsMergeableFromDragonBookUI()
+    {
+        return IsInASelectableState();
+    }
+
+    #endregion
+
+    #region Actions on this object
+
+    public bool Build_IsAvailable()
+    {
+        Component_Constructible constructible = Constructible;
+        return constructible != null && !constructible.Done && !HasUsers;
+    }
+
+    public bool TryReserveForBuild( DrawnObject builder )
+    {
+        if( !Build_IsAvailable() )
+        {
+            return false;
+        }
+        m_users.Add( builder );
         return true;
     }
 
-    protected virtual bool CanBringHome()
+    public bool WorkOnIsAvailable()
     {
-        return false;
+        WorkableOn workable = WorkableComponent;
+        return workable != null && !workable.Done;
+    }
+
+    public bool Harvest_IsAvailable( AutonomyLevelID autonomy )
+    {
+        return Definition != null && Definition.HarvestIsAvailable && IsInAKillableState()
+               && m_harvesters.Count == 0
+               && ( autonomy == AutonomyLevelID.UserDirected || !Selected );
+    }
+
+    public bool TryReserveForHarvest( DrawnObject harvester, AutonomyLevelID autonomy )
+    {
+        if( !Harvest_IsAvailable( autonomy ) )
+        {
+            return false;
+        }
+        m_harvesters.Add( harvester );
+        return true;
+    }
+
+    public void ReleaseFromHarvestReservation( DrawnObject harvester )
+    {
+        m_harvesters.Remove( harvester );
+    }
+
+    public void ReleaseFromUse( DrawnObject user )
+    {
+        m_users.Remove( user );
+    }
+
+    public bool HasActionsAvailable( AutonomyLevelID autonomy )
+    {
+        return Build_IsAvailable() || WorkOnIsAvailable() || Harvest_IsAvailable( autonomy );
+    }
+
+    /// Harvests one unit from this object and returns what it gives (a created object), or null.
+    public DrawnObject Harvest()
+    {
+        if( Definition == null || Definition.HarvestLoot == null )
+        {
+            return null;
+        }
+        DrawnObject loot = CreateAtPointAndSwoopToFreeCell( Definition.HarvestLoot.DropPrefab(), Position2D );
+        if( Definition.HarvestIsExhaustible )
+        {
+            m_tapsLeft = Math.Max( 0, m_tapsLeft - 1 );
+            RefreshShrinkScaleFromTapOrHarvest();
+            if( m_tapsLeft == 0 )
+            {
+                TrySetToSetToDying( DeathReasonID.PurposeFulfilled );
+            }
+        }
+        return loot;
+    }
+
+    public void Attackers_DragonStartedAttacking()
+    {
+        m_dragonAttackers++;
+    }
+
+    public void Attackers_DragonFinishedAttacking()
+    {
+        m_dragonAttackers = Math.Max( 0, m_dragonAttackers - 1 );
+    }
+
+    public bool TryClaimForEnemyAction()
+    {
+        if( m_claimedByEnemy || !EnemeyCanTargetForUse() )
+        {
+            return false;
+        }
+        m_claimedByEnemy = true;
+        return true;
+    }
+
+    public void UnclaimByEnemy()
+    {
+        m_claimedByEnemy = false;
     }
 
     public virtual bool TryClaimForMatch( DrawnObject requesterToIgnore )
     {
+        if( !IsInAKillableState() || ( HasUsers && !m_users.Contains( requesterToIgnore ) ) )
+        {
+            return false;
+        }
+        State = MatchStateID.ReservedForMatch;
         return true;
+    }
+
+    public bool TrySwapObjectWith_OrMatchOverlap( DrawnObject other )
+    {
+        if( other == null || other == this || m_metaCell == null || other.m_metaCell == null
+            || !other.IsInADraggableState() || other.Definition.WidthInTiles != Definition.WidthInTiles
+            || other.Definition.HeightInTiles != Definition.HeightInTiles )
+        {
+            return false;
+        }
+        MetaCell mine = m_metaCell;
+        MetaCell theirs = other.m_metaCell;
+        mine.Vacate( this );
+        theirs.Vacate( other );
+        OccupyMetaCell( theirs );
+        other.OccupyMetaCell( mine );
+        TrySwitchToSwooping();
+        other.TrySwitchToSwooping();
+        return true;
+    }
+
+    public void TriggerTapBehavior()
+    {
+        Tapped();
     }
 
     public virtual void Tapped()
     {
+        if( m_tapsLeft > 0 )
+        {
+            m_tapsLeft--;
+            if( m_tapVisualizer != null ) m_tapVisualizer.TapAmountChanged();
+        }
+        Component_OnTapBehavior tap = GetComponent<Component_OnTapBehavior>();
+        if( tap != null ) tap.Tap();
     }
 
     public virtual void DoubleTapped()
     {
+        Tapped();
     }
 
-    protected virtual void WakeUp( bool stayAwakeOnIdle )
+    public bool TrySell( bool showErrors, bool skipConfirmation )
     {
+        if( !IsInASellableState( showErrors ) )
+        {
+            return false;
+        }
+        Currencies.Credit( CurrencyID.Coins, SellValue );
+        DestroyDrawnObject( DeathReasonID.PurposeFulfilled );
+        return true;
     }
 
-    protected virtual void Sleep()
+    public bool TryRemoveLock( bool unlockedByPurchase )
     {
+        if( !m_isLocked )
+        {
+            return false;
+        }
+        m_isLocked = false;
+        ClearLabel();
+        return true;
+    }
+
+    public bool TryAddDoubleTapArrow()
+    {
+        if( !HasTapsAvailable || IsIcon || m_isLocked )
+        {
+            return false;
+        }
+        GameObject arrow = Globals.CreateFromPrefab( "HelpArrow_" + HelpArrowTypeID.TomeTipPointer );
+        if( arrow == null )
+        {
+            return false;
+        }
+        arrow.transform.parent = Root.transform;
+        arrow.transform.position = PositionTopCenter;
+        return true;
+    }
+
+    public void ShowConfirmationPopup()
+    {
+        SetLabel( Definition != null ? Definition.Name : name );
+    }
+
+    public void PlayMatchCreatedSound()
+    {
+        if( Singleton<AudioManager>.Instance != null )
+        {
+            AudioClip clip = Definition != null && Definition.ItemLevel >= 5 ? Singleton<AudioManager>.Instance.SFX_CreateHighLevelMatch : Singleton<AudioManager>.Instance.SFX_MakeWinMatch;
+            Singleton<AudioManager>.Instance.PlayAt( clip, Root.transform.position, 1f );
+        }
+    }
+
+    public void TriggerObjSpawnEvent()
+    {
+        OnObjectSpawn?.Invoke( this );
+    }
+
+    protected void TriggerMergeStartEvent()
+    {
+        OnMergeStart?.Invoke( this );
+    }
+
+    #endregion
+
+    #region Carry, drag, select
+
+    public void YouAreBeingCarried( DrawnObject carrier )
+    {
+        if( m_metaCell != null )
+        {
+            m_metaCell.Vacate( this );
+            m_metaCell = null;
+        }
+        Root.transform.SetParent( carrier.LocalPositionAnimTarget.transform, true );
+        State = MatchStateID.DrawOnly;
+    }
+
+    public void BeDroppedFromCarry( MetaCell target )
+    {
+        Root.transform.SetParent( null, true );
+        State = MatchStateID.InLevel;
+        if( target != null && RequiresCellPlacement )
+        {
+            OccupyMetaCell( target );
+            TrySwitchToSwooping();
+        }
+        else
+        {
+            Globals.SwoopDropToFreeMetaCell( this );
+        }
+    }
+
+    public void YouAreGoingToBeDroppedIntoLootOrbFromCarry()
+    {
+        Root.transform.SetParent( null, true );
+        State = MatchStateID.InLevel;
+    }
+
+    public virtual void Select()
+    {
+        Selected = true;
+    }
+
+    public virtual void Deselect()
+    {
+        Selected = false;
+    }
+
+    public void StartingDrag()
+    {
+        if( m_metaCell != null )
+        {
+            m_metaCell.Vacate( this );
+        }
+    }
+
+    public void OnDrag( Vector2 delta )
+    {
+        SetRootPosition( X + delta.x, Y + delta.y );
+    }
+
+    public void PlayerDroppedFromDrag()
+    {
+        MetaCell under = Board.Instance.GetMetaCell_CenteredOn( X, Y, 1, 1, false );
+        if( under != null && under.HasCell && under.Anchor.Occupied && under.Anchor.Occupant != this )
+        {
+            DroppedOnPotentialActionObject( under.Anchor.Occupant, true );
+        }
+        if( m_metaCell != null && RequiresCellPlacement )
+        {
+            OccupyMetaCell( m_metaCell );
+            TrySwitchToSwooping();
+        }
+        else
+        {
+            Globals.SwoopDropToFreeMetaCell( this );
+        }
+        HideDropTargetHighlightAndInfo();
     }
 
     protected virtual void DroppedOnPotentialActionObject( DrawnObject potentialTarget, bool showFeedbackTextIfAvailable )
@@ -96,13 +1022,167 @@ public class DrawnObject : MonoBehaviour
         return false;
     }
 
-    public virtual bool IsMergeableFromDragonBookUI()
+    protected void ShowDropTargetHighlight( DrawnObject dropTarget, string feedbackKey )
     {
+        dropTarget.Highlighted = true;
+        dropTarget.SetLabel( I2.Loc.ScriptLocalization.Get( feedbackKey ) );
+    }
+
+    protected void HideDropTargetHighlightAndInfo()
+    {
+        foreach( DrawnObject obj in GuidMap.Values )
+        {
+            if( obj != null && obj.Highlighted )
+            {
+                obj.Highlighted = false;
+                obj.ClearLabel();
+            }
+        }
+    }
+
+    protected virtual bool CanBringHome()
+    {
+        return Definition != null && !m_isLocked;
+    }
+
+    protected virtual void WakeUp( bool stayAwakeOnIdle )
+    {
+    }
+
+    protected virtual void Sleep()
+    {
+    }
+
+    public virtual string GetDescriptionForInfoBar()
+    {
+        return Definition != null ? Definition.Name : name;
+    }
+
+    #endregion
+
+    #region Label, particles, progress bar
+
+    public void SetLabel( string text )
+    {
+        m_label = text;
+        TextMesh mesh = Root.GetComponentInChildren<TextMesh>();
+        if( mesh != null ) mesh.text = text;
+    }
+
+    public void ClearLabel()
+    {
+        SetLabel( string.Empty );
+    }
+
+    public void AttachParticles( GameObject particlesPrefab, float zOffset )
+    {
+        GameObject particles = Globals.CreateFromPrefabAt( particlesPrefab, new Vector3( X, Y, Z - zOffset ) );
+        if( particles != null )
+        {
+            particles.transform.parent = Root.transform;
+        }
+    }
+
+    public Component_ProgressMeter AttachProgressBar( string prefabName, bool showImmediately = true )
+    {
+        DetachProgressBar();
+        GameObject go = Globals.CreateFromPrefab( prefabName );
+        if( go == null )
+        {
+            return null;
+        }
+        go.transform.parent = Root.transform;
+        go.transform.position = PositionTopCenter;
+        go.SetActive( showImmediately );
+        m_progressMeter = go.GetComponent<Component_ProgressMeter>() ?? go.AddComponent<Component_ProgressMeter>();
+        return m_progressMeter;
+    }
+
+    public Component_ProgressMeter GetProgressBar()
+    {
+        return m_progressMeter;
+    }
+
+    public void DetachProgressBar()
+    {
+        if( m_progressMeter != null )
+        {
+            Destroy( m_progressMeter.gameObject );
+            m_progressMeter = null;
+        }
+    }
+
+    public bool TryFlyToUIAtScreenLocation( Vector3 screenLocation, Action onArrived = null )
+    {
+        if( m_isFlyingToUI || m_isDying )
+        {
+            return false;
+        }
+        m_isFlyingToUI = true;
+        if( m_metaCell != null )
+        {
+            m_metaCell.Vacate( this );
+            m_metaCell = null;
+        }
+        Vector3 world = CameraManager.Camera != null ? CameraManager.Camera.ScreenToWorldPoint( screenLocation ) : screenLocation;
+        SetRootPosition( world.x, world.y );
+        onArrived?.Invoke();
+        DestroyDrawnObject( DeathReasonID.PurposeFulfilled );
         return true;
     }
 
     #endregion
 
-    public MatchObjectDefinition Definition;
-    public MatchStateID State;
+    #region Destruction
+
+    protected virtual void DieFromNoHP()
+    {
+        Killed = true;
+        TrySetToSetToDying( DeathReasonID.Tapped );
+    }
+
+    public bool TrySetToSetToDying( DeathReasonID deathReason )
+    {
+        if( m_isDying || IsIcon )
+        {
+            return false;
+        }
+        m_isDying = true;
+        DestroyDrawnObject( deathReason );
+        return true;
+    }
+
+    public virtual void DestroyDrawnObject( DeathReasonID deathReason = DeathReasonID.Error )
+    {
+        m_isDying = true;
+        DetachProgressBar();
+        Unregister();
+        OnObjectDestroy?.Invoke( this );
+        Destroy( Root );
+        if( Root != gameObject )
+        {
+            Destroy( gameObject );
+        }
+    }
+
+    public void DestroyDrawnObject_Immediate( DeathReasonID deathReason = DeathReasonID.Error )
+    {
+        m_destroyedImmediately = true;
+        DestroyDrawnObject( deathReason );
+    }
+
+    public void DestroyDrawnObject_UI_Icon()
+    {
+        m_destroyedImmediately = true;
+        Destroy( Root );
+    }
+
+    /// Removes only this component, leaving the drawn GameObject in place (as art).
+    public void DestroyComponent()
+    {
+        Unregister();
+        Destroy( this );
+    }
+
+    #endregion
 }
