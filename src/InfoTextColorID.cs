@@ -1,9 +1,6 @@
-namespace BrataRen.MergeDragons.Goals
+public enum InfoTextColorID
 {
-    public enum InfoTextColorID
-    {
-        Red,
-        Green,
-        Blue,
-    }
+    Red,
+    Green,
+    Blue,
 }

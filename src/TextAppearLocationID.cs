@@ -1,10 +1,7 @@
-namespace BrataRen.MergeDragons.Goals
+public enum TextAppearLocationID
 {
-    public enum TextAppearLocationID
-    {
-        Above,
-        Below,
-        Left,
-        Right,
-    }
+    Above,
+    Below,
+    Left,
+    Right,
 }

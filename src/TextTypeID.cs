@@ -1,8 +1,5 @@
-namespace BrataRen.MergeDragons.Goals
+public enum TextTypeID
 {
-    public enum TextTypeID
-    {
-        Text,
-        LocKey,
-    }
+    Text,
+    LocKey,
 }

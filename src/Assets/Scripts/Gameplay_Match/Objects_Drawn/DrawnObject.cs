@@ -416,17 +416,23 @@ public class DrawnObject : MonoBehaviour
     {
         SaveData_DrawnObject data = new SaveData_DrawnObject();
         data.m_prefabName = def.PrefabName;
-        data.m_widthInTiles = def.WidthInTiles;
-        data.m_heightInTiles = def.HeightInTiles;
+        data.m_tapsLeft = def.TapCount;
+        data.m_startingTaps = def.TapCount;
         return data;
     }
 
     public virtual SaveData_DrawnObject GetSaveDataObject()
     {
         SaveData_DrawnObject data = Create_SaveData( Definition );
+        data.m_guid = GUID;
         data.m_position = Root.transform.position;
+        data.m_tapsLeft = m_tapsLeft;
+        data.m_spawnChargesLeft = m_spawnChargesLeft;
+        data.m_dynamicStrength = (int)Strength;
+        data.m_hitpoints = HP;
         data.m_wasDeadWhenSaved = Dead;
-        if( CustomLootBundle != null )
+        data.m_exists_customLootBundle = CustomLootBundle != null;
+        if( data.m_exists_customLootBundle )
         {
             data.m_customLootData = CustomLootBundle.GetSaveDataObject();
         }
@@ -451,8 +457,16 @@ public class DrawnObject : MonoBehaviour
             return null;
         }
         obj.LoadedFromSave = true;
+        if( data.m_guid != 0 && !GuidMap.ContainsKey( data.m_guid ) )
+        {
+            obj.GUID = data.m_guid;
+        }
+        obj.m_tapsLeft = data.m_tapsLeft;
+        obj.m_spawnChargesLeft = data.m_spawnChargesLeft;
+        if( data.m_dynamicStrength > 0 ) obj.Strength = data.m_dynamicStrength;
+        if( data.m_hitpoints > 0 ) obj.HP = data.m_hitpoints;
         obj.SetRootPosition( data.m_position );
-        if( data.m_customLootData != null )
+        if( data.m_exists_customLootBundle && data.m_customLootData != null )
         {
             obj.CustomLootBundle = LootBundle.LoadFromSave( data.m_customLootData );
         }

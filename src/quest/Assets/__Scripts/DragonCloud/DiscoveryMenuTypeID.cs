@@ -1,7 +1,4 @@
-namespace BrataRen.MergeDragons.UI
+public enum DiscoveryMenuTypeID
 {
-    public enum DiscoveryMenuTypeID
-    {
-        ChainInfo,
-    }
+    ChainInfo,
 }
