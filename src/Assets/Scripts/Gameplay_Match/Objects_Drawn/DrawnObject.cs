@@ -208,7 +208,7 @@ public class DrawnObject : MonoBehaviour
         if( Definition.HarvestIsAvailable && !Harvestables.Contains( this ) ) Harvestables.Add( this );
         if( Definition.EnemyBreakable && !EnemyBreakables.Contains( this ) ) EnemyBreakables.Add( this );
         if( Definition.DragonBreakable && !LivingDragonBreakables.Contains( this ) ) LivingDragonBreakables.Add( this );
-        if( IsAMonster ) TotalDragonPower += Definition.DragonPower;
+        if( IsAMonster && Definition is MonsterDefinition monsterDef ) TotalDragonPower += monsterDef.DragonPower;
     }
 
     void Unregister()
@@ -216,7 +216,7 @@ public class DrawnObject : MonoBehaviour
         if( GUID != 0 && GuidMap.TryGetValue( GUID, out DrawnObject mapped ) && mapped == this )
         {
             GuidMap.Remove( GUID );
-            if( IsAMonster && Definition != null ) TotalDragonPower = Math.Max( 0, TotalDragonPower - Definition.DragonPower );
+            if( IsAMonster && Definition is MonsterDefinition monsterDef ) TotalDragonPower = Math.Max( 0, TotalDragonPower - monsterDef.DragonPower );
         }
         if( Definition != null && DrawnObjectLists.TryGetValue( Definition, out List<DrawnObject> sameDef ) )
         {
@@ -242,7 +242,7 @@ public class DrawnObject : MonoBehaviour
 
     public bool HasCategory( CategoryID category )
     {
-        return Definition != null && Definition.Categories.Contains( category );
+        return Definition != null && Definition.HasCategory( category );
     }
 
     public static int GetCampDragonPower()
@@ -1143,6 +1143,38 @@ public class DrawnObject : MonoBehaviour
         onArrived?.Invoke();
         DestroyDrawnObject( DeathReasonID.PurposeFulfilled );
         return true;
+    }
+
+    #endregion
+
+    #region Battle
+
+    /// The objects this one is being merged with (set while a match is pending).
+    public List<DrawnObject> MatchPartners;
+
+    public virtual bool BeingIsAttackable()
+    {
+        return IsInAKillableState() && HP > 0;
+    }
+
+    protected bool InRangeToAttack( DrawnObject target )
+    {
+        const float range = 6f;
+        return target != null && ( target.Position2D - Position2D ).magnitude <= range;
+    }
+
+    public void TakeDamage( int damage )
+    {
+        if( Killed || m_isDying )
+        {
+            return;
+        }
+        HP -= damage;
+        if( HP <= 0 )
+        {
+            HP = 0;
+            DieFromNoHP();
+        }
     }
 
     #endregion

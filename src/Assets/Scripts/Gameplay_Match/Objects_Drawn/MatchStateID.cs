@@ -1,0 +1,12 @@
+/// The state of a DrawnObject's match state machine (DrawnObject.State).
+public enum MatchStateID
+{
+    InLevel = 0,
+    SwoopingToCell = 1,
+    ReservedForMatch = 2,
+    Matching = 3,
+    Match = 4,
+    Keyhole = 5,
+    Icon = 6,
+    DrawOnly = 7,
+}
