@@ -468,7 +468,7 @@ public class DrawnObject : MonoBehaviour
         obj.SetRootPosition( data.m_position );
         if( data.m_exists_customLootBundle && data.m_customLootData != null )
         {
-            obj.CustomLootBundle = LootBundle.LoadFromSave( data.m_customLootData );
+            obj.CustomLootBundle = new LootBundle( data.m_customLootData );
         }
         if( obj.RequiresCellPlacement )
         {
