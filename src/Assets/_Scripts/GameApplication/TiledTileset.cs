@@ -21,7 +21,7 @@ public class TiledTileset
         }
         foreach( XmlDataItem tileXml in tileset.DataItems["tile"] )
         {
-            int localID = tileXml.AttributeInt32( "id" );
+            int localID = int.Parse( tileXml.Attributes["id"] );
             Dictionary<string, string> properties = new Dictionary<string, string>();
             if( tileXml.DataItems.ContainsKey( "properties" ) )
             {

@@ -16,7 +16,7 @@ public class CameraManager : MonoBehaviour
         { SceneID.Scene_WorldMap_v2, 0.5f },
     };
 
-    public static Camera Camera { get { return Instance != null && Instance.m_camera != null ? Instance.m_camera : Camera.main; } }
+    public static Camera Camera { get { return Instance != null && Instance.m_camera != null ? Instance.m_camera : UnityEngine.Camera.main; } }
     public static Camera UIVFX_Camera { get { return Instance != null && Instance.m_uiVfxCamera != null ? Instance.m_uiVfxCamera : Camera; } }
 
     public Camera m_camera;
