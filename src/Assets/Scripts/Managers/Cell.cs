@@ -99,6 +99,38 @@ public class Cell : MonoBehaviour
         death.AddDeadeningProgress( progress, upToLevel );
     }
 
+    /// Heals this cell completely when it is dead.
+    public bool TryInstantHeal()
+    {
+        Component_FilledWithDeath death = DeathComponent;
+        if( death == null || death.IsImmune() )
+        {
+            return false;
+        }
+        death.InstantHeal( death.DeadLevel );
+        return true;
+    }
+
+    /// Heals every dead cell around this one (the eight neighbours) completely; true when any was healed.
+    public bool TryInfiniteHealNeighbors()
+    {
+        Board board = m_board != null ? m_board : Board.Instance;
+        bool healedAny = false;
+        for( int dx = -1; dx <= 1; dx++ )
+        {
+            for( int dy = -1; dy <= 1; dy++ )
+            {
+                if( dx == 0 && dy == 0 ) continue;
+                Cell neighbor = board.GetCell( XIndex + dx, YIndex + dy, false, false );
+                if( neighbor != null && neighbor.TryInstantHeal() )
+                {
+                    healedAny = true;
+                }
+            }
+        }
+        return healedAny;
+    }
+
     public void AddOffGridMatchObject( DrawnObject obj )
     {
         if( !m_offGridMatchObjects.Contains( obj ) )

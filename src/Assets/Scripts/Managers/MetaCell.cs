@@ -20,6 +20,7 @@ public class MetaCell
     /// The lower left cell.
     public Cell Anchor { get { return Board.Instance.GetCell( m_xIndex, m_yIndex, false, false ); } }
     public bool HasCell { get { return Anchor != null; } }
+    public int Area { get { return m_widthInCells * m_heightInCells; } }
 
     public IEnumerable<Cell> Cells
     {

@@ -38,6 +38,7 @@ public class DrawnObject : MonoBehaviour
     public float Strength = 1f;
     public int HP = 1;
     public int m_tapsLeft;
+    public int m_startingTaps;
     public int m_spawnChargesLeft;
     public bool m_userDirectedOnGridSwoop;
     public bool MakeImmuneToDeathOnCreation = true;
@@ -120,7 +121,7 @@ public class DrawnObject : MonoBehaviour
     public bool HasUsers { get { return m_users.Count > 0; } }
     public bool HasDragonAttackers { get { return m_dragonAttackers > 0; } }
     public bool RequiresCellPlacement { get { return Definition != null && Definition.RequiresCellPlacement; } }
-    public int SellValue { get { return Definition != null ? Definition.SellValue : 0; } }
+    public int SellValue { get { return Definition != null ? Definition.GetSellValue( Game.InAnEventArea ) : 0; } }
     public Component_MonsterHome Home { get { return GetComponent<Component_MonsterHome>(); } }
     public Component_Constructible Constructible { get { return GetComponent<Component_Constructible>(); } }
     public WorkableOn WorkableComponent { get { return GetComponent<WorkableOn>(); } }
@@ -147,9 +148,10 @@ public class DrawnObject : MonoBehaviour
             return;
         }
         m_initialized = true;
-        if( Definition != null && m_tapsLeft == 0 )
+        if( Definition != null && m_tapsLeft == 0 && !LoadedFromSave && Definition.NumTaps != null )
         {
-            m_tapsLeft = Definition.TapCount;
+            m_tapsLeft = Definition.NumTaps.Random();
+            m_startingTaps = m_tapsLeft;
         }
         if( State == MatchStateID.InLevel || State == MatchStateID.Match )
         {
@@ -197,7 +199,7 @@ public class DrawnObject : MonoBehaviour
             DrawnObjectLists[Definition] = sameDef = new List<DrawnObject>();
         }
         if( !sameDef.Contains( this ) ) sameDef.Add( this );
-        foreach( CategoryID category in Definition.Categories )
+        foreach( CategoryID category in Definition.Categories ?? new List<CategoryID>() )
         {
             if( !CategoryObjects.TryGetValue( category, out List<DrawnObject> list ) )
             {
@@ -205,8 +207,8 @@ public class DrawnObject : MonoBehaviour
             }
             if( !list.Contains( this ) ) list.Add( this );
         }
-        if( Definition.HarvestIsAvailable && !Harvestables.Contains( this ) ) Harvestables.Add( this );
-        if( Definition.EnemyBreakable && !EnemyBreakables.Contains( this ) ) EnemyBreakables.Add( this );
+        if( IsHarvestable && !Harvestables.Contains( this ) ) Harvestables.Add( this );
+        if( !IsABeing && !Definition.IsFog && Definition.Matchable && !EnemyBreakables.Contains( this ) ) EnemyBreakables.Add( this );
         if( Definition.DragonBreakable && !LivingDragonBreakables.Contains( this ) ) LivingDragonBreakables.Add( this );
         if( IsAMonster && Definition is MonsterDefinition monsterDef ) TotalDragonPower += monsterDef.DragonPower;
     }
@@ -262,7 +264,7 @@ public class DrawnObject : MonoBehaviour
 
     public static bool IsTypeMergeableFromDragonBook( MatchObjectDefinition def )
     {
-        return def != null && def.HasMatchRecipe && !def.IsFog;
+        return def != null && def.Matchable && def.HasChain && !def.IsFog;
     }
 
     public static int CountMergesForDragonBookPIP()
@@ -416,8 +418,8 @@ public class DrawnObject : MonoBehaviour
     {
         SaveData_DrawnObject data = new SaveData_DrawnObject();
         data.m_prefabName = def.PrefabName;
-        data.m_tapsLeft = def.TapCount;
-        data.m_startingTaps = def.TapCount;
+        data.m_tapsLeft = def.NumTaps != null ? def.NumTaps.Max : 0;
+        data.m_startingTaps = data.m_tapsLeft;
         return data;
     }
 
@@ -427,6 +429,7 @@ public class DrawnObject : MonoBehaviour
         data.m_guid = GUID;
         data.m_position = Root.transform.position;
         data.m_tapsLeft = m_tapsLeft;
+        data.m_startingTaps = m_startingTaps;
         data.m_spawnChargesLeft = m_spawnChargesLeft;
         data.m_dynamicStrength = (int)Strength;
         data.m_hitpoints = HP;
@@ -462,6 +465,7 @@ public class DrawnObject : MonoBehaviour
             obj.GUID = data.m_guid;
         }
         obj.m_tapsLeft = data.m_tapsLeft;
+        obj.m_startingTaps = data.m_startingTaps;
         obj.m_spawnChargesLeft = data.m_spawnChargesLeft;
         if( data.m_dynamicStrength > 0 ) obj.Strength = data.m_dynamicStrength;
         if( data.m_hitpoints > 0 ) obj.HP = data.m_hitpoints;
@@ -641,11 +645,11 @@ public class DrawnObject : MonoBehaviour
 
     public void RefreshShrinkScaleFromTapOrHarvest()
     {
-        if( Definition == null || Definition.TapCount <= 0 )
+        if( m_startingTaps <= 0 )
         {
             return;
         }
-        float ratio = Mathf.Clamp01( 0.5f + 0.5f * m_tapsLeft / (float)Definition.TapCount );
+        float ratio = Mathf.Clamp01( 0.5f + 0.5f * m_tapsLeft / (float)m_startingTaps );
         m_restingScale = m_originalScale * ratio;
         Root.transform.localScale = m_restingScale;
     }
@@ -701,7 +705,7 @@ public class DrawnObject : MonoBehaviour
 
     public bool IsInASellableState( bool showErrors )
     {
-        bool sellable = IsInASelectableState() && !m_isLocked && Definition != null && Definition.SellValue > 0;
+        bool sellable = IsInASelectableState() && !m_isLocked && Definition != null && Definition.GetIsSellable( Game.InAnEventArea );
         if( !sellable && showErrors )
         {
             GuiManager.ErrorMessage( "Object can't be sold right now: " + name );
@@ -762,7 +766,7 @@ public class DrawnObject : MonoBehaviour
 
     public bool Harvest_IsAvailable( AutonomyLevelID autonomy )
     {
-        return Definition != null && Definition.HarvestIsAvailable && IsInAKillableState()
+        return IsHarvestable && IsInAKillableState()
                && m_harvesters.Count == 0
                && ( autonomy == AutonomyLevelID.UserDirected || !Selected );
     }
@@ -792,14 +796,29 @@ public class DrawnObject : MonoBehaviour
         return Build_IsAvailable() || WorkOnIsAvailable() || Harvest_IsAvailable( autonomy );
     }
 
-    /// Harvests one unit from this object and returns what it gives (a created object), or null.
+    /// Objects with a harvest time and something to give (their tap loot) can be harvested by dragons.
+    public bool IsHarvestable
+    {
+        get
+        {
+            return Definition != null && Definition.HarvestSeconds > 0f && Definition.TapBehavior != null
+                   && Definition.TapBehavior.CreateOnTap != null;
+        }
+    }
+
+    /// Harvests one unit from this object and returns what it gives (created at this object, for the
+    /// harvester to carry), or null.
     public DrawnObject Harvest()
     {
-        if( Definition == null || Definition.HarvestLoot == null )
+        if( !IsHarvestable )
         {
             return null;
         }
-        DrawnObject loot = CreateAtPointAndSwoopToFreeCell( Definition.HarvestLoot.DropPrefab(), Position2D );
+        DrawnObject loot = Create( Definition.TapBehavior.CreateOnTap.DropPrefab() );
+        if( loot != null )
+        {
+            loot.SetRootPosition( X, Y );
+        }
         if( Definition.HarvestIsExhaustible )
         {
             m_tapsLeft = Math.Max( 0, m_tapsLeft - 1 );
@@ -893,7 +912,7 @@ public class DrawnObject : MonoBehaviour
         {
             return false;
         }
-        Currencies.Credit( CurrencyID.Coins, SellValue );
+        Currencies.Credit( CurrencyID.Emblems, SellValue );
         DestroyDrawnObject( DeathReasonID.PurposeFulfilled );
         return true;
     }
@@ -1147,6 +1166,76 @@ public class DrawnObject : MonoBehaviour
 
     #endregion
 
+    #region Merge
+
+    /// The level's statistics (merges, orders, ...).
+    protected static LevelStats Stats { get { return LevelUtils.Stats; } }
+
+    /// Merges this object with its MatchPartners into the next object of its chain: three make one,
+    /// five make two. The merged objects go; the results take this object's place and heal dead land under it.
+    public bool TryActivateMatch()
+    {
+        if( MatchPartners == null || MatchPartners.Count < 2 || Definition == null )
+        {
+            return false;
+        }
+        DiscoveryChain chain = Definition.ChainObj;
+        MatchObjectDefinition next = chain != null ? chain.GetNextAfter( Definition ) : null;
+        if( next == null )
+        {
+            return false;
+        }
+
+        int mergedCount = MatchPartners.Count + 1;
+        int resultCount = ( mergedCount / 5 ) * 2 + ( mergedCount % 5 ) / 3;
+        OnMergeStart?.Invoke( this );
+
+        Vector2 at = Position2D;
+        MetaCell place = m_metaCell;
+        foreach( DrawnObject partner in MatchPartners )
+        {
+            if( partner != null && partner != this ) partner.DestroyDrawnObject_Immediate( DeathReasonID.PurposeFulfilled );
+        }
+        MatchPartners = null;
+        DestroyDrawnObject_Immediate( DeathReasonID.PurposeFulfilled );
+
+        if( place != null )
+        {
+            foreach( Cell cell in place.Cells )
+            {
+                if( cell != null && cell.Dead )
+                {
+                    cell.DeathComponent.InstantHeal( 1 );
+                    LevelUtils.Stats.noOfTilesHealedByMerge++;
+                }
+            }
+        }
+
+        for( int i = 0; i < resultCount; i++ )
+        {
+            DrawnObject created = Create( next.PrefabName );
+            if( created == null )
+            {
+                continue;
+            }
+            created.SetRootPosition( at.x, at.y );
+            if( i == 0 && place != null && created.RequiresCellPlacement && place.CanBeOccupiedBy( created ) )
+            {
+                created.OccupyMetaCell( place );
+            }
+            else
+            {
+                Globals.SwoopDropToFreeMetaCell_OrShoveIntoOrb( created, true );
+            }
+            created.TriggerObjSpawnEvent();
+            GameActionHandler.RegisterAction( GameActionTypeID.Create, created );
+        }
+        LevelUtils.Stats.mergeCount++;
+        return true;
+    }
+
+    #endregion
+
     #region Battle
 
     /// The objects this one is being merged with (set while a match is pending).
@@ -1159,7 +1248,7 @@ public class DrawnObject : MonoBehaviour
 
     protected bool InRangeToAttack( DrawnObject target )
     {
-        const float range = 6f;
+        float range = Definition != null && Definition.AttackDistanceRange != null ? Definition.AttackDistanceRange.Max : 6f;
         return target != null && ( target.Position2D - Position2D ).magnitude <= range;
     }
 

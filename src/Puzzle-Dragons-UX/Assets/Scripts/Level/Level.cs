@@ -2091,4 +2091,9 @@ public class Level
         }
         return false;
     }
+
+    public void EndLevel(EnumLevelEndStatus levelEndStatus)
+    {
+        LevelUtils.EndLevel(this, levelEndStatus);
+    }
 }
