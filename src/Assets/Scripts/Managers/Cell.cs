@@ -107,7 +107,7 @@ public class Cell : MonoBehaviour
         {
             return false;
         }
-        death.InstantHeal( death.DeadLevel );
+        death.InstantHeal( 1f );
         return true;
     }
 
@@ -172,7 +172,7 @@ public class Cell : MonoBehaviour
         }
         else if( death != null )
         {
-            death.InstantHeal( death.DeadLevel );
+            death.RemoveDeath();
         }
     }
 }

@@ -1,29 +1,43 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// Marks a cell as dead land. Its dead level (1 = lightly dead, higher = deeper) is healed by matches
-/// on the cell; at zero the component removes itself and the cell is alive again.
+/// Marks a cell as dead land. Its dead level says how much healing it needs (HP) and what its revival is worth;
+/// matches on the cell heal it, enemies deepen it. Healed to zero, the component goes and the cell lives again.
 public class Component_FilledWithDeath : MonoBehaviour
 {
-    /// Dead levels from lightly to deeply dead, used by the world map to show a level's state.
-    public static List<int> LowToHighDeadLevels = new List<int> { 1, 2, 3 };
+    /// Dead levels from lightly to deeply dead (also used by the world map to show a level's state).
+    public static List<DeadLevel> LowToHighDeadLevels = new List<DeadLevel>
+    {
+        new DeadLevel( 1, 1, 10 ),
+        new DeadLevel( 2, 3, 25 ),
+        new DeadLevel( 3, 6, 50 ),
+    };
 
-    public int DeadLevel;
+    public DeadLevel DeadLevel;
     public int OriginalDeadLevel;
+    public float m_hpLeft;
+    public float m_revivalMultiplier = 1f;
     public bool m_immuneToHealing;
 
     private Cell m_cell;
     private float m_deadeningProgress;
 
-    public bool NeedsMoreHealing { get { return DeadLevel > 0; } }
+    public bool NeedsMoreHealing { get { return m_hpLeft > 0f; } }
+
+    static DeadLevel GetDeadLevel( int level )
+    {
+        int index = Mathf.Clamp( level, 1, LowToHighDeadLevels.Count ) - 1;
+        return LowToHighDeadLevels[index];
+    }
 
     public void InitDeadLevel( int deadLevel, GameObject cellObject, bool isOriginal )
     {
         m_cell = cellObject.GetComponent<Cell>();
-        DeadLevel = Mathf.Max( 1, deadLevel );
+        DeadLevel = GetDeadLevel( deadLevel );
+        m_hpLeft = DeadLevel.HP;
         if( isOriginal || OriginalDeadLevel == 0 )
         {
-            OriginalDeadLevel = DeadLevel;
+            OriginalDeadLevel = DeadLevel.Level;
         }
         RegisterWithBoard();
     }
@@ -31,16 +45,21 @@ public class Component_FilledWithDeath : MonoBehaviour
     public void InitFromSave( SaveData_DeathComponent data, GameObject cellObject )
     {
         m_cell = cellObject.GetComponent<Cell>();
-        DeadLevel = data != null ? data.m_deadLevel : 1;
-        OriginalDeadLevel = data != null ? data.m_originalDeadLevel : DeadLevel;
+        DeadLevel = GetDeadLevel( data != null ? data.m_deadLevel : 1 );
+        m_hpLeft = data != null ? data.m_hpTarget : DeadLevel.HP;
+        m_revivalMultiplier = data != null && data.m_revivalMultiplier > 0f ? data.m_revivalMultiplier : 1f;
+        if( OriginalDeadLevel == 0 ) OriginalDeadLevel = DeadLevel.Level;
         RegisterWithBoard();
     }
 
     public SaveData_DeathComponent GetSaveDataObject()
     {
         SaveData_DeathComponent data = new SaveData_DeathComponent();
-        data.m_deadLevel = DeadLevel;
-        data.m_originalDeadLevel = OriginalDeadLevel;
+        data.m_deadLevel = DeadLevel.Level;
+        data.m_hpTarget = m_hpLeft;
+        data.m_hpMax = DeadLevel.HP;
+        data.m_revivalPoints = DeadLevel.RevivalPoints;
+        data.m_revivalMultiplier = m_revivalMultiplier;
         return data;
     }
 
@@ -54,44 +73,70 @@ public class Component_FilledWithDeath : MonoBehaviour
         return m_immuneToHealing;
     }
 
-    /// Shows how dead this cell is when the player touches it.
+    /// Shows how much healing this cell still needs when the player touches it.
     public void TryShowMeterFromPlayerTouch()
     {
         if( m_cell != null && m_cell.Occupied )
         {
-            FloatingText.CreateInfoText( DeadLevel + "/" + OriginalDeadLevel, InfoTextColorID.Red, m_cell.Occupant );
+            FloatingText.CreateInfoText( Mathf.CeilToInt( m_hpLeft ) + "/" + DeadLevel.HP, InfoTextColorID.Red, m_cell.Occupant );
         }
     }
 
-    /// Enemies deaden the land: progress adds up to one more dead level, up to upToLevel.
+    /// Enemies deaden the land: progress adds up to one more dead level at a time, up to upToLevel.
     public void AddDeadeningProgress( float progress, int upToLevel )
     {
-        if( DeadLevel >= upToLevel )
+        if( DeadLevel.Level >= upToLevel )
         {
             return;
         }
         m_deadeningProgress += progress;
-        while( m_deadeningProgress >= 1f && DeadLevel < upToLevel )
+        while( m_deadeningProgress >= 1f && DeadLevel.Level < upToLevel )
         {
             m_deadeningProgress -= 1f;
-            DeadLevel++;
+            DeadLevel = GetDeadLevel( DeadLevel.Level + 1 );
+            m_hpLeft = DeadLevel.HP;
         }
     }
 
-    public void InstantHeal( int levels )
+    /// A match on this cell heals it by `healing` HP; true when the cell came back to life.
+    public bool Heal( float healing )
     {
-        DeadLevel = Mathf.Max( 0, DeadLevel - levels );
-        if( DeadLevel == 0 )
+        if( m_immuneToHealing )
         {
-            Board board = Board.Instance;
-            if( board != null && m_cell != null )
-            {
-                board.DeadCells.Remove( m_cell );
-                if( !board.LivingCells.Contains( m_cell ) ) board.LivingCells.Add( m_cell );
-                if( !m_cell.Occupied && !board.EmptyLivingCells.Contains( m_cell ) ) board.EmptyLivingCells.Add( m_cell );
-            }
-            Destroy( this );
+            return false;
         }
+        m_hpLeft -= healing;
+        if( m_hpLeft > 0f )
+        {
+            return false;
+        }
+        InstantHeal( m_revivalMultiplier );
+        return true;
+    }
+
+    /// Heals the cell at once; its revival points, times the multiplier, go to the level's score.
+    public void InstantHeal( float revivalPointsMultiplier )
+    {
+        m_hpLeft = 0f;
+        int points = Mathf.RoundToInt( DeadLevel.RevivalPoints * revivalPointsMultiplier );
+        if( points > 0 && Game.Instance != null && Game.Instance.CurrentLevel != null )
+        {
+            Game.Instance.CurrentLevel.UpdatePointsCount( points );
+        }
+        RemoveDeath();
+    }
+
+    /// The cell lives again (no points).
+    public void RemoveDeath()
+    {
+        Board board = Board.Instance;
+        if( board != null && m_cell != null )
+        {
+            board.DeadCells.Remove( m_cell );
+            if( !board.LivingCells.Contains( m_cell ) ) board.LivingCells.Add( m_cell );
+            if( !m_cell.Occupied && !board.EmptyLivingCells.Contains( m_cell ) ) board.EmptyLivingCells.Add( m_cell );
+        }
+        Destroy( this );
     }
 
     void RegisterWithBoard()

@@ -1203,9 +1203,8 @@ public class DrawnObject : MonoBehaviour
         {
             foreach( Cell cell in place.Cells )
             {
-                if( cell != null && cell.Dead )
+                if( cell != null && cell.Dead && cell.DeathComponent.Heal( mergedCount ) )
                 {
-                    cell.DeathComponent.InstantHeal( 1 );
                     LevelUtils.Stats.noOfTilesHealedByMerge++;
                 }
             }
