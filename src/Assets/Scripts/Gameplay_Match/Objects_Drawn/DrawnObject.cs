@@ -72,6 +72,9 @@ public class DrawnObject : MonoBehaviour
     protected int m_dragonAttackers;
 
     private const float k_swoopSpeed = 12f;
+    private const float k_flyToUISpeed = 20f;
+    private GameObject m_flyTarget;
+    private Action m_onFlyArrived;
 
     #endregion
 
@@ -162,6 +165,11 @@ public class DrawnObject : MonoBehaviour
 
     protected virtual void Update()
     {
+        if( m_isFlyingToUI && m_flyTarget != null )
+        {
+            Update_FlyToUI();
+            return;
+        }
         if( State == MatchStateID.SwoopingToCell )
         {
             MoveRootTowardAtSpeed( m_swoopTarget, k_swoopSpeed );
@@ -601,7 +609,7 @@ public class DrawnObject : MonoBehaviour
         State = MatchStateID.SwoopingToCell;
     }
 
-    public void SwoopOffGridTo( float x, float y, bool userDirected )
+    public void SwoopOffGridTo( float x, float y, bool userDirected, bool fromDrag = false )
     {
         m_swoopTarget = new Vector2( x, y );
         m_swoopTargetIsCell = false;
@@ -1116,7 +1124,8 @@ public class DrawnObject : MonoBehaviour
         }
     }
 
-    public Component_ProgressMeter AttachProgressBar( string prefabName, bool showImmediately = true )
+    /// Puts a progress meter (an in-world NGUI meter prefab) over the object, or yOffset above attachTo.
+    public Component_ProgressMeter AttachProgressBar( string prefabName, bool showImmediately = true, float yOffset = 0f, GameObject attachTo = null )
     {
         DetachProgressBar();
         GameObject go = Globals.CreateFromPrefab( prefabName );
@@ -1124,8 +1133,10 @@ public class DrawnObject : MonoBehaviour
         {
             return null;
         }
-        go.transform.parent = Root.transform;
-        go.transform.position = PositionTopCenter;
+        Transform parent = attachTo != null ? attachTo.transform : Root.transform;
+        go.transform.parent = parent;
+        go.transform.position = attachTo != null ? parent.position + new Vector3( 0f, yOffset, 0f )
+                                                 : PositionTopCenter + new Vector3( 0f, yOffset, 0f );
         go.SetActive( showImmediately );
         m_progressMeter = go.GetComponent<Component_ProgressMeter>() ?? go.AddComponent<Component_ProgressMeter>();
         return m_progressMeter;
@@ -1145,9 +1156,10 @@ public class DrawnObject : MonoBehaviour
         }
     }
 
-    public bool TryFlyToUIAtScreenLocation( Vector3 screenLocation, Action onArrived = null )
+    /// The object leaves the board and flies to a HUD element (coins, stone, ...); onArrived runs when it gets there.
+    public bool TryFlyToUIAtScreenLocation( GameObject uiTarget, Action onArrived = null )
     {
-        if( m_isFlyingToUI || m_isDying )
+        if( m_isFlyingToUI || m_isDying || uiTarget == null )
         {
             return false;
         }
@@ -1157,11 +1169,31 @@ public class DrawnObject : MonoBehaviour
             m_metaCell.Vacate( this );
             m_metaCell = null;
         }
-        Vector3 world = CameraManager.Camera != null ? CameraManager.Camera.ScreenToWorldPoint( screenLocation ) : screenLocation;
-        SetRootPosition( world.x, world.y );
-        onArrived?.Invoke();
-        DestroyDrawnObject( DeathReasonID.PurposeFulfilled );
+        m_flyTarget = uiTarget;
+        m_onFlyArrived = onArrived;
+        State = MatchStateID.DrawOnly;
         return true;
+    }
+
+    void Update_FlyToUI()
+    {
+        Vector3 target = GuiManager.GetWorldPositionOfGUI( m_flyTarget );
+        MoveRootTowardAtSpeed( target, k_flyToUISpeed );
+        if( ( Position2D - (Vector2)target ).sqrMagnitude > 0.01f )
+        {
+            return;
+        }
+        m_isFlyingToUI = false;
+        Action arrived = m_onFlyArrived;
+        m_onFlyArrived = null;
+        if( arrived != null )
+        {
+            arrived();
+        }
+        if( !m_isDying )
+        {
+            DestroyDrawnObject( DeathReasonID.ReachedTarget );
+        }
     }
 
     #endregion
@@ -1275,14 +1307,21 @@ public class DrawnObject : MonoBehaviour
         TrySetToSetToDying( DeathReasonID.Tapped );
     }
 
-    public bool TrySetToSetToDying( DeathReasonID deathReason )
+    public bool TrySetToSetToDying( DeathReasonID deathReason, bool immediate = false )
     {
         if( m_isDying || IsIcon )
         {
             return false;
         }
         m_isDying = true;
-        DestroyDrawnObject( deathReason );
+        if( immediate )
+        {
+            DestroyDrawnObject_Immediate( deathReason );
+        }
+        else
+        {
+            DestroyDrawnObject( deathReason );
+        }
         return true;
     }
 
