@@ -96,7 +96,7 @@ public class LoadScript
             load.m_loadBarAmount = load.m_loadWeight / TotalLoadWeight;
 	}
 
-	public static void IncLoadProgress(LoadScriptID scriptID, float percentOfScriptLoaded)
+	public static void IncLoadProgress(LoadScriptID scriptID, float percentOfScriptLoaded = 1f)
 	{
 		//Init load scripts if not initialized.
 		if(!m_initialized)

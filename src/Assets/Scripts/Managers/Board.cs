@@ -1162,7 +1162,7 @@ public class Board : Singleton<Board> {
     public MetaCell GetMetaCell_CenteredOn(float worldX,
                                            float worldY,
                                            DrawnObject forObject,
-                                           bool errorIfOverNullCell) {
+                                           bool errorIfOverNullCell = false) {
         return GetMetaCell_CenteredOn(worldX,
                                       worldY,
                                       forObject.Definition.WidthInTiles,
@@ -1624,7 +1624,7 @@ public class Board : Singleton<Board> {
     }
 
 
-    public bool InBounds(int xIndex, int yIndex, bool alsoCheckForNullInternalCells) {
+    public bool InBounds(int xIndex, int yIndex, bool alsoCheckForNullInternalCells = false) {
         if(xIndex < 0 || xIndex >= m_widthInCells) {
             return false;
         }
@@ -1648,7 +1648,7 @@ public class Board : Singleton<Board> {
     }
 
 
-    public bool InBounds_WorldSpace(float xWorld, float yWorld, bool alsoCheckForNullInternalCells) {
+    public bool InBounds_WorldSpace(float xWorld, float yWorld, bool alsoCheckForNullInternalCells = false) {
         Vector2 gridPos = MapWorldToGrid(new Vector2(xWorld, yWorld));
         return InBounds(gridPos.x, gridPos.y, alsoCheckForNullInternalCells);
     }
