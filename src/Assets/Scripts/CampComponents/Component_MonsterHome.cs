@@ -392,7 +392,7 @@ public class Component_MonsterHome : MonoBehaviour
 	}
 
 
-	public void ForceDragonOutOfHome( Monster dragon, bool spreadOut, bool setToWander )
+	public void ForceDragonOutOfHome( Monster dragon, bool spreadOut = true, bool setToWander = true )
 	{
 		if( Relaxers.Contains( dragon ) )
 		{
