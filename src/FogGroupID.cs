@@ -2,6 +2,7 @@
 public enum FogGroupID
 {
     NONE = 0,
+    None = NONE,
     A = 1,
     B = 2,
     C = 3,

@@ -351,7 +351,7 @@ public class Globals : Singleton<Globals>
     }
 
 		/// <returns>The renderer's starting material</returns>
-		public static Material SetMaterialOnAll(GameObject replaceOn, Material targetMaterial, MaterialTypeID materialTypeToReturn, MaterialTypeID materialTypeToSet)
+		public static Material SetMaterialOnAll(GameObject replaceOn, Material targetMaterial, MaterialTypeID materialTypeToReturn = MaterialTypeID.InstancedMaterial, MaterialTypeID materialTypeToSet = MaterialTypeID.InstancedMaterial)
 		{
 			SpriteRenderer[] childrenRenderers = replaceOn.GetComponentsInChildren<SpriteRenderer>(true);
 
@@ -1452,7 +1452,7 @@ public class Globals : Singleton<Globals>
 
         #region Fireworks
 
-        public void PlayFireworks(int amount)
+        public void PlayFireworks(int amount = 1)
         {
             Vector2 worldPosition = GuiManager.GetScreenCenterInWorldSpace();
             worldPosition = new Vector2(worldPosition.x, GuiManager.GetWorldSpaceRectOfScreenByRatio(0f, 0f, 1f, 1f).yMax);
