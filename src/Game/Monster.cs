@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using BrataRen.MergeDragons.LevelUtils;
+using static BrataRen.MergeDragons.LevelUtils;
 
 using I2.Loc;
 

@@ -1200,9 +1200,6 @@ public class DrawnObject : MonoBehaviour
 
     #region Merge
 
-    /// The level's statistics (merges, orders, ...).
-    protected static LevelStats Stats { get { return LevelUtils.Stats; } }
-
     /// Merges this object with its MatchPartners into the next object of its chain: three make one,
     /// five make two. The merged objects go; the results take this object's place and heal dead land under it.
     public bool TryActivateMatch()
