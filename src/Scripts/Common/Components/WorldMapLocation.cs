@@ -6,7 +6,7 @@ public class WorldMapLocation : MonoBehaviour
     public string m_levelID = string.Empty;
     public Localization_TextObjectToggler TextToggler_LevelName;
 
-    /// Set by the world map when it lays out the locations; a location that starts visible is unlocked from the start.
+    /// Forces the location open (cheats, events); otherwise it follows the level data.
     public bool m_unlocked;
 
     public LevelData ActiveLevelData
@@ -26,7 +26,12 @@ public class WorldMapLocation : MonoBehaviour
         get
         {
             LevelData data = ActiveLevelData;
-            return m_unlocked || ( data != null && ( data.StartsVisible || data.TimesWon > 0 ) );
+            if( m_unlocked || data == null )
+            {
+                return m_unlocked;
+            }
+            // a level opens when it starts visible, was won, or a level that unlocks it was won
+            return data.StartsVisible || data.EverCompleted || data.Parents.Exists( p => p.EverCompleted );
         }
         set { m_unlocked = value; }
     }
