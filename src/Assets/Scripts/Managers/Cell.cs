@@ -23,7 +23,14 @@ public class Cell : MonoBehaviour
     private readonly List<DrawnObject> m_offGridMatchObjects = new List<DrawnObject>();
 
     public bool Occupied { get { return Occupant != null; } }
-    public Component_FilledWithDeath DeathComponent { get { return GetComponent<Component_FilledWithDeath>(); } }
+    public Component_FilledWithDeath DeathComponent
+    {
+        get
+        {
+            Component_FilledWithDeath death = GetComponent<Component_FilledWithDeath>();
+            return death != null && !death.IsRemoved ? death : null;
+        }
+    }
     public bool Dead { get { return DeathComponent != null; } }
     public bool EmptyAndAlive { get { return !Occupied && !Dead && ( !IsKeyhole || IsUnlocked ); } }
     public Vector2 Center { get { return Board.MapGridToWorld( XIndex + 0.5f, YIndex + 0.5f ); } }

@@ -21,6 +21,10 @@ public class Component_FilledWithDeath : MonoBehaviour
 
     private Cell m_cell;
     private float m_deadeningProgress;
+    private bool m_removed;
+
+    /// True once the cell has come back to life (the component is on its way out).
+    public bool IsRemoved { get { return m_removed; } }
 
     public bool NeedsMoreHealing { get { return m_hpLeft > 0f; } }
 
@@ -129,6 +133,11 @@ public class Component_FilledWithDeath : MonoBehaviour
     /// The cell lives again (no points).
     public void RemoveDeath()
     {
+        if( m_removed )
+        {
+            return;
+        }
+        m_removed = true;
         Board board = Board.Instance;
         if( board != null && m_cell != null )
         {
@@ -137,6 +146,12 @@ public class Component_FilledWithDeath : MonoBehaviour
             if( !m_cell.Occupied && !board.EmptyLivingCells.Contains( m_cell ) ) board.EmptyLivingCells.Add( m_cell );
         }
         Destroy( this );
+        // a neighbour healer standing here wakes up when the land under it lives again
+        Component_NeighborHealer healer = m_cell != null && m_cell.Occupied ? m_cell.Occupant.GetComponent<Component_NeighborHealer>() : null;
+        if( healer != null )
+        {
+            healer.NeighborWasHealed();
+        }
     }
 
     void RegisterWithBoard()

@@ -117,7 +117,8 @@ public class DrawnObject : MonoBehaviour
     public bool IsAnEnemy { get { return this is Enemy; } }
     public Monster AsMonster { get { return this as Monster; } }
     public Enemy AsEnemy { get { return this as Enemy; } }
-    public bool Dead { get { return m_isDying || Killed; } }
+    /// The object stands on dead land (some cell under it is dead).
+    public bool Dead { get { return m_metaCell != null && m_metaCell.HasAnyDeadCells(); } }
     public bool HasCustomLoot { get { return CustomLootBundle != null; } }
     public bool HasProgressMeter { get { return m_progressMeter != null; } }
     public bool HasTapsAvailable { get { return m_tapsLeft > 0; } }
@@ -452,7 +453,7 @@ public class DrawnObject : MonoBehaviour
 
     public static List<SaveData_DrawnObject> GetSaveDataForAllDrawnObjects()
     {
-        return GetAllDrawnObjects().Where( o => !o.IsIcon && o.State != MatchStateID.DrawOnly && !o.Dead && o.ShouldSave() )
+        return GetAllDrawnObjects().Where( o => !o.IsIcon && o.State != MatchStateID.DrawOnly && !o.m_isDying && o.ShouldSave() )
                                    .Select( o => o.GetSaveDataObject() ).ToList();
     }
 
