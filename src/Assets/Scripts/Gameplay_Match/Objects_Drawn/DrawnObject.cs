@@ -120,6 +120,7 @@ public class DrawnObject : MonoBehaviour
     /// The object stands on dead land (some cell under it is dead).
     public bool Dead { get { return m_metaCell != null && m_metaCell.HasAnyDeadCells(); } }
     public bool HasCustomLoot { get { return CustomLootBundle != null; } }
+    public bool IsLocked { get { return m_isLocked; } }
     public bool HasProgressMeter { get { return m_progressMeter != null; } }
     public bool HasTapsAvailable { get { return m_tapsLeft > 0; } }
     public bool HasUsers { get { return m_users.Count > 0; } }
