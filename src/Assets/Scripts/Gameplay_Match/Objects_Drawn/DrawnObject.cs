@@ -137,6 +137,10 @@ public class DrawnObject : MonoBehaviour
 
     protected virtual void Awake()
     {
+        if( GUID == 0 )
+        {
+            GUID = s_guidCounter++;
+        }
         m_originalScale = transform.localScale;
         m_restingScale = transform.localScale;
     }
@@ -193,8 +197,16 @@ public class DrawnObject : MonoBehaviour
 
     #region Registration
 
+    private bool m_registered;
+
+    /// Enters the object in the live lists (once; on creation or at its first Start).
     void Register()
     {
+        if( m_registered )
+        {
+            return;
+        }
+        m_registered = true;
         if( GUID == 0 )
         {
             GUID = s_guidCounter++;
@@ -225,6 +237,11 @@ public class DrawnObject : MonoBehaviour
 
     void Unregister()
     {
+        if( !m_registered )
+        {
+            return;
+        }
+        m_registered = false;
         if( GUID != 0 && GuidMap.TryGetValue( GUID, out DrawnObject mapped ) && mapped == this )
         {
             GuidMap.Remove( GUID );
@@ -319,6 +336,10 @@ public class DrawnObject : MonoBehaviour
         }
         Vector3 p = go.transform.position;
         go.transform.position = new Vector3( p.x, p.y, p.z + zOffset );
+        if( obj.State == MatchStateID.InLevel )
+        {
+            obj.Register();
+        }
         if( particlesPrefab != null )
         {
             obj.AttachParticles( particlesPrefab, 1.5f );
@@ -472,7 +493,10 @@ public class DrawnObject : MonoBehaviour
         obj.LoadedFromSave = true;
         if( data.m_guid != 0 && !GuidMap.ContainsKey( data.m_guid ) )
         {
+            GuidMap.Remove( obj.GUID );
             obj.GUID = data.m_guid;
+            GuidMap[obj.GUID] = obj;
+            if( data.m_guid >= s_guidCounter ) s_guidCounter = data.m_guid + 1;
         }
         obj.m_tapsLeft = data.m_tapsLeft;
         obj.m_startingTaps = data.m_startingTaps;
