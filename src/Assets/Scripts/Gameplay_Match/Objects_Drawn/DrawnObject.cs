@@ -367,11 +367,37 @@ public class DrawnObject : MonoBehaviour
         {
             foreach( Collider c in go.GetComponentsInChildren<Collider>() ) c.enabled = false;
         }
+        obj.TransferSortOrder( sortOrderTransferType );
         if( icon != null )
         {
             icon.AttachDrawnObject( obj, platform, renderOrder );
         }
         return obj;
+    }
+
+    /// Icons draw in NGUI's order, not the sprites' sorting orders: either fold the sprites' orders into small
+    /// z steps (CollapseToZ) or shift them so the lowest is 1 (RemapTo1AsMinimum).
+    void TransferSortOrder( SortOrderTransferTypeID transferType )
+    {
+        SpriteRenderer[] sprites = Root.GetComponentsInChildren<SpriteRenderer>( true );
+        if( sprites.Length == 0 )
+        {
+            return;
+        }
+        int lowest = sprites.Min( r => r.sortingOrder );
+        foreach( SpriteRenderer sprite in sprites )
+        {
+            if( transferType == SortOrderTransferTypeID.CollapseToZ )
+            {
+                Vector3 p = sprite.transform.localPosition;
+                sprite.transform.localPosition = new Vector3( p.x, p.y, -0.001f * ( sprite.sortingOrder - lowest ) );
+                sprite.sortingOrder = 0;
+            }
+            else
+            {
+                sprite.sortingOrder = sprite.sortingOrder - lowest + 1;
+            }
+        }
     }
 
     public static DrawnObject CreateInFreeCell( string prefabID, GameObject availablePrefab = null, bool parentParticles = true,
