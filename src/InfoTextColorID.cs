@@ -1,0 +1,6 @@
+public enum InfoTextColorID
+{
+    Red,
+    Green,
+    Blue,
+}

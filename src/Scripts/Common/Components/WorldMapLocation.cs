@@ -1,0 +1,38 @@
+using UnityEngine;
+
+/// A level's place on the world map: the level it opens, whether the player has unlocked it, and its name label.
+public class WorldMapLocation : MonoBehaviour
+{
+    public string m_levelID = string.Empty;
+    public Localization_TextObjectToggler TextToggler_LevelName;
+
+    /// Forces the location open (cheats, events); otherwise it follows the level data.
+    public bool m_unlocked;
+
+    public LevelData ActiveLevelData
+    {
+        get
+        {
+            if( string.IsNullOrEmpty( m_levelID ) || !LevelDataManager.LevelData.ContainsKey( m_levelID ) )
+            {
+                return null;
+            }
+            return LevelDataManager.LevelData[m_levelID];
+        }
+    }
+
+    public bool Unlocked
+    {
+        get
+        {
+            LevelData data = ActiveLevelData;
+            if( m_unlocked || data == null )
+            {
+                return m_unlocked;
+            }
+            // a level opens when it starts visible, was won, or a level that unlocks it was won
+            return data.StartsVisible || data.EverCompleted || data.Parents.Exists( p => p.EverCompleted );
+        }
+        set { m_unlocked = value; }
+    }
+}

@@ -1,0 +1,7 @@
+public enum TextAppearLocationID
+{
+    Above,
+    Below,
+    Left,
+    Right,
+}

@@ -1,0 +1,5 @@
+public enum TextTypeID
+{
+    Text,
+    LocKey,
+}

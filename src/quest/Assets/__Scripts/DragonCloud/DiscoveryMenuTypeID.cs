@@ -1,0 +1,4 @@
+public enum DiscoveryMenuTypeID
+{
+    ChainInfo,
+}
