@@ -1,5 +1,6 @@
 using System;
 using Facebook.Unity;
+using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Goals;
 using Sirenix.OdinInspector;
 using TMPro;
