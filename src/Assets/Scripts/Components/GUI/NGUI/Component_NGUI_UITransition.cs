@@ -172,7 +172,7 @@ public class Component_NGUI_UITransition : MonoBehaviour
             HideWithParams(true);
     }
 
-    public void HideWithParams(bool playCloseSound)
+    public void HideWithParams(bool playCloseSound = true)
     {
         this.HideWithParamsEx(playCloseSound, false);
     }

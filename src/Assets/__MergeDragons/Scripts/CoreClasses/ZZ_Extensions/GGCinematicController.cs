@@ -103,7 +103,7 @@ public class GGCinematicController : MonoBehaviour
         return TryStartCinematic(Vector3.one, onTransitionComplete, false, 1f, 0f);
     }
 
-    public bool TryStartCinematic(Vector3 position, System.Action onTransitionComplete, bool shouldMoveCamera = true, float transitionTime = 1f, float zoom = 0f)
+    public bool TryStartCinematic(Vector3 position, System.Action onTransitionComplete = null, bool shouldMoveCamera = true, float transitionTime = 1f, float zoom = 0f)
     {
         if (_isInCinematicMode)
             return false;

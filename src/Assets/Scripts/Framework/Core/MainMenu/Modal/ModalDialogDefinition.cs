@@ -34,9 +34,9 @@ public class ModalDialogDefinition
                                                 int cost,
                                                 bool obscureScreen,
                                                 MatchObjectDefinition focalObject,
-                                                bool showSpinningRaysForFocalObject,
+                                                bool backgroundButtonAllowsDismiss,
                                                 System.Action eventPlayerConfirmed,
-                                                System.Action eventCancelled
+                                                System.Action eventCancelled = null
                                                 )
         {
             if(currencyType == CurrencyID.Premium && !Game.CanMakePurchase())
@@ -54,13 +54,22 @@ public class ModalDialogDefinition
                     currencyType,
                     cost,
                     obscureScreen,
-                    true,
+                    backgroundButtonAllowsDismiss,
                     focalObject,
-                    showSpinningRaysForFocalObject,
+                    focalObject != null,
                     eventPlayerConfirmed,
                     eventCancelled
                     );
             }
+        }
+
+        // the form with the callbacks named (p_*), for a purchase without a focal object
+        public static ModalDialogDefinition PurchaseConfirmation(string headerText, string bodyText, CurrencyID currencyType, int cost, bool obscureScreen,
+                                                System.Action p_confirmedCallback, System.Action p_onCancelButtonPressCallback = null,
+                                                bool p_spendVirtualCurrencyOnly = false, System.Action p_closedCallback = null)
+        {
+            return PurchaseConfirmation(headerText, bodyText, currencyType, cost, obscureScreen, null, true, p_confirmedCallback,
+                                        p_onCancelButtonPressCallback ?? p_closedCallback);
         }
 
         public static ModalDialogDefinition StarterPackPurchaseConfirmation(

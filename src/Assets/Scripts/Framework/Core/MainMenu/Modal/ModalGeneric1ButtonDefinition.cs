@@ -56,6 +56,18 @@ public class ModalGeneric1ButtonDefinition : ModalDialogDefinition
             return Simple1Button(headerText, bodyText, buttonText, obscureScreen, null, true, closedCallback);
         }
 
+        public static ModalDialogDefinition Simple1Button(
+                                                string                  headerText,
+                                                string                  bodyText,
+                                                string                  buttonText,
+                                                bool                    obscureScreen,
+                                                System.Action           closedCallback,
+                                                MatchObjectDefinition   objectToUndim
+                                                )
+        {
+            return Simple1Button(headerText, bodyText, buttonText, obscureScreen, null, true, closedCallback, objectToUndim);
+        }
+
         // for a body too long for the plain dialog: the same dialog with its body in a scroll view
         public static ModalDialogDefinition Scrollable1Button(string headerText, string bodyText)
         {

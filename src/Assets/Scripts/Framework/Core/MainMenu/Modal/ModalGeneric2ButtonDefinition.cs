@@ -31,7 +31,7 @@ public class ModalGeneric2ButtonDefinition : ModalGeneric1ButtonDefinition
                                                .SetObscureScreen(obscureScreen);
         }
 
-        public static ModalDialogDefinition Simple2Button(
+        public static ModalGeneric2ButtonDefinition Simple2Button(
                                                 string          headerText,
                                                 string          bodyText,
                                                 string          greenButtonText,
@@ -43,7 +43,7 @@ public class ModalGeneric2ButtonDefinition : ModalGeneric1ButtonDefinition
                                                 bool            obscureScreen = true
                                                 )
         {
-            return ModalGeneric2ButtonDefinition.Create()
+            return (ModalGeneric2ButtonDefinition)ModalGeneric2ButtonDefinition.Create()
                                                .SetDeclineLabel(redButtonText)
                                                .SetDeclineCallback(redButtonCallback)
                                                .SetTexts(headerText, bodyText)
