@@ -8,28 +8,16 @@ using UnityEngine;
 using Fabric.Crashlytics;
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Core.App;
-using BrataRen.Framework.Core.Database;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.AppConfig;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Common;
-using BrataRen.Framework.Services.IAP;
-using BrataRen.Framework.Services.LocalNotification;
-using BrataRen.Framework.Services.Network;
-using BrataRen.Framework.UI.Dialog;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.DragonBook;
-using BrataRen.MergeDragons.Events;
-using BrataRen.MergeDragons.Events.FishDefence;
-using BrataRen.MergeDragons.Friends.RateUs;
-using BrataRen.MergeDragons.Friends.UI.Friends;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
-using Karamucho.EBXViewer;
-using Matrix = BrataRen.MergeDragons.Matrix;
 
 /// <summary>
 /// Game's main class. Controls events, loading, etc.

@@ -1,6 +1,5 @@
 using System;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Service;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;

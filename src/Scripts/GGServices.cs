@@ -27,7 +27,6 @@ using BrataRen.Framework.PushNotification;
 using BrataRen.Framework.Core;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.MergeDragons.BrataRen.Friends;
-using BrataRen.MergeDragons.Serialization;
 using Nakama;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using BrataRen.Debug.Console;
 
 namespace BrataRen.MergeDragons
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using DateTime = System.DateTime;
 using I2.Loc;
-using BrataRen.MergeDragons.ChaliceSystem;
 using Area730.Notifications;
 
 namespace BrataRen.MergeDragons

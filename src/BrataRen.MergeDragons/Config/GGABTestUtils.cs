@@ -1,6 +1,4 @@
-using BrataRen.Framework.AssetManagement;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Extensions;
 using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Database;

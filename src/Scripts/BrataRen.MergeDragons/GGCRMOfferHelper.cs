@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrataRen.Framework.Services.CRMOffer;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons

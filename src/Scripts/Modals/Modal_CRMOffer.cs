@@ -1,6 +1,4 @@
-using DefaultNamespace;
 using BrataRen.Framework.Core.EventSystem;
-using BrataRen.Framework.Core.DependencyInjection;
 using BrataRen.Framework.Logger;
 using BrataRen.MergeDragons;
 using I2.Loc;

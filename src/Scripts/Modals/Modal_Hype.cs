@@ -1,6 +1,5 @@
 using System;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Events;
 using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Components.MinigameMysticClouds;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BrataRen.Framework.Utility.Leveling;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;

@@ -1,4 +1,3 @@
-using BrataRen.Extensions;
 using BrataRen.Framework.Services.Database;
 using System;
 using System.Collections.Generic;

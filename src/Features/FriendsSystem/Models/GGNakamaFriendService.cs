@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BrataRen.MergeDragons.Features.FriendsSystem.Models;
 using UnityEngine;
-using MergeDragons_UI.Scripts.Harmony;
 using Newtonsoft.Json;
 using Nakama;
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.MergeDragons.UserModel;
 
 namespace BrataRen.MergeDragons.BrataRen.Friends
 {

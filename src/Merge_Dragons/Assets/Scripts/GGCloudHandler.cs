@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services.GameBackend;
 using UnityEngine;
-using BrataRen.MergeDragons.Restoration;
 
 namespace BrataRen.MergeDragons {
 	public static class GGCloudHandler {

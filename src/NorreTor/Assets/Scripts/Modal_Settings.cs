@@ -10,7 +10,6 @@ using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using UnityEngine;
-using BrataRen.MergeDragons.Profile;
 
 public class Modal_Settings : MonoBehaviour, IModalDialog
 {

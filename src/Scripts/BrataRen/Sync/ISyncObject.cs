@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 using Newtonsoft.Json;
-using Logger = BrataRen.Framework.Core.Logger;
 
 namespace BrataRen.MergeDragons
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using I2.Loc;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Libs;
 
 public class Component_NGUI_GoalProgressPopup : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BrataRen.MergeDragons.Goals;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.GGCraftedComponents;
 
 public class GoalManager : Singleton<GoalManager>
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Friends;
-using BrataRen.MergeDragons.BrataRen.Services.GameBackend;
 using BrataRen.MergeDragons.Saving;
 using BrataRen.MergeDragons.UI;
 

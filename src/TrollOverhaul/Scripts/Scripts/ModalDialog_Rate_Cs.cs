@@ -1,10 +1,7 @@
-using CompletionistChecklist;
-using DragonTalk;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using UnityEngine;
-using UnityInterface;
 
 public class Component_NGUI_ModalRateApp : MonoBehaviour
 {

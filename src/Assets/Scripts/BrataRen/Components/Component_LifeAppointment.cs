@@ -1,4 +1,3 @@
-using BrataRen.MergeDragons.BrataRen.Companions.Narration;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons.Components

@@ -1,8 +1,5 @@
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Persistency;
-using BrataRen.Framework.Services.GameBackend.Ladder;
 using BrataRen.Framework.Services.GameBackend.LiveEvent;
-using BrataRen.Framework.Services.UserService;
 using I2.Loc;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using BrataRen.MergeDragons.Engine;
 
 namespace BrataRen.MergeDragons
 {

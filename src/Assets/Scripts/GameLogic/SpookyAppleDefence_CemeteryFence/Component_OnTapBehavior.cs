@@ -2,7 +2,6 @@ using UnityEngine;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Goals;
 using System;
-using pb;
 using BrataRen.MergeDragons.UI;
 using System.Collections.Generic;
 using BrataRen.MergeDragons.Components;

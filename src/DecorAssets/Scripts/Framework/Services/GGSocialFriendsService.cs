@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using BrataRen.Framework.Core.EventSystem;
-using BrataRen.Framework.Debugging;
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.Framework.Services.AnalyticsService;
 using Newtonsoft.Json;
 using BrataRen.Framework.Services.Database;
 using System.Linq;

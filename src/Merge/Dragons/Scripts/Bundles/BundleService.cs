@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrataRen.Framework;
-using BrataRen.Framework.Messaging;
 using BrataRen.Framework.Services;
-using BrataRen.Utils;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons

@@ -1,5 +1,4 @@
 using System;
-using BrataRen.MergeDragons.BrataRen.Game.DragonModern.DragonBreedDef;
 
 namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
 {

@@ -7,7 +7,6 @@ using com.mopub.common.GoogleEEA;
 using com.adjust.sdk.mopub;
 using DG.Tweening;
 using BrataRen.Framework.Core.EventSystem;
-using BrataRen.Framework.Core.System;
 using BrataRen.Framework.Logger;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services;

@@ -1,4 +1,3 @@
-using Instruments.SDK.Extensions;
 using Newtonsoft.Json;
 
 namespace BrataRen.Framework.Services.InstrumentsSDK

@@ -1,5 +1,3 @@
-using BrataRen.Framework.Services.SocialNetwork.GBS;
-using BrataRen.Framework.Services.SocialNetwork.GBS.Requests;
 
 namespace BrataRen.MergeDragons
 {

@@ -5,7 +5,6 @@ using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using UnityEngine.Purchasing;
-using BrataRen.MaterialPack;
 
 
 public static class Currencies

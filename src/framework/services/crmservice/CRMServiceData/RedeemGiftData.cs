@@ -1,4 +1,3 @@
-using GramConstShare;
 using BrataRen.Framework.Core;
 using Newtonsoft.Json;
 using System;

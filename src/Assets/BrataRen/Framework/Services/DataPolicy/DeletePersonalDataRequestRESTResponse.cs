@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using BrataRen.Framework.Core;
-using BrataRen.Framework.Services.REST;
 using Newtonsoft.Json;
 
 namespace BrataRen.Framework.Services.DataPolicy

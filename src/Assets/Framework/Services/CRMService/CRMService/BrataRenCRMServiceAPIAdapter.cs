@@ -1,4 +1,3 @@
-using GramConstShare;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.CoroutineController;
 using BrataRen.Framework.Core;

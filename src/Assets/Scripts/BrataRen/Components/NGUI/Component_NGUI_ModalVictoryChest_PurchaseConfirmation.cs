@@ -1,4 +1,3 @@
-using BrataRen.MergeDragons.BrataRen.Audio;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.UI;
 using System.Collections;

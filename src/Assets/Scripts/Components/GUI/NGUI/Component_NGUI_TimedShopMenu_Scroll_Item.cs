@@ -1,6 +1,5 @@
 using DarkTonic.MasterAudio;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Bundles;
 using System;
 using UnityEngine;
 using I2.Loc;

@@ -1,4 +1,3 @@
-using BrataRen.MergeDragons.Currencies;
 using BrataRen.MergeDragons;
 
 public class Component_NGUI_WorldPremiumShortcut : UnityEngine.MonoBehaviour

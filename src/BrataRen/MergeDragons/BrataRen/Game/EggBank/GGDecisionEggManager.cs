@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BrataRen.MergeDragons.BrataRen.Common.DataAnalytics.GGAnalytics;
-using BrataRen.MergeDragons.BrataRen.Game.DragonModern.DragonBreedDef;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons.BrataRen.Game.EggBank

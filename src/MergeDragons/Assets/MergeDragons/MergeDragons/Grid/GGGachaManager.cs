@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using BrataRen.Framework.Services.GameBackend.LiveEvent;
-using UI;
 
 namespace BrataRen.MergeDragons
 {

@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using I2.Loc;
 using System.Text;
-using UI;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

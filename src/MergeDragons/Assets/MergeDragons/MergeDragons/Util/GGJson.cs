@@ -1,4 +1,3 @@
-using BrataRen.Framework.Core.SaveLoad;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Http;
 using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services.Instogram.RestApi;
-using Instruments.SDK.UserGenerated;
 using Newtonsoft.Json;
 using UnityEngine;
 

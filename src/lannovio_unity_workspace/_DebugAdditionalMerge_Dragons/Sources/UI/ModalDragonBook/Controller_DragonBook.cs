@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DragonU3DSDK.Asset_Management;
-using DragonU3DSDK.Audio;
-using DragonU3DSDK.Network.API.ILProtocol;
 using BrataRen.MergeDragons.Saving;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;

@@ -1,4 +1,3 @@
-using DragonU3DSDK.Asset_Management;
 using I2.Loc;
 using UnityEngine;
 using System;

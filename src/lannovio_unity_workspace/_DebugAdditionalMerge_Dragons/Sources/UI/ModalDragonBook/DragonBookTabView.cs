@@ -1,5 +1,4 @@
 using System;
-using DragonU3DSDK.Asset_Management;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons.DragonBook

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using BrataRen.Framework.App.RequestKey;
 using I2.Loc;
 using BrataRen.MergeDragons.Components;
 using System;

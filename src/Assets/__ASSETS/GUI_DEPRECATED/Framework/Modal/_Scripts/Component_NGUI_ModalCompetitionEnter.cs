@@ -1,6 +1,5 @@
 using UnityEngine;
 using I2.Loc;
-using BrataRen.Framework.App;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.EventsKind2;

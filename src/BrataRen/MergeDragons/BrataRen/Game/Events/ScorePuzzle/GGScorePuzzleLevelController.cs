@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using I2.Loc;
-using BrataRen.MergeDragons.BrataRen.Game.DragonModern.DragonBreedDef;
 
 namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using BrataRen.GGBackendSDK;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;

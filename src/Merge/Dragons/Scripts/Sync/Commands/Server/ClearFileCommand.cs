@@ -1,4 +1,3 @@
-using BrataRen.Utils;
 using Newtonsoft.Json;
 using UnityEngine;
 
