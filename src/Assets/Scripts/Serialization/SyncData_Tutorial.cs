@@ -1,0 +1,9 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_Tutorial: GGSyncObject
+{
+	public enum Keys
+	{
+		TipsShown
+	}
+}
