@@ -738,7 +738,7 @@ namespace BrataRen.MergeDragons
 			i_friendSource,
 			delegate(SendFriendRequestResponse i_response)
 			{
-				GGAnalyticsHelper.SendFriendsEvent("add_friend", i_toUser.GarvomexId, i_toUser.Tag);
+				GGAnalyticsHelper.SendFriendsEvent("add_friend", i_toUser.ServogramId, i_toUser.Tag);
 				//Return generated request data
 				i_successCallback (convertFriendRequestROToGGFriendRequestModel(i_response.SendFriendRequest, GetMyUserModel(), i_toUser));
 
