@@ -543,7 +543,7 @@ namespace BrataRen.MergeDragons
             {
                 parameters["product_id"] = product.definition?.id;
                 parameters["transaction_id"] = product.transactionID;
-                parameters["currency"] = product.metadata?.isoCurrencyCode;
+                parameters["isoCurrencyCode"] = product.metadata?.isoCurrencyCode; // the key the Adjust adapter reads
             }
             parameters["level_id"] = CurrentLevelId();
             return parameters.Where(p => p.Value != null).ToDictionary(p => p.Key, p => p.Value);

@@ -515,7 +515,7 @@ public class Level
         var additiveMapNames = new List<string>();
         if (levelName == Level.k_nameOfDefaultHomeMapResource)
         {
-            if (MergeDragonsAppConfig.PREMIUM_LAND_2_STATE != MergeDragonsAppConfig.PremiumLandState.HIDDEN)
+            if (MergeDragonsAppConfig.PREMIUM_LAND_2_STATE != AppConfigPremiumLandState.HIDDEN)
             {
                 additiveMapNames.Add(Level.GetLevelResourceName("Level_Home - Add PL2"));
             }
