@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using BrataRen.MergeDragons.Goals;
 
 /// The fog of one fog group: the fog objects over its cells and the goal label that says how to clear it.
 /// Completing the group's goal (or a premium purchase) unfogs every cell of the group.

@@ -231,7 +231,7 @@ public class FloatingText : MonoBehaviour
 		return FloatingText.FinishCreation(Globals.CreateFromPrefabAt(textPrefab, position), textOrLocKey, textType, position, riseYDistance, randomXMovement, rotationRandomDegrees, growToScale, true);
 	}
 	
-	public static FloatingText FinishCreation(GameObject textObj, string textOrLocKey, TextTypeID textType, Vector3 position, float riseYDistance, float randomXMovement, float rotationRandomDegrees, float growToScale, bool putBottomAtSpecifiedPosition)
+	public static FloatingText FinishCreation(GameObject textObj, string textOrLocKey, TextTypeID textType, Vector3 position, float riseYDistance = 0.2f, float randomXMovement = 0f, float rotationRandomDegrees = 0f, float growToScale = 1f, bool putBottomAtSpecifiedPosition = false)
 	{
 		if(textObj == null)
 		{

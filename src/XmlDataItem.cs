@@ -9,5 +9,7 @@ public class XmlDataItem
     public Dictionary<string, string> Attributes = new Dictionary<string, string>();
     public Dictionary<string, List<XmlDataItem>> DataItems = new Dictionary<string, List<XmlDataItem>>();
 
+    public int AttributeInt32(string name) { return int.Parse(Attributes[name], System.Globalization.CultureInfo.InvariantCulture); }
+
     public override string ToString() { return Name; }
 }

@@ -111,6 +111,9 @@ public class PremiumCurrencyPackDefinition
                                                                             || string.Equals(d.SaveID, bundleId, StringComparison.OrdinalIgnoreCase)));
     }
 
+    // Whether the store's own price and title have come in (UpdateWithRemoteStoreData).
+    public bool updatedWithRemote { get { return !string.IsNullOrEmpty(m_remoteLocalizedCost); } }
+
     bool IsKind(string kind) { return string.Equals(Kind, kind, StringComparison.OrdinalIgnoreCase); }
 
     public bool IsCurrencyPack { get { return IsKind("CurrencyPack"); } }

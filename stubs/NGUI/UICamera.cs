@@ -7,6 +7,8 @@ public class UICamera : MonoBehaviour
 {
     public static List<UICamera> list = new List<UICamera>();
     public static GameObject currentTouchObject;
+    /// <summary>The UI object under the pointer: none unless a run sets it (no touch input is read).</summary>
+    public static GameObject hoveredObject;
 
     public Camera cachedCamera { get { return GetComponent<Camera>(); } }
 

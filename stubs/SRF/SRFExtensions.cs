@@ -40,6 +40,9 @@ namespace SRF
             return list[UnityEngine.Random.Range(0, list.Count)];
         }
 
+        /// <summary>A random element of the list, as RandomElement.</summary>
+        public static T Random<T>(this IList<T> list) { return list.RandomElement(); }
+
         /// <summary>Removes the last element and returns it; throws on an empty list.</summary>
         public static T PopLast<T>(this IList<T> list)
         {

@@ -38,6 +38,7 @@ namespace UnityEngine
             s_Loaded.Add(bundle);
             return bundle;
         }
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest(LoadFromFile(path)); }
         public static AssetBundle LoadFromFile(string path)
         {
             if (!File.Exists(path)) return null;
@@ -83,6 +84,12 @@ namespace UnityEngine
             s_Loaded.Remove(this);
             m_Destroyed = true;
         }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; }
+        public AssetBundle assetBundle { get; }
     }
 
     public static class Caching

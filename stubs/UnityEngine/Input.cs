@@ -29,11 +29,27 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
+    /// <summary>The device's gyroscope: off, and gravity straight down, unless a run sets it.</summary>
+    public class Gyroscope
+    {
+        public bool enabled { get; set; }
+        public Vector3 gravity { get; set; } = new Vector3(0f, -1f, 0f);
+    }
+
     public static class Input
     {
         struct Change { public bool Down; public int Frame; }
         static readonly Dictionary<KeyCode, Change> s_Keys = new Dictionary<KeyCode, Change>();
+        static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static Touch[] s_Touches = new Touch[0];
+
+        public static Gyroscope gyro { get; } = new Gyroscope();
+        /// <summary>Where the mouse is, in screen pixels; a run sets it.</summary>
+        public static Vector3 mousePosition { get; set; }
+        /// <summary>The stand-in's own: the value GetAxis(name) gives until changed.</summary>
+        public static void SetAxis(string name, float value) { s_Axes[name] = value; }
+        public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
+        public static bool GetMouseButton(int button) { return s_Keys.TryGetValue(KeyCode.Mouse0 + button, out Change c) && c.Down; }
 
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }

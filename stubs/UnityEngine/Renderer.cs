@@ -43,3 +43,12 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for a 3D text mesh: keeps its text; nothing is drawn.</summary>
+    public class TextMesh : Component
+    {
+        public string text { get; set; }
+    }
+}

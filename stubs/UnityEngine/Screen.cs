@@ -19,5 +19,8 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static bool supportsGyroscope { get; set; }
+        public static string deviceModel { get; set; } = "StandIn Device";
+        public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
+        public static int systemMemorySize { get { return (int)(System.GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
     }
 }

@@ -21,6 +21,8 @@ namespace UnityEngine
         public void Normalize() { this = normalized; }
         public void Set(float x, float y) { this.x = x; this.y = y; }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+        public static float SqrMagnitude(Vector2 a) { return a.sqrMagnitude; }
+        public float SqrMagnitude() { return sqrMagnitude; }
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static float Angle(Vector2 from, Vector2 to)
         {

@@ -144,7 +144,7 @@ public class Component_NGUI_ModalLiveEvent_DoubleItems : Component_NGUI_ModalLiv
 		{
 			return;
 		}
-		if (!Currencies.CanAfford(CurrencyID.Premium, (long)this.purchaseCost))
+		if (!Currencies.CanAfford(CurrencyID.Premium, this.purchaseCost))
 		{
 			Currencies.ShowNotEnoughPremiumCurrency(false, false);
 			return;
@@ -159,7 +159,7 @@ public class Component_NGUI_ModalLiveEvent_DoubleItems : Component_NGUI_ModalLiv
 			GGAnalyticsHelper.SendEventOverDoubleEvent("respin", this.GetCurrentObjectIndices(), this.levelReached, this.spinCount, this.purchaseCost.ToString());
 			GGAnalyticsHelper.SendEconSpendEvent(CurrencyID.Premium, EnumEconSpendType.RESPIN, this.eventName, null, -1L, (long)this.purchaseCost, null, null);
 		}
-		Currencies.Charge(CurrencyID.Premium, (long)this.purchaseCost);
+		Currencies.Charge(CurrencyID.Premium, this.purchaseCost);
 		this.SpinWheel();
 		this.spinCount++;
 		this.CheckToShowCollectButton();

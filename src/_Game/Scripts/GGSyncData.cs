@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SRF;
+using UnityEngine.Purchasing.MiniJSON;
 
 using Debug = UnityEngine.Debug;
 
@@ -338,7 +339,7 @@ namespace BrataRen.MergeDragons
             return syncData;
         }
 
-        public static T[] TryDeserializeArray<T>(GGSyncObject syncData, int key)
+        public static T[] TryDeserializeArray<T>(this GGSyncObject syncData, int key)
         {
             var list = TryDeserializeList<T>(syncData, key);
             if (list != null)

@@ -1,3 +1,5 @@
+using BrataRen.MergeDragons.Goals;
+
 /// Broadcasts the player's game actions (create, activate, drop a dragon on, ...) to the goal and event systems.
 public static class GameActionHandler
 {

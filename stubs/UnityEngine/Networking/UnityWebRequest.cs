@@ -31,6 +31,8 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get { return responseCode >= 400; } }
         public bool isDone { get { return m_Task != null && m_Task.IsCompleted; } }
+        /// <summary>0 until the answer has come, then 1: the body is read in one piece.</summary>
+        public float downloadProgress { get { return isDone ? 1f : 0f; } }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)

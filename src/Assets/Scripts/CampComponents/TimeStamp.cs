@@ -17,6 +17,8 @@ public class TimeStamp
     public TimeStamp(GGBinaryReader r) : this(new SaveData_TimeStamp(r)) { }
 
     public int SecondsLeft { get { return Appointment_SecondsUntil(); } }
+
+    public string GetDisplayStringOfCountdown(bool clock = true, int maxUnits = 3) { return Timer.GetDisplayString(SecondsLeft, clock, maxUnits); }
     public bool Done { get { return NowSeconds >= m_timestamp; } }
     public bool Going { get { return !Done; } }
 

@@ -113,6 +113,11 @@ public static class Tween
         ShakeCameraBy("Camera Shake", 0.3f * intensity, new Vector3(0.08f, 0.08f, 0f) * intensity);
     }
 
+    public static void ShakeCamera(float amount, float seconds)
+    {
+        ShakeCameraBy("Camera Shake", seconds, new Vector3(amount, amount, 0f));
+    }
+
     public static void ShakeCamera_VerticalImpact()
     {
         ShakeCameraBy("Camera Shake", 0.25f, new Vector3(0f, 0.12f, 0f));

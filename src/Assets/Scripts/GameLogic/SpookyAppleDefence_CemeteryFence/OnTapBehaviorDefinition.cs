@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -18,6 +20,16 @@ public class OnTapBehaviorDefinition
     public RangeI BonusLoot_2_CountRange = new RangeI(1, 1);
     public LootListDefinition BonusLootList;
     public bool DieOnTap;
+
+    // Every object this tap can create: its loot, bonus loot and bonus loot list, each once.
+    public List<string> ScrapePrefabNames()
+    {
+        var names = new List<string>();
+        foreach (LootTable table in new[] { CreateOnTap, BonusLoot, BonusLoot_2 })
+            if (table != null) names.AddRange(table.GetAllLoots());
+        if (BonusLootList != null) names.AddRange(BonusLootList.Items.Select(pair => pair.ItemID));
+        return names.Distinct().ToList();
+    }
 
     // The tap behavior of a definitions row, or null where the row gives the object none.
     public static OnTapBehaviorDefinition FromRow(ExcelRow row)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Goals;
 
 /// Base of everything that stands on the board (objects, Being, Monster, Enemy): its definition,
 /// match state, cell, lock, label, loot bundle, progress bar, saving and destruction.
@@ -443,7 +444,7 @@ public class DrawnObject : MonoBehaviour
         return CreateAtPointAndSwoopToFreeCell( prefabName, point, lootPrefab, particlesPrefab, shakeCameraVerticalImpact, zOffset );
     }
 
-    public DrawnObject DestroyAndReplaceWith( MatchObjectDefinition def )
+    public DrawnObject DestroyAndReplaceWith( MatchObjectDefinition def, bool punchReplacement = true )
     {
         Vector2 pos = Position2D;
         DestroyDrawnObject_Immediate( DeathReasonID.PurposeFulfilled );
@@ -457,6 +458,10 @@ public class DrawnObject : MonoBehaviour
         {
             MetaCell cell = Board.Instance.GetMetaCell_CenteredOn( pos.x, pos.y, def.WidthInTiles, def.HeightInTiles, false );
             if( cell != null ) replacement.OccupyMetaCell( cell );
+        }
+        if( punchReplacement )
+        {
+            Tween.PunchScale( replacement.gameObject, "ReplacePunch" );
         }
         return replacement;
     }

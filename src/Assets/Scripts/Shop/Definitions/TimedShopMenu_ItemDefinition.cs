@@ -16,7 +16,7 @@ public class TimedShopMenu_ItemDefinition {
     public string     PrefabId;
     public string     PrefabName;
     public string     LootId;
-    public float      Weight;
+    public int        Weight;
     public RangeI     SaleLimitRange = new RangeI(1, 1);
     public int        SaleLimit;
 
@@ -37,7 +37,7 @@ public class TimedShopMenu_ItemDefinition {
     public TimedShopMenu_ItemDefinition (ExcelRow row) {
         TimedShopId = (string)row["Timed Shop ID"];
         Slot        = row["Slot"].HasValue ? (int)row["Slot"] : 1;
-        Weight      = row["Weight"].HasValue ? (float)row["Weight"] : 1f;
+        Weight      = row["Weight"].HasValue ? (int)row["Weight"] : 1;
         if ( row["Sale Limit"].HasValue )
             SaleLimitRange = (RangeI)row["Sale Limit"];
         SaleLimit   = SaleLimitRange.Min;

@@ -18,7 +18,9 @@ namespace BrataRen.MergeDragons
 		COIN = 1,
 		STONE = 2,
 		GEM = 3,
-		MONSTER = 4
+		MONSTER = 4,
+		DRAGON = 5,
+		ITEM = IN_GAME_ITEM
 	}
 
 	public enum BundlePurchaseType
@@ -39,6 +41,7 @@ namespace BrataRen.MergeDragons
 		DEACTIVE = 0,
 		ACTIVE = 1,
 		PURCHASED = 2,
-		EXPIRED = 3
+		EXPIRED = 3,
+		ENABLED = ACTIVE
 	}
 }

@@ -359,7 +359,7 @@ public static class Currencies
 	}
 
 
-	public static void Charge(CurrencyID i_currency, int i_delta, EnumEconSpendType i_creditType, MatchObjectDefinition i_source, long i_itemIID = -1, string i_objectName = null, string i_objectFID = null)
+	public static void Charge(CurrencyID i_currency, int i_delta, EnumEconSpendType i_creditType, MatchObjectDefinition i_source = null, long i_itemIID = -1, string i_objectName = null, string i_objectFID = null)
 	{
 		Charge(i_currency, i_delta);
 
@@ -373,7 +373,7 @@ public static class Currencies
 		return UpdateCurrencyAmount(currency, delta);
 	}
 
-    public static int Credit(CurrencyID i_currency, int i_delta, EnumEconEarnType i_creditType, DrawnObject i_source, PremiumCurrencyPackDefinition i_premiumPackDef = null, Product i_product = null, MDCRMOffer offer = null)
+    public static int Credit(CurrencyID i_currency, int i_delta, EnumEconEarnType i_creditType, DrawnObject i_source = null, PremiumCurrencyPackDefinition i_premiumPackDef = null, Product i_product = null, MDCRMOffer offer = null)
 	{
 		int overflow = Credit( i_currency, i_delta);
 

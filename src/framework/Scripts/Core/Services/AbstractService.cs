@@ -33,6 +33,7 @@ namespace BrataRen.Framework.Services
 		#region Protected properties
 		protected LogWriter logger => bjc;
 		protected LogWriter debug => bjc;
+		protected LogWriter Log => bjc;
 		#endregion
 
 		#region IService

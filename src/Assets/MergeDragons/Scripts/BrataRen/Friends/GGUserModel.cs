@@ -127,6 +127,10 @@ public class GGUserModel
     /// </summary>
     public class Friend : GGUserModel {
 
+        /// <summary>Values of ProfileType: players, the studio's bot camps, camps linked through Facebook.</summary>
+        public static class Type { public const int Player = 0; public const int Bot = 1; }
+        public static class CampType { public const int FB = 2; }
+
         public bool IsHidden;
         public bool IsBlocked;
         public int ProfileType;

@@ -13,7 +13,9 @@ namespace BrataRen.MergeDragons
         {
             Countdown,
             Live,
-            Finished
+            Finished,
+            PreEvent = Countdown,
+            Teased = Countdown
         }
 
         

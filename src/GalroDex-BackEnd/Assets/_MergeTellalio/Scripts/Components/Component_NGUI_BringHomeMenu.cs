@@ -131,9 +131,9 @@ public class Component_NGUI_BringHomeMenu : MonoBehaviour
 				dragonsList.RemoveAt(index); 
 			}
 		}
-		foreach ( DrawnObject obj in forcedFromList )
+		foreach ( DrawnObject forcedObj in forcedFromList )
 		{
-			AddMenuItem(grid, obj, (obj.Definition.TakeHomeCost == 0));
+			AddMenuItem(grid, forcedObj, (forcedObj.Definition.TakeHomeCost == 0));
 		}
 
 		// Third coin reward if not free already

@@ -211,7 +211,7 @@ namespace BrataRen.MergeDragons
             string dialogText = ScriptLocalization.Script.Dialog_ConfirmPurchase_Body;
             MatchObjectDefinition objectDefinition = MatchObjectDefinition.Definitions[gachaTier.PrefabName];
             dialogText = dialogText.Replace("{NAME}", objectDefinition.Name);
-            BrataRen.MergeDragons.UI.PopupManager.Show(
+            global::BrataRen.MergeDragons.UI.PopupManager.Show(
                 ModalDialogDefinition.Presets.PurchaseConfirmation(
                     dialogHeader,
                     dialogText,
@@ -221,7 +221,7 @@ namespace BrataRen.MergeDragons
                     objectDefinition,
                     true,
                     purchaseCallback),
-                BrataRen.MergeDragons.UI.PopupAdditionMode.STACK);
+                global::BrataRen.MergeDragons.UI.PopupAdditionMode.STACK);
         }
 
         private static void GetRewardsFromGachaEntries(LiveEventGachaEntryRO[] gachaEntries, out string rewardId, out int quantity)

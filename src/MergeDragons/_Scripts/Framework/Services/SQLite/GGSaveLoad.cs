@@ -389,7 +389,7 @@ namespace BrataRen.MergeDragons
         /// This method saves the pending items to the cloud.
         /// Call this once after an engagement has ended.
         /// </summary>
-        public static void CloudSavePending(Action<bool> callback)
+        public static void CloudSavePending(Action<bool> callback = null)
         {
             if (cloudManager.CanSave())
             {

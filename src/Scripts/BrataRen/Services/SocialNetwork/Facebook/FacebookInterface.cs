@@ -16,7 +16,7 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
 	{
 		void Initialize();
 		void Login(Action success, Action<bool> failure);
-		void Logout(Action success, Action failure);
+		void Logout(Action success = null, Action failure = null);
 		bool IsLoggedIn();
 		FBUser GetMe();
 		FBUser GetFriend(string id);

@@ -25,7 +25,7 @@ public class ModalGeneric1ButtonDefinition : ModalDialogDefinition
     // presets
     public new class Presets
     {
-        public static ModalDialogDefinition Simple1Button(
+        public static ModalGeneric1ButtonDefinition Simple1Button(
                                                 string                  headerText,
                                                 string                  bodyText,
                                                 string                  buttonText = null,
@@ -33,15 +33,16 @@ public class ModalGeneric1ButtonDefinition : ModalDialogDefinition
                                                 MatchObjectDefinition   focalObject = null,
                                                 bool                    showSpinningRaysForFocalObject = true,
                                                 System.Action           closedCallback = null,
+                                                System.Action           confirmCallback = null,
                                                 MatchObjectDefinition   objectToUndim = null
                                                 )
         {
-            return ModalGeneric1ButtonDefinition.Create()
+            return (ModalGeneric1ButtonDefinition)ModalGeneric1ButtonDefinition.Create()
                                                .SetTexts(headerText, bodyText)
                                                .SetConfirmLabel(buttonText ?? I2.Loc.ScriptLocalization.Script.Button_Okay)
                                                .SetFocalObject(focalObject, showSpinningRaysForFocalObject)
                                                .SetObjectToUndim(objectToUndim)
-                                               .SetCallbacks(null, closedCallback)
+                                               .SetCallbacks(confirmCallback, closedCallback)
                                                .SetObscureScreen(obscureScreen);
         }
 
@@ -65,7 +66,7 @@ public class ModalGeneric1ButtonDefinition : ModalDialogDefinition
                                                 MatchObjectDefinition   objectToUndim
                                                 )
         {
-            return Simple1Button(headerText, bodyText, buttonText, obscureScreen, null, true, closedCallback, objectToUndim);
+            return Simple1Button(headerText, bodyText, buttonText, obscureScreen, null, true, closedCallback, null, objectToUndim);
         }
 
         // for a body too long for the plain dialog: the same dialog with its body in a scroll view
