@@ -22,7 +22,8 @@ namespace Stubs.Servers
         public string NakamaUrl { get { return Nakama.BaseUrl; } }
         public string NakamaServerKey { get { return Nakama.ServerKey; } }
         public string CrmUrl { get { return Studio.UrlOf(Studio.Crm); } }
-        public string CrmSharedSecret { get { return Studio.Crm.SharedSecret; } }
+        /// <summary>The studio's shared secret of the CRM and moderation answers (the game's ("ctx/common", "shared_s")).</summary>
+        public string SharedSecret { get { return Studio.Crm.SharedSecret; } }
         public string GdprUrl { get { return Studio.UrlOf(Studio.Gdpr); } }
         public string GdprSecret { get { return Studio.Gdpr.SharedSecret; } }
         public string OfacUrl { get { return Studio.UrlOf(Studio.Ofac); } }
@@ -30,11 +31,12 @@ namespace Stubs.Servers
         public string AbTestUrl { get { return Studio.UrlOf(Studio.AbTests); } }
         public string VerifierUrl { get { return Studio.UrlOf(Studio.Verifier); } }
         public string ModerationUrl { get { return Studio.UrlOf(Studio.Moderation); } }
-        public string ModerationSecret { get { return Studio.Moderation.SharedSecret; } }
         public string EosUrl { get { return Studio.UrlOf(Studio.Eos); } }
         public string CdnUrl { get { return Studio.UrlOf(Studio.Cdn); } }
 
-        /// <summary>The settings that point the game at the stand-ins, by environment variable name.</summary>
+        /// <summary>The settings that point the game at the stand-ins, by environment variable name. Each MD_*_URL is
+        /// the base URL that stands for the https://....example address in the code, which appends its own paths;
+        /// the secrets go into the game's Context through ContextInitializer.Initialize.</summary>
         public Dictionary<string, string> Settings
         {
             get
@@ -42,10 +44,10 @@ namespace Stubs.Servers
                 return new Dictionary<string, string>
                 {
                     { "MD_NAKAMA_URL", NakamaUrl }, { "MD_NAKAMA_SERVER_KEY", NakamaServerKey },
-                    { "MD_CRM_URL", CrmUrl }, { "MD_CRM_SHARED_SECRET", CrmSharedSecret },
+                    { "MD_CRM_URL", CrmUrl }, { "MD_SHARED_SECRET", SharedSecret },
                     { "MD_GDPR_URL", GdprUrl }, { "MD_GDPR_SECRET", GdprSecret },
                     { "MD_OFAC_URL", OfacUrl }, { "MD_ZID_URL", ZidUrl }, { "MD_ABTEST_URL", AbTestUrl },
-                    { "MD_IAP_VERIFIER_URL", VerifierUrl }, { "MD_MODERATION_URL", ModerationUrl }, { "MD_MODERATION_SECRET", ModerationSecret },
+                    { "MD_IAP_VERIFIER_URL", VerifierUrl }, { "MD_MODERATION_URL", ModerationUrl },
                     { "MD_EOS_URL", EosUrl }, { "MD_CDN_URL", CdnUrl },
                 };
             }

@@ -2,8 +2,8 @@
 // BaseRequest: appId, appVersion, platform, userId):
 //   /register {userType: NEW_USER|EXISTING_USER}  -> { status, testData: {testKey, variantKey, variantData, testStatus,
 //                                                     startDate, endDate, testInstanceStatus: ASSIGNED, testSlug} }
-//   /status   {testKey}                           -> { status, testKey, testStatus }
-//   /notify   {testKey, testInstanceStatus, rejectReason} -> { status, testKey, testInstanceStatus }
+//   /test/status {testKey}                        -> { status, testKey, testStatus }
+//   /test/notify {testKey, testInstanceStatus, rejectReason} -> { status, testKey, testInstanceStatus }
 // Tests, their variants and weights, platforms, versions and user types come from Data/abtests.json; a player is
 // put in the first running test that fits and that they were not in before, in a variant picked by weight from a
 // hash of their id, so the same player always gets the same variant.
@@ -37,8 +37,8 @@ namespace Stubs.Servers
             switch (path)
             {
                 case "/register": return Register(body, mine);
-                case "/status": return Status(body);
-                case "/notify": return Notify(body, mine);
+                case "/test/status": return Status(body);
+                case "/test/notify": return Notify(body, mine);
                 default: return StudioRest.Error(404, 404, "NOT_FOUND");
             }
         }

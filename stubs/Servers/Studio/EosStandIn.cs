@@ -1,9 +1,9 @@
 // Stand-in for the studio's experiment and offer service (Wellezo EOS) that GGEventApi and the CRM offer service ask
-// through WellezoEOSAdapter: POST /assignments with
-//   { lineId, spaceId, zid, requestId, attributes: {name: value}, assignments: [ { experiment } ] }
+// through WellezoEOSAdapter: POST /v1/lines/{line}/spaces/{space}/assignments with
+//   { userId: the player's ZID, environment, attributes: {name: value}, assignments: [ { experiment } ] }
 // answers
-//   { requestId, environment, data: [ { experiment, variant, variables: { data: "<text or JSON text>" } } or
-//                                     { experiment, error: { code, message } } ] }
+//   { environment, data: [ { experiment, variant, variables: { data: "<text or JSON text>" } } or
+//                          { experiment, error: { code, message } } ] }
 // Experiments come from Data/eos.json. An experiment either picks a variant by weight from a hash of the player's
 // ZID (the live event key, an offer), or, with "by_attribute", looks up the variant named by one of the request's
 // attributes (the event data for request.custom.eventkey). "platforms" limits an experiment to some values of
@@ -25,11 +25,13 @@ namespace Stubs.Servers
 
         public HttpResponseData Handle(HttpRequestData request, string path)
         {
-            if (path != "/assignments" || request.Method != "POST") return StudioRest.Error(404, 404, "NOT_FOUND");
+            string[] parts = path.Split('/');
+            if (request.Method != "POST" || parts.Length != 7 || parts[1] != "v1" || parts[2] != "lines" || parts[4] != "spaces" || parts[6] != "assignments")
+                return StudioRest.Error(404, 404, "NOT_FOUND");
             JObject body = StudioRest.Body(request);
-            if (body == null || string.IsNullOrEmpty((string)body["zid"]) || !(body["assignments"] is JArray))
-                return StudioRest.Error(400, 400, "INVALID_REQUEST", "zid and assignments are required");
-            string zid = (string)body["zid"];
+            if (body == null || string.IsNullOrEmpty((string)body["userId"]) || !(body["assignments"] is JArray))
+                return StudioRest.Error(400, 400, "INVALID_REQUEST", "userId and assignments are required");
+            string zid = (string)body["userId"];
             var attributes = body["attributes"] as JObject ?? new JObject();
             var experiments = m_Data["experiments"] as JObject ?? new JObject();
             var data = new JArray();
@@ -39,10 +41,7 @@ namespace Stubs.Servers
                 var experiment = name == null ? null : experiments[name] as JObject;
                 data.Add(experiment == null ? Failure(name, "EXPERIMENT_NOT_FOUND") : Assign(name, experiment, zid, attributes));
             }
-            return StudioRest.Ok(new JObject
-            {
-                { "requestId", body["requestId"] }, { "environment", (string)m_Data["environment"] ?? "standin" }, { "data", data },
-            });
+            return StudioRest.Ok(new JObject { { "environment", (string)body["environment"] ?? (string)m_Data["environment"] ?? "standin" }, { "data", data } });
         }
 
         static JObject Failure(string experiment, string code)

@@ -1,11 +1,14 @@
 // Stand-in for the studio's moderation service (moderation.example) behind InstogramAdapter: POST, JSON with the
 // usual appId/appVersion/platform/userId fields,
-//   /v1/report        {reportedUserId, reason}  -> { status }            (one report per reporter and reported player)
-//   /v1/user-state    {}                        -> { status, state: OK|WARNED|BANNED, incidentTag, banEndTimestamp, informed }
+//   /v1/report        {reportedUserId, reason: {id, category, detail}, language} -> { status }
+//                                               (one report per reporter and reported player)
+//   /v1/user-state    {}                        -> { status, state: OK|REPORTED|BANNED, incidentTag, reason, expireTimestamp }
 //   /v1/user-informed {incidentTag}             -> { status }            (the player has seen the warning or ban)
-// A player is WARNED, then BANNED for a while, once enough different players reported them (thresholds and ban
-// length in Data/moderation.json). Each answer's "header" is the usual check value under the secret in that file:
-// of "responseTimestamp-status" for report and user-informed, of "responseTimestamp-state-incidentTag" for user-state.
+// A player is REPORTED (warned), then BANNED for a while, once enough different players reported them (thresholds
+// and ban length in Data/moderation.json). Each answer's "header" is the usual check value under the studio's shared
+// secret (the game's Context "ctx/common"/"shared_s", the same as the CRM's, so read from crm.json), as the
+// response classes' CreateValidationString rebuild it: of "responseTimestamp" for report and user-informed, of
+// "responseTimestamp-state" for user-state.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -29,7 +32,9 @@ namespace Stubs.Servers
 
         public string Prefix { get { return "/moderation"; } }
         public string BaseSuffix { get { return ""; } }
-        public string SharedSecret { get { return (string)m_Data["shared_secret"] ?? ""; } }
+        readonly string m_SharedSecret = (string)StandInData.Json("crm.json")["shared_secret"] ?? "";
+
+        public string SharedSecret { get { return m_SharedSecret; } }
 
         Record RecordOf(string userId)
         {
@@ -54,9 +59,10 @@ namespace Stubs.Servers
                         if (string.IsNullOrEmpty(reported) || reported == userId) return StudioRest.Error(400, 1000, "INVALID_REQUEST", "reportedUserId");
                         Record r = RecordOf(reported);
                         if (!r.Reporters.Add(userId)) return StudioRest.Error(409, 1101, "ALREADY_REPORTED");
-                        r.Reasons.Add((string)body["reason"] ?? "");
+                        JToken reason = body["reason"];
+                        r.Reasons.Add(reason is JObject ? (string)reason["id"] ?? "" : reason == null ? "" : reason.ToString());
                         int warnAt = (int?)m_Data["warn_after_reports"] ?? 2, banAt = (int?)m_Data["ban_after_reports"] ?? 3;
-                        string state = r.Reporters.Count >= banAt ? "BANNED" : r.Reporters.Count >= warnAt ? "WARNED" : r.State;
+                        string state = r.Reporters.Count >= banAt ? "BANNED" : r.Reporters.Count >= warnAt ? "REPORTED" : r.State;
                         if (state != r.State)
                         {
                             r.State = state;
@@ -72,8 +78,9 @@ namespace Stubs.Servers
                         return StudioRest.Ok(new JObject
                         {
                             { "responseTimestamp", ts }, { "status", "ok" }, { "state", r.State }, { "incidentTag", r.IncidentTag },
-                            { "banEndTimestamp", r.BanEnd }, { "informed", r.Informed },
-                            { "header", StudioRest.HeaderHash(SharedSecret, ts, r.State, r.IncidentTag) },
+                            { "reason", r.State == "OK" || r.Reasons.Count == 0 ? null : r.Reasons[r.Reasons.Count - 1] },
+                            { "expireTimestamp", r.BanEnd > 0 ? (long?)r.BanEnd : null }, { "informed", r.Informed },
+                            { "header", StudioRest.HeaderHash(SharedSecret, ts, r.State) },
                         });
                     }
                 case "/v1/user-informed":
@@ -90,7 +97,7 @@ namespace Stubs.Servers
 
         HttpResponseData Plain(long ts)
         {
-            return StudioRest.Ok(new JObject { { "responseTimestamp", ts }, { "status", "ok" }, { "header", StudioRest.HeaderHash(SharedSecret, ts, "ok") } });
+            return StudioRest.Ok(new JObject { { "responseTimestamp", ts }, { "status", "ok" }, { "header", StudioRest.HeaderHash(SharedSecret, ts) } });
         }
 
         string Tag()

@@ -16,7 +16,7 @@ namespace Stubs.Servers
         long m_Next = 100000000;
 
         public string Prefix { get { return "/zid"; } }
-        public string BaseSuffix { get { return "/zids/map"; } }
+        public string BaseSuffix { get { return ""; } }
 
         public HttpResponseData Handle(HttpRequestData request, string path)
         {

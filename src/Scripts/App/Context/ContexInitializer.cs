@@ -9,16 +9,25 @@ namespace BrataRen.Framework.Core.App {
     public static class ContextInitializer {
         #region Public methods
         /// <summary>
-        /// The game's contexts, put before GGApp.Init: the shared secret of the studio's REST services
-        /// (the GG_SHARED_S setting), the CRM code and gift handlers, the A/B test implementations and the
-        /// Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting).
+        /// The game's contexts, put before GGApp.Init: the shared secret of the studio's REST services (CRM,
+        /// moderation; the MD_SHARED_SECRET setting), the GDPR service's hash secret (MD_GDPR_SECRET), the asset
+        /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the CRM code and gift handlers, the A/B test
+        /// implementations and the Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting).
         /// </summary>
         public static void Initialize() {
-            string sharedS = System.Environment.GetEnvironmentVariable("GG_SHARED_S");
+            string sharedS = System.Environment.GetEnvironmentVariable("MD_SHARED_SECRET");
+            string gdprSecret = System.Environment.GetEnvironmentVariable("MD_GDPR_SECRET");
+            string cdnUrl = System.Environment.GetEnvironmentVariable("MD_CDN_URL");
             string adjustAppToken = System.Environment.GetEnvironmentVariable("GG_ADJUST_APP_TOKEN");
             ContextBuilder.Create()
             .BeginContext("ctx/common")
             .PutData("shared_s", string.IsNullOrEmpty(sharedS) ? "YOUR_SHARED_SECRET" : sharedS)
+            .EndContext()
+            .BeginContext("GDPRClientService")
+            .PutData("HashSecretCode", string.IsNullOrEmpty(gdprSecret) ? "YOUR_HASH_SECRET_CODE" : gdprSecret)
+            .EndContext()
+            .BeginContext("ctx/assetbundleservice")
+            .PutData("endpointurl", string.IsNullOrEmpty(cdnUrl) ? null : cdnUrl.TrimEnd('/'))
             .EndContext()
             .BeginContext("ctx/crmservice")
             .PutData("redeemcodeimpl", createRedeemCodeImplementations())

@@ -110,6 +110,8 @@ namespace BrataRen.Framework.Services.OFACIntegrationSDK
 
 		private static string getAPIEndpoint()
 		{
+			string url = System.Environment.GetEnvironmentVariable("MD_OFAC_URL");
+			if (!string.IsNullOrEmpty(url)) return url.TrimEnd('/');
 			switch (Core.App.GGApp.Environment)
 			{
 				case GGEnvironment.PROD:

@@ -11,8 +11,9 @@ namespace BrataRen.Framework.Services.Verification
 {
     /// <summary>
     /// Asks the studio's receipt verification service whether a store receipt is genuine. The service's address is
-    /// the GG_IAP_VERIFIER_URL setting, else VerifierConsts.API_ENDPOINT. The receipt counts as verified only when
-    /// the service answers {"status":"ok"}; any other answer or a failed call is a VerificationError.
+    /// the MD_IAP_VERIFIER_URL setting followed by "/" and the store platform, else VerifierConsts.API_ENDPOINT. The
+    /// receipt counts as verified only when the service answers {"status":"ok"}; any other answer or a failed call is
+    /// a VerificationError, whose type is named by the error answer's errorMessage (GGRESTErrorResponse's shape).
     /// </summary>
     public class ReceiptVerifier : IVerifier
     {
@@ -30,8 +31,8 @@ namespace BrataRen.Framework.Services.Verification
 
         public string GetApiUrl()
         {
-            string url = Environment.GetEnvironmentVariable("GG_IAP_VERIFIER_URL");
-            return string.IsNullOrEmpty(url) ? VerifierConsts.API_ENDPOINT : url;
+            string url = Environment.GetEnvironmentVariable("MD_IAP_VERIFIER_URL");
+            return string.IsNullOrEmpty(url) ? VerifierConsts.API_ENDPOINT : url.TrimEnd('/') + "/" + platform;
         }
 
         public IReceipt createReceiptFromDictionary(Dictionary<string, string> i_dict)
@@ -93,21 +94,15 @@ namespace BrataRen.Framework.Services.Verification
                 }
                 else
                 {
-                    i_callback(false, new VerificationError(errorTypeOf((string)response["error"]), (string)response["message"] ?? i_responseAsText));
+                    i_callback(false, new VerificationError(errorTypeOf((string)response["errorMessage"]), (string)response["additionalPayload"] ?? i_responseAsText));
                 }
             });
         }
 
         private static VerificationErrorType errorTypeOf(string i_error)
         {
-            switch (i_error)
-            {
-                case "wrong_bundle_id": return VerificationErrorType.WrongBundleId;
-                case "wrong_product_id": return VerificationErrorType.WrongProductId;
-                case "invalid_receipt": return VerificationErrorType.InvalidReceipt;
-                case "server": return VerificationErrorType.Server;
-                default: return VerificationErrorType.Unknown;
-            }
+            VerificationErrorType type;
+            return Enum.TryParse(i_error, out type) ? type : VerificationErrorType.Unknown;
         }
 
         private static Dictionary<string, string> toDictionary(IReceipt i_receipt)

@@ -403,6 +403,8 @@ namespace BrataRen.Framework.Services.DataPolicy
 
         static string getAPIEndpoint()
         {
+            string url = System.Environment.GetEnvironmentVariable("MD_GDPR_URL");
+            if (!string.IsNullOrEmpty(url)) return url.TrimEnd('/');
             GGEnvironment env = GGApp.Environment;
             switch (env)
             {

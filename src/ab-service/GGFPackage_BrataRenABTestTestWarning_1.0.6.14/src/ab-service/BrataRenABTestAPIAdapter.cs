@@ -3,15 +3,14 @@ namespace BrataRen.Framework.Services.ABTest
     using System;
     using System.Collections.Generic;
     using System.Text;
-    using Context;
     using CoroutineController;
     using Http;
     using Logger;
     using Newtonsoft.Json;
 
     /// <summary>
-    /// Calls the A/B test server with JSON POSTs. The server's address is the GG_ABTEST_URL setting, else the
-    /// "endpointurl" of the "ctx/abservice" context, else the production address.
+    /// Calls the A/B test server with JSON POSTs. The server's address is the MD_ABTEST_URL setting, else the
+    /// production address.
     /// </summary>
     internal class BrataRenABTestAPIAdapter : IABTestAPIAdapter
     {
@@ -45,11 +44,7 @@ namespace BrataRen.Framework.Services.ABTest
 
         public static string GetEndpointURL()
         {
-            string url = Environment.GetEnvironmentVariable("GG_ABTEST_URL");
-            if (string.IsNullOrEmpty(url))
-            {
-                url = Context.GetInstance().GetData(ABTestServiceConsts.CONTEXT, "endpointurl") as string;
-            }
+            string url = Environment.GetEnvironmentVariable("MD_ABTEST_URL");
             return string.IsNullOrEmpty(url) ? PRODUCTION_URL : url.TrimEnd('/');
         }
 

@@ -8,5 +8,6 @@ namespace BrataRen.Framework.Http {
 	/// </summary>
 	public interface IHttpAdapterAsync {
 		Task<HttpResponseMessage> Get(string i_url, Dictionary<string, string> i_headers = null);
+		Task<HttpResponseMessage> Post(string i_url, byte[] i_data, Dictionary<string, string> i_headers = null);
 	}
 }

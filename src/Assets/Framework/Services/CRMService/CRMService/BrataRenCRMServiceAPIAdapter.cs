@@ -287,6 +287,8 @@ namespace BrataRen.Framework.Services.CRMService
 
         private static string getAPIEndpoint()
         {
+            string url = System.Environment.GetEnvironmentVariable("MD_CRM_URL");
+            if (!string.IsNullOrEmpty(url)) return url.TrimEnd('/');
             switch (GGApp.Environment)
             {
                 case GGEnvironment.DEVELOPMENT:

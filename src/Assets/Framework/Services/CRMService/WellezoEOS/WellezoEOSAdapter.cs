@@ -13,8 +13,7 @@ namespace BrataRen.Framework.Services.CRMService.WellezoEOS
 {
     /// <summary>
     /// REST adapter of Wellezo EOS (experiments / offers): POST {endpoint}/v1/lines/{line}/spaces/{space}/assignments.
-    /// The endpoint is the environment variable MD_EOS_URL, else the Context key ctx/crmservice eos_url,
-    /// else the production host.
+    /// The endpoint is the MD_EOS_URL setting (an environment variable), else the production host.
     /// </summary>
     public class WellezoEOSAdapter
     {
@@ -91,10 +90,6 @@ namespace BrataRen.Framework.Services.CRMService.WellezoEOS
         private static string GetEndpoint()
         {
             string url = Environment.GetEnvironmentVariable("MD_EOS_URL");
-            if (string.IsNullOrEmpty(url) && Context.Context.GetInstance().ContainsData("ctx/crmservice", "eos_url"))
-            {
-                url = Context.Context.GetInstance().GetData("ctx/crmservice", "eos_url") as string;
-            }
             return string.IsNullOrEmpty(url) ? DEFAULT_ENDPOINT : url.TrimEnd('/');
         }
     }

@@ -7,8 +7,8 @@ namespace BrataRen.MergeDragons.BrataRen.Friends {
     /// <summary>
     /// The Nakama connection of the friends and cloud-save features: the client, the session (device
     /// authentication with the player's user id, token kept in PlayerPrefs) and the player's account.
-    /// The server is the given profile; the environment variables MD_NAKAMA_HOST, MD_NAKAMA_PORT,
-    /// MD_NAKAMA_SCHEME and MD_NAKAMA_KEY override it (to point at a local server).
+    /// The server is the given profile; the settings (environment variables) MD_NAKAMA_URL (scheme, host
+    /// and port) and MD_NAKAMA_SERVER_KEY override it (to point at a local server).
     /// </summary>
     public class GGNakamaSessionApi {
         public class ServerProfile {
@@ -34,16 +34,14 @@ namespace BrataRen.MergeDragons.BrataRen.Friends {
         private Task<bool> _authenticating;
 
         public GGNakamaSessionApi(ServerProfile profile) {
-            string host = Environment.GetEnvironmentVariable("MD_NAKAMA_HOST");
-            string portText = Environment.GetEnvironmentVariable("MD_NAKAMA_PORT");
-            string scheme = Environment.GetEnvironmentVariable("MD_NAKAMA_SCHEME");
-            string key = Environment.GetEnvironmentVariable("MD_NAKAMA_KEY");
-            int port;
+            Uri url;
+            Uri.TryCreate(Environment.GetEnvironmentVariable("MD_NAKAMA_URL") ?? "", UriKind.Absolute, out url);
+            string key = Environment.GetEnvironmentVariable("MD_NAKAMA_SERVER_KEY");
 
             client = new Client(
-                string.IsNullOrEmpty(scheme) ? (profile.isSecure ? "https" : "http") : scheme,
-                string.IsNullOrEmpty(host) ? profile.host : host,
-                int.TryParse(portText, out port) ? port : profile.port,
+                url != null ? url.Scheme : (profile.isSecure ? "https" : "http"),
+                url != null ? url.Host : profile.host,
+                url != null ? url.Port : profile.port,
                 string.IsNullOrEmpty(key) ? profile.serverKey : key);
         }
 

@@ -22,72 +22,29 @@ namespace BrataRen.Framework.Services.Instogram
             httpAdapter = new HttpAdapterAsyncImpl(InstogramServiceConsts.Config.USER_HTTP_TIME_OUT_LIMIT_SECOND, true);
         }
 
-        public async Task<ReportUserResponse> SubmitReportAsync(ReportUserRequest i_request)
+        public Task<ReportUserResponse> SubmitReportAsync(ReportUserRequest i_request)
         {
-            const string responseReportBody = @"{"
-                                              + @"""responseTimestamp"": 1546300800000,"
-                                              + @"""header"": ""<calculated-hash-value>"","
-                                              + @"""status"": ""ok"","
-                                              + @"}";
-
-            Task<HttpResponseMessage> responseMessageTask = Task.FromResult(new HttpResponseMessage
-            {
-                StatusCode = System.Net.HttpStatusCode.OK,
-                Content = new StringContent(responseReportBody)
-            });
-            await Task.Delay(100);
-            HttpResponseMessage responseMessage = await responseMessageTask;
-
-            Task<string> responseBodyTask = responseMessage.Content.ReadAsStringAsync();
-            await responseBodyTask;
-
-            return JsonConvert.DeserializeObject<ReportUserResponse>(responseBodyTask.Result);
+            return postAsync<ReportUserResponse>("/v1/report", i_request);
         }
         
-        public async Task<UserStateResponse> GetUserStateAsync(UserStateRequest i_request)
+        public Task<UserStateResponse> GetUserStateAsync(UserStateRequest i_request)
         {
-            const string responseUrlBody = @"{"
-                                           + @"""responseTimestamp"": 1546300800000,"
-                                           + @"""header"": ""<calculated-hash-value>"","
-                                           + @"""status"": ""ok"","
-                                           + @"""state"": ""BANNED"","
-                                           + @"""incidentTag"": ""usfgdjfl"","
-                                           + @"}";
-
-            Task<HttpResponseMessage> responseMessageTask = Task.FromResult(new HttpResponseMessage
-            {
-                StatusCode = System.Net.HttpStatusCode.OK,
-                Content = new StringContent(responseUrlBody)
-            });
-            await Task.Delay(100);
-            HttpResponseMessage responseMessage = await responseMessageTask;
-
-            Task<string> responseBodyTask = responseMessage.Content.ReadAsStringAsync();
-            await responseBodyTask;
-
-            return JsonConvert.DeserializeObject<UserStateResponse>(responseBodyTask.Result);
+            return postAsync<UserStateResponse>("/v1/user-state", i_request);
         }
         
-        public async Task<UserInformedResponse> SetUserInformedAsync(UserInformedRequest i_request)
+        public Task<UserInformedResponse> SetUserInformedAsync(UserInformedRequest i_request)
         {
-            const string responseUrlBody = @"{"
-                                           + @"""responseTimestamp"": 1546300800000,"
-                                           + @"""header"": ""<calculated-hash-value>"","
-                                           + @"""status"": ""ok"","
-                                           + @"}";
+            return postAsync<UserInformedResponse>("/v1/user-informed", i_request);
+        }
 
-            Task<HttpResponseMessage> responseMessageTask = Task.FromResult(new HttpResponseMessage
-            {
-                StatusCode = System.Net.HttpStatusCode.OK,
-                Content = new StringContent(responseUrlBody)
-            });
-            await Task.Delay(100);
-            HttpResponseMessage responseMessage = await responseMessageTask;
-
-            Task<string> responseBodyTask = responseMessage.Content.ReadAsStringAsync();
-            await responseBodyTask;
-
-            return JsonConvert.DeserializeObject<UserInformedResponse>(responseBodyTask.Result);
+        /// <summary>POSTs the request as JSON; the answer when its header checks out, else null.</summary>
+        private async Task<T> postAsync<T>(string i_path, GGRESTBaseRequest i_request) where T : GGRESTBaseResponse
+        {
+            HttpResponseMessage responseMessage = await httpAdapter.Post(getAPIEndpoint() + i_path, System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(i_request)));
+            string responseBody = await responseMessage.Content.ReadAsStringAsync();
+            logger.Info($"Response to {i_path}: {(int)responseMessage.StatusCode} {responseBody}");
+            T response = JsonConvert.DeserializeObject<T>(responseBody);
+            return validateAPIResponse(response) ? response : null;
         }
 
         private string createHeaderHash(params string[] i_params)
@@ -144,7 +101,8 @@ namespace BrataRen.Framework.Services.Instogram
 
         private static string getAPIEndpoint()
         {
-            string url = null;
+            string url = System.Environment.GetEnvironmentVariable("MD_MODERATION_URL");
+            if (!string.IsNullOrEmpty(url)) return url.TrimEnd('/');
             var ggEnvironment = GGApp.Environment;
             switch (ggEnvironment)
             {

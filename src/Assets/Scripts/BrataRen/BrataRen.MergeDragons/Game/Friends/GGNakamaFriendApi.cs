@@ -177,7 +177,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends {
 
         public async Task<IApiFriend[]> GetFriends() {
             try {
-                var friends = await _sessionApi.client.ListFriendsAsync(_sessionApi.session);
+                var friends = await _sessionApi.client.ListFriendsAsync(_sessionApi.session, null, 1000);
                 return friends.Friends.ToArray();
             } catch (Exception e) {
                 Debug.LogError($"[Nakama] get friends failed: {e}");

@@ -88,7 +88,8 @@ namespace BrataRen.Framework.Services.ID
 
             byte[] requestBytes = string.IsNullOrEmpty(requestString) ? null : Encoding.UTF8.GetBytes(requestString);
 
-            httpAdapter.Post(_Url,
+            string host = System.Environment.GetEnvironmentVariable("MD_ZID_URL");
+            httpAdapter.Post(string.IsNullOrEmpty(host) ? _Url : host.TrimEnd('/') + "/zids/map",
                              requestBytes,
                              delegate (string text, HttpError error, byte[] bytes, string payload, Dictionary<string, string> header)
                              {
