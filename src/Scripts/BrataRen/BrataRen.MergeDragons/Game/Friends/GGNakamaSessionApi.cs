@@ -71,6 +71,10 @@ namespace BrataRen.MergeDragons.BrataRen.Friends {
                 }
 
                 account = await client.GetAccountAsync(session);
+            } catch (ApiResponseException e) when (e.StatusCode == 401 && PlayerPrefs.HasKey(SESSION_TOKEN_PREF)) {
+                // the server refuses the saved session (account gone, key changed): sign in again with the device
+                Invalidate();
+                return await AuthenticateInternal();
             } catch (Exception e) {
                 Debug.LogWarning("[Nakama] Authentication failed: " + e.Message);
                 session = null;
