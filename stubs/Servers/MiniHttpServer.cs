@@ -123,7 +123,8 @@ namespace Stubs.Servers
                         HttpResponseData response;
                         try { response = m_Handler(request) ?? HttpResponseData.Text(404, "{\"error\":\"not found\"}"); }
                         catch (Exception e) { response = HttpResponseData.Text(500, "{\"error\":" + Newtonsoft.Json.JsonConvert.ToString(e.Message) + "}"); }
-                        if (OnExchange != null) OnExchange(request, response);
+                        try { if (OnExchange != null) OnExchange(request, response); }
+                        catch (Exception e) { Console.WriteLine("[MiniHttpServer] OnExchange failed: " + e.Message); }
                         bool close = string.Equals(request.Header("Connection"), "close", StringComparison.OrdinalIgnoreCase);
                         await WriteResponse(stream, request.Method == "HEAD", response, close);
                         if (close) return;
