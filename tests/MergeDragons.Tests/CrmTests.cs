@@ -16,10 +16,12 @@ namespace MergeDragons.Tests
     {
         static StandInServerSet s_BootServers;
 
+        /// <summary>The servers' stand-ins that the booted services were pointed at.</summary>
+        public static StandInServerSet Servers { get { return s_BootServers; } }
+
         public static void Boot()
         {
             if (s_BootServers == null) s_BootServers = StandInServers.StartAll();
-            else s_BootServers.ExportEnvironment();
             if (!GGServices.isReady)
             {
                 Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
