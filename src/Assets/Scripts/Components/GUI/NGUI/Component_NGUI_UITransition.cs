@@ -202,7 +202,7 @@ public class Component_NGUI_UITransition : MonoBehaviour
         }
         else if(m_state == UIStateTransitionID.FullyVisible)
         {
-            if(UseDelay_TransitionOut == true)
+            if(UseDelay_TransitionOut == true && skipAutoTransDelay == false)
             {
                 m_state = UIStateTransitionID.DelayBeforeTransitionOut;
                 m_delayBeforeTransitionOut.Reset();
