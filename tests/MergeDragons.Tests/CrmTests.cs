@@ -31,6 +31,9 @@ namespace MergeDragons.Tests
             // player's settings may have it: the audio player prefab comes with the asset bundles.
             if (!Singleton<AudioManager>.Exists) Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
             AudioManager.Instance.IsSoundOn = false;
+            // The page-flip clips that the AudioManager prefab holds (a closing modal plays the third one).
+            if (AudioManager.Instance.SFX_Bundle_PageFlipSound == null || AudioManager.Instance.SFX_Bundle_PageFlipSound.Length < 3)
+                AudioManager.Instance.SFX_Bundle_PageFlipSound = new[] { Resources.Load<AudioClip>("PageFlip_1"), Resources.Load<AudioClip>("PageFlip_2"), Resources.Load<AudioClip>("PageFlip_3") };
         }
 
         /// <summary>Runs frames until the condition holds (an answer of a server stand-in has come), at most 10 s.</summary>

@@ -22,7 +22,6 @@ namespace MergeDragons.Tests
         public void ShowFadesTheModalInAndHideFadesItOutAndClosesIt()
         {
             Component_NGUI_UITransition transition = Modal();
-            transition.PlayPageSounds = BrataRen.MergeDragons.GameTypes.YesNoUnsetID.No;
             var widget = transition.GetComponent<UIWidget>();
 
             transition.Show();

@@ -1,9 +1,11 @@
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Components;
+using UnityEngine;
 using Xunit;
 
 namespace MergeDragons.Tests
 {
-    public class ModalDefinitionTests
+    public class ModalTests
     {
         [Fact]
         public void GemPurchaseConfirmationTurnsIntoANoticeInNoPurchaseMode()
@@ -37,6 +39,45 @@ namespace MergeDragons.Tests
             def.ConfirmCallback();
             def.DeclineCallback();
             Assert.True(confirmed && declined);
+        }
+
+        /// <summary>A modal built as its prefab line would build it (with its transition), opened.</summary>
+        static T Open<T>(params string[] lines) where T : Component
+        {
+            S0Game.Boot();
+            var modal = Object.Instantiate(Prefabs.Build("S0Modal", Prefabs.Parse(lines))).GetComponent<T>();
+            modal.GetComponentInChildren<Component_NGUI_UITransition>().Show(false);
+            FrameDriver.Run(10);
+            return modal;
+        }
+
+        [Fact]
+        public void EarnChaliceConfirmClosesTheModalAndRunsTheDefinitionsCallback()
+        {
+            var modal = Open<Component_NGUI_ModalEarnChalice>("S0Modal = UIWidget, Component_NGUI_ModalEarnChalice, Component_NGUI_UITransition");
+            bool watched = false;
+            ((IModalDialog)modal).InitFromDefinition(ModalDialogDefinition.Create("ModalEarnChalice").SetCallbacks(() => watched = true));
+
+            modal.Confirm();
+            FrameDriver.Run(10);
+
+            Assert.True(watched);
+            Assert.False(modal.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void VideoFailedOkayRunsTheCallbackOnceAndCloses()
+        {
+            var modal = Open<Component_NGUI_VideoFailed>("S0Modal = Component_NGUI_VideoFailed", "S0Modal > transition = UIWidget, Component_NGUI_UITransition");
+            int calls = 0;
+            modal.Show(() => calls++);
+
+            modal.OnOkay();
+            modal.OnOkay();
+            FrameDriver.Run(10);
+
+            Assert.Equal(1, calls);
+            Assert.False(modal.transition.IsShowing);
         }
     }
 }
