@@ -226,5 +226,30 @@ namespace MergeDragons.Tests
                 ContextBuilder.Create().BeginContext("ctx/crmservice").PutData("redeemcodeimpl", impls, true).EndContext();
             }
         }
+
+        [Fact]
+        public void OfferFromTheServerReadsItsItemsTranslationsAndShowRules()
+        {
+            var offer = new MDCRMOffer(new BrataRen.Framework.Services.CRMService.WellezoEOS.CRMOffer
+            {
+                Id = "offer-1", Name = "{\"en\":\"Big Pack\",\"fr\":\"Gros Pack\"}", Description = "Plain text", Currency = "gem", Price = 50,
+                OfferedItems = "[{\"ItemId\":\"Egg_1\",\"Type\":1,\"Amount\":2}]", Data = "{\"showCount\":3,\"cooldownAfterPrevious\":600}",
+            });
+            string language = I2.Loc.LocalizationManager.CurrentLanguageCode;
+            try
+            {
+                I2.Loc.LocalizationManager.CurrentLanguageCode = "fr";
+                Assert.Equal("Gros Pack", offer.GetLocalizedName());
+                I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+                Assert.Equal("Big Pack", offer.GetLocalizedName());
+            }
+            finally { I2.Loc.LocalizationManager.CurrentLanguageCode = language; }
+            Assert.Equal("Plain text", offer.GetLocalizedDescription());
+            Assert.True(offer.IsGemPurchase);
+            Assert.Equal("Egg_1", offer.OfferedItems[0].ItemId);
+            Assert.Equal(2, offer.OfferedItems[0].Amount);
+            Assert.Equal(3, offer.ShowCount);
+            Assert.Equal(600, offer.CooldownAfterPrevious);
+        }
     }
 }
