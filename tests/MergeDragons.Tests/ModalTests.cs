@@ -1,0 +1,83 @@
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Components;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    public class ModalTests
+    {
+        [Fact]
+        public void GemPurchaseConfirmationTurnsIntoANoticeInNoPurchaseMode()
+        {
+            bool was = Game.NoPurchaseModeOn;
+            try
+            {
+                Game.NoPurchaseModeOn = false;
+                var confirm = Assert.IsType<ModalConfirmPurchaseDefinition>(ModalDialogDefinition.Presets.PurchaseConfirmation("Buy", "Sure?", CurrencyID.Premium, 25, true, null));
+                Assert.Equal(25, confirm.Cost);
+                Assert.Equal("Buy", confirm.HeaderText);
+
+                Game.NoPurchaseModeOn = true;
+                var notice = Assert.IsAssignableFrom<ModalGeneric1ButtonDefinition>(ModalDialogDefinition.Presets.PurchaseConfirmation("Buy", "Sure?", CurrencyID.Premium, 25, true, null));
+                Assert.IsNotType<ModalConfirmPurchaseDefinition>(notice);
+                Assert.IsType<ModalConfirmPurchaseDefinition>(ModalDialogDefinition.Presets.PurchaseConfirmation("Buy", "Sure?", CurrencyID.Emblems, 25, true, null));
+                Assert.IsNotType<ModalConfirmStarterPackDefinition>(ModalDialogDefinition.Presets.StarterPackPurchaseConfirmation("Pack", "Sure?", "$4.99", true, null, false, null, null));
+            }
+            finally { Game.NoPurchaseModeOn = was; }
+        }
+
+        [Fact]
+        public void TwoButtonPresetCarriesItsLabelsAndCallbacks()
+        {
+            bool confirmed = false, declined = false;
+            ModalGeneric2ButtonDefinition def = ModalGeneric2ButtonDefinition.Presets.Simple2Button("Title", "Body", "Yes", "No", () => confirmed = true, () => declined = true, null, false, false);
+            Assert.Equal("ModalDialogGeneric2Button", def.PrefabName);
+            Assert.Equal("Yes", def.ConfirmButtonLabel);
+            Assert.Equal("No", def.DeclineButtonLabel);
+            Assert.False(def.CloseWithExternalTap || def.ObscureScreen);
+            def.ConfirmCallback();
+            def.DeclineCallback();
+            Assert.True(confirmed && declined);
+        }
+
+        /// <summary>A modal built as its prefab line would build it (with its transition), opened.</summary>
+        static T Open<T>(params string[] lines) where T : Component
+        {
+            S0Game.Boot();
+            var modal = Object.Instantiate(Prefabs.Build("S0Modal", Prefabs.Parse(lines))).GetComponent<T>();
+            modal.GetComponentInChildren<Component_NGUI_UITransition>().Show(false);
+            FrameDriver.Run(10);
+            return modal;
+        }
+
+        [Fact]
+        public void EarnChaliceConfirmClosesTheModalAndRunsTheDefinitionsCallback()
+        {
+            var modal = Open<Component_NGUI_ModalEarnChalice>("S0Modal = UIWidget, Component_NGUI_ModalEarnChalice, Component_NGUI_UITransition");
+            bool watched = false;
+            ((IModalDialog)modal).InitFromDefinition(ModalDialogDefinition.Create("ModalEarnChalice").SetCallbacks(() => watched = true));
+
+            modal.Confirm();
+            FrameDriver.Run(10);
+
+            Assert.True(watched);
+            Assert.False(modal.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void VideoFailedOkayRunsTheCallbackOnceAndCloses()
+        {
+            var modal = Open<Component_NGUI_VideoFailed>("S0Modal = Component_NGUI_VideoFailed", "S0Modal > transition = UIWidget, Component_NGUI_UITransition");
+            int calls = 0;
+            modal.Show(() => calls++);
+
+            modal.OnOkay();
+            modal.OnOkay();
+            FrameDriver.Run(10);
+
+            Assert.Equal(1, calls);
+            Assert.False(modal.transition.IsShowing);
+        }
+    }
+}
