@@ -44,7 +44,8 @@ namespace Mono.Data.Sqlite
 
         static string ToMicrosoft(string mono)
         {
-            var builder = new Ms.SqliteConnectionStringBuilder();
+            // Mono's provider keeps no pool: a closed connection lets go of its file (a deleted database is new when reopened).
+            var builder = new Ms.SqliteConnectionStringBuilder { Pooling = false };
             foreach (string part in (mono ?? string.Empty).Split(';'))
             {
                 int eq = part.IndexOf('=');
