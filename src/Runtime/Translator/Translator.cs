@@ -47,13 +47,13 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
             {
                 if (parameterCount > 0)
                 {
-                    phrase = "{"+phraseKey+" with ARGS ";
+                    phrase = "{{"+phraseKey+" with ARGS ";
                     for (int i = 0; i < parameterCount; i++)
                     {
                         phrase = phrase + (i == 0 ? string.Empty : "," ) + " {"+i+"}";
                     }
 
-                    phrase += "}";
+                    phrase += "}}";
                 }
                 else
                 {

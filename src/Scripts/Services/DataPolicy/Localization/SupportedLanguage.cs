@@ -5,15 +5,16 @@ namespace BrataRen.Framework.Services.DataPolicy
 {
     public enum SupportedLanguage
     {
-        EN, // English - United States
-        DE, // German	
-        ES, // Spanish
-        FR, // French
-        IT, // Italian
-        CH, // Chinese
-        JP, // Japanese
-        KR, // Korean
-        RU  // Russian
+        // Values of the matching UnityEngine.SystemLanguage: Translator finds the device language by them
+        EN = (int)UnityEngine.SystemLanguage.English, // English - United States
+        DE = (int)UnityEngine.SystemLanguage.German, // German	
+        ES = (int)UnityEngine.SystemLanguage.Spanish, // Spanish
+        FR = (int)UnityEngine.SystemLanguage.French, // French
+        IT = (int)UnityEngine.SystemLanguage.Italian, // Italian
+        CH = (int)UnityEngine.SystemLanguage.Chinese, // Chinese
+        JP = (int)UnityEngine.SystemLanguage.Japanese, // Japanese
+        KR = (int)UnityEngine.SystemLanguage.Korean, // Korean
+        RU = (int)UnityEngine.SystemLanguage.Russian  // Russian
     }
 
     // Factory to create selected Translator
