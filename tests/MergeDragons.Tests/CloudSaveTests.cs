@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BrataRen.Framework.Core.App;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.Framework.Services.User;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// Cloud save: GGCloudSaveManager (made and initialised as Game.postGGServicesInitAwake does, after the contexts of
+    /// GGServices.Init) over GGCloudHandler and the game backend's persistency module.
+    public class CloudSaveTests : IDisposable
+    {
+        readonly S3Services services;
+        readonly GGCloudSaveManager manager = new GGCloudSaveManager();
+
+        public CloudSaveTests()
+        {
+            ResetGameBackend();
+            ContextInitializer.Initialize();
+            services = new S3Services(new Dictionary<Type, IService>
+            {
+                { typeof(IUserService), new UserService() },
+                { typeof(IGameBackendService), new GameBackendService() },
+            });
+            bool initialised = false;
+            manager.Initialize(() => initialised = true);
+            Assert.True(FrameDriver.RunUntil(() => initialised, 600));
+        }
+
+        public void Dispose()
+        {
+            services.Dispose();
+            ResetGameBackend();
+        }
+
+        /// GameBackend keeps the first service and its modules in statics: start each test from none.
+        static void ResetGameBackend()
+        {
+            foreach (FieldInfo field in typeof(GameBackend).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            }
+        }
+
+        static string Remote(string key)
+        {
+            string value = null;
+            GameBackend.PersistencyModule.GetData(key, (k, v) => value = v, ex => { });
+            return value;
+        }
+
+        GGCloudSaveManager.Result Activate()
+        {
+            GGCloudSaveManager.Result? activated = null;
+            manager.Activate("fb-token", (result, mismatch) => activated = result);
+            Assert.True(FrameDriver.RunUntil(() => activated.HasValue, 600));
+            return activated.Value;
+        }
+
+        [Fact]
+        public void ActivatedCloudSaveUploadsTheFilesAndTheirMetadata()
+        {
+            Assert.Equal(GGCloudSaveManager.Result.Success, Activate());
+
+            manager.SetPending(new[] { "_playerData" });
+            bool? saved = null;
+            manager.Save(new Dictionary<string, string> { { "_playerData", "H4sI" } }, false, ok => saved = ok);
+            Assert.True(FrameDriver.RunUntil(() => saved.HasValue, 600));
+
+            Assert.True(saved);
+            Assert.False(manager.HasPending());
+            Assert.Contains("_playerData", Remote("save_data"));
+            Assert.Contains("appVersion", Remote("save_metadata"));
+        }
+
+        [Fact]
+        public void SavingWhileNotActivatedDoesNothing()
+        {
+            bool? saved = null;
+            manager.Save(new Dictionary<string, string> { { "_playerData", "H4sI" } }, false, ok => saved = ok);
+            Assert.False(saved);
+            Assert.Null(Remote("save_data"));
+        }
+
+        [Fact]
+        public void DeactivatingErrorsAreTheOnesThatMeanThePlayerIsGone()
+        {
+            Assert.True(GGCloudHandler.ShouldDeactivatePlayer(new GameBackendServiceException("x", "{\"result\":{\"status\":\"error\",\"type\":\"ERROR_PLAYER_NOT_FOUND\"}}")));
+            Assert.False(GGCloudHandler.ShouldDeactivatePlayer(new GameBackendServiceException("x", "{\"result\":{\"status\":\"error\",\"type\":\"ERROR_TIMEOUT\"}}")));
+            Assert.False(GGCloudHandler.ShouldDeactivatePlayer(new GameBackendServiceException("x")));
+            Assert.True(GGCloudHandler.HasRemoteSaveData(new Dictionary<string, string> { { "save_data", "" }, { "save_metadata", "" } }));
+            Assert.False(GGCloudHandler.HasRemoteSaveData(new Dictionary<string, string> { { "save_data", "" } }));
+        }
+    }
+}
