@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using BrataRen.Framework.Services;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Friends;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// The camp and dragons uploaded to the Nakama cloud storage (GGNakamaCloudSave over GGNakamaCloudService), as
+    /// GGSaveLoad.SaveCamp does once the remote setting upload_camp_to_nakama_enabled is on.
+    public class NakamaCampUploadTests : IDisposable
+    {
+        readonly StandInServerSet servers = StandInServers.StartAll();
+        readonly GGNakamaSessionApi session;
+        readonly GGNakamaCloudService cloud;
+        readonly S3Services services;
+
+        public NakamaCampUploadTests()
+        {
+            session = new GGNakamaSessionApi(new GGNakamaSessionApi.ServerProfile { host = "game-server.example", port = 443, isSecure = true, serverKey = "x" });
+            cloud = new GGNakamaCloudService(session);
+            services = new S3Services(new Dictionary<Type, IService>
+            {
+                { typeof(BrataRen.Framework.Services.User.IUserService), new BrataRen.Framework.Services.User.UserService() },
+                { typeof(ICloudService), cloud },
+            });
+            services.DB.SetBool("upload_camp_to_nakama_enabled", true);
+            PlayerPrefs.DeleteKey("nakama_cloud_dirty");
+
+            GGSyncManager.SetEnabled(true);
+            GGSyncManager.CreateInstance(new GGSyncManagerSQLite(), new GameObject("sync host").AddComponent<S3Host>());
+            GGSyncManager.Instance.ClearAllData();
+        }
+
+        public void Dispose()
+        {
+            GGSyncManager.Instance.ClearAllData();
+            PlayerPrefs.DeleteKey("nakama_cloud_dirty");
+            services.Dispose();
+            servers.Dispose();
+        }
+
+        static bool Wait(Func<bool> condition)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < 10) FrameDriver.Frame();
+            return condition();
+        }
+
+        void PutFile(string fileId, string key, object value)
+        {
+            var file = new GGSyncObject();
+            file.SetValue(key, value);
+            GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_ReplaceFile(fileId, file));
+        }
+
+        [Fact]
+        public void CampAndDragonsAreUploadedAndTheDirtyFlagCleared()
+        {
+            Assert.True(session.Authenticate().Wait(10000) && session.isAuthenticated);
+            PutFile("Level_Home", "camp", "tiles");
+            PutFile("_ownedMonsters", "dragons", 3);
+
+            GGNakamaCloudSave.UploadCampAndDragons();
+
+            Assert.True(Wait(() => !GGNakamaCloudSave.IsDirty()));
+            var download = cloud.Download("Level_Home", "_ownedMonsters");
+            Assert.True(download.Wait(10000));
+            string camp = GGSaveLoad.Decompress(Convert.FromBase64String(download.Result["Level_Home"]));
+            Assert.Contains("tiles", camp);
+            Assert.True(download.Result.ContainsKey("_ownedMonsters"));
+        }
+
+        [Fact]
+        public void WithoutASignedInSessionTheCampStaysDirtyForTheNextSignIn()
+        {
+            PutFile("Level_Home", "camp", "tiles");
+            PutFile("_ownedMonsters", "dragons", 3);
+
+            GGNakamaCloudSave.UploadCampAndDragons();
+            FrameDriver.Run(5);
+
+            Assert.True(GGNakamaCloudSave.IsDirty());
+        }
+    }
+}
