@@ -375,6 +375,10 @@ namespace BrataRen.MergeDragons
         Context.GetInstance().PutData("mdsettingsctx", ABTestConstants.KEY_INITIAL_GEM_AMOUNT, initialGemAmountFromAB, true);
       }
 
+      // IAP verification policy read by Billing.ProcessPurchase: 0 none, 1 verify then award, 2 award then verify
+      int iapVerificationPolicy = dBService.GetInt(MDConsts.SETTINGS__KEY__IAP_VERIFICATION_POLICY, 2);
+      Context.GetInstance().PutData("mdsettingsctx", MDConsts.SETTINGS__KEY__IAP_VERIFICATION_POLICY, iapVerificationPolicy, true);
+
 
       logger.Info("Reading persisted ABTest configuration to Context completed.");
     }

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.User;
+using BrataRen.MergeDragons;
+using Stubs.Servers;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// In-app purchases: Billing (initialised as the load script does) over the store stand-in, with the receipt
+    /// checked by GGIAPStoreHelper against the verification server.
+    public class StorePurchaseTests : IDisposable
+    {
+        readonly string root = Path.Combine(Path.GetTempPath(), "t3-store-" + Path.GetRandomFileName());
+        readonly string savedRoot = Resources.RootPath;
+        readonly StandInServerSet servers = StandInServers.StartAll();
+        readonly S3Services services;
+
+        public StorePurchaseTests()
+        {
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, PremiumCurrencyPackDefinition.k_DataResourceFileName + ".txt"),
+                "Unity ID\tKind\tCost\tGems\tSave ID\n" +
+                "timedbundlechest_3\tTimedBundle\t4.99\t0\ttimedbundlechest_3\n");
+            Resources.RootPath = root;
+            StandInStore.Reset();
+            services = new S3Services(new Dictionary<Type, IService>
+            {
+                { typeof(IUserService), new UserService() },
+                { typeof(ITimerService), new TimerService() },
+                { typeof(IGameStatsService), new GameStatsService() },
+                { typeof(IBundleService), new BundleService() },
+            });
+            // what GGApp.Init puts for the analytics service, then what GGServices' init callback reads
+            BrataRen.Framework.Context.ContextBuilder.Create().BeginContext("AnalyticsService").PutData("ApplicationId", "mergedragonsa").EndContext();
+            GGABTestUtils.ReadPersistedABTestConfigToContext();
+            InnerMetrics.Init(new SaveData_InnerMetrics());
+            GGIAPStoreHelper.Init();
+            Billing.Initialize();
+        }
+
+        public void Dispose()
+        {
+            Resources.RootPath = savedRoot;
+            Directory.Delete(root, true);
+            StandInStore.Reset();
+            Billing.Instance = null;
+            services.Dispose();
+            servers.Dispose();
+        }
+
+        [Fact]
+        public void AnUnpaidPurchaseAwardsNothing()
+        {
+            Assert.Equal(BillingStateID.Ready, Billing.State);
+            Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
+
+            Assert.False(StandInStore.Purchases[0].Paid);
+            Assert.NotEqual(2, services.DB.GetInt("timedbundlechest_3", 0));
+        }
+
+        [Fact]
+        public void APaidTimedBundleIsVerifiedAndMarkedPurchased()
+        {
+            GGServices.GetBundleService().StartBundleTimer("timedbundlechest_3");
+            StandInStore.ApproveNextPurchase();
+
+            Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
+
+            Assert.True(StandInStore.Purchases[0].Paid);
+            Assert.Equal(2, services.DB.GetInt("timedbundlechest_3", 0));
+            Assert.NotEqual(EnumTimerStatus.STARTED, GGServices.GetTimerService().GetTimer("timedbundlechest_3").Status);
+            Assert.Equal(1, InnerMetrics.NumPurchasesMade);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (InnerMetrics.DollarsSpentVerified == 0 && clock.Elapsed.TotalSeconds < 10) FrameDriver.Frame();
+            Assert.Equal(499, InnerMetrics.DollarsSpentVerified);
+        }
+
+        [Fact]
+        public void UnderTheVerifyFirstPolicyARejectedReceiptAwardsNothing()
+        {
+            services.DB.SetInt("sttg/iapvpolicy", 1);
+            GGABTestUtils.ReadPersistedABTestConfigToContext();
+            GGServices.GetBundleService().StartBundleTimer("timedbundlechest_3");
+            StandInStore.ApproveNextPurchase();
+            string bundleId = Application.identifier;
+            Application.identifier = "com.other.app";
+            try
+            {
+                Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (!InnerMetrics.HasEverFailedIapVerification && clock.Elapsed.TotalSeconds < 10) FrameDriver.Frame();
+            }
+            finally
+            {
+                Application.identifier = bundleId;
+            }
+
+            Assert.True(StandInStore.Purchases[0].Paid);
+            Assert.True(InnerMetrics.HasEverFailedIapVerification);
+            Assert.NotEqual(2, services.DB.GetInt("timedbundlechest_3", 0));
+        }
+    }
+}
