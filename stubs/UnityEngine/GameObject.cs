@@ -96,7 +96,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                    if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t); // an abstract one can't be added: Unity leaves it to the prefab
             Component c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
             if (c is MonoBehaviour mb && activeInHierarchy) mb.OnBecameActive();
