@@ -96,5 +96,32 @@ namespace MergeDragons.Tests
             Assert.True(GGCloudHandler.HasRemoteSaveData(new Dictionary<string, string> { { "save_data", "" }, { "save_metadata", "" } }));
             Assert.False(GGCloudHandler.HasRemoteSaveData(new Dictionary<string, string> { { "save_data", "" } }));
         }
+
+        [Fact]
+        public void ASavedFileGoesToTheCloudWhenCloudSaveIsOn()
+        {
+            Assert.Equal(GGCloudSaveManager.Result.Success, Activate());
+            GGSyncManager.SetEnabled(true);
+            GGSyncManager.CreateInstance(new GGSyncManagerSQLite(), new GameObject("sync host").AddComponent<S3Host>());
+            GGSyncManager.Instance.ClearAllData();
+            GGSaveLoad.cloudManager = manager;
+            try
+            {
+                GGSaveLoad.SavePlayerData(new SaveData_PlayerData { m_premium = 321 });
+                Assert.True(FrameDriver.RunUntil(() => Remote("save_data") != null, 600));
+
+                var files = GGJson.Deserialize<Dictionary<string, string>>(Remote("save_data"));
+                string player = GGSaveLoad.Decompress(Convert.FromBase64String(files["_playerData"]));
+                var restored = new SaveData_PlayerData();
+                restored.Import(new GGSyncObject(player));
+                Assert.Equal(321, restored.m_premium);
+                Assert.False(manager.HasPending());
+            }
+            finally
+            {
+                GGSyncManager.Instance.ClearAllData();
+                GGSaveLoad.cloudManager = null;
+            }
+        }
     }
 }
