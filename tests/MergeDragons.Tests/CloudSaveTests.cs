@@ -121,6 +121,7 @@ namespace MergeDragons.Tests
             {
                 GGSyncManager.Instance.ClearAllData();
                 GGSaveLoad.cloudManager = null;
+                GGSyncManager.SetEnabled(false);
             }
         }
     }

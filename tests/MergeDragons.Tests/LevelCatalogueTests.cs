@@ -40,6 +40,7 @@ namespace MergeDragons.Tests
             Reset();
             GGSyncManager.Instance.ClearAllData();
             GGSaveLoad.cloudManager = null;
+            GGSyncManager.SetEnabled(false);
             services.Dispose();
         }
 

@@ -40,6 +40,7 @@ namespace MergeDragons.Tests
         {
             GGSyncManager.Instance.ClearAllData();
             PlayerPrefs.DeleteKey("nakama_cloud_dirty");
+            GGSyncManager.SetEnabled(false);
             services.Dispose();
             servers.Dispose();
         }

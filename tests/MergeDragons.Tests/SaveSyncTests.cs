@@ -26,6 +26,7 @@ namespace MergeDragons.Tests
         {
             GGSyncManager.Instance.ClearAllData();
             GGSaveLoad.cloudManager = null;
+            GGSyncManager.SetEnabled(false);
             services.Dispose();
         }
 

@@ -49,6 +49,13 @@ namespace MergeDragons.Tests
             Directory.Delete(root, true);
             StandInStore.Reset();
             Billing.Instance = null;
+            Billing.State = default(BillingStateID);
+            foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+            {
+                typeof(Billing).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            }
+            PremiumCurrencyPackDefinition.Definitions.Clear();
+            PremiumCurrencyPackDefinition.DefinitionMap.Clear();
             services.Dispose();
             servers.Dispose();
         }
