@@ -1,0 +1,71 @@
+using System;
+using BrataRen.Framework.Core.App;
+using BrataRen.Framework.Services.AssetBundles;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// <summary>The asset map (AssetMap, as Game.WaitForAssetMapToLoad loads it): the CDN's newer map, else the
+    /// cached one, else the one baked into Resources.</summary>
+    public class AssetMapTests : IDisposable
+    {
+        static StandInServerSet s_Servers;
+
+        internal static void EnsureServers()
+        {
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MD_CDN_URL")))
+                s_Servers = StandInServers.StartAll();
+            ContextInitializer.Initialize();
+            LocalSaveFilesTests.EnsureDB();
+        }
+
+        public AssetMapTests()
+        {
+            EnsureServers();
+            AssetMap.ClearCache();
+        }
+
+        public void Dispose()
+        {
+            AssetBundleUtility.ForceDisableDownloads(false);
+            AssetMap.ClearCache();
+        }
+
+        [Fact]
+        public void NewerRemoteMapIsDownloadedCachedAndUsedOfflineAfterwards()
+        {
+            long baked = AssetMap.GetAssetMapFromResources().version;
+
+            AssetMap.Reload();
+            Assert.True(FrameDriver.RunUntil(AssetMap.IsLoaded, 100000));
+            Assert.Equal("R", AssetMap.VersionSource);
+            long remote = AssetMap.GetVersion();
+            Assert.True(remote > baked);
+
+            // Offline: the cached remote map wins over the baked one.
+            AssetBundleUtility.ForceDisableDownloads(true);
+            AssetMap.Reload();
+            Assert.True(AssetMap.IsLoaded());
+            Assert.Equal("C", AssetMap.VersionSource);
+            Assert.Equal(remote, AssetMap.GetVersion());
+
+            // Without a cache, the baked map.
+            AssetMap.ClearCache();
+            AssetMap.Reload();
+            Assert.Equal("L", AssetMap.VersionSource);
+            Assert.Equal(baked, AssetMap.GetVersion());
+        }
+
+        [Fact]
+        public void ABrokenCachedMapFallsBackToTheBakedOne()
+        {
+            PlayerPrefs.SetString("MD_ASSETMAP_JSON_" + AssetBundleUtility.GetPlatformSuffix(), "{broken");
+            AssetBundleUtility.ForceDisableDownloads(true);
+            AssetMap.Reload();
+            Assert.Equal("L", AssetMap.VersionSource);
+            Assert.Equal(AssetMap.GetAssetMapFromResources().version, AssetMap.GetVersion());
+        }
+    }
+}
