@@ -61,7 +61,7 @@ namespace UnityEngine
             bool isActive = activeInHierarchy;
             if (wasActive == isActive) return;
             if (isActive) transform.ForEachInHierarchy(go => { if (go.activeInHierarchy) go.ActivateComponents(); });
-            else transform.ForEachInHierarchy(go => { if (go.m_ActiveSelf) go.DeactivateComponents(); });
+            else transform.ForEachInHierarchy(go => { if (go == this || go.m_ActiveSelf) go.DeactivateComponents(); });
         }
 
         internal void ActivateComponents()

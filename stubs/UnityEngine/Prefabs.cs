@@ -6,7 +6,8 @@
 // A name written with a leading '!' starts inactive; '#' starts a comment; a component is named by its
 // class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
-// field's name where there is one, else a blank object (a new child named after the field holding that
+// field's name where there is one, else (for a field of one of the game's own behaviour types that the object
+// itself carries, such as a modal's transition) that component, else a blank object (a new child named after the field holding that
 // component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
 // arrays and lists of these start empty. So code can set and read a label.
 using System;
@@ -150,6 +151,7 @@ namespace UnityEngine
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
                     else if (Placeholder.IsArt(ft)) f.SetValue(c, Placeholder.Create(ft, f.Name));
                     else if (IsObjectType(ft) && c.transform.Find(f.Name) is Transform named) f.SetValue(c, Named(named, ft));
+                    else if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly != typeof(Component).Assembly && c.GetComponent(ft) is Component own && own != c) f.SetValue(c, own);
                     else if (depth < k_MaxDepth && IsObjectType(ft) && !ft.IsAbstract && !ft.IsInterface) f.SetValue(c, Blank(c.transform, f.Name, ft, depth));
                 }
         }
