@@ -20,7 +20,7 @@ namespace MergeDragons.Tests
 
         internal static T Open<T>(ModalDialogDefinition def) where T : Component
         {
-            PopupManager.Show(def);
+            if (def != null) PopupManager.Show(def);
             FrameDriver.RunUntil(() => Object.FindObjectOfType<T>() != null, 10);
             return Object.FindObjectOfType<T>();
         }
@@ -70,6 +70,79 @@ namespace MergeDragons.Tests
             FrameDriver.RunUntil(() => dialog == null, 60);
             Assert.True(dialog == null);
             Assert.Equal(1, confirmed);
+        }
+
+        [Fact]
+        public void PurchaseConfirmationCallsBackOnlyWhenThePlayerCanAfford()
+        {
+            Currencies.CurrencyIconPrefabs[CurrencyID.Stone] = "Stone_1_Root";
+            Currencies.CurrencyAmounts[CurrencyID.Stone] = 40;
+            int confirmed = 0, cancelled = 0;
+            var dialog = Open<Component_NGUI_ModalConfirmPurchase>(ModalDialogDefinition.Presets.PurchaseConfirmation(
+                "Buy?", "A chest", CurrencyID.Stone, 1500, true, () => confirmed++, () => cancelled++));
+            Assert.Equal("Buy?", dialog.m_header.text);
+            Assert.Equal("A chest", dialog.m_body_tall.text);
+            Assert.Equal(string.Format("{0:n0}", 1500), dialog.m_costLabel.text);
+            Assert.False(dialog.m_confirmButton.enabled);
+            dialog.ConfirmButtonPressed();
+            Assert.Equal(0, confirmed);
+            FrameDriver.RunUntil(() => dialog == null, 60);
+
+            Currencies.CurrencyAmounts[CurrencyID.Stone] = 2000;
+            dialog = Open<Component_NGUI_ModalConfirmPurchase>(ModalDialogDefinition.Presets.PurchaseConfirmation(
+                "Buy?", "A chest", CurrencyID.Stone, 1500, true, () => confirmed++, () => cancelled++));
+            Assert.True(dialog.m_confirmButton.enabled);
+            dialog.ConfirmButtonPressed();
+            Assert.Equal(1, confirmed);
+            FrameDriver.RunUntil(() => dialog == null, 60);
+
+            dialog = Open<Component_NGUI_ModalConfirmPurchase>(ModalDialogDefinition.Presets.PurchaseConfirmation(
+                "Buy?", "A chest", CurrencyID.Stone, 1500, true, () => confirmed++, () => cancelled++));
+            dialog.CloseBoxPressed();
+            Assert.Equal(new[] { 1, 1 }, new[] { confirmed, cancelled });
+            Currencies.CurrencyAmounts.Remove(CurrencyID.Stone);
+        }
+
+        static GGCloudSaveMismatch Mismatch(int localStars, int localPower, int cloudStars, int cloudPower, string cloudVersion)
+        {
+            return new GGCloudSaveMismatch
+            {
+                localMetadata = new GGSaveMetaData { stars = localStars, dragonPower = localPower, appVersion = BrataRen.Framework.Core.App.GGApp.AppVersion },
+                remoteMetadata = new GGSaveMetaData { stars = cloudStars, dragonPower = cloudPower, appVersion = cloudVersion, date = new DateTime(2026, 3, 4, 17, 5, 0) },
+            };
+        }
+
+        [Fact]
+        public void CloudSaveFoundComparesProgressAndKeepingLocalOffersTheUploadChoice()
+        {
+            if (!HUD_Button_CloudSettings.Exists) new GameObject("HUD_Button_CloudSettings").AddComponent<HUD_Button_CloudSettings>();
+            var found = Open<Modal_CloudSaveFound>(new CloudSaveMismatchPopupDefinition(CloudSaveMismatchPopupDefinition.Type.CLOUD_FOUND, Mismatch(10, 100, 25, 300, "0.0.1")));
+            Assert.Equal("Stars: 25", found.m_label_starProgress_cloud.text);
+            Assert.Equal("Stars: 10", found.m_label_starProgress_local.text);
+            Assert.Contains("04/03/2026", found.m_label_dateTime.text);
+            Assert.Equal("Cloud Save Most Progress", found.m_label_save_cloudHeader.text);
+            Assert.Equal("Current Game", found.m_label_save_localHeader.text);
+            Assert.True(found.m_cloudSaveArea_normal.activeSelf);
+            Assert.False(found.m_cloudSaveArea_incompatible.activeSelf);
+
+            found.Event_ButtonPress_KeepLocalSave();
+            var choice = Open<Modal_CloudSaveUploadChoice>(null);
+            Assert.NotNull(choice);
+
+            // Upload asks for a confirmation first.
+            choice.Event_ButtonPress_Upload();
+            var confirm = Open<Component_NGUI_ModalDialog2ButtonPlain>(null);
+            Assert.Equal("Upload Now", confirm.ButtonActionLabel.text);
+        }
+
+        [Fact]
+        public void CloudSaveFromANewerAppVersionShowsTheIncompatibleSection()
+        {
+            var found = Open<Modal_CloudSaveFound>(new CloudSaveMismatchPopupDefinition(CloudSaveMismatchPopupDefinition.Type.CLOUD_FOUND, Mismatch(30, 300, 5, 10, "99.0.0")));
+            Assert.Equal("Current Game Most Progress", found.m_label_save_localHeader.text);
+            Assert.False(found.m_cloudSaveArea_normal.activeSelf);
+            Assert.True(found.m_cloudSaveArea_incompatible.activeSelf);
+            Assert.True(found.m_subheader_incompatible.activeSelf);
         }
     }
 }
