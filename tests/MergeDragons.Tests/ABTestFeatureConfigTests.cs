@@ -37,13 +37,11 @@ namespace MergeDragons.Tests
             var instance = new ABTestInstanceData("test_1", "variant_b", variant, "PUBLISHED", null, null, null, null,
                 "ASSIGNED", "1.0", "1", "slug");
             m_DB.SetString("sttg/abservice/abconfig", Newtonsoft.Json.JsonConvert.SerializeObject(instance), true);
-            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
+            using (LocalSaveFilesTests.SwapService(typeof(IABTestService), new ABTestService(i => { }, (c, m) => { }, (k, p) => { }, () => { })))
             {
-                { typeof(IABTestService), new ABTestService(i => { }, (c, m) => { }, (k, p) => { }, () => { }) }
-            });
-            Assert.Equal("variant_b", GGServices.GetABTestService().GetRegisteredTest().VariantKey);
-
-            GGABTestUtils.PersistAndLoadToContextABTestConfigOnRegisterSuccess();
+                Assert.Equal("variant_b", GGServices.GetABTestService().GetRegisteredTest().VariantKey);
+                GGABTestUtils.PersistAndLoadToContextABTestConfigOnRegisterSuccess();
+            }
 
             Assert.True(MergeDragonsAppConfig.ALARM_BONUSES_ENABLED);
             Assert.Equal(12, MergeDragonsAppConfig.KALA_REFRESH_TIME);

@@ -29,8 +29,11 @@ namespace MergeDragons.Tests
 
         public void Dispose()
         {
+            // Leave the map the game itself would load: the CDN's.
             AssetBundleUtility.ForceDisableDownloads(false);
             AssetMap.ClearCache();
+            AssetMap.Reload();
+            FrameDriver.RunUntil(AssetMap.IsLoaded, 100000);
         }
 
         [Fact]

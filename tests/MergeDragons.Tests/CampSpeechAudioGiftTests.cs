@@ -32,12 +32,14 @@ namespace MergeDragons.Tests
         [Fact]
         public void ShoutIsALocalizedLineOfItsCategoryInQuotesAndNothingForAnUnknownCategory()
         {
+            bool had = Shouts.ShoutSets.TryGetValue(ShoutCategoryID.BattleCry, out List<string> loaded);
             Shouts.ShoutSets.Remove(ShoutCategoryID.BattleCry);
             Assert.Equal(string.Empty, Shouts.GetShout(ShoutCategoryID.BattleCry));
 
             Shouts.ShoutSets[ShoutCategoryID.BattleCry] = new List<string> { "Script/CurrentGame" };
             Assert.Equal("\"Current Game\"", Shouts.GetShout(ShoutCategoryID.BattleCry));
             Shouts.ShoutSets.Remove(ShoutCategoryID.BattleCry);
+            if (had) Shouts.ShoutSets[ShoutCategoryID.BattleCry] = loaded;
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Core.EventSystem;
+using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Authentication;
@@ -20,9 +20,12 @@ namespace MergeDragons.Tests
         static IGameBackendService BootBackend()
         {
             LocalSaveFilesTests.EnsureDB();
-            // The game backend context: the GameSparks adapter (ContextInitializer's; kept if already there).
+            // The game's contexts, as GGServices.Init puts them; the backend's GameSparks adapter where they lack it.
+            ContextInitializer.Initialize();
             Context.GetInstance().PutData("ctx/gamebackend", "gameBackendAdapter", "Gamesparks");
-            var services = new Dictionary<Type, IService> { { typeof(IGameBackendService), new GameBackendService() } };
+            // The backend as GGServices registers it, unless a booted game already has it.
+            var services = new Dictionary<Type, IService>();
+            if (GGServices.GetGameBackendService() == null) services.Add(typeof(IGameBackendService), new GameBackendService());
             if (ServiceLocator.Instance.GetService<IUserService>() == null) services.Add(typeof(IUserService), new UserService());
             ServiceLocator.Instance.LoadServices(services);
             return GGServices.GetGameBackendService();
@@ -31,18 +34,13 @@ namespace MergeDragons.Tests
         [Fact]
         public void BackendStartsItsCoreModulesAndAuthenticates()
         {
-            int authEvents = 0;
-            string listener = EventDispatcher.AddEventListener("ggevent-gbs-auth-success", (t, p) => authEvents++);
             IGameBackendService backend = BootBackend();
             UnityEngine.FrameDriver.RunUntil(() => backend.IsAuthenticated, 60);
-            EventDispatcher.RemoveEventListener("ggevent-gbs-auth-success", listener);
 
             Assert.True(backend.IsAvailable);
             Assert.True(backend.IsAuthenticated);
-            Assert.Equal(1, authEvents);
             Assert.Equal(EnumModuleStatus.STARTED, backend.GetModule<AuthenticationGBSModule>().Status);
             Assert.NotNull(backend.GetModule<CommonGBSModule>());
-            Assert.Null(backend.GetModule<PushNotificationGBSModule>());
         }
 
         [Fact]

@@ -29,6 +29,25 @@ namespace MergeDragons.Tests
             return GGServices.GetDB();
         }
 
+        /// <summary>Registers a service as the game does (ServiceLocator.LoadServices, which wakes and starts it) for
+        /// one test; disposing puts back whatever was registered before, untouched, for the tests that follow.</summary>
+        internal static IDisposable SwapService(Type type, IService service)
+        {
+            var services = (Dictionary<Type, IService>)typeof(ServiceLocator)
+                .GetField("services", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(ServiceLocator.Instance);
+            services.TryGetValue(type, out IService previous);
+            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService> { { type, service } });
+            return new Restore(() => { if (previous != null) services[type] = previous; else services.Remove(type); });
+        }
+
+        sealed class Restore : IDisposable
+        {
+            readonly Action m_Action;
+            public Restore(Action action) { m_Action = action; }
+            public void Dispose() { m_Action(); }
+        }
+
         string SavePath { get { return Path.Combine(Application.persistentDataPath, m_Dir); } }
 
         public void Dispose()
@@ -93,6 +112,7 @@ namespace MergeDragons.Tests
         public void SaveDirectoryChangeKeepsThePreviousFolderAndFixesFullPathsToNames()
         {
             IPersistencyService db = EnsureDB();
+            string current = db.GetString("gg_save_folder_path", null), previous = db.GetString("gg_save_previous_folder_path", null);
             GGSaveDirectory.Clear();
             Assert.Equal(string.Empty, GGSaveDirectory.current);
 
@@ -114,6 +134,8 @@ namespace MergeDragons.Tests
             Assert.Null(GGSaveDirectory.previous);
             GGSaveDirectory.Clear();
             Assert.Equal(string.Empty, GGSaveDirectory.current);
+            if (current != null) db.SetString("gg_save_folder_path", current);
+            if (previous != null) db.SetString("gg_save_previous_folder_path", previous);
         }
 
         class Profile { public string name; public int level; }

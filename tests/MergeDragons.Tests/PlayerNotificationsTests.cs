@@ -16,16 +16,19 @@ namespace MergeDragons.Tests
     {
         readonly IPersistencyService m_DB = LocalSaveFilesTests.EnsureDB();
         readonly GGLocalSaveManager m_SavedLocalManager = GGSaveLoad.localManager;
+        readonly IDisposable m_Push;
+        readonly bool m_HadCap, m_HadAmount;
+        readonly int m_Cap, m_Amount;
+        readonly TimeStamp m_NextEnergy = Currencies.s_nextEnergyTime;
 
         public PlayerNotificationsTests()
         {
             foreach (string key in new[] { "local_notif_toggle", "local_notif_migration", "sttg/pushnotification/permission", "rv_chalice_cooldown", "rv_dragon_sleep_cooldown" })
                 m_DB.Remove(key);
             // As GGServices registers it.
-            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
-            {
-                { typeof(IPushNotification), PushNotificationService.GetPlatformService() }
-            });
+            m_Push = LocalSaveFilesTests.SwapService(typeof(IPushNotification), PushNotificationService.GetPlatformService());
+            m_HadCap = Currencies.CurrencyCaps.TryGetValue(CurrencyID.Energy, out m_Cap);
+            m_HadAmount = Currencies.CurrencyAmounts.TryGetValue(CurrencyID.Energy, out m_Amount);
             AndroidNotifications.cancelAll();
             // As Game.postGGServicesInitAwake sets it: no home level saved here, so no dragons asleep.
             GGSaveLoad.localManager = new GGLocalSaveManager("t1_no_save");
@@ -37,7 +40,10 @@ namespace MergeDragons.Tests
                 m_DB.Remove(key);
             Currencies.CurrencyCaps.Remove(CurrencyID.Energy);
             Currencies.CurrencyAmounts.Remove(CurrencyID.Energy);
-            Currencies.s_nextEnergyTime = null;
+            if (m_HadCap) Currencies.CurrencyCaps[CurrencyID.Energy] = m_Cap;
+            if (m_HadAmount) Currencies.CurrencyAmounts[CurrencyID.Energy] = m_Amount;
+            Currencies.s_nextEnergyTime = m_NextEnergy;
+            m_Push.Dispose();
             AndroidNotifications.cancelAll();
             GGSaveLoad.localManager = m_SavedLocalManager;
         }

@@ -76,6 +76,7 @@ namespace MergeDragons.Tests
         public void PurchaseConfirmationCallsBackOnlyWhenThePlayerCanAfford()
         {
             Currencies.CurrencyIconPrefabs[CurrencyID.Stone] = "Stone_1_Root";
+            bool hadStone = Currencies.CurrencyAmounts.TryGetValue(CurrencyID.Stone, out int stone);
             Currencies.CurrencyAmounts[CurrencyID.Stone] = 40;
             int confirmed = 0, cancelled = 0;
             var dialog = Open<Component_NGUI_ModalConfirmPurchase>(ModalDialogDefinition.Presets.PurchaseConfirmation(
@@ -101,6 +102,7 @@ namespace MergeDragons.Tests
             dialog.CloseBoxPressed();
             Assert.Equal(new[] { 1, 1 }, new[] { confirmed, cancelled });
             Currencies.CurrencyAmounts.Remove(CurrencyID.Stone);
+            if (hadStone) Currencies.CurrencyAmounts[CurrencyID.Stone] = stone;
         }
 
         static GGCloudSaveMismatch Mismatch(int localStars, int localPower, int cloudStars, int cloudPower, string cloudVersion)

@@ -37,16 +37,25 @@ namespace MergeDragons.Tests
             return new TimedShopMenu_ItemDefinition(new ExcelRow(columns, new[] { id, "Loot_Eggs", "10", "0" }));
         }
 
-        public void Dispose()
+        // The shop state of the run (a copy), put back when the test ends.
+        readonly SaveData_Shop m_Saved = ViaJson<SyncData_Shop>(ShopSaveManager.GetSaveDataObject().Export()) is SyncData_Shop s ? new SaveData_Shop(s) : null;
+
+        static void Clear()
         {
             ShopSaveManager.InitFromSaveData(new SaveData_Shop(new SyncData_Shop()));
             ShopSaveManager.DidPurchasePremiumLand = ShopSaveManager.DidPurchasePremiumLand2 = ShopSaveManager.DidPurchasePremiumLand3 = false;
         }
 
+        public void Dispose()
+        {
+            Clear();
+            ShopSaveManager.InitFromSaveData(m_Saved);
+        }
+
         [Fact]
         public void ShopPurchaseStateSurvivesTheSyncAndTheBinarySave()
         {
-            Dispose();
+            Clear();
             ShopSaveManager.NewUnlockActivated("unlock_1");
             ShopSaveManager.HardCoinPurchaseMade(new PremiumCurrencyPackDefinition { SaveID = "gems_small" });
             ShopSaveManager.HardCoinPurchaseMade(new PremiumCurrencyPackDefinition { SaveID = "gems_small" });
@@ -66,7 +75,7 @@ namespace MergeDragons.Tests
 
             foreach (SaveData_Shop loaded in new[] { fromSync, fromBinary })
             {
-                Dispose();
+                Clear();
                 ShopSaveManager.InitFromSaveData(loaded);
                 Assert.True(ShopSaveManager.DidPlayerActivateUnlock("unlock_1"));
                 Assert.Equal(new List<string> { "gems_small" }, ShopSaveManager.HardCoinIDsPurchased);
@@ -87,7 +96,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void ShopUnlockIsActivatedOnceAndAPremiumLandIsNeverUnboughtByALoad()
         {
-            Dispose();
+            Clear();
             ShopSaveManager.NewUnlockActivated("unlock_1");
             ShopSaveManager.NewUnlockActivated("unlock_1");
             Assert.Single(ShopSaveManager.PlayerActivatedUnlocks);

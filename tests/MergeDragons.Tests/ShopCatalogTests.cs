@@ -23,6 +23,7 @@ namespace MergeDragons.Tests
         readonly MatchObjectDefinition m_Egg = new MatchObjectDefinition { PrefabName = "t1_Egg" };
         readonly MatchObjectDefinition m_Rainbow = new MatchObjectDefinition { PrefabName = "t1_Rainbow_Floor" };
         readonly int m_Stars = LevelDataManager.TotalLevelStarsEarned;
+        readonly SaveData_PermaCostIncs m_Increments = PermaCostIncManager.GetSaveDataObject();
 
         public ShopCatalogTests()
         {
@@ -35,7 +36,7 @@ namespace MergeDragons.Tests
             MatchObjectDefinition.Definitions.Remove(m_Egg.PrefabName);
             MatchObjectDefinition.Definitions.Remove(m_Rainbow.PrefabName);
             LevelDataManager.TotalLevelStarsEarned = m_Stars;
-            PermaCostIncManager.InitFromSaveData(null);
+            PermaCostIncManager.InitFromSaveData(m_Increments);
             ShopSaveManager.PlayerActivatedUnlocks.Remove("t1_egg_item");
         }
 
