@@ -146,5 +146,44 @@ namespace MergeDragons.Tests
             Assert.True(found.m_cloudSaveArea_incompatible.activeSelf);
             Assert.True(found.m_subheader_incompatible.activeSelf);
         }
+
+        [Fact]
+        public void StarterPackConfirmationConfirmsOnceAndReportsTheClose()
+        {
+            int confirmed = 0, closed = 0;
+            var dialog = Open<Component_NGUI_ModalConfirmStarterPackPurchase>(ModalDialogDefinition.Presets.StarterPackPurchaseConfirmation(
+                "Starter Pack", "Gems and a dragon", "$4.99", false, null, false, () => confirmed++, () => closed++));
+            Assert.Equal("Starter Pack", dialog.m_header.text);
+            Assert.Equal("$4.99", dialog.m_costLabel.text);
+            Assert.Equal("Gems and a dragon", dialog.m_body_short.text);
+            FrameDriver.Frame();
+            Assert.False(dialog.m_screenBackdrop.gameObject.activeSelf);
+
+            dialog.ConfirmButtonPressed();
+            dialog.ConfirmButtonPressed();
+            FrameDriver.RunUntil(() => dialog == null, 60);
+            Assert.Equal(new[] { 1, 1 }, new[] { confirmed, closed });
+        }
+
+        [Fact]
+        public void InChildModePurchasesOpenTheNoPurchaseDialogInstead()
+        {
+            bool childMode = MergeDragonsAppConfig.CHILD_MODE_ON;
+            MergeDragonsAppConfig.CHILD_MODE_ON = true;
+            try
+            {
+                Assert.IsType<ModalGeneric1ButtonDefinition>(ModalDialogDefinition.Presets.PurchaseConfirmation(
+                    "Buy?", "Gems", CurrencyID.Premium, 10, true, () => { }));
+                Assert.IsType<ModalGeneric1ButtonDefinition>(ModalDialogDefinition.Presets.StarterPackPurchaseConfirmation(
+                    "Starter Pack", "Gems", "$4.99", true, null, false, () => { }, null));
+                // Spending stones needs no real money: still a purchase confirmation.
+                Assert.IsType<ModalConfirmPurchaseDefinition>(ModalDialogDefinition.Presets.PurchaseConfirmation(
+                    "Buy?", "Chest", CurrencyID.Stone, 10, true, () => { }));
+            }
+            finally
+            {
+                MergeDragonsAppConfig.CHILD_MODE_ON = childMode;
+            }
+        }
     }
 }
