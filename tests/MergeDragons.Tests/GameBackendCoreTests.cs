@@ -6,6 +6,7 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameBackend.Common;
+using BrataRen.Framework.Services.GameBackend.Persistency;
 using BrataRen.Framework.Services.GameBackend.PushNotification;
 using BrataRen.Framework.Services.User;
 using BrataRen.MergeDragons;
@@ -64,6 +65,22 @@ namespace MergeDragons.Tests
             Assert.Contains("adapter is not set", error.Message);
             backend.RemoveModule<PushNotificationGBSModule>();
             Assert.Null(backend.GetModule<PushNotificationGBSModule>());
+        }
+
+        [Fact]
+        public void FacebookSyncAnswersEveryValueSavedForThePlayer()
+        {
+            IGameBackendService backend = BootBackend();
+            Assert.True(UnityEngine.FrameDriver.RunUntil(() => backend.IsAuthenticated, 60));
+            // The adapter that the Persistency module gets for the GameSparks backend.
+            IPersistencyRemoteAdapter remote = PersistencyRemoteAdapterFactory.GetPersistencyAdapter("Gamesparks");
+            Action<GameBackendServiceException> fail = e => throw e;
+            remote.SetData("t1_camp", "{\"stars\":12}", "md", () => { }, fail);
+
+            Dictionary<string, string> all = null;
+            remote.SyncDataWithFacebookAuth("fb-token", d => all = d, fail);
+            UnityEngine.FrameDriver.RunUntil(() => all != null, 60);
+            Assert.Equal("{\"stars\":12}", all["md_t1_camp"]);
         }
 
         [Fact]
