@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services.AssetBundles;
 using Stubs.Servers;
@@ -8,7 +9,7 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// <summary>The asset map (AssetMap, as Game.WaitForAssetMapToLoad loads it): the CDN's newer map, else the
-    /// cached one, else the one baked into Resources.</summary>
+    /// cached one, else the one baked into Resources; and the bundle downloads (AssetBundleDownloaderFactory).</summary>
     public class AssetMapTests : IDisposable
     {
         static StandInServerSet s_Servers;
@@ -59,6 +60,18 @@ namespace MergeDragons.Tests
             AssetMap.Reload();
             Assert.Equal("L", AssetMap.VersionSource);
             Assert.Equal(baked, AssetMap.GetVersion());
+        }
+
+        [Fact]
+        public void ABundleTheCdnLacksIsReportedAsAFailedDownload()
+        {
+            string error = null;
+            Dictionary<string, AssetBundle> loaded = null;
+            var missing = new AssetMapBundle { name = "t1_no_such_bundle", version = 1, bytes = 10, assets = new string[0], deps = new string[0] };
+            AssetBundleDownloaderFactory.RequestAssetBundles(new HashSet<AssetMapBundle> { missing }, null, (bundles, e) => { loaded = bundles; error = e; });
+            Assert.True(FrameDriver.RunUntil(() => loaded != null, 100000));
+            Assert.Equal("failed to download one or more asset bundles", error);
+            Assert.Null(loaded["t1_no_such_bundle"]);
         }
 
         [Fact]
