@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Authentication;
@@ -20,9 +19,9 @@ namespace MergeDragons.Tests
     {
         static IGameBackendService BootBackend()
         {
-            LocalSaveFilesTests.EnsureDB();
-            // The game's contexts, as GGServices.Init puts them; the backend's GameSparks adapter where they lack it.
-            ContextInitializer.Initialize();
+            // The servers and the game's contexts, as GGServices.Init puts them; the backend's GameSparks adapter
+            // where they lack it.
+            AssetMapTests.EnsureServers();
             Context.GetInstance().PutData("ctx/gamebackend", "gameBackendAdapter", "Gamesparks");
             // The backend as GGServices registers it, unless a booted game already has it.
             var services = new Dictionary<Type, IService>();
