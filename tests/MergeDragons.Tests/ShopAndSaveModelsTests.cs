@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.MergeDragon.Star;
 using BrataRen.MergeDragons.Saving;
@@ -145,6 +146,28 @@ namespace MergeDragons.Tests
             SaveData_LootBundle lootBack = new SaveData_LootBundle(Binary(loot.Write));
             Assert.Equal(loot.m_lootPrefabNames, lootBack.m_lootPrefabNames);
             Assert.Equal(loot.m_lootPrefabNames, new SaveData_LootBundle(ViaJson<SyncData_LootBundle>(loot.Export())).m_lootPrefabNames);
+        }
+
+        [Fact]
+        public void LevelSaveKeepsItsObjectsAndOnlyALevelWithObjectsCountsAsData()
+        {
+            var level = new SaveData_Level
+            {
+                m_currentPoints = 40, m_levelComplete = true, m_timeRemaining = 12.5f, m_numTimePurchases = 2, m_assetMapVersion = "R_2",
+                m_drawnObjectsData = new List<SaveData_DrawnObject> { new SaveData_DrawnObject { m_guid = 7, m_prefabName = "Egg_1" }, new SaveData_DrawnObject { m_guid = 8 } },
+            };
+            SyncData_Level exported = ViaJson<SyncData_Level>(level.Export());
+            Assert.True(SyncData_Level.HasData(exported));
+            var back = new SaveData_Level(exported);
+            Assert.Equal(40, back.m_currentPoints);
+            Assert.True(back.m_levelComplete);
+            Assert.Equal(12.5f, back.m_timeRemaining);
+            Assert.Equal("R_2", back.m_assetMapVersion);
+            Assert.Equal(new[] { "Egg_1" }, back.m_drawnObjectsData.Select(o => o.m_prefabName));
+
+            // A level without objects (a cleared save) is no data: the sync manager guards the home camp against it.
+            Assert.False(SyncData_Level.HasData(ViaJson<SyncData_Level>(new SaveData_Level().Export())));
+            Assert.False(SyncData_Level.HasData(new SyncData_Level()));
         }
 
         [Fact]
