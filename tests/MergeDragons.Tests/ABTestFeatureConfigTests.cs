@@ -13,7 +13,7 @@ namespace MergeDragons.Tests
     /// <summary>The A/B test features (GGABTestUtils) as the game's config flags (MergeDragonsAppConfig) read them.</summary>
     public class ABTestFeatureConfigTests : IDisposable
     {
-        readonly IPersistencyService m_DB = LocalSaveFilesTests.EnsureDB();
+        readonly IPersistencyService m_DB = TestGame.DB;
 
         public ABTestFeatureConfigTests()
         {
@@ -37,7 +37,7 @@ namespace MergeDragons.Tests
             var instance = new ABTestInstanceData("test_1", "variant_b", variant, "PUBLISHED", null, null, null, null,
                 "ASSIGNED", "1.0", "1", "slug");
             m_DB.SetString("sttg/abservice/abconfig", Newtonsoft.Json.JsonConvert.SerializeObject(instance), true);
-            using (LocalSaveFilesTests.SwapService(typeof(IABTestService), new ABTestService(i => { }, (c, m) => { }, (k, p) => { }, () => { })))
+            using (TestGame.Use(typeof(IABTestService), new ABTestService(i => { }, (c, m) => { }, (k, p) => { }, () => { })))
             {
                 Assert.Equal("variant_b", GGServices.GetABTestService().GetRegisteredTest().VariantKey);
                 GGABTestUtils.PersistAndLoadToContextABTestConfigOnRegisterSuccess();

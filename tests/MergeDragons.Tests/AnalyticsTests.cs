@@ -16,7 +16,7 @@ namespace MergeDragons.Tests
     {
         public AnalyticsTests()
         {
-            S0Game.Boot();
+            TestGame.Boot();
             Adjust.Events.Clear();
             if (File.Exists(GA.EventsFilePath)) File.Delete(GA.EventsFilePath);
         }

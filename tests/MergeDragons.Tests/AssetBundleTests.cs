@@ -8,7 +8,7 @@ namespace MergeDragons.Tests
 {
     public class AssetBundleTests
     {
-        public AssetBundleTests() { S0Game.Boot(); }
+        public AssetBundleTests() { TestGame.Boot(); }
 
         [Fact]
         public void EndpointAndAssetMapNameFollowTheSettingAndThePlatform()

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BrataRen.Framework.Context;
-using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services.AssetBundles;
-using Stubs.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -13,23 +10,9 @@ namespace MergeDragons.Tests
     /// cached one, else the one baked into Resources; and the bundle downloads (AssetBundleDownloaderFactory).</summary>
     public class AssetMapTests : IDisposable
     {
-        static StandInServerSet s_Servers;
-
-        internal static void EnsureServers()
-        {
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MD_CDN_URL")))
-                s_Servers = StandInServers.StartAll();
-            ContextInitializer.Initialize();
-            // A test that put the contexts before any server ran left the CDN address out: as ContextInitializer
-            // puts it when the setting is there.
-            if (Context.GetInstance().GetData("ctx/assetbundleservice", "endpointurl") == null)
-                Context.GetInstance().PutData("ctx/assetbundleservice", "endpointurl", Environment.GetEnvironmentVariable("MD_CDN_URL").TrimEnd('/'), true);
-            LocalSaveFilesTests.EnsureDB();
-        }
-
         public AssetMapTests()
         {
-            EnsureServers();
+            TestGame.Boot();
             AssetMap.ClearCache();
         }
 

@@ -10,14 +10,9 @@ namespace MergeDragons.Tests
     /// BundleService (registered in GGServices): the starter-pack and timed-bundle catalogue, bundle timers, chest loot.
     public class BundleCatalogueTests : IDisposable
     {
-        readonly S3Services services = new S3Services(new Dictionary<Type, IService>
-        {
-            { typeof(IGameStatsService), new GameStatsService() },
-            { typeof(IBundleService), new BundleService() },
-            { typeof(ITimerService), new TimerService() },
-        });
+        public BundleCatalogueTests() { FrameDriver.Reset(); TestGame.Boot(); }
 
-        public void Dispose() { services.Dispose(); }
+        public void Dispose() { FrameDriver.Reset(); }
 
         [Fact]
         public void CatalogueHoldsTheTimedChestsWithTheirCostsAndStarThresholds()

@@ -7,11 +7,11 @@ namespace MergeDragons.Tests
     /// The chalice (energy) A/B overrides: the variant's JSON is kept in the DB and overrides cap, start, refresh, cost.
     public class ChaliceOverrideTests : System.IDisposable
     {
-        readonly S3Services services = new S3Services();
+        public ChaliceOverrideTests() { TestGame.Boot(); }
 
         public void Dispose()
         {
-            services.Dispose();
+            TestGame.DB.Remove("sttg/chalicedata");
             typeof(ChaliceTestManager).GetField("chaliceDataCached", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
@@ -26,7 +26,7 @@ namespace MergeDragons.Tests
             Assert.Equal(90, ChaliceTestManager.GetChaliceRefreshDurationInSeconds(300));
             Assert.Equal(2, ChaliceTestManager.GetChaliceCostForLevel("Level_Grasslands_3", 5));
             Assert.Equal(5, ChaliceTestManager.GetChaliceCostForLevel("Level_Other", 5));
-            Assert.Contains("\"chaliceCap\":40", services.DB.GetString("sttg/chalicedata", null));
+            Assert.Contains("\"chaliceCap\":40", TestGame.DB.GetString("sttg/chalicedata", null));
         }
 
         [Fact]

@@ -15,18 +15,13 @@ namespace MergeDragons.Tests
     /// GGServices.Init) over GGCloudHandler and the game backend's persistency module.
     public class CloudSaveTests : IDisposable
     {
-        readonly S3Services services;
         readonly GGCloudSaveManager manager = new GGCloudSaveManager();
 
         public CloudSaveTests()
         {
-            ResetGameBackend();
-            ContextInitializer.Initialize();
-            services = new S3Services(new Dictionary<Type, IService>
-            {
-                { typeof(IUserService), new UserService() },
-                { typeof(IGameBackendService), new GameBackendService() },
-            });
+            FrameDriver.Reset();
+            TestGame.Boot();
+            ClearRemote();
             bool initialised = false;
             manager.Initialize(() => initialised = true);
             Assert.True(FrameDriver.RunUntil(() => initialised, 600));
@@ -34,17 +29,14 @@ namespace MergeDragons.Tests
 
         public void Dispose()
         {
-            services.Dispose();
-            ResetGameBackend();
+            ClearRemote();
+            FrameDriver.Reset();
         }
 
-        /// GameBackend keeps the first service and its modules in statics: start each test from none.
-        static void ResetGameBackend()
+        /// The player's saved data on the backend's stand-in: none before each test.
+        static void ClearRemote()
         {
-            foreach (FieldInfo field in typeof(GameBackend).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-            {
-                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-            }
+            GameSparks.Core.GSInProcessBackend.GameDataOf(GGServices.GetUserService().GetUserID()).Clear();
         }
 
         static string Remote(string key)

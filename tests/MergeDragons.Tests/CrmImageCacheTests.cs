@@ -12,7 +12,6 @@ namespace MergeDragons.Tests
     /// CRMImageDownloader: offer images downloaded once, kept under persistentDataPath/CRMImages/, dropped after 96 h unused.
     public class CrmImageCacheTests : IDisposable
     {
-        readonly S3Services services = new S3Services();
         readonly string folder = Application.persistentDataPath + "/CRMImages/";
         readonly List<string> requested = new List<string>();
         readonly MiniHttpServer server;
@@ -21,6 +20,7 @@ namespace MergeDragons.Tests
         public CrmImageCacheTests()
         {
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            TestGame.DB.Remove("crm_images_last_usages");
             server = new MiniHttpServer(request =>
             {
                 lock (requested) requested.Add(request.Path);
@@ -32,7 +32,7 @@ namespace MergeDragons.Tests
         {
             server.Dispose();
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
-            services.Dispose();
+            TestGame.DB.Remove("crm_images_last_usages");
         }
 
         int Requests { get { lock (requested) return requested.Count; } }
@@ -50,12 +50,12 @@ namespace MergeDragons.Tests
             string url = server.BaseUrl + "/offers/banner.png";
             Texture2D first = null, second = null;
 
-            new CRMImageDownloader(services.DB).GetImage(url, t => first = t);
+            new CRMImageDownloader(TestGame.DB).GetImage(url, t => first = t);
             Assert.True(RunUntil(() => first != null));
             Assert.Equal(3, first.width);
             Assert.True(File.Exists(folder + "banner.png"));
 
-            new CRMImageDownloader(services.DB).GetImage(url, t => second = t);
+            new CRMImageDownloader(TestGame.DB).GetImage(url, t => second = t);
             Assert.NotNull(second);
             Assert.Equal(2, second.height);
             Assert.Equal(1, Requests);
@@ -65,7 +65,7 @@ namespace MergeDragons.Tests
         public void FailedDownloadIsTriedThreeTimesMoreThenGivenUp()
         {
             bool called = false;
-            new CRMImageDownloader(services.DB).GetImage(server.BaseUrl + "/offers/missing.png", t => called = true);
+            new CRMImageDownloader(TestGame.DB).GetImage(server.BaseUrl + "/offers/missing.png", t => called = true);
 
             Assert.True(RunUntil(() => Requests == 4, 0.5f));
             FrameDriver.Run(200, 0.5f);
@@ -79,13 +79,13 @@ namespace MergeDragons.Tests
             Directory.CreateDirectory(folder);
             File.WriteAllBytes(folder + "old.png", png);
             File.WriteAllBytes(folder + "recent.png", png);
-            services.DB.SetString("crm_images_last_usages", JsonConvert.SerializeObject(new Dictionary<string, DateTime>
+            TestGame.DB.SetString("crm_images_last_usages", JsonConvert.SerializeObject(new Dictionary<string, DateTime>
             {
                 { "http://crm.example/old.png", DateTime.UtcNow.AddHours(-97) },
                 { "http://crm.example/recent.png", DateTime.UtcNow.AddHours(-95) },
             }));
 
-            new CRMImageDownloader(services.DB);
+            new CRMImageDownloader(TestGame.DB);
 
             Assert.False(File.Exists(folder + "old.png"));
             Assert.True(File.Exists(folder + "recent.png"));
@@ -95,14 +95,14 @@ namespace MergeDragons.Tests
         public void ReleasingAnImageRecordsItsLastUse()
         {
             string url = server.BaseUrl + "/offers/banner.png";
-            var downloader = new CRMImageDownloader(services.DB);
+            var downloader = new CRMImageDownloader(TestGame.DB);
             Texture2D image = null;
             downloader.GetImage(url, t => image = t);
             Assert.True(RunUntil(() => image != null));
 
             downloader.RemoveFromCache(url);
 
-            var lastUses = JsonConvert.DeserializeObject<Dictionary<string, DateTime>>(services.DB.GetString("crm_images_last_usages", "{}"));
+            var lastUses = JsonConvert.DeserializeObject<Dictionary<string, DateTime>>(TestGame.DB.GetString("crm_images_last_usages", "{}"));
             Assert.True(lastUses.ContainsKey(url));
         }
     }

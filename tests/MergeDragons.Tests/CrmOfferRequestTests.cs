@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.CRMService;
 using BrataRen.Framework.Services.CRMService.WellezoEOS;
-using BrataRen.Framework.Services.ID;
-using BrataRen.Framework.Services.User;
 using BrataRen.MergeDragons;
 using Newtonsoft.Json.Linq;
-using Stubs.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -19,32 +14,21 @@ namespace MergeDragons.Tests
     /// attributes, sent through the CRM offer service to the experiment service.
     public class CrmOfferRequestTests : IDisposable
     {
-        readonly StandInServerSet servers = StandInServers.StartAll();
         readonly List<JObject> assignmentRequests = new List<JObject>();
-        readonly S3Services services;
 
         public CrmOfferRequestTests()
         {
-            servers.Studio.Http.OnExchange = (request, response) =>
+            TestGame.Boot();
+            TestGame.Servers.Studio.Http.OnExchange = (request, response) =>
             {
                 if (request.Path.EndsWith("/assignments")) lock (assignmentRequests) assignmentRequests.Add(JObject.Parse(request.BodyText));
             };
-            services = new S3Services(new Dictionary<Type, IService>
-            {
-                { typeof(IUserService), new UserService() },
-                { typeof(IAnalyticsService), new AnalyticsService() },
-                { typeof(IZIDService), new ZIDService() },
-                { typeof(ITimerService), new TimerService() },
-                { typeof(ICRMServiceForOffer), new WellezoCRMServiceForOffer() },
-                { typeof(ICRMOfferManagementService), new CRMOfferManagementService() },
-            });
             InnerMetrics.Init(new SaveData_InnerMetrics());
         }
 
         public void Dispose()
         {
-            services.Dispose();
-            servers.Dispose();
+            TestGame.Servers.Studio.Http.OnExchange = null;
         }
 
         [Fact]
@@ -53,17 +37,21 @@ namespace MergeDragons.Tests
             InnerMetrics.NumPurchasesMade = 1;
             GGCRMOfferHelper.RequestDragonPowerOffer();
 
-            var clock = Stopwatch.StartNew();
-            while (assignmentRequests.Count == 0 && clock.Elapsed.TotalSeconds < 10) FrameDriver.Frame();
-
-            JObject request;
-            lock (assignmentRequests) request = assignmentRequests[0];
-            Assert.Equal("md_dragon_power_offer", (string)request["assignments"][0]["experiment"]);
+            // The booted game may ask for other offers meanwhile: this one's request.
+            JObject request = null;
+            TestGame.Until(() => (request = DragonPowerRequest()) != null);
+            Assert.NotNull(request);
             JObject attributes = (JObject)request["attributes"];
             Assert.True((bool)attributes["request.custom.is_payer_user"]);
             Assert.Equal(-1, (int)attributes["request.custom.most_recent_spend"]);
             Assert.Equal(GGServices.GetUserService().GetUserID(), (string)attributes["request.custom.servogram-id"]);
             Assert.NotNull(attributes["request.custom.dragon_power"]);
+        }
+
+        JObject DragonPowerRequest()
+        {
+            lock (assignmentRequests)
+                return assignmentRequests.Find(r => (string)r["assignments"][0]["experiment"] == "md_dragon_power_offer");
         }
     }
 }

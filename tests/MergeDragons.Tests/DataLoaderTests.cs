@@ -51,7 +51,7 @@ namespace MergeDragons.Tests
         {
             string header = Row("Dialog ID", "Show In World Map After Level", "Speaker Prefab", "Focal Object Prefab", "Key - Header", "Key - Body",
                                 "Cinematics ID", "Auto Win?", "Once Only?", "Lock Input?", "Delete on Done?", "Force?", "Arrow ID");
-            S0Game.Boot();
+            TestGame.Boot();
             WithSheets(() =>
             {
                 TomeTip.Init();

@@ -13,12 +13,12 @@ namespace MergeDragons.Tests
     /// GGEggBankManager, opened for a price set by the A/B variant "egg_bank".
     public class EggBankTests : IDisposable
     {
-        readonly S3Services services = new S3Services();
         readonly string root = Path.Combine(Path.GetTempPath(), "t3-eggbank-" + Path.GetRandomFileName());
         readonly string savedRoot = Resources.RootPath;
 
         public EggBankTests()
         {
+            TestGame.Boot();
             Directory.CreateDirectory(root);
             File.WriteAllText(Path.Combine(root, "_Data_EggBankDropRates.txt"), "Event\tChance\tCount\nDaily Chest\t1\t2\nKala\t0\t1\n");
             File.WriteAllText(Path.Combine(root, "_Data_EggBankEggContent.txt"), "Slot\tType\tMisc\tChance\nUnopened\tDragon\tDupe\t1\n");
@@ -34,9 +34,8 @@ namespace MergeDragons.Tests
             Directory.Delete(root, true);
             ClearStatics();
             GGEggBankManager.CollectedEggs.Clear();
-            services.DB.Remove("egg_bank");
+            TestGame.DB.Remove("egg_bank");
             GGABTestUtils.ReadPersistedABTestConfigToContext();
-            services.Dispose();
         }
 
         static void ClearStatics()
@@ -81,12 +80,12 @@ namespace MergeDragons.Tests
             GGEggBankManager.AddEgg(true);
             GGEggBankManager.AddEgg(true);
 
-            services.DB.SetString("egg_bank", "{\"isEnabled\":true,\"pricing\":{\"isFlat\":false,\"value\":15}}");
+            TestGame.DB.SetString("egg_bank", "{\"isEnabled\":true,\"pricing\":{\"isFlat\":false,\"value\":15}}");
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             Assert.True(GGEggBankManager.IsFeatureActive());
             Assert.Equal(30, GGEggBankManager.GetCost());
 
-            services.DB.SetString("egg_bank", "{\"isEnabled\":true,\"pricing\":{\"isFlat\":true,\"value\":50}}");
+            TestGame.DB.SetString("egg_bank", "{\"isEnabled\":true,\"pricing\":{\"isFlat\":true,\"value\":50}}");
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             Assert.Equal(50, GGEggBankManager.GetCost());
         }

@@ -10,21 +10,20 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    /// FacebookAdapterService, registered and initialised as GGServices does: login, profile and friends, the
-    /// "facebookBound" flag, app requests.
+    /// FacebookAdapterService, made, registered and initialised as GGServices does (a fresh one per test in place of
+    /// the booted game's): login, profile and friends, the "facebookBound" flag, app requests.
     public class FacebookLoginTests : IDisposable
     {
-        readonly S3Services services;
+        readonly IDisposable m_Swap;
         readonly IFacebook facebook;
         readonly List<string> events = new List<string>();
 
         public FacebookLoginTests()
         {
             FBStandIn.Reset();
-            services = new S3Services(new Dictionary<Type, IService>
-            {
-                { typeof(IFacebook), new FacebookAdapterService(new string[] { "public_profile", "user_friends" }) },
-            });
+            TestGame.Boot();
+            TestGame.DB.Remove("facebookBound");
+            m_Swap = TestGame.Use(typeof(IFacebook), new FacebookAdapterService(new string[] { "public_profile", "user_friends" }));
             facebook = GGServices.GetFacebookAdapter();
             facebook.AddListener(FacebookEvent.LOGGED_IN, () => events.Add("in"));
             facebook.AddListener(FacebookEvent.LOGGED_OUT, () => events.Add("out"));
@@ -33,7 +32,8 @@ namespace MergeDragons.Tests
         public void Dispose()
         {
             FBStandIn.Reset();
-            services.Dispose();
+            m_Swap.Dispose();
+            TestGame.DB.Remove("facebookBound");
         }
 
         void LogIn()
@@ -54,7 +54,7 @@ namespace MergeDragons.Tests
 
             Assert.Equal("Ada", facebook.GetMe().Name);
             Assert.Equal(new[] { "Bob" }, facebook.GetFriends().Select(f => f.Name).ToArray());
-            Assert.True(services.DB.GetBool("facebookBound", false));
+            Assert.True(TestGame.DB.GetBool("facebookBound", false));
             Assert.Equal(new List<string> { "in" }, events);
         }
 
@@ -65,7 +65,7 @@ namespace MergeDragons.Tests
             facebook.Logout(() => { }, () => { });
 
             Assert.False(facebook.IsLoggedIn());
-            Assert.False(services.DB.GetBool("facebookBound", false));
+            Assert.False(TestGame.DB.GetBool("facebookBound", false));
             Assert.Equal(new List<string> { "in", "out" }, events);
         }
 
@@ -79,7 +79,7 @@ namespace MergeDragons.Tests
 
             Assert.False(succeeded);
             Assert.False(facebook.IsLoggedIn());
-            Assert.False(services.DB.GetBool("facebookBound", false));
+            Assert.False(TestGame.DB.GetBool("facebookBound", false));
             Assert.Empty(events);
         }
 

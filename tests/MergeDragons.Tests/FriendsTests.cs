@@ -13,7 +13,7 @@ namespace MergeDragons.Tests
     {
         static readonly TimeSpan k_Wait = TimeSpan.FromSeconds(10);
 
-        public FriendsTests() { S0Game.Boot(); }
+        public FriendsTests() { TestGame.Boot(); }
 
         /// <summary>The player's Nakama session (the game's user id as device id) on the stand-in that the settings name.</summary>
         static GGNakamaSessionApi SignIn()
@@ -23,9 +23,11 @@ namespace MergeDragons.Tests
             return session;
         }
 
-        /// <summary>Another player of the same server, through the Nakama client itself.</summary>
-        static (IClient client, ISession session) OtherPlayer(StandInServerSet servers, string tag)
+        /// <summary>Another player of the same server, through the Nakama client itself. The server is the one of the
+        /// whole test run: the player (the game's user id) keeps the friends and messages of the other tests.</summary>
+        static (IClient client, ISession session) OtherPlayer(string tag)
         {
+            StandInServerSet servers = TestGame.Servers;
             var client = new Client("http", servers.NakamaHost, servers.NakamaPort, servers.NakamaServerKey);
             return (client, client.AuthenticateDeviceAsync("device-of-" + tag, tag).Result);
         }
@@ -41,134 +43,114 @@ namespace MergeDragons.Tests
         [Fact]
         public void PlayerFindsAnotherByTagBefriendsThemAndSendsAGift()
         {
-            using (StandInServerSet servers = StandInServers.StartAll())
-            {
-                GGNakamaSessionApi me = SignIn();
-                var api = new GGNakamaFriendApi(me);
-                var pal = OtherPlayer(servers, "dragonpal");
+            GGNakamaSessionApi me = SignIn();
+            var api = new GGNakamaFriendApi(me);
+            var pal = OtherPlayer("dragonpal");
 
-                GGUserModel found = Await<GGUserModel>(cb => api.FindUser("dragonpal", (ok, user) => cb(ok ? user : null)));
-                Assert.Equal("dragonpal", found.Tag);
-                Assert.True(Await<bool>(cb => api.AddFriend(found.Id, cb)));
-                pal.client.AddFriendsAsync(pal.session, new[] { me.account.User.Id }).Wait(k_Wait);
+            GGUserModel found = Await<GGUserModel>(cb => api.FindUser("dragonpal", (ok, user) => cb(ok ? user : null)));
+            Assert.Equal("dragonpal", found.Tag);
+            Assert.True(Await<bool>(cb => api.AddFriend(found.Id, cb)));
+            pal.client.AddFriendsAsync(pal.session, new[] { me.account.User.Id }).Wait(k_Wait);
 
-                IApiFriend friend = api.GetFriends().Result.Single();
-                Assert.Equal(found.Id, friend.User.Id);
-                Assert.Equal(0, friend.State);
+            IApiFriend friend = api.GetFriends().Result.Single(f => f.User.Id == found.Id);
+            Assert.Equal(found.Id, friend.User.Id);
+            Assert.Equal(0, friend.State);
 
-                Assert.Equal(0, Await<GGNakamaFriendApi.Response>(cb => api.SendGift(found.Id, "gift_coins", cb)).status_code);
-                Assert.Equal(-3, Await<GGNakamaFriendApi.Response>(cb => api.SendGift(found.Id, "gift_coins", cb)).status_code);
-                Assert.Contains(found.Id, api.GetMetadata().Result.gifts.recipients);
-                Assert.Contains(pal.client.ListNotificationsAsync(pal.session, 10).Result.Notifications, n => n.Code == 10 && n.Content.Contains("gift_coins"));
-            }
+            Assert.Equal(0, Await<GGNakamaFriendApi.Response>(cb => api.SendGift(found.Id, "gift_coins", cb)).status_code);
+            Assert.Equal(-3, Await<GGNakamaFriendApi.Response>(cb => api.SendGift(found.Id, "gift_coins", cb)).status_code);
+            Assert.Contains(found.Id, api.GetMetadata().Result.gifts.recipients);
+            Assert.Contains(pal.client.ListNotificationsAsync(pal.session, 10).Result.Notifications, n => n.Code == 10 && n.Content.Contains("gift_coins"));
         }
 
         [Fact]
         public void FriendRequestArrivesAsNotificationAndIsAccepted()
         {
-            using (StandInServerSet servers = StandInServers.StartAll())
-            {
-                GGNakamaSessionApi me = SignIn();
-                var api = new GGNakamaFriendApi(me);
-                var pal = OtherPlayer(servers, "askingpal");
-                string palId = pal.client.GetAccountAsync(pal.session).Result.User.Id;
-                pal.client.AddFriendsAsync(pal.session, new[] { me.account.User.Id }).Wait(k_Wait);
+            GGNakamaSessionApi me = SignIn();
+            var api = new GGNakamaFriendApi(me);
+            var pal = OtherPlayer("askingpal");
+            string palId = pal.client.GetAccountAsync(pal.session).Result.User.Id;
+            pal.client.AddFriendsAsync(pal.session, new[] { me.account.User.Id }).Wait(k_Wait);
 
-                GGNakamaFriendApi.NotificationResponse inbox = api.GetNotifications(10, null).Result;
-                Assert.True(inbox.success);
-                IApiNotification request = inbox.notifications.Single(n => n.SenderId == palId);
+            GGNakamaFriendApi.NotificationResponse inbox = api.GetNotifications(10, null).Result;
+            Assert.True(inbox.success);
+            IApiNotification request = inbox.notifications.Single(n => n.SenderId == palId);
 
-                Assert.True(api.AcceptInvitation(palId, request.Id).Result);
-                Assert.Equal(0, api.GetFriends().Result.Single().State);
-                Assert.Empty(api.GetNotifications(10, null).Result.notifications);
-            }
+            Assert.True(api.AcceptInvitation(palId, request.Id).Result);
+            Assert.Equal(0, api.GetFriends().Result.Single(f => f.User.Id == palId).State);
+            Assert.DoesNotContain(api.GetNotifications(10, null).Result.notifications, n => n.SenderId == palId);
         }
 
         [Fact]
         public void InviteThenClaimTheSocialRewardOnce()
         {
-            using (StandInServers.StartAll())
-            {
-                var api = new GGNakamaFriendApi(SignIn());
+            var api = new GGNakamaFriendApi(SignIn());
 
-                Assert.True(Await<bool>(cb => api.SendSocialNetworkInvite((ok, ts) => cb(ok && ts > 0))));
-                Assert.Equal(1, api.GetMetadata().Result.invite.invites_sent);
-                Assert.True(Await<bool>(cb => api.ClaimSocialReward(cb)));
-                Assert.False(Await<bool>(cb => api.ClaimSocialReward(cb)));
-            }
+            int sent = api.GetMetadata().Result.invite.invites_sent;
+            Assert.True(Await<bool>(cb => api.SendSocialNetworkInvite((ok, ts) => cb(ok && ts > 0))));
+            Assert.Equal(sent + 1, api.GetMetadata().Result.invite.invites_sent);
+            Assert.True(Await<bool>(cb => api.ClaimSocialReward(cb)));
+            Assert.False(Await<bool>(cb => api.ClaimSocialReward(cb)));
         }
 
         [Fact]
         public void SuggestionsListOtherPlayersAndStatsReachTheirProfile()
         {
-            using (StandInServerSet servers = StandInServers.StartAll())
-            {
-                GGNakamaSessionApi me = SignIn();
-                var api = new GGNakamaFriendApi(me);
-                OtherPlayer(servers, "suggested");
+            GGNakamaSessionApi me = SignIn();
+            var api = new GGNakamaFriendApi(me);
+            OtherPlayer("suggested");
 
-                GGUserModel[] suggestions = Await<GGUserModel[]>(cb => api.FindSuggestions((ok, users) => cb(ok ? users : null)));
-                Assert.Contains(suggestions, u => u.Tag == "suggested");
+            GGUserModel[] suggestions = Await<GGUserModel[]>(cb => api.FindSuggestions((ok, users) => cb(ok ? users : null)));
+            Assert.Contains(suggestions, u => u.Tag == "suggested");
 
-                var stats = new GGUserModel { DragonPower = 42, StarCount = 7, Score = 900, BestLevelId = "Level_Grasslands_2" }.GetStats();
-                Assert.True(Await<bool>(cb => api.UpdateStats(stats, cb)));
-                Assert.True(Await<bool>(cb => api.UpdateInfo("My Camp", "http://pic", cb)));
-                var meAsSeen = api.GetUsers(new[] { me.account.User.Id }).Result.Single();
-                GGUserModel model = GGUserModel.FromApiUser<GGUserModel>(meAsSeen);
-                Assert.Equal(42, model.DragonPower);
-                Assert.Equal("Level_Grasslands_2", model.BestLevelId);
-                Assert.Equal("My Camp", model.CampName);
-            }
+            var stats = new GGUserModel { DragonPower = 42, StarCount = 7, Score = 900, BestLevelId = "Level_Grasslands_2" }.GetStats();
+            Assert.True(Await<bool>(cb => api.UpdateStats(stats, cb)));
+            Assert.True(Await<bool>(cb => api.UpdateInfo("My Camp", "http://pic", cb)));
+            var meAsSeen = api.GetUsers(new[] { me.account.User.Id }).Result.Single();
+            GGUserModel model = GGUserModel.FromApiUser<GGUserModel>(meAsSeen);
+            Assert.Equal(42, model.DragonPower);
+            Assert.Equal("Level_Grasslands_2", model.BestLevelId);
+            Assert.Equal("My Camp", model.CampName);
         }
 
         [Fact]
         public void VisitReadsTheFriendsSavedCampAndDragons()
         {
-            using (StandInServerSet servers = StandInServers.StartAll())
-            {
-                var api = new GGNakamaFriendApi(SignIn());
-                var pal = OtherPlayer(servers, "campowner");
-                string palId = pal.client.GetAccountAsync(pal.session).Result.User.Id;
-                Assert.False(api.VisitFriend(palId).Result.success);
+            var api = new GGNakamaFriendApi(SignIn());
+            var pal = OtherPlayer("campowner");
+            string palId = pal.client.GetAccountAsync(pal.session).Result.User.Id;
+            Assert.False(api.VisitFriend(palId).Result.success);
 
-                pal.client.WriteStorageObjectsAsync(pal.session, new[] {
-                    new WriteStorageObject { Collection = "cloud_save", Key = "Level_Home", Value = "{\"data\":\"camp-blob\"}" },
-                    new WriteStorageObject { Collection = "cloud_save", Key = "_ownedMonsters", Value = "{\"data\":\"dragons-blob\"}" } }).Wait(k_Wait);
+            pal.client.WriteStorageObjectsAsync(pal.session, new[] {
+                new WriteStorageObject { Collection = "cloud_save", Key = "Level_Home", Value = "{\"data\":\"camp-blob\"}" },
+                new WriteStorageObject { Collection = "cloud_save", Key = "_ownedMonsters", Value = "{\"data\":\"dragons-blob\"}" } }).Wait(k_Wait);
 
-                GGNakamaFriendApi.VisitResponse visit = api.VisitFriend(palId).Result;
-                Assert.True(visit.success);
-                Assert.Equal("camp-blob", visit.data.camp);
-                Assert.Equal("dragons-blob", visit.data.dragons);
-            }
+            GGNakamaFriendApi.VisitResponse visit = api.VisitFriend(palId).Result;
+            Assert.True(visit.success);
+            Assert.Equal("camp-blob", visit.data.camp);
+            Assert.Equal("dragons-blob", visit.data.dragons);
         }
 
         [Fact]
         public void BlockedPlayerIsListedAsBlockedAndUnblockRemovesThem()
         {
-            using (StandInServerSet servers = StandInServers.StartAll())
-            {
-                var api = new GGNakamaFriendApi(SignIn());
-                var pal = OtherPlayer(servers, "rudepal");
-                string palId = pal.client.GetAccountAsync(pal.session).Result.User.Id;
+            var api = new GGNakamaFriendApi(SignIn());
+            var pal = OtherPlayer("rudepal");
+            string palId = pal.client.GetAccountAsync(pal.session).Result.User.Id;
 
-                Assert.True(Await<bool>(cb => api.BlockUser(palId, cb)));
-                Assert.Equal(3, api.GetFriends().Result.Single().State);
-                Assert.True(Await<bool>(cb => api.UnblockUser(palId, cb)));
-                Assert.Empty(api.GetFriends().Result);
-            }
+            Assert.True(Await<bool>(cb => api.BlockUser(palId, cb)));
+            Assert.Equal(3, api.GetFriends().Result.Single(f => f.User.Id == palId).State);
+            Assert.True(Await<bool>(cb => api.UnblockUser(palId, cb)));
+            Assert.DoesNotContain(api.GetFriends().Result, f => f.User.Id == palId);
         }
 
         [Fact]
         public void RefusalsOfTheServerReachTheCallers()
         {
-            using (StandInServers.StartAll())
-            {
-                var api = new GGNakamaFriendApi(SignIn());
+            var api = new GGNakamaFriendApi(SignIn());
 
-                Assert.False(Await<bool>(cb => api.UpdateInfo("a camp name far longer than twenty", null, cb)));
-                Assert.Null(Await<GGUserModel>(cb => api.FindUser("nosuchtag", (ok, user) => cb(ok ? user : null))));
-                Assert.Equal(-1, Await<GGNakamaFriendApi.Response>(cb => api.SendGift("no-such-user", "gift_coins", cb)).status_code);
-            }
+            Assert.False(Await<bool>(cb => api.UpdateInfo("a camp name far longer than twenty", null, cb)));
+            Assert.Null(Await<GGUserModel>(cb => api.FindUser("nosuchtag", (ok, user) => cb(ok ? user : null))));
+            Assert.Equal(-1, Await<GGNakamaFriendApi.Response>(cb => api.SendGift("no-such-user", "gift_coins", cb)).status_code);
         }
 
         [Fact]
@@ -176,7 +158,7 @@ namespace MergeDragons.Tests
         {
             ISocialModuleFriendService friends = GGServices.GetFriendService();
             Assert.True(Await<bool>(cb => friends.Authenticate(cb)));
-            var pal = OtherPlayer(S0Game.Servers, "blockme" + Environment.TickCount % 10000);
+            var pal = OtherPlayer("blockme" + Environment.TickCount % 10000);
             string palId = pal.client.GetAccountAsync(pal.session).Result.User.Id;
             var friend = new GGUserModel.Friend { Id = palId };
             string myTag = friends.GetMyUserModel().Tag;
@@ -186,7 +168,7 @@ namespace MergeDragons.Tests
             GGFriendUtils.GetDefaultBlockAction(friend)();
 
             Assert.True(friend.IsBlocked);
-            Assert.True(S0Game.Until(() => palFindsMe() == -1));
+            Assert.True(TestGame.Until(() => palFindsMe() == -1));
         }
 
         static int GGNakamaFriendApiStatus(string payload)

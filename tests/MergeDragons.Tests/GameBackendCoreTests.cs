@@ -19,15 +19,7 @@ namespace MergeDragons.Tests
     {
         static IGameBackendService BootBackend()
         {
-            // The servers and the game's contexts, as GGServices.Init puts them; the backend's GameSparks adapter
-            // where they lack it.
-            AssetMapTests.EnsureServers();
-            Context.GetInstance().PutData("ctx/gamebackend", "gameBackendAdapter", "Gamesparks");
-            // The backend as GGServices registers it, unless a booted game already has it.
-            var services = new Dictionary<Type, IService>();
-            if (GGServices.GetGameBackendService() == null) services.Add(typeof(IGameBackendService), new GameBackendService());
-            if (ServiceLocator.Instance.GetService<IUserService>() == null) services.Add(typeof(IUserService), new UserService());
-            ServiceLocator.Instance.LoadServices(services);
+            TestGame.Boot();
             return GGServices.GetGameBackendService();
         }
 
@@ -47,6 +39,8 @@ namespace MergeDragons.Tests
         public void PushModuleRegistersTheClientOnceAuthenticatedAndRemovesCleanly()
         {
             IGameBackendService backend = BootBackend();
+            // A module of its own in place of the booted one, which the tests that follow keep using.
+            backend.RemoveModule<PushNotificationGBSModule>();
             backend.AddModule<PushNotificationGBSModule>();
             PushNotificationGBSModule push = backend.GetModule<PushNotificationGBSModule>();
             Assert.Equal(EnumModuleStatus.STARTED, push.Status);
@@ -64,6 +58,7 @@ namespace MergeDragons.Tests
             Assert.Contains("adapter is not set", error.Message);
             backend.RemoveModule<PushNotificationGBSModule>();
             Assert.Null(backend.GetModule<PushNotificationGBSModule>());
+            backend.AddModule<PushNotificationGBSModule>();
         }
 
         [Fact]

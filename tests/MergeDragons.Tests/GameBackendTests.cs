@@ -1,5 +1,4 @@
 using System;
-using BrataRen.Framework.Context;
 using BrataRen.Framework.Core.EventSystem;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Authentication;
@@ -10,44 +9,33 @@ namespace MergeDragons.Tests
 {
     public class GameBackendTests
     {
-        public GameBackendTests() { S0Game.Boot(); }
-
-        /// <summary>Runs the body with the game backend adapter setting naming GameSparks, as a build that uses it sets it.</summary>
-        static void WithGameSparks(Action body)
-        {
-            Context.GetInstance().PutData("ctx/gamebackend", "gameBackendAdapter", "Gamesparks", true);
-            try { body(); }
-            finally { Context.GetInstance().RemoveData("ctx/gamebackend", "gameBackendAdapter"); }
-        }
+        public GameBackendTests() { TestGame.Boot(); }
 
         [Fact]
         public void GameSparksAuthenticationStoresTheIdsMapsTheUserAndReportsThePlayerActive()
         {
-            WithGameSparks(() =>
+            var module = new AuthenticationGBSModule();
+            module.Awake();
+            module.Start();
+            bool succeeded = false, announced = false;
+            string listener = EventDispatcher.AddEventListener("ggevent-gbs-auth-success", (t, p) => announced = true);
+            try
             {
-                var module = new AuthenticationGBSModule();
-                module.Awake();
-                module.Start();
-                bool succeeded = false, announced = false;
-                string listener = EventDispatcher.AddEventListener("ggevent-gbs-auth-success", (t, p) => announced = true);
-                try
-                {
-                    module.Authenticate(() => succeeded = true, ex => Assert.Fail(ex.Message));
-                    Assert.True(S0Game.Until(() => succeeded));
-                }
-                finally { EventDispatcher.RemoveEventListener("ggevent-gbs-auth-success", listener); }
+                module.Authenticate(() => succeeded = true, ex => Assert.Fail(ex.Message));
+                Assert.True(TestGame.Until(() => succeeded));
+            }
+            finally { EventDispatcher.RemoveEventListener("ggevent-gbs-auth-success", listener); }
 
-                Assert.True(announced);
-                Assert.True(module.IsAuthenticated);
-                Assert.False(string.IsNullOrEmpty(GGServices.GetDB().GetString("gamesparksDeviceID", null)));
-                Assert.False(string.IsNullOrEmpty(GGServices.GetDB().GetString("gamesparksPlayerID", null)));
-                Assert.True(GGServices.GetDB().GetBool("gamesparksServogramMappingSucceeded", false));
+            Assert.True(announced);
+            Assert.True(module.IsAuthenticated);
+            Assert.False(string.IsNullOrEmpty(GGServices.GetDB().GetString("gamesparksDeviceID", null)));
+            Assert.False(string.IsNullOrEmpty(GGServices.GetDB().GetString("gamesparksPlayerID", null)));
+            Assert.True(GGServices.GetDB().GetBool("gamesparksServogramMappingSucceeded", false));
 
-                bool? active = null;
-                module.IsPlayerActive((isActive, reason) => active = isActive, ex => Assert.Fail(ex.Message));
-                Assert.True(S0Game.Until(() => active.HasValue));
-                Assert.True(active);
-            });
+            bool? active = null;
+            module.IsPlayerActive((isActive, reason) => active = isActive, ex => Assert.Fail(ex.Message));
+            Assert.True(TestGame.Until(() => active.HasValue));
+            Assert.True(active);
         }
 
         [Fact]
@@ -65,23 +53,20 @@ namespace MergeDragons.Tests
         [Fact]
         public void SocialModuleForwardsRequestsToGameSparksAndReportsRefusals()
         {
-            WithGameSparks(() =>
-            {
-                var module = new MDSocialGBSModule();
-                module.Awake();
-                module.Start();
+            var module = new MDSocialGBSModule();
+            module.Awake();
+            module.Start();
 
-                EnableSocialModuleForPlayerResponse enabled = null;
-                module.EnableSocialModuleForPlayer(new EnableSocialModuleForPlayerRequest(r => enabled = r, ex => Assert.Fail(ex.Message)));
-                Assert.True(S0Game.Until(() => enabled != null));
-                Assert.Equal("ok", enabled.Status);
+            EnableSocialModuleForPlayerResponse enabled = null;
+            module.EnableSocialModuleForPlayer(new EnableSocialModuleForPlayerRequest(r => enabled = r, ex => Assert.Fail(ex.Message)));
+            Assert.True(TestGame.Until(() => enabled != null));
+            Assert.Equal("ok", enabled.Status);
 
-                GameBackendServiceException unknown = null, invalid = null;
-                module.GetPlayerProfileByTag(new GetPlayerProfileByTagGBSRequest("dragonpal", r => Assert.Fail("no such event"), ex => unknown = ex));
-                module.GetPlayerProfileByTag(new GetPlayerProfileByTagGBSRequest("", r => Assert.Fail("no tag"), ex => invalid = ex));
-                Assert.True(S0Game.Until(() => unknown != null));
-                Assert.Contains("cannot be valdiated", invalid.Message);
-            });
+            GameBackendServiceException unknown = null, invalid = null;
+            module.GetPlayerProfileByTag(new GetPlayerProfileByTagGBSRequest("dragonpal", r => Assert.Fail("no such event"), ex => unknown = ex));
+            module.GetPlayerProfileByTag(new GetPlayerProfileByTagGBSRequest("", r => Assert.Fail("no tag"), ex => invalid = ex));
+            Assert.True(TestGame.Until(() => unknown != null));
+            Assert.Contains("cannot be valdiated", invalid.Message);
         }
     }
 }

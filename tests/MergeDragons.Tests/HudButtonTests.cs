@@ -12,7 +12,7 @@ namespace MergeDragons.Tests
         /// <summary>The UI root that a scene holds: the popup manager and the panels popups go under.</summary>
         static UIPanelManager SceneUi()
         {
-            S0Game.Boot();
+            TestGame.Boot();
             if (!Singleton<PopupManager>.Exists)
             {
                 var root = new GameObject("UI Root");

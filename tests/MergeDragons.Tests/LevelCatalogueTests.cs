@@ -10,15 +10,13 @@ namespace MergeDragons.Tests
     /// LevelDataManager: the level catalogue from the sheet "_Data_Levels", star tallies and the rewards they unlock.
     public class LevelCatalogueTests : IDisposable
     {
-        readonly S3Services services = new S3Services(new System.Collections.Generic.Dictionary<Type, BrataRen.Framework.Services.IService>
-        {
-            { typeof(ISocialModuleFriendService), new GGNakamaFriendService(new GGNakamaSessionApi(new GGNakamaSessionApi.ServerProfile { host = "game-server.example", port = 443, isSecure = true, serverKey = "x" })) },
-        });
         readonly string root = Path.Combine(Path.GetTempPath(), "t3-levels-" + Path.GetRandomFileName());
         readonly string savedRoot = Resources.RootPath;
 
         public LevelCatalogueTests()
         {
+            FrameDriver.Reset();
+            TestGame.Boot();
             Directory.CreateDirectory(root);
             File.WriteAllText(Path.Combine(root, "_Data_Levels.txt"),
                 "Level ID\tIs a Home Area\tLevel Complete Sound Index\n" +
@@ -41,7 +39,7 @@ namespace MergeDragons.Tests
             GGSyncManager.Instance.ClearAllData();
             GGSaveLoad.cloudManager = null;
             GGSyncManager.SetEnabled(false);
-            services.Dispose();
+            FrameDriver.Reset();
         }
 
         static void Reset()

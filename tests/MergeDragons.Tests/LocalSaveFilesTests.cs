@@ -16,38 +16,6 @@ namespace MergeDragons.Tests
     {
         readonly string m_Dir = "t1_save_" + Guid.NewGuid().ToString("N");
 
-        internal static IPersistencyService EnsureDB()
-        {
-            if (GGServices.GetDB() == null)
-            {
-                // As GGApp.Init registers it.
-                ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
-                {
-                    { typeof(IPersistencyService), new PersistencyService(new IDataStoreAdapter[] { new PlayerPrefsAdapter() }) }
-                });
-            }
-            return GGServices.GetDB();
-        }
-
-        /// <summary>Registers a service as the game does (ServiceLocator.LoadServices, which wakes and starts it) for
-        /// one test; disposing puts back whatever was registered before, untouched, for the tests that follow.</summary>
-        internal static IDisposable SwapService(Type type, IService service)
-        {
-            var services = (Dictionary<Type, IService>)typeof(ServiceLocator)
-                .GetField("services", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(ServiceLocator.Instance);
-            services.TryGetValue(type, out IService previous);
-            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService> { { type, service } });
-            return new Restore(() => { if (previous != null) services[type] = previous; else services.Remove(type); });
-        }
-
-        sealed class Restore : IDisposable
-        {
-            readonly Action m_Action;
-            public Restore(Action action) { m_Action = action; }
-            public void Dispose() { m_Action(); }
-        }
-
         string SavePath { get { return Path.Combine(Application.persistentDataPath, m_Dir); } }
 
         public void Dispose()
@@ -111,7 +79,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void SaveDirectoryChangeKeepsThePreviousFolderAndFixesFullPathsToNames()
         {
-            IPersistencyService db = EnsureDB();
+            IPersistencyService db = TestGame.DB;
             string current = db.GetString("gg_save_folder_path", null), previous = db.GetString("gg_save_previous_folder_path", null);
             GGSaveDirectory.Clear();
             Assert.Equal(string.Empty, GGSaveDirectory.current);

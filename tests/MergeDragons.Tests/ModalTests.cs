@@ -44,7 +44,7 @@ namespace MergeDragons.Tests
         /// <summary>A modal built as its prefab line would build it (with its transition), opened.</summary>
         static T Open<T>(params string[] lines) where T : Component
         {
-            S0Game.Boot();
+            TestGame.Boot();
             var modal = Object.Instantiate(Prefabs.Build("S0Modal", Prefabs.Parse(lines))).GetComponent<T>();
             modal.GetComponentInChildren<Component_NGUI_UITransition>().Show(false);
             FrameDriver.Run(10);

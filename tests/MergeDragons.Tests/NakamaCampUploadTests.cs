@@ -14,21 +14,19 @@ namespace MergeDragons.Tests
     /// GGSaveLoad.SaveCamp does once the remote setting upload_camp_to_nakama_enabled is on.
     public class NakamaCampUploadTests : IDisposable
     {
-        readonly StandInServerSet servers = StandInServers.StartAll();
         readonly GGNakamaSessionApi session;
         readonly GGNakamaCloudService cloud;
-        readonly S3Services services;
+        readonly IDisposable m_Swap;
 
         public NakamaCampUploadTests()
         {
+            FrameDriver.Reset();
+            TestGame.Boot();
+            // A session of its own (not the booted game's, which may be signed in), pointed at the Nakama stand-in.
             session = new GGNakamaSessionApi(new GGNakamaSessionApi.ServerProfile { host = "game-server.example", port = 443, isSecure = true, serverKey = "x" });
             cloud = new GGNakamaCloudService(session);
-            services = new S3Services(new Dictionary<Type, IService>
-            {
-                { typeof(BrataRen.Framework.Services.User.IUserService), new BrataRen.Framework.Services.User.UserService() },
-                { typeof(ICloudService), cloud },
-            });
-            services.DB.SetBool("upload_camp_to_nakama_enabled", true);
+            m_Swap = TestGame.Use(typeof(ICloudService), cloud);
+            TestGame.DB.SetBool("upload_camp_to_nakama_enabled", true);
             PlayerPrefs.DeleteKey("nakama_cloud_dirty");
 
             GGSyncManager.SetEnabled(true);
@@ -41,8 +39,9 @@ namespace MergeDragons.Tests
             GGSyncManager.Instance.ClearAllData();
             PlayerPrefs.DeleteKey("nakama_cloud_dirty");
             GGSyncManager.SetEnabled(false);
-            services.Dispose();
-            servers.Dispose();
+            TestGame.DB.Remove("upload_camp_to_nakama_enabled");
+            m_Swap.Dispose();
+            FrameDriver.Reset();
         }
 
         static bool Wait(Func<bool> condition)

@@ -7,14 +7,16 @@ namespace MergeDragons.Tests
     /// The key-value store that GGApp registers (PersistencyService over PlayerPrefsAdapter) and its listeners.
     public class PersistencyServiceTests : System.IDisposable
     {
-        readonly S3Services services = new S3Services();
-
-        public void Dispose() { services.Dispose(); }
+        public void Dispose()
+        {
+            foreach (string key in new[] { "t3/int", "t3/long", "t3/float", "t3/string", "t3/bool", "t3/text", "t3/gems", "t3/other" })
+                TestGame.DB.Remove(key);
+        }
 
         [Fact]
         public void TypedValuesReadBackAfterARestart()
         {
-            var db = services.DB;
+            var db = TestGame.DB;
             db.SetInt("t3/int", 5);
             db.SetLong("t3/long", 1234567890123L);
             db.SetFloat("t3/float", 2.5f);
@@ -35,7 +37,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void MissingOrOtherTypedKeysGiveTheDefaultAndRemoveForgetsAKey()
         {
-            var db = services.DB;
+            var db = TestGame.DB;
             db.SetString("t3/text", "abc");
             Assert.Equal(7, db.GetInt("t3/text", 7));
             Assert.Equal(-1, db.GetInt("t3/none", -1));
@@ -50,7 +52,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void ListenersHearEachSetOfTheirKeyUntilRemoved()
         {
-            var db = services.DB;
+            var db = TestGame.DB;
             var heard = new List<object>();
             System.Action<object, object> listener = (key, value) => heard.Add(value);
             db.AddListener("t3/gems", listener);

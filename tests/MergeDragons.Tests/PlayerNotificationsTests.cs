@@ -14,7 +14,7 @@ namespace MergeDragons.Tests
     /// rewarded video counters (GGPlayer).</summary>
     public class PlayerNotificationsTests : IDisposable
     {
-        readonly IPersistencyService m_DB = LocalSaveFilesTests.EnsureDB();
+        readonly IPersistencyService m_DB = TestGame.DB;
         readonly GGLocalSaveManager m_SavedLocalManager = GGSaveLoad.localManager;
         readonly IDisposable m_Push;
         readonly bool m_HadCap, m_HadAmount;
@@ -26,7 +26,7 @@ namespace MergeDragons.Tests
             foreach (string key in new[] { "local_notif_toggle", "local_notif_migration", "sttg/pushnotification/permission", "rv_chalice_cooldown", "rv_dragon_sleep_cooldown" })
                 m_DB.Remove(key);
             // As GGServices registers it.
-            m_Push = LocalSaveFilesTests.SwapService(typeof(IPushNotification), PushNotificationService.GetPlatformService());
+            m_Push = TestGame.Use(typeof(IPushNotification), PushNotificationService.GetPlatformService());
             m_HadCap = Currencies.CurrencyCaps.TryGetValue(CurrencyID.Energy, out m_Cap);
             m_HadAmount = Currencies.CurrencyAmounts.TryGetValue(CurrencyID.Energy, out m_Amount);
             AndroidNotifications.cancelAll();

@@ -19,7 +19,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void CampStatsAndMetricsSavedThroughTheSaveStoreLoadBack()
         {
-            S0Game.Boot();
+            TestGame.Boot();
             var stats = new SaveData_HomeStats { m_dragonPower = 321, m_starsEarned = 12, m_bestDragon1 = "Dragon_Fire_3", m_homeSleepDiscount = 4, m_bestHomeId = "MonsterHouse_2" };
             GGSaveLoad.SaveHomeStats("Level_Home_S0Test", stats);
             SaveData_HomeStats loaded = GGSaveLoad.LoadHomeStats("Level_Home_S0Test");

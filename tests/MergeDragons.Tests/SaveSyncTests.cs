@@ -9,11 +9,12 @@ namespace MergeDragons.Tests
     /// The save-sync engine (GGSyncManager over the SQLite store "md_db"), its sync actions and the GGSaveLoad facade.
     public class SaveSyncTests : IDisposable
     {
-        readonly S3Services services = new S3Services();
         readonly S3Host host;
 
         public SaveSyncTests()
         {
+            FrameDriver.Reset();
+            TestGame.Boot();
             host = new GameObject("sync host").AddComponent<S3Host>();
             GGSyncManager.SetEnabled(true);
             GGSyncManager.CreateInstance(new GGSyncManagerSQLite(), host);
@@ -27,7 +28,7 @@ namespace MergeDragons.Tests
             GGSyncManager.Instance.ClearAllData();
             GGSaveLoad.cloudManager = null;
             GGSyncManager.SetEnabled(false);
-            services.Dispose();
+            FrameDriver.Reset();
         }
 
         static GGSyncObject File(string key, object value)

@@ -17,26 +17,18 @@ namespace MergeDragons.Tests
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "t3-store-" + Path.GetRandomFileName());
         readonly string savedRoot = Resources.RootPath;
-        readonly StandInServerSet servers = StandInServers.StartAll();
-        readonly S3Services services;
 
         public StorePurchaseTests()
         {
+            FrameDriver.Reset();
+            TestGame.Boot();
             Directory.CreateDirectory(root);
             File.WriteAllText(Path.Combine(root, PremiumCurrencyPackDefinition.k_DataResourceFileName + ".txt"),
                 "Unity ID\tKind\tCost\tGems\tSave ID\n" +
                 "timedbundlechest_3\tTimedBundle\t4.99\t0\ttimedbundlechest_3\n");
             Resources.RootPath = root;
             StandInStore.Reset();
-            services = new S3Services(new Dictionary<Type, IService>
-            {
-                { typeof(IUserService), new UserService() },
-                { typeof(ITimerService), new TimerService() },
-                { typeof(IGameStatsService), new GameStatsService() },
-                { typeof(IBundleService), new BundleService() },
-            });
-            // what GGApp.Init puts for the analytics service, then what GGServices' init callback reads
-            BrataRen.Framework.Context.ContextBuilder.Create().BeginContext("AnalyticsService").PutData("ApplicationId", "mergedragonsa").EndContext();
+            // what GGServices' init callback reads
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             InnerMetrics.Init(new SaveData_InnerMetrics());
             GGIAPStoreHelper.Init();
@@ -56,8 +48,11 @@ namespace MergeDragons.Tests
             }
             PremiumCurrencyPackDefinition.Definitions.Clear();
             PremiumCurrencyPackDefinition.DefinitionMap.Clear();
-            services.Dispose();
-            servers.Dispose();
+            GGServices.GetBundleService().StopBundleTimer("timedbundlechest_3");
+            TestGame.DB.Remove("timedbundlechest_3");
+            TestGame.DB.Remove("sttg/iapvpolicy");
+            GGABTestUtils.ReadPersistedABTestConfigToContext();
+            FrameDriver.Reset();
         }
 
         [Fact]
@@ -67,7 +62,7 @@ namespace MergeDragons.Tests
             Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
 
             Assert.False(StandInStore.Purchases[0].Paid);
-            Assert.NotEqual(2, services.DB.GetInt("timedbundlechest_3", 0));
+            Assert.NotEqual(2, TestGame.DB.GetInt("timedbundlechest_3", 0));
         }
 
         [Fact]
@@ -79,7 +74,7 @@ namespace MergeDragons.Tests
             Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
 
             Assert.True(StandInStore.Purchases[0].Paid);
-            Assert.Equal(2, services.DB.GetInt("timedbundlechest_3", 0));
+            Assert.Equal(2, TestGame.DB.GetInt("timedbundlechest_3", 0));
             Assert.NotEqual(EnumTimerStatus.STARTED, GGServices.GetTimerService().GetTimer("timedbundlechest_3").Status);
             Assert.Equal(1, InnerMetrics.NumPurchasesMade);
             var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -90,7 +85,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void UnderTheVerifyFirstPolicyARejectedReceiptAwardsNothing()
         {
-            services.DB.SetInt("sttg/iapvpolicy", 1);
+            TestGame.DB.SetInt("sttg/iapvpolicy", 1);
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             GGServices.GetBundleService().StartBundleTimer("timedbundlechest_3");
             StandInStore.ApproveNextPurchase();
@@ -109,7 +104,7 @@ namespace MergeDragons.Tests
 
             Assert.True(StandInStore.Purchases[0].Paid);
             Assert.True(InnerMetrics.HasEverFailedIapVerification);
-            Assert.NotEqual(2, services.DB.GetInt("timedbundlechest_3", 0));
+            Assert.NotEqual(2, TestGame.DB.GetInt("timedbundlechest_3", 0));
         }
     }
 }

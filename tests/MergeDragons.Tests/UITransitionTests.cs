@@ -7,7 +7,7 @@ namespace MergeDragons.Tests
     {
         static Component_NGUI_UITransition Modal(float delayIn = 0f, float delayOut = 0f)
         {
-            S0Game.Boot();
+            TestGame.Boot();
             var go = new GameObject("S0Modal");
             go.AddComponent<UIWidget>();
             var transition = go.AddComponent<Component_NGUI_UITransition>();

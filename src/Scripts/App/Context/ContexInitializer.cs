@@ -11,7 +11,7 @@ namespace BrataRen.Framework.Core.App {
         /// <summary>
         /// The game's contexts, put before GGApp.Init: the shared secret of the studio's REST services (CRM,
         /// moderation; the MD_SHARED_SECRET setting), the GDPR service's hash secret (MD_GDPR_SECRET), the asset
-        /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the game backend's modules (cloud save, live
+        /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the game backend's adapter (GameSparks) and modules (cloud save, live
         /// events, push notifications, social), the CRM code and gift handlers, the A/B test
         /// implementations and the Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting).
         /// </summary>
@@ -35,6 +35,7 @@ namespace BrataRen.Framework.Core.App {
             .PutData("redeemgiftimpl", new CRMServiceRedeemGiftImpl())
             .EndContext()
             .BeginContext("ctx/gamebackend")
+            .PutData("gameBackendAdapter", "Gamesparks")
             .PutData("enabledModules", new List<System.Type> {
                 typeof(global::BrataRen.Framework.Services.GameBackend.Persistency.PersistencyGBSModule),
                 typeof(global::BrataRen.Framework.Services.GameBackend.LiveEvent.LiveEventGBSModule),

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using BrataRen.Framework.Services;
+using BrataRen.MergeDragons;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// <summary>What the whole test process shares, set up once before any test or game code runs: a fresh
+    /// persistent data folder (PlayerPrefs, the SQLite md_db, save files) for this process alone, and the servers'
+    /// stand-ins, whose MD_* settings the game reads once into its statics and contexts.</summary>
+    internal static class TestProcess
+    {
+        /// <summary>The servers' stand-ins of this process, running until it ends.</summary>
+        public static StandInServerSet Servers { get; private set; }
+
+        [ModuleInitializer]
+        internal static void Start()
+        {
+            string root = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+            string folder = Path.Combine(string.IsNullOrEmpty(root) ? Path.GetTempPath() : root,
+                "MergeDragons.Tests-" + Environment.ProcessId + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+            Servers = StandInServers.StartAll();
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                Servers.Dispose();
+                try { Directory.Delete(folder, true); } catch (Exception) { }
+            };
+        }
+    }
+
+    /// <summary>The game booted once per process as the first scene boots it (examples/Play): the Game prefab's
+    /// Awake runs GGServices.Init, which registers the services. Tests use these services; a test that needs another
+    /// service in place of one of them swaps it in with Use, which puts the booted one back.</summary>
+    internal static class TestGame
+    {
+        static Dictionary<Type, IService> s_Booted;
+
+        static Dictionary<Type, IService> Registered
+        {
+            get
+            {
+                return (Dictionary<Type, IService>)typeof(ServiceLocator)
+                    .GetField("services", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ServiceLocator.Instance);
+            }
+        }
+
+        /// <summary>The servers' stand-ins that the game is pointed at.</summary>
+        public static StandInServerSet Servers { get { return TestProcess.Servers; } }
+
+        public static void Boot()
+        {
+            if (s_Booted == null)
+            {
+                Assert.False(GGServices.isReady, "the game's services were started outside TestGame.Boot");
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
+                Assert.True(Until(() => GGServices.isReady));
+                s_Booted = new Dictionary<Type, IService>(Registered);
+            }
+            // A service a test swapped in and left behind gives way to the booted one.
+            foreach (KeyValuePair<Type, IService> kv in s_Booted) Registered[kv.Key] = kv.Value;
+            // Game.Coroutine_LoadGameData's audio step: the screens play their sounds through it. Sound is off, as a
+            // player's settings may have it: the audio player prefab comes with the asset bundles.
+            if (!Singleton<AudioManager>.Exists) UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
+            AudioManager.Instance.IsSoundOn = false;
+            // The page-flip clips that the AudioManager prefab holds (a closing modal plays the third one).
+            if (AudioManager.Instance.SFX_Bundle_PageFlipSound == null || AudioManager.Instance.SFX_Bundle_PageFlipSound.Length < 3)
+                AudioManager.Instance.SFX_Bundle_PageFlipSound = new[] { Resources.Load<AudioClip>("PageFlip_1"), Resources.Load<AudioClip>("PageFlip_2"), Resources.Load<AudioClip>("PageFlip_3") };
+        }
+
+        /// <summary>The booted game's key-value store (PersistencyService over PlayerPrefs, as GGApp.Init registers it).</summary>
+        public static BrataRen.Framework.Services.Database.IPersistencyService DB { get { Boot(); return GGServices.GetDB(); } }
+
+        /// <summary>Runs frames until the condition holds (an answer of a server stand-in has come), at most 10 s.</summary>
+        public static bool Until(Func<bool> condition, float deltaTime = FrameDriver.DefaultDeltaTime)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds > 10) return false;
+                FrameDriver.Frame(deltaTime);
+            }
+            return true;
+        }
+
+        /// <summary>Registers a service as the game does (ServiceLocator.LoadServices, which wakes and starts it) for
+        /// one test; disposing puts back whatever was registered before, untouched, for the tests that follow.</summary>
+        public static IDisposable Use(Type type, IService service)
+        {
+            Dictionary<Type, IService> services = Registered;
+            services.TryGetValue(type, out IService previous);
+            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService> { { type, service } });
+            return new Restore(() => { if (previous != null) services[type] = previous; else services.Remove(type); });
+        }
+
+        sealed class Restore : IDisposable
+        {
+            readonly Action m_Action;
+            public Restore(Action action) { m_Action = action; }
+            public void Dispose() { m_Action(); }
+        }
+    }
+
+    /// A scene object to run coroutines on, as the Game object does.
+    public class S3Host : MonoBehaviour
+    {
+    }
+}
