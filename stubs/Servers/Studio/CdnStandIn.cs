@@ -3,6 +3,7 @@
 //                                            Data/cdn/versions.json for the platform and app version (or "*"), else
 //                                            the highest numbered version folder under Data/cdn/{platform}/
 //   GET /{platform}/{version}/{file}      -> that file under Data/cdn/ (assetmap_a.json, bundles), 404 when absent
+//   GET /{platform}/{bundle}              -> a bundle: the file, or a folder of its assets sent as a zip (see AssetBundle)
 using System;
 using System.IO;
 using System.Linq;
@@ -26,9 +27,19 @@ namespace Stubs.Servers
             }
             if (parts.Length < 2 || parts.Any(p => p.Length == 0 || p == "." || p == "..")) return HttpResponseData.Text(404, "not found", "text/plain");
             string file = StandInData.PathOf(Path.Combine("cdn", Path.Combine(parts)));
+            if (file != null && Directory.Exists(file)) return HttpResponseData.Bytes(200, ZipOf(file), "application/octet-stream");
             if (file == null || !File.Exists(file)) return HttpResponseData.Text(404, "not found", "text/plain");
             string type = file.EndsWith(".json", StringComparison.OrdinalIgnoreCase) ? "application/json" : "application/octet-stream";
             return HttpResponseData.Bytes(200, File.ReadAllBytes(file), type);
+        }
+
+        static byte[] ZipOf(string folder)
+        {
+            var data = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(data, System.IO.Compression.ZipArchiveMode.Create, true))
+                foreach (string f in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+                    using (Stream s = zip.CreateEntry(Path.GetRelativePath(folder, f).Replace('\\', '/')).Open()) s.Write(File.ReadAllBytes(f));
+            return data.ToArray();
         }
 
         static long VersionFor(string platform, string appVersion)
