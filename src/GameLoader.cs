@@ -62,6 +62,15 @@ public class GameLoader : MonoBehaviour
         }
     }
 
+    private void Update()
+    {
+        // The game data is loaded: leave the loader for the home camp, or the world map while there is no camp yet
+        if (Game.IsLoaded && Game.GameState == GameStateID.GameLoadBegin)
+        {
+            Game.Instance.Request_LoadHome(true);
+        }
+    }
+
     private void OnDestroy()
     {
         if (s_instance == this)

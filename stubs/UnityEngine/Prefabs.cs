@@ -57,6 +57,12 @@ namespace UnityEngine
 
         public static bool Has(string path) { return FindLine(Lines, path) != null; }
 
+        /// <summary>The resource paths of the prefab lines in the folder (root lines only), in file order.</summary>
+        public static string[] In(string folder)
+        {
+            return Lines.Keys.Where(k => !k.Contains('>') && string.Equals(Path.GetDirectoryName(Key(k)).Replace('\\', '/'), folder, StringComparison.OrdinalIgnoreCase)).Select(Key).ToArray();
+        }
+
         /// <summary>The key of the line of the path among lines (names compared without '!' marks and case), or null.</summary>
         internal static string FindLine(Dictionary<string, string[]> lines, string path)
         {

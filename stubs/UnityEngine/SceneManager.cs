@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's SceneManagement: LoadScene makes the named scene active, unloads the
 // objects of the scene before (all but DontDestroyOnLoad ones, for a single load), raises sceneLoaded and,
 // for a single load, sends OnLevelWasLoaded(buildIndex) to the live behaviours as Unity does.
-// Scene files are engine assets and are not read.
+// Scene files are engine assets and are not read: a scene's root objects are the prefab lines under
+// "Scenes/<scene name>/" in src/Resources/prefabs.txt (see Prefabs), built when the scene loads.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +62,7 @@ namespace UnityEngine.SceneManagement
             }
             var scene = new Scene { m_Handle = s_NextHandle++, m_Name = sceneName };
             s_Loaded.Add(scene);
+            foreach (string root in Prefabs.In("Scenes/" + sceneName)) Object.Instantiate(Prefabs.Load(root)).name = System.IO.Path.GetFileName(root);
             Time.levelLoadTime = Time.time;
             if (mode == LoadSceneMode.Single) SetActiveScene(scene);
             sceneLoaded?.Invoke(scene, mode);
