@@ -723,19 +723,11 @@ public class DrawnObject : MonoBehaviour
 
     #region State queries
 
-    public bool IsNotNull()
-    {
-        return this != null && gameObject != null;
-    }
-
-    public bool IsNull()
-    {
-        return !IsNotNull();
-    }
+    // IsNotNull() and IsNull() are the UnityObjectExtensions ones: callers ask them of fields that may hold no object.
 
     public bool Verify()
     {
-        return IsNotNull() && !m_destroyedImmediately;
+        return this.IsNotNull() && !m_destroyedImmediately;
     }
 
     public bool Idle()
