@@ -84,7 +84,8 @@ namespace com.adjust.sdk
                 config.sessionFailure?.Invoke(new AdjustSessionFailure { Message = "Missing app token", Timestamp = Now });
                 return;
             }
-            config.sessionSuccess?.Invoke(new AdjustSessionSuccess { Adid = Adid, Message = "Session tracked", Timestamp = Now });
+            // As the SDK, the session's answer comes later (after the frame), not inside start.
+            FrameDriver.EndOfFrame(() => config.sessionSuccess?.Invoke(new AdjustSessionSuccess { Adid = Adid, Message = "Session tracked", Timestamp = Now }));
         }
 
         public static void trackEvent(AdjustEvent adjustEvent)
