@@ -28,6 +28,8 @@ public static class Program
             reached = (Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel);
         }
 
+        if (reached) FrameDriver.Run(120); // two seconds on the first screen, as a player would see it
+
         Console.WriteLine(reached
             ? $"[Play] reached {Game.GameState} after {frames} frames ({Time.time:F1} s of game time)"
             : $"[Play] stopped after {frames} frames in state {(Game.Instance != null ? Game.GameState.ToString() : "no Game")}");

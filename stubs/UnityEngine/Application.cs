@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Application: paths, platform, version and the log event.
 // persistentDataPath comes from the environment variable UNITY_PERSISTENT_DATA_PATH, else a folder
-// under the system temp folder. OpenURL is recorded and logged; nothing is opened.
+// under the system temp folder (a test may point it elsewhere with SetPersistentDataPath). OpenURL is recorded and logged; nothing is opened.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,6 +57,8 @@ namespace UnityEngine
                 return s_PersistentDataPath;
             }
         }
+        /// <summary>The stand-in's own (not a Unity API): points persistentDataPath at another folder, for tests.</summary>
+        public static void SetPersistentDataPath(string path) { Directory.CreateDirectory(path); s_PersistentDataPath = path; }
         public static string dataPath { get { return Resources.RootPath == null ? AppContext.BaseDirectory : Path.GetDirectoryName(Resources.RootPath); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string temporaryCachePath { get { string p = Path.Combine(persistentDataPath, "Cache"); Directory.CreateDirectory(p); return p; } }
