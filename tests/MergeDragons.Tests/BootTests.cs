@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using BrataRen.MergeDragons;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace MergeDragons.Tests
+{
+    // The program's start: the first scene's boot object "Game", through GGServices, the save store and the load
+    // steps, to the world map (a new player has no camp yet); and a second start on the first one's save.
+    // Each start runs as a program of its own would: in a fresh load context (the game's and the engine's statics
+    // start anew), on the folder given as its persistentDataPath; only the servers' stand-ins are shared.
+    public class BootTests
+    {
+        static StandInServerSet s_servers;
+
+        [Fact]
+        public void GameBootsToTheWorldMap()
+        {
+            string folder = FreshFolder();
+            string[] run = StartProgram(nameof(Boot), folder, 0);
+
+            Assert.Equal("WorldMap", run[0]);
+            Assert.True(File.Exists(Path.Combine(folder, "md_db.db")));
+        }
+
+        [Fact]
+        public void SecondStartLoadsWhatTheFirstSaved()
+        {
+            string folder = FreshFolder();
+            string[] first = StartProgram(nameof(Boot), folder, 7);
+            string[] second = StartProgram(nameof(Boot), folder, 0);
+
+            Assert.Equal("WorldMap", first[0]);
+            Assert.Equal("WorldMap", second[0]);
+            Assert.Equal("False", first[3]);
+            Assert.Equal("True", second[3]);
+            Assert.Equal(first[1], second[1]);
+            Assert.Equal(first[2], second[2]);
+        }
+
+        // Inside a fresh context: boots, gives the player coinsToAdd coins, quits as the program does; answers the state
+        // reached, the user id, the coins, and whether the save store was migrated (saved to) before this start.
+        static string[] Boot(string persistentDataPath, int coinsToAdd)
+        {
+            Application.SetPersistentDataPath(persistentDataPath);
+            bool hadSave = File.Exists(Path.Combine(persistentDataPath, "md_db.db"));
+            Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
+            FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f);
+            if (coinsToAdd != 0)
+            {
+                Currencies.UpdateCurrencyAmount(CurrencyID.Emblems, coinsToAdd);
+                GGSaveLoad.SaveEssentials();
+            }
+            string[] result =
+            {
+                Game.GameState.ToString(), GGServices.GetUserService().GetUserID(),
+                Currencies.GetCurrencyAmount(CurrencyID.Emblems).ToString(), (hadSave && GGSaveLoad.IsMigrated()).ToString()
+            };
+            FrameDriver.Quit();
+            FrameDriver.Run(10, 0.25f);
+            FrameDriver.Reset();
+            return result;
+        }
+
+        static string[] StartProgram(string method, string persistentDataPath, int coinsToAdd)
+        {
+            s_servers ??= StandInServers.StartAll();
+            Assembly tests = new FreshProgram().LoadFromAssemblyPath(typeof(BootTests).Assembly.Location);
+            MethodInfo boot = tests.GetType(typeof(BootTests).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
+            return (string[])boot.Invoke(null, new object[] { persistentDataPath, coinsToAdd });
+        }
+
+        // The game, the stand-ins and these tests loaded anew; the libraries are shared with the test run.
+        sealed class FreshProgram : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name)
+            {
+                string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                bool own = name.Name == "MergeDragons" || name.Name == "Stubs" || name.Name == typeof(BootTests).Assembly.GetName().Name;
+                return own && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
+        }
+
+        static string FreshFolder()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "MergeDragonsBoot_" + Path.GetRandomFileName());
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+}
