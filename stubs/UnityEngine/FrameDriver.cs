@@ -1,9 +1,13 @@
 // The stand-in's own frame driver (not a Unity API): it does the engine's part of each frame.
 // Frame() advances Time, runs Start before a behaviour's first Update, Update, the coroutines,
 // Invoke/InvokeRepeating, LateUpdate, OnGUI and the end-of-frame work (WaitForEndOfFrame, Destroy).
+// As Unity's UnitySynchronizationContext, an await in a script callback (or during a frame) resumes on the
+// engine's thread, in the frame after its task ends, not on a pool thread.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -22,6 +26,31 @@ namespace UnityEngine
 
         public const float DefaultDeltaTime = 1f / 60f;
 
+        sealed class FrameSynchronizationContext : SynchronizationContext
+        {
+            readonly ConcurrentQueue<(SendOrPostCallback, object)> m_Posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) { m_Posted.Enqueue((d, state)); }
+            public override SynchronizationContext CreateCopy() { return this; }
+            internal void RunPosted()
+            {
+                for (int n = m_Posted.Count; n > 0 && m_Posted.TryDequeue(out var p); n--)
+                {
+                    try { p.Item1(p.Item2); } catch (Exception e) { Debug.LogException(e); }
+                }
+            }
+            internal void Clear() { while (m_Posted.TryDequeue(out _)) { } }
+        }
+        static readonly FrameSynchronizationContext s_Sync = new FrameSynchronizationContext();
+
+        /// <summary>Makes the engine's context current for a script callback; returns the one to put back.</summary>
+        internal static SynchronizationContext EnterCallback()
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(s_Sync);
+            return previous;
+        }
+        internal static void LeaveCallback(SynchronizationContext previous) { SynchronizationContext.SetSynchronizationContext(previous); }
+
         /// <summary>Runs each frame after the Updates: the tween stand-ins (LeanTween, iTween, DOTween) step here.</summary>
         internal static event Action Tweens;
 
@@ -32,6 +61,12 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds (scaled by Time.timeScale).</summary>
         public static void Frame(float deltaTime = DefaultDeltaTime)
         {
+            SynchronizationContext previous = EnterCallback();
+            try { RunFrame(deltaTime); } finally { LeaveCallback(previous); }
+        }
+
+        static void RunFrame(float deltaTime)
+        {
             Time.Advance(deltaTime);
             s_Behaviours.RemoveAll(mb => { if (!mb.m_Destroyed) return false; s_Registered.Remove(mb); return true; });
 
@@ -39,6 +74,7 @@ namespace UnityEngine
             foreach (Timed t in s_Timed.Where(t => t.Due <= Time.time).ToArray()) { s_Timed.Remove(t); t.Action(); }
             foreach (Func<bool> poll in s_Polls.ToArray()) if (poll()) s_Polls.Remove(poll);
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) mb.InvokeMessage("Update", null);
+            s_Sync.RunPosted();
             Tweens?.Invoke();
             foreach (Invocation inv in s_Invokes.Where(i => i.Due <= Time.time).ToArray())
             {
@@ -84,6 +120,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in GameObject.s_Live.Where(g => g.transform.parent == null).ToArray()) Object.DestroyImmediate(go);
             s_Behaviours.Clear(); s_Registered.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Timed.Clear(); s_EndOfFrame.Clear(); s_Polls.Clear();
+            s_Sync.Clear();
         }
 
         internal static void Schedule(float delay, Action action) { s_Timed.Add(new Timed { Due = Time.time + delay, Action = action }); }

@@ -38,8 +38,10 @@ namespace UnityEngine
             if (m == null) return false;
             object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
             object result;
+            System.Threading.SynchronizationContext previous = FrameDriver.EnterCallback();
             try { result = m.Invoke(this, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return true; }
+            finally { FrameDriver.LeaveCallback(previous); }
             if (result is IEnumerator routine) StartCoroutine(routine);
             return true;
         }

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's PlayerPrefs: key/value settings kept in a JSON file under
-// Application.persistentDataPath, written on every change.
+// Application.persistentDataPath, written on every change. Safe to call from the threads that the stand-ins'
+// network answers come back on.
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -8,23 +10,27 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> s_Values;
+        static readonly object s_Lock = new object();
+        static ConcurrentDictionary<string, object> s_Values;
         static string s_LoadedFrom;
 
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
-        static Dictionary<string, object> Values
+        static ConcurrentDictionary<string, object> Values
         {
             get
             {
-                if (s_Values == null || s_LoadedFrom != FilePath)
+                lock (s_Lock)
                 {
-                    s_LoadedFrom = FilePath;
-                    s_Values = File.Exists(s_LoadedFrom)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(s_LoadedFrom)) ?? new Dictionary<string, object>()
-                        : new Dictionary<string, object>();
+                    if (s_Values == null || s_LoadedFrom != FilePath)
+                    {
+                        s_LoadedFrom = FilePath;
+                        s_Values = new ConcurrentDictionary<string, object>(File.Exists(s_LoadedFrom)
+                            ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(s_LoadedFrom)) ?? new Dictionary<string, object>()
+                            : new Dictionary<string, object>());
+                    }
+                    return s_Values;
                 }
-                return s_Values;
             }
         }
 
@@ -41,12 +47,15 @@ namespace UnityEngine
         // Unity never answers null: a null default comes back as "".
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue ?? ""; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
+        public static void DeleteKey(string key) { if (Values.TryRemove(key, out _)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
+            lock (s_Lock)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
+            }
         }
     }
 }
