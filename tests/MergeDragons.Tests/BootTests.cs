@@ -70,6 +70,7 @@ namespace MergeDragons.Tests
         static string[] StartProgram(string method, string persistentDataPath, int coinsToAdd)
         {
             s_servers ??= StandInServers.StartAll();
+            s_servers.ExportEnvironment(); // another test class may have pointed the settings at servers of its own
             Assembly tests = new FreshProgram().LoadFromAssemblyPath(typeof(BootTests).Assembly.Location);
             MethodInfo boot = tests.GetType(typeof(BootTests).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
             return (string[])boot.Invoke(null, new object[] { persistentDataPath, coinsToAdd });
