@@ -22,6 +22,9 @@ namespace MergeDragons.Tests
         [ModuleInitializer]
         internal static void Start()
         {
+            // Once per process: a program that BootTests starts in a load context of its own runs this again.
+            if (Environment.GetEnvironmentVariable("MD_TESTS_PROCESS") != null) return;
+            Environment.SetEnvironmentVariable("MD_TESTS_PROCESS", Environment.ProcessId.ToString());
             string root = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
             string folder = Path.Combine(string.IsNullOrEmpty(root) ? Path.GetTempPath() : root,
                 "MergeDragons.Tests-" + Environment.ProcessId + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
