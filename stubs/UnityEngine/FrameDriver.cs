@@ -120,7 +120,8 @@ namespace UnityEngine
         {
             foreach (GameObject go in GameObject.s_Live.Where(g => g.transform.parent == null).ToArray()) Object.DestroyImmediate(go);
             s_Behaviours.Clear(); s_Registered.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Timed.Clear(); s_EndOfFrame.Clear(); s_Polls.Clear();
-            s_Sync.Clear();
+            // The awaits still running go on in the next frames, as in Unity, where a scene load does not drop them
+            // (a dropped one left the game's statics mid-task, e.g. GGNakamaCloudSave uploading for good).
         }
 
         internal static void Schedule(float delay, Action action) { s_Timed.Add(new Timed { Due = Time.time + delay, Action = action }); }

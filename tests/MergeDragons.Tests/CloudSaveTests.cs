@@ -33,10 +33,11 @@ namespace MergeDragons.Tests
             FrameDriver.Reset();
         }
 
-        /// The player's saved data on the backend's stand-in: none before each test.
+        /// The player's saved data on the backend's stand-in and the cloud save switch: none and off before each test.
         static void ClearRemote()
         {
             GameSparks.Core.GSInProcessBackend.GameDataOf(GGServices.GetUserService().GetUserID()).Clear();
+            GGServices.GetDB().Remove("is_cloud_sync_enabled");
         }
 
         static string Remote(string key)

@@ -4,6 +4,7 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.CRMService;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
+using Stubs.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -60,13 +61,24 @@ namespace MergeDragons.Tests
         public void GiftRedeemAtLoadCreditsTheWaitingGifts()
         {
             TestGame.Boot();
-            int before = Currencies.Premium;
-            bool? ok = null;
-            GGServices.GetCRMService().RedeemGift(() => ok = true, () => ok = false);
-            TestGame.Until(() => ok.HasValue);
+            // The boot's load has taken this player's gifts from the run's CRM stand-in: a CRM of its own, where
+            // they still wait, for this redeem as the load makes it.
+            string crmUrl = System.Environment.GetEnvironmentVariable("MD_CRM_URL");
+            using (StudioStandInServer studio = new StudioStandInServer().Start())
+            {
+                System.Environment.SetEnvironmentVariable("MD_CRM_URL", studio.UrlOf(studio.Crm));
+                try
+                {
+                    int before = Currencies.Premium;
+                    bool? ok = null;
+                    GGServices.GetCRMService().RedeemGift(() => ok = true, () => ok = false);
+                    TestGame.Until(() => ok.HasValue);
 
-            Assert.True(ok);
-            Assert.Equal(before + 20, Currencies.Premium);
+                    Assert.True(ok);
+                    Assert.Equal(before + 20, Currencies.Premium);
+                }
+                finally { System.Environment.SetEnvironmentVariable("MD_CRM_URL", crmUrl); }
+            }
         }
 
         [Fact]

@@ -54,6 +54,9 @@ namespace MergeDragons.Tests
             TestGame.Boot();
             WithSheets(() =>
             {
+                // The boot's load of the tips left the loader on its last row: this load starts at the first, as the
+                // game's one load does.
+                typeof(TomeTip).GetField("s_currentLoadRow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
                 TomeTip.Init();
                 DataLoadStateID state;
                 float percent;

@@ -36,7 +36,8 @@ namespace MergeDragons.Tests
         {
             var done = new TaskCompletionSource<T>();
             call(v => done.TrySetResult(v));
-            Assert.True(done.Task.Wait(k_Wait));
+            // Frames run meanwhile: an await of the booted game's code resumes in a frame, as in Unity.
+            Assert.True(TestGame.Until(() => done.Task.IsCompleted));
             return done.Task.Result;
         }
 

@@ -12,6 +12,8 @@ namespace MergeDragons.Tests
         /// <summary>The UI root that a scene holds: the popup manager and the panels popups go under.</summary>
         static UIPanelManager SceneUi()
         {
+            // A screen of its own, not the booted world map's.
+            FrameDriver.Reset();
             TestGame.Boot();
             if (!Singleton<PopupManager>.Exists)
             {
@@ -51,10 +53,20 @@ namespace MergeDragons.Tests
                 Assert.Equal("ModalStone", ShownPopup(ui));
                 CloseAll(ui);
 
-                Assert.False(Game.InWorld);
-                hud.AddComponent<Component_NGUI_Button_Energy>().Event_ButtonPressed();
-                Assert.Equal("ModalEnergy", ShownPopup(ui));
+                // The boot ends on the world map, which has its own energy popup; elsewhere (a level), the other.
+                Assert.True(Game.InWorld);
+                var energy = hud.AddComponent<Component_NGUI_Button_Energy>();
+                energy.Event_ButtonPressed();
+                Assert.Equal("ModalEnergyWorldMap", ShownPopup(ui));
                 CloseAll(ui);
+                Game.GameState = GameStateID.InLevel;
+                try
+                {
+                    energy.Event_ButtonPressed();
+                    Assert.Equal("ModalEnergy", ShownPopup(ui));
+                    CloseAll(ui);
+                }
+                finally { Game.GameState = GameStateID.WorldMap; }
             }
             finally { Object.Destroy(hud); }
         }

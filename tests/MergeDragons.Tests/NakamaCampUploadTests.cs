@@ -61,7 +61,8 @@ namespace MergeDragons.Tests
         [Fact]
         public void CampAndDragonsAreUploadedAndTheDirtyFlagCleared()
         {
-            Assert.True(session.Authenticate().Wait(10000) && session.isAuthenticated);
+            System.Threading.Tasks.Task<bool> signIn = session.Authenticate();
+            Assert.True(Wait(() => signIn.IsCompleted) && session.isAuthenticated);
             PutFile("Level_Home", "camp", "tiles");
             PutFile("_ownedMonsters", "dragons", 3);
 
@@ -69,7 +70,7 @@ namespace MergeDragons.Tests
 
             Assert.True(Wait(() => !GGNakamaCloudSave.IsDirty()));
             var download = cloud.Download("Level_Home", "_ownedMonsters");
-            Assert.True(download.Wait(10000));
+            Assert.True(Wait(() => download.IsCompleted));
             string camp = GGSaveLoad.Decompress(Convert.FromBase64String(download.Result["Level_Home"]));
             Assert.Contains("tiles", camp);
             Assert.True(download.Result.ContainsKey("_ownedMonsters"));

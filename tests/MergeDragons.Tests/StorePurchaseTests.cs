@@ -17,11 +17,27 @@ namespace MergeDragons.Tests
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "t3-store-" + Path.GetRandomFileName());
         readonly string savedRoot = Resources.RootPath;
+        // The booted game's billing and packs, put back for the tests that follow.
+        object[] m_BootBilling;
+        List<PremiumCurrencyPackDefinition> m_BootPacks;
+        Dictionary<string, PremiumCurrencyPackDefinition> m_BootPackMap;
+
+        static System.Reflection.FieldInfo BillingField(string name)
+        {
+            return typeof(Billing).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
+        }
+
+        static readonly string[] k_BillingFields = { "Instance", "State", "m_StoreController", "m_StoreExtensionProvider" };
 
         public StorePurchaseTests()
         {
             FrameDriver.Reset();
             TestGame.Boot();
+            // Billing and the packs as before the load script sets them up: from this test's sheet.
+            m_BootBilling = Array.ConvertAll(k_BillingFields, f => BillingField(f).GetValue(null));
+            m_BootPacks = new List<PremiumCurrencyPackDefinition>(PremiumCurrencyPackDefinition.Definitions);
+            m_BootPackMap = new Dictionary<string, PremiumCurrencyPackDefinition>(PremiumCurrencyPackDefinition.DefinitionMap);
+            ResetBilling();
             Directory.CreateDirectory(root);
             File.WriteAllText(Path.Combine(root, PremiumCurrencyPackDefinition.k_DataResourceFileName + ".txt"),
                 "Unity ID\tKind\tCost\tGems\tSave ID\n" +
@@ -40,19 +56,27 @@ namespace MergeDragons.Tests
             Resources.RootPath = savedRoot;
             Directory.Delete(root, true);
             StandInStore.Reset();
-            Billing.Instance = null;
-            Billing.State = default(BillingStateID);
-            foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
-            {
-                typeof(Billing).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            }
-            PremiumCurrencyPackDefinition.Definitions.Clear();
-            PremiumCurrencyPackDefinition.DefinitionMap.Clear();
+            ResetBilling();
+            for (int i = 0; i < k_BillingFields.Length; i++) BillingField(k_BillingFields[i]).SetValue(null, m_BootBilling[i]);
+            PremiumCurrencyPackDefinition.Definitions.AddRange(m_BootPacks);
+            foreach (var pack in m_BootPackMap) PremiumCurrencyPackDefinition.DefinitionMap[pack.Key] = pack.Value;
             GGServices.GetBundleService().StopBundleTimer("timedbundlechest_3");
             TestGame.DB.Remove("timedbundlechest_3");
             TestGame.DB.Remove("sttg/iapvpolicy");
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             FrameDriver.Reset();
+        }
+
+        static void ResetBilling()
+        {
+            Billing.Instance = null;
+            Billing.State = default(BillingStateID);
+            foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+            {
+                BillingField(field).SetValue(null, null);
+            }
+            PremiumCurrencyPackDefinition.Definitions.Clear();
+            PremiumCurrencyPackDefinition.DefinitionMap.Clear();
         }
 
         [Fact]

@@ -12,8 +12,10 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// <summary>What the whole test process shares, set up once before any test or game code runs: a fresh
-    /// persistent data folder (PlayerPrefs, the SQLite md_db, save files) for this process alone, and the servers'
-    /// stand-ins, whose MD_* settings the game reads once into its statics and contexts.</summary>
+    /// persistent data folder (PlayerPrefs, the SQLite md_db, save files) for this process alone, the servers'
+    /// stand-ins, whose MD_* settings the game reads once into its statics and contexts, and the game booted on
+    /// them (TestGame), before any test can touch the game's statics (a currency a test made first broke the boot's
+    /// Currencies.Init).</summary>
     internal static class TestProcess
     {
         /// <summary>The servers' stand-ins of this process, running until it ends.</summary>
@@ -36,15 +38,18 @@ namespace MergeDragons.Tests
                 Servers.Dispose();
                 try { Directory.Delete(folder, true); } catch (Exception) { }
             };
+            TestGame.Start();
         }
     }
 
     /// <summary>The game booted once per process as the first scene boots it (examples/Play): the Game prefab's
-    /// Awake runs GGServices.Init, which registers the services. Tests use these services; a test that needs another
-    /// service in place of one of them swaps it in with Use, which puts the booted one back.</summary>
+    /// Awake runs GGServices.Init, which registers the services, then its load steps run to the world map. Tests use
+    /// these services; a test that needs another service in place of one of them swaps it in with Use, which puts
+    /// the booted one back. A test that clears the scene (FrameDriver.Reset) calls Boot after it.</summary>
     internal static class TestGame
     {
         static Dictionary<Type, IService> s_Booted;
+        static Exception s_BootFailure;
 
         static Dictionary<Type, IService> Registered
         {
@@ -58,21 +63,31 @@ namespace MergeDragons.Tests
         /// <summary>The servers' stand-ins that the game is pointed at.</summary>
         public static StandInServerSet Servers { get { return TestProcess.Servers; } }
 
-        public static void Boot()
+        /// <summary>Boots the game once, from TestProcess.Start; a failure is reported by every Boot.</summary>
+        internal static void Start()
         {
-            if (s_Booted == null)
+            try
             {
-                Assert.False(GGServices.isReady, "the game's services were started outside TestGame.Boot");
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
-                Assert.True(Until(() => GGServices.isReady));
+                if (!Until(() => GGServices.isReady)) throw new Exception("GGServices did not get ready");
+                // Then the load steps, to the world map (a new player has no camp yet), as BootTests start it: the
+                // data sheets, the save store, the currencies, the asset map are there for every test.
+                if (!FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f))
+                    throw new Exception("the load did not reach the world map: " + Game.GameState);
                 s_Booted = new Dictionary<Type, IService>(Registered);
             }
+            catch (Exception e) { s_BootFailure = e; }
+        }
+
+        /// <summary>The booted game, its services registered and the audio manager there, for a test to start from.</summary>
+        public static void Boot()
+        {
+            if (s_BootFailure != null) throw new Exception("The game's boot failed", s_BootFailure);
             // A service a test swapped in and left behind gives way to the booted one.
             foreach (KeyValuePair<Type, IService> kv in s_Booted) Registered[kv.Key] = kv.Value;
-            // Game.Coroutine_LoadGameData's audio step: the screens play their sounds through it. Sound is off, as a
-            // player's settings may have it: the audio player prefab comes with the asset bundles.
+            // Game.Coroutine_LoadGameData's audio step, again after a test cleared the scene: the screens play their
+            // sounds through it.
             if (!Singleton<AudioManager>.Exists) UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
-            AudioManager.Instance.IsSoundOn = false;
             // The page-flip clips that the AudioManager prefab holds (a closing modal plays the third one).
             if (AudioManager.Instance.SFX_Bundle_PageFlipSound == null || AudioManager.Instance.SFX_Bundle_PageFlipSound.Length < 3)
                 AudioManager.Instance.SFX_Bundle_PageFlipSound = new[] { Resources.Load<AudioClip>("PageFlip_1"), Resources.Load<AudioClip>("PageFlip_2"), Resources.Load<AudioClip>("PageFlip_3") };
