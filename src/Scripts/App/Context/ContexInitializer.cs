@@ -11,7 +11,7 @@ namespace BrataRen.Framework.Core.App {
         /// <summary>
         /// The game's contexts, put before GGApp.Init: the shared secret of the studio's REST services (CRM,
         /// moderation; the MD_SHARED_SECRET setting), the GDPR service's hash secret (MD_GDPR_SECRET), the asset
-        /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the CRM code and gift handlers, the A/B test
+        /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the CRM code and gift handlers, the game backend's adapter (GameSparks) and its modules, the A/B test
         /// implementations and the Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting).
         /// </summary>
         public static void Initialize() {
@@ -32,6 +32,13 @@ namespace BrataRen.Framework.Core.App {
             .BeginContext("ctx/crmservice")
             .PutData("redeemcodeimpl", createRedeemCodeImplementations())
             .PutData("redeemgiftimpl", new CRMServiceRedeemGiftImpl())
+            .EndContext()
+            .BeginContext("ctx/gamebackend")
+            .PutData("gameBackendAdapter", "Gamesparks")
+            .PutData("enabledModules", new List<System.Type> {
+                typeof(Services.GameBackend.Persistency.PersistencyGBSModule),
+                typeof(Services.GameBackend.LiveEvent.LiveEventGBSModule),
+                typeof(MDSocialGBSModule) })
             .EndContext()
             .BeginContext("ctx/abservice")
             .PutData("testimplementations", new List<ITestImpl>())

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.Framework.Services.GameBackend.Common;
+using BrataRen.Framework.Services.GameBackend.LiveEvent;
+using BrataRen.Framework.Services.GameBackend.Persistency;
+using BrataRen.MergeDragons;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// <summary>The GameSparks backend modules (Common, LiveEvent, Persistency) as the booted GameBackendService
+    /// holds them, answered by the GameSparks stand-in; and the factories' mock adapters.</summary>
+    public class BackendModulesTests
+    {
+        public BackendModulesTests()
+        {
+            ServicesS2.EnsureBooted();
+        }
+
+        [Fact]
+        public void CommonModuleGivesServerTimeClientIpAndApplicationSettings()
+        {
+            string payload = null;
+            double? seconds = null;
+            GameBackend.CommonModule.GetCurrentServerUTC("p1", (p, s, ms) => { payload = p; seconds = s; }, e => throw e);
+            Assert.Equal("p1", payload);
+            Assert.InRange(seconds.Value, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
+
+            string ip = null;
+            GameBackend.CommonModule.GetClientIP("p2", (p, i) => ip = i, e => throw e);
+            Assert.Equal("127.0.0.1", ip);
+
+            RemoteAppSettings settings = null;
+            GameBackend.CommonModule.GetApplicationSettings("mergedragonsa", s => settings = s, e => throw e);
+            Assert.False(settings.ForceUpdate);
+            Assert.Equal("300", settings.DataMap["autoSaveInterval"]);
+        }
+
+        [Fact]
+        public void CommonModuleReportsTheServersErrorForAnUnknownApplication()
+        {
+            GameBackendServiceException error = null;
+            GameBackend.CommonModule.GetApplicationSettings("no-such-app", s => { }, e => error = e);
+            Assert.NotNull(error);
+            Assert.Contains("NOT_FOUND", error.Message);
+        }
+
+        [Fact]
+        public void LiveEventModuleFindsNoRunningEvent()
+        {
+            bool? active = null;
+            GameBackend.LiveEventModule.IsLiveEventActive("evt", a => active = a, e => throw e);
+            Assert.False(active);
+
+            GameBackendServiceException error = null;
+            GameBackend.LiveEventModule.GetActiveLiveEvent(ev => { }, e => error = e);
+            Assert.Contains("Cannot get active live event", error.Message);
+        }
+
+        [Fact]
+        public void PersistencyModuleKeepsNamespacedValuesMergesPartialWritesAndClears()
+        {
+            PersistencyGBSModule persistency = GameBackend.PersistencyModule;
+            Action<GameBackendServiceException> fail = e => throw e;
+            persistency.SetData("t2_key", "{\"a\":1}", "t2ns", () => { }, fail);
+
+            string value = null, ns = null;
+            persistency.GetData("t2_key", "t2ns", (n, k, v) => { ns = n; value = v; }, fail);
+            Assert.Equal("t2ns", ns);
+            Assert.Equal("{\"a\":1}", value);
+
+            persistency.SetDataPartially("t2_key", "{\"b\":2}", "t2ns", () => { }, fail);
+            persistency.GetData("t2_key", "t2ns", (n, k, v) => value = v, fail);
+            Assert.Contains("\"a\"", value);
+            Assert.Contains("\"b\"", value);
+
+            persistency.ClearData("t2_key", "t2ns", () => { }, fail);
+            persistency.GetData("t2_key", "t2ns", (n, k, v) => value = v, fail);
+            Assert.True(string.IsNullOrEmpty(value));
+        }
+
+        [Fact]
+        public void FactoriesGiveTheGameSparksAdapterByNameAndTheMockOtherwise()
+        {
+            Assert.IsType<GameSparksCommonRemoteAdapter>(CommonRemoteAdapterFactory.GetCommonServiceAdapter("Gamesparks"));
+            Assert.IsType<GameSparksLiveEventRemoteAdapter>(LiveEventRemoteAdapterFactory.GetLiveEventBakendServiceAdapter("Gamesparks"));
+            Assert.IsType<GameSparksMDSocialRemoteAdapter>(MDSocialRemoteAdapterFactory.GetMDSocialRemoteAdapter("Gamesparks"));
+            Assert.IsType<MockMDSocialRemoteAdapter>(MDSocialRemoteAdapterFactory.GetMDSocialRemoteAdapter(null));
+
+            string ip = null;
+            CommonRemoteAdapterFactory.GetCommonServiceAdapter(null).GetClientIP("p", (p, i) => ip = i, e => throw e);
+            Assert.Equal("127.0.0.1", ip);
+            bool? active = null;
+            LiveEventRemoteAdapterFactory.GetLiveEventBakendServiceAdapter(null).IsLiveEventActive("e", a => active = a, e => throw e);
+            Assert.False(active);
+        }
+
+        [Fact]
+        public void MockPersistencyAdapterPrefixesKeysWithItsNamespace()
+        {
+            IPersistencyRemoteAdapter mock = PersistencyRemoteAdapterFactory.GetPersistencyAdapter(null);
+            mock.Namespace = "md";
+            mock.SetData("camp", "v1", null, () => { }, e => throw e);
+
+            Dictionary<string, string> all = null;
+            mock.SyncDataWithFacebookAuth("token", d => all = d, e => throw e);
+            Assert.Equal("v1", all["md_camp"]);
+        }
+    }
+}

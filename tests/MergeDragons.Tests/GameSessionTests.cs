@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Reflection;
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.MergeDragons;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace MergeDragons.Tests
+{
+    /// <summary>The jobs of the boot object (Game) once the services run: remote application settings, contact
+    /// support, the sync error screen and saving when the app is paused.</summary>
+    public class GameSessionTests
+    {
+        static readonly MethodInfo s_UpdateRemoteSettings = typeof(Game).GetMethod("updateRemoteApplicationSettings", BindingFlags.NonPublic | BindingFlags.Static);
+
+        public GameSessionTests()
+        {
+            ServicesS2.EnsureBooted();
+        }
+
+        [Fact]
+        public void RemoteApplicationSettingsAreWrittenIntoTheDatabase()
+        {
+            GGServices.GetDB().SetInt("autoSaveInterval", 1);
+            GGServices.GetDB().SetString("friends_invite_url", "old");
+
+            s_UpdateRemoteSettings.Invoke(null, null);
+
+            Assert.Equal(300, GGServices.GetDB().GetInt("autoSaveInterval", 0));
+            Assert.Equal("http://game.example/invite", GGServices.GetDB().GetString("friends_invite_url", null));
+            Assert.True(GGServices.GetDB().GetBool("use_eos_for_events", false));
+            Assert.Equal("1.23.3", GGServices.GetDB().GetString("liveAppVersion", null));
+        }
+
+        [Fact]
+        public void RemoteApplicationSettingsAreAskedAgainAfterAnError()
+        {
+            string empty = Path.Combine(Path.GetTempPath(), "t2_no_settings.json");
+            File.WriteAllText(empty, "{}");
+            GGServices.GetDB().SetInt("autoSaveInterval", 1);
+            Environment.SetEnvironmentVariable("GAMESPARKS_SETTINGS_FILE", empty);
+            try
+            {
+                s_UpdateRemoteSettings.Invoke(null, null);
+                Assert.Equal(1, GGServices.GetDB().GetInt("autoSaveInterval", 0));
+                Assert.True(Game.Instance.IsInvoking("CallUpdateRemoteApplicationSettings"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAMESPARKS_SETTINGS_FILE", null);
+                File.Delete(empty);
+            }
+
+            FrameDriver.RunUntil(() => !Game.Instance.IsInvoking("CallUpdateRemoteApplicationSettings"), 300);
+            Assert.Equal(300, GGServices.GetDB().GetInt("autoSaveInterval", 0));
+        }
+
+        [Fact]
+        public void ContactUsOpensTheHelpshiftFaqsWithContactUsEnabled()
+        {
+            int before = Helpshift.HelpshiftSdk.getInstance().ShownFAQs.Count;
+
+            Game.Instance.Event_ContactUsTapped();
+
+            Assert.Equal(before + 1, Helpshift.HelpshiftSdk.getInstance().ShownFAQs.Count);
+            Assert.Equal("always", Helpshift.HelpshiftSdk.getInstance().ShownFAQs[before]["enableContactUs"]);
+        }
+
+        [Fact]
+        public void SyncErrorStopsTheGameAndLoadsTheErrorScene()
+        {
+            GameStateID state = Game.GameState;
+            try
+            {
+                GGSyncManager.Instance.OnSyncErrorEvent("DB_FAIL", "test");
+
+                Assert.False(Game.Instance.enabled);
+                Assert.Equal(GameStateID.Error, Game.GameState);
+                Assert.Equal("Scene__Error", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            }
+            finally
+            {
+                Game.Instance.enabled = true;
+                Game.GameState = state;
+            }
+        }
+    }
+
+    /// <summary>Boots the game's services once per test run, as the first scene does (the Game boot object from
+    /// its prefab line), with the servers' stand-ins started first.</summary>
+    internal static class ServicesS2
+    {
+        static StandInServerSet s_Servers;
+
+        public static void EnsureBooted()
+        {
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MD_NAKAMA_URL")))
+                s_Servers = StandInServers.StartAll();
+            if (Game.Instance == null)
+            {
+                GameObject boot = Object.Instantiate(Resources.Load<GameObject>("Game"));
+                boot.name = "Game";
+                // The game's boot object outlives the scenes it loads.
+                Object.DontDestroyOnLoad(boot);
+            }
+            // A first install registers with the A/B test service before the game's services load.
+            Assert.True(FrameDriver.RunUntil(() => GGServices.isReady && GGServices.GetGameBackendService().IsAuthenticated, 600));
+        }
+    }
+}
