@@ -107,7 +107,16 @@ namespace MergeDragons.Tests
                 Object.DontDestroyOnLoad(boot);
             }
             // A first install registers with the A/B test service before the game's services load.
-            Assert.True(FrameDriver.RunUntil(() => GGServices.isReady && GGServices.GetGameBackendService().IsAuthenticated, 600));
+            Assert.True(RunFramesUntil(() => GGServices.isReady && GGServices.GetGameBackendService().IsAuthenticated));
+        }
+
+        /// <summary>Runs frames until the condition holds, for at most the given real seconds (answers from the
+        /// servers' stand-ins arrive over real HTTP, between frames).</summary>
+        public static bool RunFramesUntil(Func<bool> condition, double seconds = 10)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            FrameDriver.RunUntil(() => condition() || clock.Elapsed.TotalSeconds > seconds, int.MaxValue);
+            return condition();
         }
     }
 }

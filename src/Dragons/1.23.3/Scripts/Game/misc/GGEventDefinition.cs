@@ -369,7 +369,7 @@ namespace BrataRen.MergeDragons
                 return string.Format(ScriptLocalization.Script.Time_Second_Unit, 0);
             }
 
-            if (timeSpan.Hours > 0)
+            if (timeSpan.TotalHours >= 1)
             {
                 return string.Format(ScriptLocalization.Script.Time_Hour_Unit, timeSpan.Hours + timeSpan.Days * 24) +
                        " " +

@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BrataRen.Framework.Services.SQLite;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Saving;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// <summary>Save records (SaveData_DragonBook, _TimedShopEntry, _ShopLimitedItem, _OwnedMonsters): saved through
+    /// GGSaveLoad into the sync manager, whose "save" command writes the SQLite storage table, and the versioned
+    /// binary form of the fallback saves.</summary>
+    public class SaveRecordsTests
+    {
+        static T RoundTrip<T>(System.Action<GGBinaryWriter> write, System.Func<GGBinaryReader, T> read)
+        {
+            var stream = new MemoryStream();
+            var writer = new GGBinaryWriter(new BinaryWriter(stream));
+            write(writer);
+            writer.Save(true);
+            return read(new GGBinaryReader(stream.ToArray()));
+        }
+
+        [Fact]
+        public void SavedDragonBookReachesTheStorageTableAndLoadsBack()
+        {
+            ServicesS2.EnsureBooted();
+            var book = new SaveData_DragonBook();
+            book.seenBreeds.AddRange(new[] { "Dragon_Crimson", "Dragon_Fairy" });
+            book.discoveredBreeds.Add("Dragon_Crimson");
+
+            GGSaveLoad.SaveDragonBook(book);
+
+            SaveData_DragonBook loaded = GGSaveLoad.LoadDragonBook();
+            Assert.Equal(book.seenBreeds, loaded.seenBreeds);
+            Assert.Equal(book.discoveredBreeds, loaded.discoveredBreeds);
+
+            // The sync manager's "save" command (SaveServerAction) writes the file's row of md_db's storage table.
+            var storage = new SqliteTable("storage", "file", SqliteFieldType.String);
+            storage.AddField("data", SqliteFieldType.String);
+            var db = new SqliteDatabase(new SqliteSchema(GGSyncManagerSQLite.DB_NAME, storage));
+            try
+            {
+                string Row() => db.Query("SELECT data FROM storage WHERE file = 'DragonBook';").rows.Select(r => r.fields.Values.First() as string).FirstOrDefault();
+                Assert.True(ServicesS2.RunFramesUntil(() => Row() != null && Row().Contains("Dragon_Fairy")));
+            }
+            finally
+            {
+                db.CloseConnectionImmediately();
+            }
+        }
+
+        [Fact]
+        public void ShopRecordsReadBackFromTheirBinaryAndSyncForms()
+        {
+            var entry = new SaveData_TimedShopEntry { m_timedShopId = "timed_1", m_prefabId = "Egg_1", m_saleLimit = 3, m_timesPurchased = 2 };
+            var limited = new SaveData_ShopLimitedItem { m_prefabId = "Chest_2", m_totalPurchased = 7 };
+
+            SaveData_TimedShopEntry entryBack = RoundTrip(entry.Write, r => new SaveData_TimedShopEntry(r));
+            SaveData_ShopLimitedItem limitedBack = RoundTrip(limited.Write, r => new SaveData_ShopLimitedItem(r));
+            Assert.Equal(("timed_1", "Egg_1", 3, 2), (entryBack.m_timedShopId, entryBack.m_prefabId, entryBack.m_saleLimit, entryBack.m_timesPurchased));
+            Assert.Equal(("Chest_2", 7), (limitedBack.m_prefabId, limitedBack.m_totalPurchased));
+
+            var entrySync = new SaveData_TimedShopEntry();
+            entrySync.Import(entry.Export());
+            var limitedSync = new SaveData_ShopLimitedItem();
+            limitedSync.Import(limited.Export());
+            Assert.Equal(("timed_1", "Egg_1", 3, 2), (entrySync.m_timedShopId, entrySync.m_prefabId, entrySync.m_saleLimit, entrySync.m_timesPurchased));
+            Assert.Equal(("Chest_2", 7), (limitedSync.m_prefabId, limitedSync.m_totalPurchased));
+        }
+
+        [Fact]
+        public void DragonBookBinaryFormReadsBackItsLists()
+        {
+            var book = new SaveData_DragonBook();
+            book.seenBreeds.AddRange(new[] { "A", "B" });
+            book.discoveredBreeds.Add("B");
+
+            SaveData_DragonBook back = RoundTrip(book.Write, r => { var b = new SaveData_DragonBook(); b.Read(r); return b; });
+
+            Assert.Equal(new[] { "A", "B" }, back.seenBreeds);
+            Assert.Equal(new[] { "B" }, back.discoveredBreeds);
+        }
+
+        [Fact]
+        public void OwnedMonstersSkipAMonsterWithoutAGuidWhenImported()
+        {
+            var owned = new SaveData_OwnedMonsters();
+            owned.OwnedMonsters.Add(5, new SaveData_DrawnObject { m_guid = 5, m_prefabName = "Dragon_Crimson_0" });
+            owned.OwnedMonsters.Add(0, new SaveData_DrawnObject { m_guid = 0, m_prefabName = "Dragon_Crimson_1" });
+
+            var back = new SaveData_OwnedMonsters(owned.Export());
+
+            Assert.Equal(new ulong[] { 5 }, back.OwnedMonsters.Keys.ToArray());
+            Assert.Equal("Dragon_Crimson_0", back.OwnedMonsters[5].m_prefabName);
+        }
+    }
+}
