@@ -27,7 +27,7 @@ public static class PrefabDB
 
         T asset = null;
         IAssetBundleService bundles = GGServices.GetAssetBundleService();
-        if (bundles != null && bundles.IsAssetBundled(name)) asset = bundles.GetAsset<T>(name);
+        if (bundles != null && bundles.IsReady() && bundles.IsAssetBundled(name)) asset = bundles.GetAsset<T>(name);
         if (asset == null) asset = Resources.Load<T>("Prefabs/" + name);
         if (asset == null) asset = Resources.Load<T>(name);
         if (asset != null) s_cache[name] = asset;

@@ -723,19 +723,11 @@ public class DrawnObject : MonoBehaviour
 
     #region State queries
 
-    public bool IsNotNull()
-    {
-        return this != null && gameObject != null;
-    }
-
-    public bool IsNull()
-    {
-        return !IsNotNull();
-    }
+    // IsNotNull / IsNull are the extensions of UnityObjectExtensions, which also answer for a null reference.
 
     public bool Verify()
     {
-        return IsNotNull() && !m_destroyedImmediately;
+        return this.IsNotNull() && !m_destroyedImmediately;
     }
 
     public bool Idle()

@@ -1,0 +1,85 @@
+using System.Linq;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace MergeDragons.Tests
+{
+    /// <summary>The rating and feedback prompts of the boot object (Game): the pre-rate dialog, its answers
+    /// (UniRate prompt, or the feedback dialog and the declined mark) and the negative feedback email.</summary>
+    public class GamePromptsTests : System.IDisposable
+    {
+        readonly GameObject m_Ui;
+
+        public GamePromptsTests()
+        {
+            ServicesS2.EnsureBooted();
+            // The screen UI that the world map scene holds: its panels and the popup queue.
+            m_Ui = new GameObject("UI Root");
+            m_Ui.AddComponent<UIPanelManager>();
+            m_Ui.AddComponent<BrataRen.MergeDragons.UI.PopupManager>();
+            // The metrics that the analytics read, loaded as the game data load does.
+            if (InnerMetrics.GetSaveDataObject() == null) InnerMetrics.Init(GGSaveLoad.LoadMetrics());
+            // (a dialog left open closes as declined)
+            foreach (var dialog in Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>()) Object.DestroyImmediate(dialog.gameObject);
+            UniRate.Instance.Reset();
+        }
+
+        public void Dispose()
+        {
+            BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
+            Object.DestroyImmediate(m_Ui);
+        }
+
+        static Component_NGUI_ModalDialog2ButtonPlain ShowPreRate()
+        {
+            Game.Instance.ShowPreRateDialog();
+            FrameDriver.Run(2);
+            var dialog = Object.FindObjectsOfType<Component_NGUI_ModalDialog2ButtonPlain>().Single();
+            Assert.Equal(I2.Loc.ScriptLocalization.Script.Dialog_PreRate_Title, dialog.Header.text);
+            return dialog;
+        }
+
+        [Fact]
+        public void LovingTheGameOpensTheStoreRatingPrompt()
+        {
+            int shown = UniRate.Instance.PromptsShown;
+
+            ShowPreRate().MainButtonPressed();
+
+            Assert.Equal(shown + 1, UniRate.Instance.PromptsShown);
+        }
+
+        [Fact]
+        public void AMehAnswerDeclinesRatingAndAsksForFeedback()
+        {
+            UniRate.Instance.usesUntilPrompt = 0;
+            UniRate.Instance.daysUntilPrompt = 0;
+            Assert.True(UniRate.Instance.ShouldPromptForRating());
+
+            ShowPreRate().RedButtonPressed();
+            FrameDriver.Run(2);
+
+            Assert.False(UniRate.Instance.ShouldPromptForRating());
+            Assert.Contains(Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>(), d => d.Header.text == I2.Loc.ScriptLocalization.Script.Dialog_SendFeedback_Title);
+        }
+
+        [Fact]
+        public void NoRatingDialogBeforeEnoughLevelsAreWon()
+        {
+            UniRate.Instance.usesUntilPrompt = 0;
+            UniRate.Instance.daysUntilPrompt = 0;
+
+            Assert.False(Game.Instance.TryShowRatingDialog());
+        }
+
+        [Fact]
+        public void NegativeFeedbackOpensAMailToTheFeedbackAddress()
+        {
+            Game.Instance.Event_EmailNegativeFeedbackRequested();
+
+            Assert.Equal("mailto:feedback@support.example?subject=Feedback%20for%20Merge%20Dragons&body=Merge%20Dragons%20could%20be%20better.%20I%20wish%20that...%20%20%20%20", Application.OpenedURLs.Last());
+        }
+    }
+}
