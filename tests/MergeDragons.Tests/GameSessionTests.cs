@@ -70,6 +70,28 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void PausingWhileLoadingSavesNothingButSchedulesNotificationsWhichResumingClears()
+        {
+            Assert.Equal(SceneID.GAME_LOADER, Game.Instance.m_currentScene);
+            Game.Instance.Notifications.isLocalNotificationsOn = true;
+            GGSyncManager.Instance.ApplyActionToGameState(new GGSyncAction(SyncType.Asynchronous, new SyncAction_ReplaceFile(GGSaveLoad.PLAYER, new GGSyncObject())));
+            try
+            {
+                FrameDriver.Pause(true);
+
+                Assert.Contains(Area730.Notifications.AndroidNotifications.Scheduled, n => n.Id == 1001);
+                Assert.True(GGSyncManager.Instance.GetGameState(GGSaveLoad.PLAYER).IsEmpty());
+
+                FrameDriver.Pause(false);
+                Assert.Empty(Area730.Notifications.AndroidNotifications.Scheduled);
+            }
+            finally
+            {
+                Game.Instance.Notifications.isLocalNotificationsOn = false;
+            }
+        }
+
+        [Fact]
         public void SyncErrorStopsTheGameAndLoadsTheErrorScene()
         {
             GameStateID state = Game.GameState;
