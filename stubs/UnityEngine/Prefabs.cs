@@ -6,9 +6,11 @@
 // A name written with a leading '!' starts inactive; '#' starts a comment; a component is named by its
 // class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
-// field's name where there is one, else a blank object (a new child named after the field holding that
-// component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
-// arrays and lists of these start empty. So code can set and read a label.
+// field's name where there is one, else the object's own component of that type, else a blank object (a new
+// child named after the field holding that component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
+// an array gets its children named "<field>[0]", "<field>[1]", ... (art arrays a placeholder per such child;
+// empty where none), lists start empty.
+// So code can set and read a label.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,12 +148,24 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
                     if (f.GetValue(c) != null) continue;
                     Type ft = f.FieldType;
-                    if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Elements(c.transform, f.Name, ft.GetElementType()));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
                     else if (Placeholder.IsArt(ft)) f.SetValue(c, Placeholder.Create(ft, f.Name));
                     else if (IsObjectType(ft) && c.transform.Find(f.Name) is Transform named) f.SetValue(c, Named(named, ft));
+                    else if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform) && c.GetComponent(ft) is Component own && own != c) f.SetValue(c, own);
                     else if (depth < k_MaxDepth && IsObjectType(ft) && !ft.IsAbstract && !ft.IsInterface) f.SetValue(c, Blank(c.transform, f.Name, ft, depth));
                 }
+        }
+
+        /// <summary>The array of a field: its children named "field[0]", "field[1]", ... in order (empty where none).</summary>
+        static Array Elements(Transform parent, string field, Type elementType)
+        {
+            var items = new List<object>();
+            for (Transform child; (child = parent.Find(field + "[" + items.Count + "]")) != null; )
+                items.Add(Placeholder.IsArt(elementType) ? Placeholder.Create(elementType, child.name) : Named(child, elementType));
+            Array array = Array.CreateInstance(elementType, items.Count);
+            for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+            return array;
         }
 
         static bool IsObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || Placeholder.IsArt(t); }

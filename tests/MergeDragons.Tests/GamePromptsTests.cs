@@ -10,15 +10,12 @@ namespace MergeDragons.Tests
     /// (UniRate prompt, or the feedback dialog and the declined mark) and the negative feedback email.</summary>
     public class GamePromptsTests : System.IDisposable
     {
-        readonly GameObject m_Ui;
+        readonly ScreenUiS2 m_Ui;
 
         public GamePromptsTests()
         {
             ServicesS2.EnsureBooted();
-            // The screen UI that the world map scene holds: its panels and the popup queue.
-            m_Ui = new GameObject("UI Root");
-            m_Ui.AddComponent<UIPanelManager>();
-            m_Ui.AddComponent<BrataRen.MergeDragons.UI.PopupManager>();
+            m_Ui = new ScreenUiS2();
             // The metrics that the analytics read, loaded as the game data load does.
             if (InnerMetrics.GetSaveDataObject() == null) InnerMetrics.Init(GGSaveLoad.LoadMetrics());
             // (a dialog left open closes as declined)
@@ -28,8 +25,7 @@ namespace MergeDragons.Tests
 
         public void Dispose()
         {
-            BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
-            Object.DestroyImmediate(m_Ui);
+            m_Ui.Dispose();
         }
 
         static Component_NGUI_ModalDialog2ButtonPlain ShowPreRate()
