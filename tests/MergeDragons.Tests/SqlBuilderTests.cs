@@ -123,5 +123,45 @@ namespace MergeDragons.Tests
             var count = new SqliteQueryBuilder().Select("user").Fields().Count("id", "user_count").End();
             Assert.Equal(4L, Column(count, "user_count").Single());
         }
+
+        [Fact]
+        public void CaseWhenThenElseMapsAColumnsValues()
+        {
+            var query = new SqliteQueryBuilder()
+                .Select("user")
+                .Fields().Field("id").Case<int>("id", "rank").When(1, 100).When(2, 200).Else(0).End()
+                .OrderBy("id", OrderType.ASC);
+
+            Assert.Equal(new object[] { 100L, 200L, 0L, 0L }, Column(query, "rank"));
+        }
+
+        [Fact]
+        public void ExistsNotLikeNotInAndExceptNarrowTheRows()
+        {
+            var exists = new SqliteQueryBuilder()
+                .Select("user", "u")
+                .Where().Exists().Select("stats", "s").Where("s.user_id = u.id AND s.play_count > 9000").End().End()
+                .Fields("u.id");
+            Assert.Equal(new object[] { 3L }, Column(exists, "id"));
+
+            var notLike = new SqliteQueryBuilder()
+                .Select("user")
+                .Where().Expr("email").Not().Like("u1%").End()
+                .OrderBy("id", OrderType.ASC);
+            Assert.Equal(new object[] { 2L, 3L, 4L }, Column(notLike, "id"));
+
+            var notIn = new SqliteQueryBuilder()
+                .Select("user")
+                .Where().Expr("id").Not().In(1, 2).End()
+                .OrderBy("id", OrderType.ASC);
+            Assert.Equal(new object[] { 3L, 4L }, Column(notIn, "id"));
+
+            var except = new SqliteQueryBuilder()
+                .Select("user").Fields("id")
+                .Except()
+                .Select("stats").Fields("user_id")
+                .End();
+            Assert.Equal(new object[] { 4L }, Column(except, "id"));
+        }
     }
 }

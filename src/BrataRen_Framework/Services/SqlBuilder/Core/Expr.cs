@@ -169,13 +169,13 @@ namespace BrataRen.Framework.Services.SQLite
 
         public T Like(string wildcard)
         {
-            Apply(Helper.ApplyLiteral(wildcard), "LIKE");
+            Apply(Helper.ApplyLiteral(wildcard), _notToken ? "NOT LIKE" : "LIKE");
             return _parent;
         }
 
         public T Glob(string unixWildcard)
         {
-            Apply(Helper.ApplyLiteral(unixWildcard), "GLOB");
+            Apply(Helper.ApplyLiteral(unixWildcard), _notToken ? "NOT GLOB" : "GLOB");
             return _parent;
         }
 
@@ -248,12 +248,12 @@ namespace BrataRen.Framework.Services.SQLite
 
         protected void ApplyBetween(string fromValue, string toValue)
         {
-            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), "BETWEEN "+fromValue+" AND "+toValue);
+            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), (_notToken ? "NOT " : "") + "BETWEEN "+fromValue+" AND "+toValue);
         }
 
         protected void ApplyIn(string[] expressions)
         {
-            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), "IN (" + string.Join(", ", expressions) + ")");
+            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), (_notToken ? "NOT " : "") + "IN (" + string.Join(", ", expressions) + ")");
         }
 
 

@@ -54,6 +54,8 @@ namespace BrataRen.Framework.Services.SQLite
             if (_elseToken != null)
                 stringBuilder.Append(_elseToken);
 
+            stringBuilder.Append(" END");
+
             _parent.ApplyCaseWhenThen(GetType(),stringBuilder.ToString(), _asAlias);
         }
     }
