@@ -414,8 +414,10 @@ public class Game : MonoBehaviour
 		if (settings.DataMap.ContainsKey(key))
 		{
 			int val;
-			int.TryParse(settings.DataMap[key], out val);
-			GGServices.GetDB().SetInt(key, val);
+			if (int.TryParse(settings.DataMap[key], out val))
+			{
+				GGServices.GetDB().SetInt(key, val);
+			}
 		}
 	}
 

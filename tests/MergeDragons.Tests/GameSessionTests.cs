@@ -59,6 +59,33 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void UnreadableRemoteValuesKeepTheLocalOnesAndAMissingCrmFlagTurnsServerAttributesOff()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "t2_odd_settings.json");
+            File.WriteAllText(file, "{\"mergedragonsa\": {\"CurrentVersion\": \"9.9.9\", \"DataMap\": {\"use_eos_for_events\": \"maybe\", \"autoSaveInterval\": \"soon\", \"hypePopupMaxShowCount\": \"7\"}}}");
+            GGServices.GetDB().SetBool("use_eos_for_events", true);
+            GGServices.GetDB().SetInt("autoSaveInterval", 300);
+            MDConsts.crmUseServerAttributes = true;
+            Environment.SetEnvironmentVariable("GAMESPARKS_SETTINGS_FILE", file);
+            try
+            {
+                s_UpdateRemoteSettings.Invoke(null, null);
+
+                Assert.True(GGServices.GetDB().GetBool("use_eos_for_events", false));
+                Assert.Equal(300, GGServices.GetDB().GetInt("autoSaveInterval", 0));
+                Assert.Equal(7, GGServices.GetDB().GetInt("hypePopupMaxShowCount", 0));
+                Assert.Equal("9.9.9", GGServices.GetDB().GetString("liveAppVersion", null));
+                Assert.False(MDConsts.crmUseServerAttributes);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAMESPARKS_SETTINGS_FILE", null);
+                File.Delete(file);
+                s_UpdateRemoteSettings.Invoke(null, null);
+            }
+        }
+
+        [Fact]
         public void ContactUsOpensTheHelpshiftFaqsWithContactUsEnabled()
         {
             int before = Helpshift.HelpshiftSdk.getInstance().ShownFAQs.Count;

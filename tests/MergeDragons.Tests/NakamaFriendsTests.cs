@@ -97,5 +97,33 @@ namespace MergeDragons.Tests
             m_Friends.GetFindFriendsList(5, l => second = l, () => { });
             Assert.Equal(first.Select(u => u.Id), second.Select(u => u.Id));
         }
+
+        [Fact]
+        public void FourSocialInvitesEarnTheSocialDragonWhichUsesThemUp()
+        {
+            while (m_Friends.GetSocialInvitesSent() >= 4)
+                Assert.True(Await<bool>(d => m_Friends.TryClaimSocialDragon(ok => d.TrySetResult(ok))));
+            Assert.False(m_Friends.CanClaimSocialDragon());
+            Assert.False(Await<bool>(d => m_Friends.TryClaimSocialDragon(ok => d.TrySetResult(ok))));
+
+            while (m_Friends.GetSocialInvitesSent() < 4)
+                Assert.True(Await<bool>(d => m_Friends.SocialInviteSent(ok => d.TrySetResult(ok))));
+            Assert.True(m_Friends.CanClaimSocialDragon());
+            int sent = m_Friends.GetSocialInvitesSent();
+
+            Assert.True(Await<bool>(d => m_Friends.TryClaimSocialDragon(ok => d.TrySetResult(ok))));
+            Assert.Equal(sent - 4, m_Friends.GetSocialInvitesSent());
+        }
+
+        [Fact]
+        public void HidingAFriendIsKeptOnTheDevice()
+        {
+            var friend = new GGUserModel { Id = "t2-hidden-friend" };
+            Assert.True(Await<bool>(d => m_Friends.SetUserShowHideStatus(friend, true, () => d.TrySetResult(true), () => d.TrySetResult(false))));
+            Assert.True(m_Friends.IsUserHidden(friend));
+
+            Assert.True(Await<bool>(d => m_Friends.SetUserShowHideStatus(friend, false, () => d.TrySetResult(true), () => d.TrySetResult(false))));
+            Assert.False(m_Friends.IsUserHidden(friend));
+        }
     }
 }
