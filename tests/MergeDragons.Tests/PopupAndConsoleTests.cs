@@ -1,0 +1,99 @@
+using System.Linq;
+using BrataRen.MergeDragons.UI;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace MergeDragons.Tests
+{
+    /// <summary>The popup queue (PopupManager) with the premium currency button's "no purchase mode" dialog, the
+    /// developer console's simulated back button that closes it, and the console's definition switches.</summary>
+    public class PopupAndConsoleTests : System.IDisposable
+    {
+        readonly ScreenUiS2 m_Ui;
+
+        public PopupAndConsoleTests()
+        {
+            ServicesS2.EnsureBooted();
+            m_Ui = new ScreenUiS2();
+        }
+
+        public void Dispose()
+        {
+            Game.NoPurchaseModeOn = false;
+            ConsoleCommands.TEST_SimulateAndroidBackButtonPress = false;
+            m_Ui.Dispose();
+        }
+
+        static Component_NGUI_PremiumPurchaseButton PremiumButton()
+        {
+            // The HUD scene's button, with its lock icon.
+            var go = new GameObject("PremiumButton");
+            go.SetActive(false);
+            var button = go.AddComponent<Component_NGUI_PremiumPurchaseButton>();
+            button.m_purchaseLockIcon = new GameObject("Lock");
+            button.m_purchaseLockIcon.transform.SetParent(go.transform);
+            return button;
+        }
+
+        [Fact]
+        public void InNoPurchaseModeThePremiumButtonIsLockedAndExplainsWhy()
+        {
+            Game.NoPurchaseModeOn = true;
+            Component_NGUI_PremiumPurchaseButton button = PremiumButton();
+            try
+            {
+                button.gameObject.SetActive(true);
+                Assert.True(button.m_purchaseLockIcon.activeSelf);
+
+                button.Event_Tapped();
+                FrameDriver.Run(2);
+
+                Assert.Contains(Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>(), d => d.Header.text == I2.Loc.ScriptLocalization.Script.Dialog_PurchaseFail_NoPurchaseMode_Title);
+
+                Game.NoPurchaseModeOn = false;
+                button.UpdateStatusForCurrentNoPurchaseMode();
+                Assert.False(button.m_purchaseLockIcon.activeSelf);
+            }
+            finally
+            {
+                Object.DestroyImmediate(button.gameObject);
+            }
+        }
+
+        [Fact]
+        public void TheConsolesBackButtonClosesTheOpenDialog()
+        {
+            PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button("Title", "Body"));
+            FrameDriver.Run(3);
+            var dialog = Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>().Single();
+            var transition = dialog.GetComponent<Component_NGUI_UITransition>();
+            Assert.True(transition.IsShowing);
+
+            ConsoleCommands.SimulateAndroidBackButtonPress();
+            FrameDriver.Run(2);
+
+            Assert.False(transition.IsShowing);
+            Assert.False(ConsoleCommands.TEST_SimulateAndroidBackButtonPress);
+        }
+
+        [Fact]
+        public void TheConsoleTakesADefinitionOutAndPutsItBack()
+        {
+            var definition = new MatchObjectDefinition { PrefabName = "T2_Console_Object" };
+            MatchObjectDefinition.Definitions[definition.PrefabName] = definition;
+            try
+            {
+                ConsoleCommands.RemoveMatchObjectData("T2_Console_Object");
+                Assert.False(MatchObjectDefinition.Definitions.ContainsKey("T2_Console_Object"));
+
+                ConsoleCommands.ReAddMatchObjectData("T2_Console_Object");
+                Assert.Same(definition, MatchObjectDefinition.Definitions["T2_Console_Object"]);
+            }
+            finally
+            {
+                MatchObjectDefinition.Definitions.Remove("T2_Console_Object");
+            }
+        }
+    }
+}
