@@ -150,10 +150,14 @@ namespace MergeDragons.Tests
                 s_Servers = StandInServers.StartAll();
             if (Game.Instance == null)
             {
+                bool servicesRan = GGServices.isReady;
                 GameObject boot = Object.Instantiate(Resources.Load<GameObject>("Game"));
                 boot.name = "Game";
                 // The game's boot object outlives the scenes it loads.
                 Object.DontDestroyOnLoad(boot);
+                // A boot object made again in the same process (another test took the first down) finds the
+                // services already running, which answer only the first Init: it takes their callback itself.
+                if (servicesRan) typeof(Game).GetMethod("postGGServicesInitAwake", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Game.Instance, null);
             }
             // A first install registers with the A/B test service before the game's services load.
             Assert.True(RunFramesUntil(() => GGServices.isReady && GGServices.GetGameBackendService().IsAuthenticated));
