@@ -50,6 +50,20 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ARequestWhileOneIsUnderwayIsIgnored()
+        {
+            GGEventApi api = EventApi("md_main_event");
+            api.ClearCache();
+            int answers = 0;
+            api.RequestEvent(null, d => answers++);
+            api.RequestEvent(null, d => answers++);
+
+            Assert.True(ServicesS2.RunFramesUntil(() => answers > 0 && api.eventData != null));
+            FrameDriver.Run(30);
+            Assert.Equal(1, answers);
+        }
+
+        [Fact]
         public void AnAnswerWithoutTheMainEventGivesNoEventAndClearsTheCache()
         {
             GGEventApi api = EventApi("md_loyalty_offer");

@@ -95,5 +95,17 @@ namespace MergeDragons.Tests
             Assert.Equal(new ulong[] { 5 }, back.OwnedMonsters.Keys.ToArray());
             Assert.Equal("Dragon_Crimson_0", back.OwnedMonsters[5].m_prefabName);
         }
+
+        [Fact]
+        public void OwnedMonstersSkipAMonsterWithoutPrefabWhenReadFromBinary()
+        {
+            var owned = new SaveData_OwnedMonsters();
+            owned.OwnedMonsters.Add(5, new SaveData_DrawnObject { m_guid = 5, m_prefabName = "Dragon_Crimson_0", m_exists_monsterData = true, m_monsterData = new SaveData_Monster() });
+            owned.OwnedMonsters.Add(6, new SaveData_DrawnObject { m_guid = 6, m_prefabName = string.Empty, m_exists_monsterData = true, m_monsterData = new SaveData_Monster() });
+
+            SaveData_OwnedMonsters back = RoundTrip(owned.Write, r => new SaveData_OwnedMonsters(r));
+
+            Assert.Equal(new ulong[] { 5 }, back.OwnedMonsters.Keys.ToArray());
+        }
     }
 }
