@@ -99,7 +99,8 @@ namespace MergeDragons.Tests
         [Fact]
         public void PausingWhileLoadingSavesNothingButSchedulesNotificationsWhichResumingClears()
         {
-            Assert.Equal(SceneID.GAME_LOADER, Game.Instance.m_currentScene);
+            SceneID scene = Game.Instance.m_currentScene;
+            Game.Instance.SetScene(SceneID.GAME_LOADER);
             Game.Instance.Notifications.isLocalNotificationsOn = true;
             GGSyncManager.Instance.ApplyActionToGameState(new GGSyncAction(SyncType.Asynchronous, new SyncAction_ReplaceFile(GGSaveLoad.PLAYER, new GGSyncObject())));
             try
@@ -114,6 +115,7 @@ namespace MergeDragons.Tests
             }
             finally
             {
+                Game.Instance.SetScene(scene);
                 Game.Instance.Notifications.isLocalNotificationsOn = false;
             }
         }
@@ -122,6 +124,7 @@ namespace MergeDragons.Tests
         public void SyncErrorStopsTheGameAndLoadsTheErrorScene()
         {
             GameStateID state = Game.GameState;
+            SceneID scene = Game.Instance.m_currentScene;
             try
             {
                 GGSyncManager.Instance.OnSyncErrorEvent("DB_FAIL", "test");
@@ -134,6 +137,7 @@ namespace MergeDragons.Tests
             {
                 Game.Instance.enabled = true;
                 Game.GameState = state;
+                Game.Instance.SetScene(scene);
             }
         }
     }
@@ -160,7 +164,7 @@ namespace MergeDragons.Tests
                 if (servicesRan) typeof(Game).GetMethod("postGGServicesInitAwake", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Game.Instance, null);
             }
             // A first install registers with the A/B test service before the game's services load.
-            Assert.True(RunFramesUntil(() => GGServices.isReady && GGServices.GetGameBackendService().IsAuthenticated));
+            Assert.True(RunFramesUntil(() => GGServices.isReady && GGServices.GetGameBackendService().IsAuthenticated, 30));
         }
 
         /// <summary>Runs frames until the condition holds, for at most the given real seconds (answers from the

@@ -26,7 +26,7 @@ namespace MergeDragons.Tests
                 Assert.Equal(1, done);
 
                 globals.WaitThenDo(1f, () => aborted++);
-                Game.Instance.SetScene(SceneID.Scene_WorldMap);
+                Game.Instance.SetScene(scene == SceneID.Scene_WorldMap ? SceneID.Scene_Level : SceneID.Scene_WorldMap);
                 FrameDriver.Run(70);
                 Game.Instance.SetScene(scene);
                 Assert.Equal(0, aborted);

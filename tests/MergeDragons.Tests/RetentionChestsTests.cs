@@ -41,6 +41,7 @@ namespace MergeDragons.Tests
             Assert.InRange(GGDailyChestsManager.GetTimeUntilDailyChestUnlocked().TotalHours, 22.9, 23.0);
 
             GGDailyChestsManager.FastForwardToNextChest();
+            Assert.True(System.Threading.SpinWait.SpinUntil(GGDailyChestsManager.IsDailyChestUnlocked, 1000));
             Assert.Equal("Chest_Day1", GGDailyChestsManager.TryClaimChest());
 
             var saved = new SaveData_PlayerData();
