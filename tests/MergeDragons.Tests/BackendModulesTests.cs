@@ -59,6 +59,48 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void AnActiveLiveEventFromTheBackendBecomesTheGamesEventDefinition()
+        {
+            // The backend's answer for a running event, as its cloud code sends it.
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            var liveEvent = new Dictionary<string, object>
+            {
+                { "ID", "evt_spring" }, { "Name", "Spring" }, { "IsActive", true },
+                { "StartDateTimestamp", now - 3600 }, { "EndDateTimestamp", now + 86400 },
+                { "RewardData", new Dictionary<string, object> { { "ID", "r1" }, { "Tiers", new List<object> {
+                    new Dictionary<string, object> { { "Tier", 100 }, { "RewardObjectID", "Gems_1" } },
+                    new Dictionary<string, object> { { "Tier", 300 }, { "RewardObjectID", "Gems_2" } } } } } },
+                { "CustomData", "{\"level_name\":\"Level_Event_Spring\"}" },
+            };
+            string sentVersion = null;
+            GameSparks.Core.GSRequestHandler inProcess = GameSparks.Core.GS.Handler;
+            GameSparks.Core.GS.Handler = (request, respond) =>
+            {
+                if (request.GetString("eventKey") != "liveEventGetActive") { inProcess(request, respond); return; }
+                sentVersion = request.GetString("appVersion");
+                var data = new Dictionary<string, object> { { "liveEventData", liveEvent } };
+                var result = new Dictionary<string, object> { { "status", "ok" }, { "type", "ok" }, { "data", data } };
+                respond(new GameSparks.Core.GSData(new Dictionary<string, object> { { "@class", ".LogEventResponse" }, { "scriptData", new Dictionary<string, object> { { "result", result } } } }));
+            };
+            try
+            {
+                LiveEventRO found = null;
+                GameBackend.LiveEventModule.GetActiveLiveEvent(ev => found = ev, e => throw e);
+
+                Assert.Equal(UnityEngine.Application.version, sentVersion);
+                var definition = new GGEventDefinition(found);
+                Assert.Equal("evt_spring", definition.GetID());
+                Assert.Equal("Level_Event_Spring", definition.GetLevelId());
+                Assert.Equal(new[] { "Gems_1", "Gems_2" }, definition.GetRewardsIds());
+                Assert.Equal(GGEventDefinition.EventState.Live, definition.GetEventState());
+            }
+            finally
+            {
+                GameSparks.Core.GS.Handler = inProcess;
+            }
+        }
+
+        [Fact]
         public void PersistencyModuleKeepsNamespacedValuesMergesPartialWritesAndClears()
         {
             PersistencyGBSModule persistency = GameBackend.PersistencyModule;
