@@ -77,5 +77,29 @@ namespace MergeDragons.Tests
 
             Assert.Equal("mailto:feedback@support.example?subject=Feedback%20for%20Merge%20Dragons&body=Merge%20Dragons%20could%20be%20better.%20I%20wish%20that...%20%20%20%20", Application.OpenedURLs.Last());
         }
+
+        [Fact]
+        public void QuittingOnAndroidAsksFirstAndCancellingKeepsTheGameRunning()
+        {
+            RuntimePlatform platform = Application.platform;
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                Game.Instance.Quit();
+                FrameDriver.Run(2);
+                var dialog = Object.FindObjectsOfType<Component_NGUI_ModalDialog2ButtonPlain>().Single();
+                Assert.Equal(I2.Loc.ScriptLocalization.Script.Android_BackExitConfirm_Header, dialog.Header.text);
+
+                dialog.RedButtonPressed();
+                FrameDriver.Run(2);
+
+                Assert.False(Game.IsShuttingDown);
+                Assert.False(Application.IsQuitting);
+            }
+            finally
+            {
+                Application.platform = platform;
+            }
+        }
     }
 }
