@@ -48,6 +48,24 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void LovingTheGameWithoutANetworkReportsTheRatingFailure()
+        {
+            int shown = UniRate.Instance.PromptsShown;
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                ShowPreRate().MainButtonPressed();
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+
+            Assert.Equal(shown, UniRate.Instance.PromptsShown);
+            Assert.Contains(Fabric.Crashlytics.Crashlytics.Exceptions, e => e.Reason.Contains("UniRate Error: NetworkError"));
+        }
+
+        [Fact]
         public void AMehAnswerDeclinesRatingAndAsksForFeedback()
         {
             UniRate.Instance.usesUntilPrompt = 0;
