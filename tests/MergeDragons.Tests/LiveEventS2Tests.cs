@@ -10,9 +10,9 @@ namespace MergeDragons.Tests
 {
     /// <summary>Live events: the EOS lookup of the current event (GGEventApi, built as GGEventManager.Init builds
     /// it, against the EOS stand-in) and the event definition model (GGEventDefinition over a LiveEventRO).</summary>
-    public class LiveEventTests
+    public class LiveEventS2Tests
     {
-        public LiveEventTests()
+        public LiveEventS2Tests()
         {
             ServicesS2.EnsureBooted();
         }

@@ -12,11 +12,11 @@ namespace MergeDragons.Tests
 {
     /// <summary>The jobs of the boot object (Game) once the services run: remote application settings, contact
     /// support, the sync error screen and saving when the app is paused.</summary>
-    public class GameSessionTests
+    public class GameSessionS2Tests
     {
         static readonly MethodInfo s_UpdateRemoteSettings = typeof(Game).GetMethod("updateRemoteApplicationSettings", BindingFlags.NonPublic | BindingFlags.Static);
 
-        public GameSessionTests()
+        public GameSessionS2Tests()
         {
             ServicesS2.EnsureBooted();
         }

@@ -11,9 +11,9 @@ namespace MergeDragons.Tests
 {
     /// <summary>The GameSparks backend modules (Common, LiveEvent, Persistency) as the booted GameBackendService
     /// holds them, answered by the GameSparks stand-in; and the factories' mock adapters.</summary>
-    public class BackendModulesTests
+    public class BackendModulesS2Tests
     {
-        public BackendModulesTests()
+        public BackendModulesS2Tests()
         {
             ServicesS2.EnsureBooted();
         }
