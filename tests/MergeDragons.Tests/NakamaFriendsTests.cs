@@ -39,6 +39,21 @@ namespace MergeDragons.Tests
             return (client, client.AuthenticateDeviceAsync(device).Result);
         }
 
+        /// <summary>The requests list, polled from the server now rather than after the polling interval.</summary>
+        List<GGBaseRequestModel> RequestsNow()
+        {
+            int interval = GGServices.GetDB().GetInt(MDConsts.FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_FIELD, 60);
+            GGServices.GetDB().SetInt(MDConsts.FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_FIELD, -1);
+            try
+            {
+                return Await<List<GGBaseRequestModel>>(d => m_Friends.GetRequestsList(l => d.TrySetResult(l), () => d.TrySetResult(null)));
+            }
+            finally
+            {
+                GGServices.GetDB().SetInt(MDConsts.FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_FIELD, interval);
+            }
+        }
+
         [Fact]
         public void SignInKeepsThePlayersFriendTagAndProfileUpdatesReachTheModel()
         {
@@ -61,10 +76,25 @@ namespace MergeDragons.Tests
             string myId = m_Friends.GetMyUserModel().Id;
             other.client.AddFriendsAsync(other.session, new[] { myId }).Wait();
 
-            List<GGBaseRequestModel> requests = Await<List<GGBaseRequestModel>>(d => m_Friends.GetRequestsList(l => d.TrySetResult(l), () => d.TrySetResult(null)));
+            List<GGBaseRequestModel> requests = RequestsNow();
             var request = requests.OfType<GGFriendRequestModel>().Single(r => r.SenderId == other.session.UserId);
 
             Assert.True(Await<bool>(d => m_Friends.RespondFriendRequest(request, 0, k => d.TrySetResult(true), () => d.TrySetResult(false))));
+            List<GGUserModel.Friend> friends = Await<List<GGUserModel.Friend>>(d => m_Friends.GetFriendLists(l => d.TrySetResult(l), () => d.TrySetResult(null)));
+            Assert.Contains(friends, f => f.Id == other.session.UserId);
+        }
+
+        [Fact]
+        public void AnAcceptedInviteTurnsThePendingPlayerIntoAFriend()
+        {
+            var other = OtherPlayer("t2-other-device-0004");
+            var target = new GGUserModel { Id = other.session.UserId };
+            Assert.NotNull(Await<GGFriendRequestModel>(d => m_Friends.InviteFriend(target, "INGAME", r => d.TrySetResult(r), () => d.TrySetResult(null))));
+
+            other.client.AddFriendsAsync(other.session, new[] { m_Friends.GetMyUserModel().Id }).Wait();
+            Assert.NotNull(RequestsNow());
+
+            Assert.False(m_Friends.HasInviteBeenSent(target));
             List<GGUserModel.Friend> friends = Await<List<GGUserModel.Friend>>(d => m_Friends.GetFriendLists(l => d.TrySetResult(l), () => d.TrySetResult(null)));
             Assert.Contains(friends, f => f.Id == other.session.UserId);
         }
