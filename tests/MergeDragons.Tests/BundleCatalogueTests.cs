@@ -10,9 +10,9 @@ namespace MergeDragons.Tests
     /// BundleService (registered in GGServices): the starter-pack and timed-bundle catalogue, bundle timers, chest loot.
     public class BundleCatalogueTests : IDisposable
     {
-        public BundleCatalogueTests() { FrameDriver.Reset(); TestGame.Boot(); }
+        public BundleCatalogueTests() { TestGame.ResetScene(); TestGame.Boot(); }
 
-        public void Dispose() { FrameDriver.Reset(); }
+        public void Dispose() { TestGame.ResetScene(); }
 
         [Fact]
         public void CatalogueHoldsTheTimedChestsWithTheirCostsAndStarThresholds()

@@ -12,7 +12,7 @@ namespace MergeDragons.Tests
 
         public ChallengeTimerTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             var hud = new GameObject("InLevel HUD").AddComponent<InLevel_UIEventHandler>();
             timer = new GameObject("LevelTimer").AddComponent<Component_NGUI_LevelTimer>();
             timer.PlusButtonTransform = new GameObject("plus").transform;
@@ -24,7 +24,7 @@ namespace MergeDragons.Tests
             controller = new GameObject("challenge").AddComponent<GGChallengeLevelController>();
         }
 
-        public void Dispose() { FrameDriver.Reset(); }
+        public void Dispose() { TestGame.ResetScene(); }
 
         [Fact]
         public void CountdownRunsOnTheTimerAndStopsWhilePaused()

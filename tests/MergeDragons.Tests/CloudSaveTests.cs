@@ -19,7 +19,7 @@ namespace MergeDragons.Tests
 
         public CloudSaveTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             TestGame.Boot();
             ClearRemote();
             bool initialised = false;
@@ -30,7 +30,7 @@ namespace MergeDragons.Tests
         public void Dispose()
         {
             ClearRemote();
-            FrameDriver.Reset();
+            TestGame.ResetScene();
         }
 
         /// The player's saved data on the backend's stand-in and the cloud save switch: none and off before each test.

@@ -89,7 +89,9 @@ namespace MergeDragons.Tests
             int sent = api.GetMetadata().Result.invite.invites_sent;
             Assert.True(Await<bool>(cb => api.SendSocialNetworkInvite((ok, ts) => cb(ok && ts > 0))));
             Assert.Equal(sent + 1, api.GetMetadata().Result.invite.invites_sent);
-            Assert.True(Await<bool>(cb => api.ClaimSocialReward(cb)));
+            // One reward per invite sent (other tests' invites of this player may wait too), then no more.
+            for (int unclaimed = sent + 1 - api.GetMetadata().Result.invite.rewards_claimed; unclaimed > 0; unclaimed--)
+                Assert.True(Await<bool>(cb => api.ClaimSocialReward(cb)));
             Assert.False(Await<bool>(cb => api.ClaimSocialReward(cb)));
         }
 

@@ -17,7 +17,7 @@ namespace MergeDragons.Tests
 
         public GdprDialogTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             Translator.SwitchTranslation(SupportedLanguage.EN);
             var canvas = UnityEngine.Object.Instantiate(Resources.Load("GDPRCanvas_Legacy")) as GameObject;
             controller = canvas.GetComponent<GDPRDialogController>();
@@ -26,7 +26,7 @@ namespace MergeDragons.Tests
         public void Dispose()
         {
             Translator.SwitchTranslation(SupportedLanguage.EN);
-            FrameDriver.Reset();
+            TestGame.ResetScene();
         }
 
         static T Field<T>(object dialog, string name)

@@ -8,7 +8,7 @@ namespace MergeDragons.Tests
     /// Small utilities the camp and boards use: GGGrid, GGIsometric, ObjectPool, GGJson, RandomExtensions.Shuffle.
     public class GridAndPoolTests : System.IDisposable
     {
-        public void Dispose() { FrameDriver.Reset(); }
+        public void Dispose() { TestGame.ResetScene(); }
 
         [Fact]
         public void GridHoldsCellsByColumnAndRowAndIgnoresCellsOutside()

@@ -12,8 +12,7 @@ namespace MergeDragons.Tests
         /// <summary>The UI root that a scene holds: the popup manager and the panels popups go under.</summary>
         static UIPanelManager SceneUi()
         {
-            // A screen of its own, not the booted world map's.
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             TestGame.Boot();
             if (!Singleton<PopupManager>.Exists)
             {
@@ -59,14 +58,20 @@ namespace MergeDragons.Tests
                 energy.Event_ButtonPressed();
                 Assert.Equal("ModalEnergyWorldMap", ShownPopup(ui));
                 CloseAll(ui);
+                // (the boot object held still meanwhile: it has no level to play)
                 Game.GameState = GameStateID.InLevel;
+                Game.Instance.enabled = false;
                 try
                 {
                     energy.Event_ButtonPressed();
                     Assert.Equal("ModalEnergy", ShownPopup(ui));
                     CloseAll(ui);
                 }
-                finally { Game.GameState = GameStateID.WorldMap; }
+                finally
+                {
+                    Game.GameState = GameStateID.WorldMap;
+                    Game.Instance.enabled = true;
+                }
             }
             finally { Object.Destroy(hud); }
         }

@@ -15,7 +15,7 @@ namespace MergeDragons.Tests
 
         public LevelCatalogueTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             TestGame.Boot();
             Directory.CreateDirectory(root);
             File.WriteAllText(Path.Combine(root, "_Data_Levels.txt"),
@@ -39,7 +39,7 @@ namespace MergeDragons.Tests
             GGSyncManager.Instance.ClearAllData();
             GGSaveLoad.cloudManager = null;
             GGSyncManager.SetEnabled(false);
-            FrameDriver.Reset();
+            TestGame.ResetScene();
         }
 
         static void Reset()

@@ -8,14 +8,14 @@ namespace MergeDragons.Tests
     {
         public LevelLootButtonTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             new GameObject("AudioManager").AddComponent<AudioManager>(); // the scene's sound player: opening a page plays its sound
         }
 
         public void Dispose()
         {
             Component_NGUI_LevelLootWorldButton.CurrentLevelRewardCount = -1;
-            FrameDriver.Reset();
+            TestGame.ResetScene();
         }
 
         static Component_NGUI_LevelLootWorldButton MakeButton(out Component_NGUI_UITransition modal)

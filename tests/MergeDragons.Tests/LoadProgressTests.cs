@@ -8,7 +8,7 @@ namespace MergeDragons.Tests
     public class LoadProgressTests : System.IDisposable
     {
         public LoadProgressTests() { Reset(); }
-        public void Dispose() { Reset(); FrameDriver.Reset(); }
+        public void Dispose() { Reset(); TestGame.ResetScene(); }
 
         static void Reset()
         {

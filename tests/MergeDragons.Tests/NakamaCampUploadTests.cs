@@ -20,7 +20,7 @@ namespace MergeDragons.Tests
 
         public NakamaCampUploadTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             TestGame.Boot();
             // A session of its own (not the booted game's, which may be signed in), pointed at the Nakama stand-in.
             session = new GGNakamaSessionApi(new GGNakamaSessionApi.ServerProfile { host = "game-server.example", port = 443, isSecure = true, serverKey = "x" });
@@ -41,7 +41,7 @@ namespace MergeDragons.Tests
             GGSyncManager.SetEnabled(false);
             TestGame.DB.Remove("upload_camp_to_nakama_enabled");
             m_Swap.Dispose();
-            FrameDriver.Reset();
+            TestGame.ResetScene();
         }
 
         static bool Wait(Func<bool> condition)

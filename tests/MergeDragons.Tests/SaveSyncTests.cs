@@ -13,7 +13,7 @@ namespace MergeDragons.Tests
 
         public SaveSyncTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             TestGame.Boot();
             host = new GameObject("sync host").AddComponent<S3Host>();
             GGSyncManager.SetEnabled(true);
@@ -28,7 +28,7 @@ namespace MergeDragons.Tests
             GGSyncManager.Instance.ClearAllData();
             GGSaveLoad.cloudManager = null;
             GGSyncManager.SetEnabled(false);
-            FrameDriver.Reset();
+            TestGame.ResetScene();
         }
 
         static GGSyncObject File(string key, object value)

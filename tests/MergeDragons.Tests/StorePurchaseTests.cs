@@ -31,7 +31,7 @@ namespace MergeDragons.Tests
 
         public StorePurchaseTests()
         {
-            FrameDriver.Reset();
+            TestGame.ResetScene();
             TestGame.Boot();
             // Billing and the packs as before the load script sets them up: from this test's sheet.
             m_BootBilling = Array.ConvertAll(k_BillingFields, f => BillingField(f).GetValue(null));
@@ -64,7 +64,7 @@ namespace MergeDragons.Tests
             TestGame.DB.Remove("timedbundlechest_3");
             TestGame.DB.Remove("sttg/iapvpolicy");
             GGABTestUtils.ReadPersistedABTestConfigToContext();
-            FrameDriver.Reset();
+            TestGame.ResetScene();
         }
 
         static void ResetBilling()

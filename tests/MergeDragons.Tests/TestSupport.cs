@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using BrataRen.Framework.Services;
@@ -45,11 +46,18 @@ namespace MergeDragons.Tests
     /// <summary>The game booted once per process as the first scene boots it (examples/Play): the Game prefab's
     /// Awake runs GGServices.Init, which registers the services, then its load steps run to the world map. Tests use
     /// these services; a test that needs another service in place of one of them swaps it in with Use, which puts
-    /// the booted one back. A test that clears the scene (FrameDriver.Reset) calls Boot after it.</summary>
+    /// the booted one back. A test clears what it put in the scene with ResetScene, which leaves the game running.</summary>
     internal static class TestGame
     {
         static Dictionary<Type, IService> s_Booted;
         static Exception s_BootFailure;
+        static HashSet<GameObject> s_BootRoots = new HashSet<GameObject>();
+        // The save store and save managers that Game.postGGServicesInitAwake set up, which tests replace with their own.
+        static GGSyncManager s_SyncManager;
+        static GameStateID s_GameState;
+        static bool s_SyncEnabled;
+        static GGLocalSaveManager s_LocalSaves;
+        static GGCloudSaveManager s_CloudSaves;
 
         static Dictionary<Type, IService> Registered
         {
@@ -75,6 +83,12 @@ namespace MergeDragons.Tests
                 if (!FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f))
                     throw new Exception("the load did not reach the world map: " + Game.GameState);
                 s_Booted = new Dictionary<Type, IService>(Registered);
+                s_BootRoots = new HashSet<GameObject>(LiveObjects().FindAll(g => g.transform.parent == null));
+                s_SyncManager = GGSyncManager.Instance;
+                s_GameState = Game.GameState;
+                s_SyncEnabled = GGSyncManager.IsEnabled;
+                s_LocalSaves = GGSaveLoad.localManager;
+                s_CloudSaves = GGSaveLoad.cloudManager;
             }
             catch (Exception e) { s_BootFailure = e; }
         }
@@ -83,8 +97,19 @@ namespace MergeDragons.Tests
         public static void Boot()
         {
             if (s_BootFailure != null) throw new Exception("The game's boot failed", s_BootFailure);
-            // A service a test swapped in and left behind gives way to the booted one.
+            // A service, a save store or save manager that a test put in and left behind gives way to the booted one.
             foreach (KeyValuePair<Type, IService> kv in s_Booted) Registered[kv.Key] = kv.Value;
+            RestoreSaveStore();
+            GGSaveLoad.localManager = s_LocalSaves;
+            GGSaveLoad.cloudManager = s_CloudSaves;
+            // A test that stopped the game or loaded another scene: the game goes on, back on its world map.
+            Game.Instance.enabled = true;
+            Game.GameState = s_GameState;
+            if (s_BootRoots.Any(g => !g))
+            {
+                UnityEngine.SceneManagement.SceneManager.LoadScene("Scene_WorldMap");
+                s_BootRoots = new HashSet<GameObject>(LiveObjects().FindAll(g => g.transform.parent == null));
+            }
             // Game.Coroutine_LoadGameData's audio step, again after a test cleared the scene: the screens play their
             // sounds through it.
             if (!Singleton<AudioManager>.Exists) UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
@@ -93,8 +118,57 @@ namespace MergeDragons.Tests
                 AudioManager.Instance.SFX_Bundle_PageFlipSound = new[] { Resources.Load<AudioClip>("PageFlip_1"), Resources.Load<AudioClip>("PageFlip_2"), Resources.Load<AudioClip>("PageFlip_3") };
         }
 
+        /// <summary>Takes down what the tests put in the scene since the boot: every root object but the boot's own
+        /// (the world map scene it ended on, the game's boot object Game and the managers and hosts that live on
+        /// through scenes), so that the booted game keeps running, on its world map, for the tests that follow.
+        /// (FrameDriver.Reset would take the game down with the rest.)</summary>
+        public static void ResetScene()
+        {
+            FieldInfo kept = typeof(GameObject).GetField("m_DontDestroyOnLoad", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !s_BootRoots.Contains(g) && !(bool)kept.GetValue(g)))
+                UnityEngine.Object.DestroyImmediate(go);
+        }
+
+        /// <summary>Takes the world map scene down too, for a test that puts a screen of its own in its place (its
+        /// level locations cannot be named in prefab lines, so code that asks the world map for the highest unlocked
+        /// level finds none); the next Boot brings the world map back.</summary>
+        public static void LeaveWorldMap()
+        {
+            FieldInfo kept = typeof(GameObject).GetField("m_DontDestroyOnLoad", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !(bool)kept.GetValue(g)))
+                UnityEngine.Object.DestroyImmediate(go);
+        }
+
+        static List<GameObject> LiveObjects()
+        {
+            return (List<GameObject>)typeof(GameObject).GetField("s_Live", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
         /// <summary>The booted game's key-value store (PersistencyService over PlayerPrefs, as GGApp.Init registers it).</summary>
         public static BrataRen.Framework.Services.Database.IPersistencyService DB { get { Boot(); return GGServices.GetDB(); } }
+
+        /// <summary>The game's save store back in place, on md_db as the file is now: a test's own store over the same
+        /// file (SaveSyncTests) may have deleted it under the game's open connection; one that a test's save shut down
+        /// is made anew as Game.postGGServicesInitAwake makes it, on the game's error handler, with what md_db holds.</summary>
+        static void RestoreSaveStore()
+        {
+            GGSyncManager.SetEnabled(s_SyncEnabled);
+            if (s_SyncManager.IsConnected())
+            {
+                typeof(GGSyncManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, s_SyncManager);
+                var database = (BrataRen.Framework.Services.SQLite.SqliteDatabase)typeof(GGSyncManagerSQLite).GetField("_database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s_SyncManager);
+                database.CloseConnectionImmediately();
+                typeof(GGSyncManagerSQLite).GetMethod("DoStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(s_SyncManager, null);
+                return;
+            }
+            GGSyncManager.CreateInstance(new GGSyncManagerSQLite(), Game.Instance);
+            MethodInfo onSyncError = typeof(Game).GetMethod("OnSyncError", BindingFlags.NonPublic | BindingFlags.Instance);
+            GGSyncManager.Instance.OnSyncErrorEvent += (GGSyncManager.SyncErrorEvent)Delegate.CreateDelegate(typeof(GGSyncManager.SyncErrorEvent), Game.Instance, onSyncError);
+            s_SyncManager = GGSyncManager.Instance;
+            bool? loaded = null;
+            s_SyncManager.LoadGameState(ok => loaded = ok);
+            Until(() => loaded.HasValue);
+        }
 
         /// <summary>Runs frames until the condition holds (an answer of a server stand-in has come), at most 10 s.</summary>
         public static bool Until(Func<bool> condition, float deltaTime = FrameDriver.DefaultDeltaTime)
