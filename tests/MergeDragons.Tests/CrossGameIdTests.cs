@@ -1,0 +1,57 @@
+using System;
+using BrataRen.Framework.Core.App;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.ID;
+using BrataRen.MergeDragons;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // The game's services as Game.Awake brings them up (GGServices.Init -> GGApp.Init -> "ggapp-init-complete"),
+    // against the servers' stand-ins; once per test run, as the game does once per launch.
+    internal static class S5Services
+    {
+        static StandInServerSet s_servers;
+
+        public static void Ensure()
+        {
+            if (s_servers == null) s_servers = StandInServers.StartAll();
+            if (!GGApp.IsInitialized) GGServices.Init();
+            FrameDriver.RunUntil(() => GGServices.isReady, 2000);
+            Assert.True(GGServices.isReady, "GGServices did not finish its init");
+        }
+
+        public static void RunUntil(Func<bool> done, int frames = 3000)
+        {
+            for (int i = 0; i < frames && !done(); i++)
+            {
+                FrameDriver.Frame();
+                System.Threading.Thread.Sleep(0);
+            }
+        }
+    }
+
+    public class CrossGameIdTests
+    {
+        [Fact]
+        public void GetZIDAsksTheLookupOnceAndKeepsTheAnswer()
+        {
+            S5Services.Ensure();
+            IPersistencyService db = GGServices.GetDB();
+            db.Remove("wellezo_zid");
+            var zidService = ServiceLocator.Instance.GetService<IZIDService>();
+
+            string zid = null;
+            bool failed = false;
+            zidService.GetZID(z => zid = z, () => failed = true);
+            S5Services.RunUntil(() => zid != null || failed);
+
+            Assert.False(failed);
+            Assert.False(string.IsNullOrEmpty(zid));
+            Assert.Equal(zid, db.GetString("wellezo_zid", null));
+        }
+    }
+}
