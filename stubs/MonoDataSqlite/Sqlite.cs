@@ -44,7 +44,7 @@ namespace Mono.Data.Sqlite
 
         static string ToMicrosoft(string mono)
         {
-            var builder = new Ms.SqliteConnectionStringBuilder();
+            var builder = new Ms.SqliteConnectionStringBuilder { Pooling = false }; // Mono's provider keeps no pool: Close lets go of the file
             foreach (string part in (mono ?? string.Empty).Split(';'))
             {
                 int eq = part.IndexOf('=');

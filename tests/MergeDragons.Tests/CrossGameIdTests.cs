@@ -20,17 +20,21 @@ namespace MergeDragons.Tests
         {
             if (s_servers == null) s_servers = StandInServers.StartAll();
             if (!GGApp.IsInitialized) GGServices.Init();
-            FrameDriver.RunUntil(() => GGServices.isReady, 2000);
+            RunUntil(() => GGServices.isReady);
             Assert.True(GGServices.isReady, "GGServices did not finish its init");
         }
 
-        public static void RunUntil(Func<bool> done, int frames = 3000)
+        // Frames until done, for at most a few seconds of wall time: the stand-in servers answer over real HTTP,
+        // so each frame gives their answer a millisecond to arrive.
+        public static bool RunUntil(Func<bool> done, double seconds = 10)
         {
-            for (int i = 0; i < frames && !done(); i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < seconds)
             {
                 FrameDriver.Frame();
-                System.Threading.Thread.Sleep(0);
+                System.Threading.Thread.Sleep(1);
             }
+            return done();
         }
     }
 

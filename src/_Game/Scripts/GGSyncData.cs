@@ -242,7 +242,7 @@ namespace BrataRen.MergeDragons
         public T GetValue<T>(string key)
         {
             if (_data.TryGetValue(key, out object val))
-                return (T)val;
+                return val is IConvertible && !(val is T) ? (T)Convert.ChangeType(val, typeof(T)) : (T)val; // numbers read back from JSON are long/double
 
             return default;
         }
