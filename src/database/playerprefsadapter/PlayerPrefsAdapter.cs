@@ -395,7 +395,7 @@ namespace BrataRen.Framework.Services.Database
       if (_onlyUseStrings)
       {
         AddKey(typeof(string), key);
-        PlayerPrefs.SetString(_prefix + ConvertObjectToString(key), ConvertObjectToString(valueToSet));
+        PlayerPrefs.SetString(_prefix + ConvertObjectToString(key), ConvertObjectToString(valueToSet ? 1 : 0));
       }
       else
       {
