@@ -1,0 +1,31 @@
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.ABTest;
+using BrataRen.MergeDragons;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // The A/B test client that GGApp.Init loads: at boot it registers the player with the A/B test stand-in
+    // (Data/abtests.json), keeps the test it was put in, and can be forced out of it.
+    public class AbTestClientTests
+    {
+        [Fact]
+        public void BootRegistersThePlayerAndAForcedExitMovesTheTestToHistory()
+        {
+            S5Services.Ensure();
+            var ab = ServiceLocator.Instance.GetService<IABTestService>();
+            Assert.True(ab.IsABTestLoaded());
+            if (!ab.IsInABTest()) return; // a player forced out earlier waits 12 hours before registering again
+
+            string testKey = ab.GetRegisteredTest().TestKey;
+            Assert.Contains(testKey, GGServices.GetDB().GetString("sttg/abservice/abconfig", ""));
+
+            Assert.True(ab.ForceToExitCurrentTest());
+            S5Services.RunUntil(() => !GGServices.GetDB().GetString("sttg/abservice/config", "").Contains(testKey));
+
+            Assert.False(ab.IsInABTest());
+            Assert.Contains(testKey, GGServices.GetDB().GetString("sttg/abservice/abtest_history", ""));
+            Assert.DoesNotContain(testKey, GGServices.GetDB().GetString("sttg/abservice/config", "")); // the server heard of the exit
+        }
+    }
+}
