@@ -212,6 +212,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly System.Collections.Generic.Dictionary<string, object> m_Properties = new System.Collections.Generic.Dictionary<string, object>();
+        Material() { } // the blank placeholder a prefab's material field gets
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { name = source.name + " (Instance)"; shader = source.shader; color = source.color; mainTexture = source.mainTexture; renderQueue = source.renderQueue; foreach (var p in source.m_Properties) m_Properties[p.Key] = p.Value; }
         public Shader shader { get; set; }
