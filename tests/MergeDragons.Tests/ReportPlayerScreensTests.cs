@@ -81,5 +81,23 @@ namespace MergeDragons.Tests
             Assert.Null(Object.FindObjectOfType<Component_NGUI_ModalReportReceived>());
             FrameDriver.Reset();
         }
+
+        [Fact]
+        public void AndroidBackButtonClosesThePopupOnTop()
+        {
+            S5Ui.Scene();
+            int handlers = Game.NumAndroidBackButtonHandlersShowing;
+            PopupManager.Show("Modal_ReportOkay");
+            Assert.NotNull(S5Ui.Shown<Component_NGUI_ModalReportOkay>());
+            Assert.Equal(handlers + 1, Game.NumAndroidBackButtonHandlersShowing);
+
+            ConsoleCommands.SimulateAndroidBackButtonPress(); // the developer console's back button
+            FrameDriver.Run(60);
+
+            Assert.Null(Object.FindObjectOfType<Component_NGUI_ModalReportOkay>());
+            Assert.False(ConsoleCommands.TEST_SimulateAndroidBackButtonPress); // one press closes one popup
+            Assert.Equal(handlers, Game.NumAndroidBackButtonHandlersShowing);
+            FrameDriver.Reset();
+        }
     }
 }
