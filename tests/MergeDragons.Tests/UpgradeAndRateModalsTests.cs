@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // The temple upgrade's confirmation popup (opened by DirectUpgradeObject.OnUpgradeClicked through PopupManager)
+    // and the rate-the-app popup of the world map.
+    public class UpgradeAndRateModalsTests
+    {
+        static MatchObjectDefinition Def(string name, int level)
+        {
+            return new MatchObjectDefinition { PrefabName = name, EnglishName = name, ItemLevel = level };
+        }
+
+        [Fact]
+        public void UpgradeConfirmationShowsBothObjectsTheBonusAndAnUnaffordableCostInRed()
+        {
+            S5Ui.Scene();
+            Currencies.CurrencyAmounts[CurrencyID.Premium] = 10;
+            int confirmed = 0, closed = 0;
+            PopupManager.Show(new UpgradeConfirmationDefinition(Def("Temple 1", 1), Def("Temple 2", 2), Def("Life Orb", 1), 3, 50)
+                .SetCallbacks(() => confirmed++, () => closed++));
+
+            Component_NGUI_ModalUpgradeConfirm popup = S5Ui.Shown<Component_NGUI_ModalUpgradeConfirm>();
+
+            Assert.NotNull(popup);
+            Assert.StartsWith("Temple 1\n(", popup.FromDescription.text);
+            Assert.StartsWith("Temple 2\n(", popup.ToDescription.text);
+            Assert.Equal("Life Orb x3", popup.BonusDescription.text);
+            Assert.Equal("50", popup.UpgradeCostLabel.text);
+            Assert.Equal(Color.red, popup.UpgradeCostLabel.color);
+
+            popup.OnClick();
+            Assert.Equal(1, confirmed);
+            Assert.Equal(0, closed);
+            FrameDriver.Reset();
+        }
+
+        [Fact]
+        public void RateAppNoHidesTheWorldMapButtonAndStopsThePrompts()
+        {
+            S5Ui.Scene();
+            InnerMetrics.Init(null); // a load step: the metrics that Track reads
+            GameStateID state = Game.GameState;
+            Game.GameState = GameStateID.WorldMap;
+            try
+            {
+                var hudLines = Prefabs.Parse(new[] { "WorldMapHud = WorldMap_UIEventHandler", "WorldMapHud > RateButton = UIWidget", "ModalRate = UIWidget, Component_NGUI_ModalRateApp", "ModalRate > m_uiTransitioner = UIWidget, Component_NGUI_UITransition" });
+                WorldMap_UIEventHandler hud = Object.Instantiate(Prefabs.Build("WorldMapHud", hudLines)).GetComponent<WorldMap_UIEventHandler>();
+                Component_NGUI_ModalRateApp rate = Object.Instantiate(Prefabs.Build("ModalRate", hudLines)).GetComponent<Component_NGUI_ModalRateApp>();
+                UniRate.Instance.Reset();
+                FrameDriver.Run(2);
+                Assert.Equal("+55", rate.m_rewardAmountLabel.text);
+
+                rate.Event_Button_No();
+
+                Assert.False(hud.RateButton.activeSelf);
+                Assert.False(UniRate.Instance.ShouldPromptForRating());
+                Assert.Equal(Application.version, PlayerPrefs.GetString("UniRateDeclinedVersion", ""));
+            }
+            finally
+            {
+                Game.GameState = state;
+                UniRate.Instance.Reset();
+                FrameDriver.Reset();
+            }
+        }
+    }
+}
