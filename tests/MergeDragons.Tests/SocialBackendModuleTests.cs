@@ -1,0 +1,32 @@
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.MergeDragons;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // The Merge Dragons social module of the game backend: its requests go, stamped with the player's id, through
+    // the adapter that the backend setting picks (the mock one unless the backend is GameSparks).
+    public class SocialBackendModuleTests
+    {
+        [Fact]
+        public void FriendListRequestIsAnsweredAndARequestWithoutSuccessCallbackIsRefused()
+        {
+            S5Services.Ensure();
+            var social = new MDSocialGBSModule();
+            social.Awake();
+            social.Start();
+
+            GetFriendListsResponse lists = null;
+            GameBackendServiceException error = null;
+            var request = new GetFriendListsRequest(true, false, false, r => lists = r, e => error = e);
+            social.GetFriendLists(request);
+            Assert.NotNull(lists);
+            Assert.Null(error);
+            Assert.Equal(GGServices.GetUserService().GetUserID(), request.RequesterGGClientID);
+
+            social.GetFriendLists(new GetFriendListsRequest(true, false, false, null, e => error = e));
+            Assert.NotNull(error);
+            Assert.Contains("cannot be valdiated", error.Message);
+        }
+    }
+}
