@@ -723,19 +723,10 @@ public class DrawnObject : MonoBehaviour
 
     #region State queries
 
-    public bool IsNotNull()
-    {
-        return this != null && gameObject != null;
-    }
-
-    public bool IsNull()
-    {
-        return !IsNotNull();
-    }
-
+    // IsNotNull / IsNull come from UnityObjectExtensions, which the callers use on references that may be null.
     public bool Verify()
     {
-        return IsNotNull() && !m_destroyedImmediately;
+        return this.IsNotNull() && !m_destroyedImmediately;
     }
 
     public bool Idle()
