@@ -152,5 +152,37 @@ namespace MergeDragons.Tests
             Assert.Equal(5, copy.GetSyncObject("camp").GetInt("level"));
             Assert.Equal(9, copy.GetSyncObject(0).GetInt(1));
         }
+
+        [Fact]
+        public void EnemyDirectorRecordSurvivesTheJsonOfTheStoreAndTheOldBinaryFile()
+        {
+            var director = new SaveData_EnemyDirector
+            {
+                m_spawnState = EnemyDirectorSpawnStateID.InSpawnZone, m_onslaughtState = OnslaughtStateID.Wave,
+                m_normalSpawnIntervalSeconds = 12.5f, m_onslaughtWave = 3, m_totalSpawned_Normal = 7,
+                m_onslaughtTimeRange = new SaveData_RangeF { m_min = 30f, m_max = 60f },
+                m_spawnTimer = new SaveData_Timer { m_timeLeft = 4.25f, m_originalTime = 10f },
+                m_onslaughtTimer = new SaveData_Timer(), m_onslaughtRapidSpawnTimer = new SaveData_Timer(),
+            };
+
+            var fromJson = new SaveData_EnemyDirector(new SyncData_EnemyDirector());
+            fromJson.Import(new GGSyncObject(director.Export().WriteToJson()));
+            var stream = new System.IO.MemoryStream();
+            var writer = new GGBinaryWriter(new System.IO.BinaryWriter(stream));
+            director.Write(writer);
+            writer.Save(true);
+            var fromBinary = new SaveData_EnemyDirector(new GGBinaryReader(stream.ToArray()));
+
+            foreach (SaveData_EnemyDirector loaded in new[] { fromJson, fromBinary })
+            {
+                Assert.Equal(EnemyDirectorSpawnStateID.InSpawnZone, loaded.m_spawnState);
+                Assert.Equal(OnslaughtStateID.Wave, loaded.m_onslaughtState);
+                Assert.Equal(12.5f, loaded.m_normalSpawnIntervalSeconds);
+                Assert.Equal(3, loaded.m_onslaughtWave);
+                Assert.Equal(7, loaded.m_totalSpawned_Normal);
+                Assert.Equal(60f, loaded.m_onslaughtTimeRange.m_max);
+                Assert.Equal(4.25f, loaded.m_spawnTimer.m_timeLeft);
+            }
+        }
     }
 }
