@@ -21,7 +21,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void DailyQuestBarFillsInProportionAndACompleteQuestShowsTheCheckmark()
         {
-            FrameDriver.Reset();
+            S5Ui.Scene();
             var quest = Build<Component_NGUI_DailyQuest_Progress>("DailyQuestProgress");
             quest.initialProgressFillWidth = 200;
 
@@ -39,7 +39,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void RewardTileShowsNameCountAndTheBadgeOfTheTierKeptInRange()
         {
-            FrameDriver.Reset();
+            S5Ui.Scene(); // icons come through PrefabDB, which asks the loaded asset map
             MatchObjectDefinition.Definitions["S5_Gem_Blue_50"] = new MatchObjectDefinition { PrefabName = "S5_Gem_Blue_50", EnglishName = "Blue Gems" };
             try
             {
