@@ -103,5 +103,29 @@ namespace MergeDragons.Tests
             Currencies.SetCurrencyAmount(CurrencyID.Stone, -4, false);
             Assert.Equal(0, Currencies.Stone);
         }
+
+        [Fact]
+        public void ChalicesComeBackOneACycleSinceTheLastAppointmentUpToTheCap()
+        {
+            using (new S5Game())
+            {
+                Currencies.k_energyEveryNSeconds = 60;
+                Currencies.Energy = 5;
+                Currencies.s_nextEnergyTime = new TimeStamp(-(3 * 60 + 1)); // due 3 cycles and a second ago
+
+                Currencies.UpdateEnergyFromAppointment();
+                Assert.Equal(9, Currencies.Energy); // the due one and 3 more
+                Assert.True(Currencies.s_nextEnergyTime.Going); // the next appointment is ahead
+
+                Currencies.s_nextEnergyTime = new TimeStamp(-3600);
+                Currencies.UpdateEnergyFromAppointment();
+                Assert.Equal(20, Currencies.Energy);
+
+                Currencies.s_nextEnergyTime = null; // no appointment loaded: none credited, one made
+                Currencies.UpdateEnergyFromAppointment();
+                Assert.Equal(20, Currencies.Energy);
+                Assert.NotNull(Currencies.s_nextEnergyTime);
+            }
+        }
     }
 }
