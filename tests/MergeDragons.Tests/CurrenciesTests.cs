@@ -127,5 +127,29 @@ namespace MergeDragons.Tests
                 Assert.NotNull(Currencies.s_nextEnergyTime);
             }
         }
+
+        [Fact]
+        public void PlayerRecordCarriesTheWalletToTheNextLaunch()
+        {
+            using (new S5Game())
+            {
+                Currencies.Premium = 321;
+                Currencies.UpdateCurrencyCap(CurrencyID.Stone, 50, false);
+                Currencies.s_nextEnergyTime = new TimeStamp(120);
+                SaveData_PlayerData saved = SaveData_PlayerData.GetSaveDataObject();
+
+                Currencies.Premium = 0;
+                Currencies.UpdateCurrencyCap(CurrencyID.Stone, -50, false);
+                Currencies.s_nextEnergyTime = null;
+                var loaded = new SaveData_PlayerData();
+                loaded.Import(new GGSyncObject(saved.Export().WriteToJson()));
+                loaded.InitGameWithLoadedPlayerData();
+
+                Assert.Equal(321, Currencies.Premium);
+                Assert.Equal(350, Currencies.CurrencyCaps[CurrencyID.Stone]);
+                Assert.Equal(95, Currencies.Emblems);
+                Assert.InRange(Currencies.s_nextEnergyTime.SecondsLeft, 110, 120);
+            }
+        }
     }
 }
