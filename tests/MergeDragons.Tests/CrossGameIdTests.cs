@@ -56,6 +56,10 @@ namespace MergeDragons.Tests
             Assert.False(failed);
             Assert.False(string.IsNullOrEmpty(zid));
             Assert.Equal(zid, db.GetString("wellezo_zid", null));
+
+            string again = null;
+            zidService.GetZID(z => again = z, () => failed = true);
+            Assert.Equal(zid, again); // answered at once from the kept ZID, without a request
         }
     }
 }

@@ -59,6 +59,32 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void InnerMetricsSavedAtOneLaunchAreLoadedAtTheNext()
+        {
+            FrameDriver.Reset();
+            SyncHost host = NewHost();
+            GGSyncManagerSQLite store = StartStore(host, true);
+            if (GGSaveLoad.cloudManager == null) GGSaveLoad.cloudManager = new GGCloudSaveManager(); // as Game.postGGServicesInitAwake
+            InnerMetrics.Init(null);
+            InnerMetrics.GemsSpent = 77;
+            InnerMetrics.NumAdsWatched = 3;
+
+            GGSaveLoad.SaveMetrics(InnerMetrics.GetSaveDataObject());
+            FrameDriver.Run(5);
+            InnerMetrics.Init(null);
+
+            GGSyncManagerSQLite relaunched = StartStore(host, false);
+            Assert.True(Load(relaunched));
+            InnerMetrics.Init(GGSaveLoad.LoadMetrics());
+
+            Assert.Equal(77, InnerMetrics.GemsSpent);
+            Assert.Equal(3, InnerMetrics.NumAdsWatched);
+            relaunched.ClearAllData();
+            GGSyncManager.SetEnabled(false);
+            FrameDriver.Reset();
+        }
+
+        [Fact]
         public void NewUserGetsTheDefaultWorldMapFile()
         {
             FrameDriver.Reset();
