@@ -93,5 +93,22 @@ namespace MergeDragons.Tests
             Assert.Null(m_crm.GetOfferWithID("s5_holdout"));
             Assert.Equal(2, m_crm.GetShowCount("s5_holdout"));
         }
+
+        [Fact]
+        public void LoadingExpiresOffersWhoseTimeRanOutAndMigratesTheOldHistoryList()
+        {
+            MDCRMOffer ranOut = Offer("s5_ran_out", "s5_" + System.Guid.NewGuid().ToString("N"));
+            ranOut.IsShowed = true;
+            ranOut.StartDate = System.DateTime.UtcNow.AddHours(-3);
+            GGServices.GetDB().SetString("crm_offers", Newtonsoft.Json.JsonConvert.SerializeObject(new List<MDCRMOffer> { ranOut }), true);
+            GGServices.GetDB().SetString("historic_crm_offers", "[\"s5_old_offer\"]", true);
+
+            m_crm.LoadOffers();
+
+            Assert.Null(m_crm.GetOfferWithID("s5_ran_out"));
+            Assert.Equal(2, m_crm.GetShowCount("s5_ran_out"));
+            Assert.Equal(2, m_crm.GetShowCount("s5_old_offer"));
+            Assert.False(GGServices.GetDB().HasKey("historic_crm_offers"));
+        }
     }
 }
