@@ -14,9 +14,13 @@ namespace MergeDragons.Tests
     public class ABTestFeatureConfigTests : IDisposable
     {
         readonly IPersistencyService m_DB = TestGame.DB;
+        // The booted game's saved A/B test, put back afterwards with its features, as GGServices persists them on
+        // register success.
+        readonly string m_BootConfig;
 
         public ABTestFeatureConfigTests()
         {
+            m_BootConfig = m_DB.GetString("sttg/abservice/abconfig", null);
             GGABTestUtils.DeleteAllABTestData();
         }
 
@@ -24,6 +28,9 @@ namespace MergeDragons.Tests
         {
             GGABTestUtils.DeleteAllABTestData();
             m_DB.Remove("sttg/abservice/abconfig");
+            if (string.IsNullOrEmpty(m_BootConfig)) return;
+            m_DB.SetString("sttg/abservice/abconfig", m_BootConfig, true);
+            if (GGServices.GetABTestService().IsInABTest()) GGABTestUtils.PersistAndLoadToContextABTestConfigOnRegisterSuccess();
         }
 
         [Fact]

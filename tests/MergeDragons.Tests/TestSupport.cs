@@ -55,6 +55,7 @@ namespace MergeDragons.Tests
         // The save store and save managers that Game.postGGServicesInitAwake set up, which tests replace with their own.
         static GGSyncManager s_SyncManager;
         static GameStateID s_GameState;
+        static Wallet s_Wallet;
         static bool s_SyncEnabled;
         static GGLocalSaveManager s_LocalSaves;
         static GGCloudSaveManager s_CloudSaves;
@@ -86,6 +87,7 @@ namespace MergeDragons.Tests
                 s_BootRoots = new HashSet<GameObject>(LiveObjects().FindAll(g => g.transform.parent == null));
                 s_SyncManager = GGSyncManager.Instance;
                 s_GameState = Game.GameState;
+                s_Wallet = Wallet.Take();
                 s_SyncEnabled = GGSyncManager.IsEnabled;
                 s_LocalSaves = GGSaveLoad.localManager;
                 s_CloudSaves = GGSaveLoad.cloudManager;
@@ -102,20 +104,28 @@ namespace MergeDragons.Tests
             RestoreSaveStore();
             GGSaveLoad.localManager = s_LocalSaves;
             GGSaveLoad.cloudManager = s_CloudSaves;
+            // The player's wallet as the load left it.
+            s_Wallet.Put();
             // A test that stopped the game or loaded another scene: the game goes on, back on its world map.
             Game.Instance.enabled = true;
             Game.GameState = s_GameState;
             if (s_BootRoots.Any(g => !g))
             {
-                UnityEngine.SceneManagement.SceneManager.LoadScene("Scene_WorldMap");
-                s_BootRoots = new HashSet<GameObject>(LiveObjects().FindAll(g => g.transform.parent == null));
+                // Its scene's objects anew (what the test put in the scene stays), and the world map the active scene.
+                foreach (GameObject left in s_BootRoots) if (left && !Persistent(left)) UnityEngine.Object.DestroyImmediate(left);
+                var before = new HashSet<GameObject>(LiveObjects());
+                UnityEngine.SceneManagement.SceneManager.LoadScene("Scene_WorldMap", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+                UnityEngine.SceneManagement.SceneManager.SetActiveScene(UnityEngine.SceneManagement.SceneManager.GetSceneAt(UnityEngine.SceneManagement.SceneManager.sceneCount - 1));
+                s_BootRoots = new HashSet<GameObject>(LiveObjects().FindAll(g => g.transform.parent == null && (Persistent(g) || !before.Contains(g))));
             }
-            // Game.Coroutine_LoadGameData's audio step, again after a test cleared the scene: the screens play their
-            // sounds through it.
+            EnsureAudio();
+        }
+
+        /// <summary>Game.Coroutine_LoadGameData's audio step, again where a test took the audio manager down: the
+        /// screens play their sounds through it.</summary>
+        static void EnsureAudio()
+        {
             if (!Singleton<AudioManager>.Exists) UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
-            // The page-flip clips that the AudioManager prefab holds (a closing modal plays the third one).
-            if (AudioManager.Instance.SFX_Bundle_PageFlipSound == null || AudioManager.Instance.SFX_Bundle_PageFlipSound.Length < 3)
-                AudioManager.Instance.SFX_Bundle_PageFlipSound = new[] { Resources.Load<AudioClip>("PageFlip_1"), Resources.Load<AudioClip>("PageFlip_2"), Resources.Load<AudioClip>("PageFlip_3") };
         }
 
         /// <summary>Takes down what the tests put in the scene since the boot: every root object but the boot's own
@@ -124,9 +134,9 @@ namespace MergeDragons.Tests
         /// (FrameDriver.Reset would take the game down with the rest.)</summary>
         public static void ResetScene()
         {
-            FieldInfo kept = typeof(GameObject).GetField("m_DontDestroyOnLoad", BindingFlags.NonPublic | BindingFlags.Instance);
-            foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !s_BootRoots.Contains(g) && !(bool)kept.GetValue(g)))
+            foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !s_BootRoots.Contains(g) && !Persistent(g)))
                 UnityEngine.Object.DestroyImmediate(go);
+            EnsureAudio();
         }
 
         /// <summary>Takes the world map scene down too, for a test that puts a screen of its own in its place (its
@@ -134,9 +144,15 @@ namespace MergeDragons.Tests
         /// level finds none); the next Boot brings the world map back.</summary>
         public static void LeaveWorldMap()
         {
-            FieldInfo kept = typeof(GameObject).GetField("m_DontDestroyOnLoad", BindingFlags.NonPublic | BindingFlags.Instance);
-            foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !(bool)kept.GetValue(g)))
+            foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !Persistent(g)))
                 UnityEngine.Object.DestroyImmediate(go);
+            EnsureAudio();
+        }
+
+        /// <summary>Marked DontDestroyOnLoad: lives on through scene loads.</summary>
+        static bool Persistent(GameObject go)
+        {
+            return (bool)typeof(GameObject).GetField("m_DontDestroyOnLoad", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(go);
         }
 
         static List<GameObject> LiveObjects()
@@ -197,6 +213,43 @@ namespace MergeDragons.Tests
             readonly Action m_Action;
             public Restore(Action action) { m_Action = action; }
             public void Dispose() { m_Action(); }
+        }
+    }
+
+    /// <summary>The player's wallet (Currencies and the base storage of Globals), as a test found it.</summary>
+    internal sealed class Wallet
+    {
+        Dictionary<CurrencyID, int> m_Caps, m_Amounts, m_NewGame, m_Base;
+        Dictionary<CurrencyID, string> m_Icons;
+        TimeStamp m_NextEnergy;
+        int m_EnergySeconds;
+
+        public static Wallet Take()
+        {
+            return new Wallet
+            {
+                m_Caps = new Dictionary<CurrencyID, int>(Currencies.CurrencyCaps), m_Amounts = new Dictionary<CurrencyID, int>(Currencies.CurrencyAmounts),
+                m_NewGame = new Dictionary<CurrencyID, int>(Currencies.CurrencyNewGameAmounts), m_Base = new Dictionary<CurrencyID, int>(Globals.CurrencyBaseStorageAmounts),
+                m_Icons = new Dictionary<CurrencyID, string>(Currencies.CurrencyIconPrefabs),
+                m_NextEnergy = Currencies.s_nextEnergyTime, m_EnergySeconds = Currencies.k_energyEveryNSeconds,
+            };
+        }
+
+        public void Put()
+        {
+            Refill(Currencies.CurrencyCaps, m_Caps);
+            Refill(Currencies.CurrencyAmounts, m_Amounts);
+            Refill(Currencies.CurrencyNewGameAmounts, m_NewGame);
+            Refill(Globals.CurrencyBaseStorageAmounts, m_Base);
+            Refill(Currencies.CurrencyIconPrefabs, m_Icons);
+            Currencies.s_nextEnergyTime = m_NextEnergy;
+            Currencies.k_energyEveryNSeconds = m_EnergySeconds;
+        }
+
+        static void Refill<TValue>(IDictionary<CurrencyID, TValue> target, Dictionary<CurrencyID, TValue> values)
+        {
+            target.Clear();
+            foreach (KeyValuePair<CurrencyID, TValue> kv in values) target.Add(kv.Key, kv.Value);
         }
     }
 
