@@ -1,0 +1,43 @@
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    public class NoPurchaseModeScreenTests
+    {
+        static T Shown<T>() where T : Component
+        {
+            T found = null;
+            ServiceBoot.RunUntil(() => (found = Object.FindObjectOfType<T>()) != null && found.gameObject.activeInHierarchy);
+            return found;
+        }
+
+        [Fact]
+        public void SettingsChildModeOpensTheCodeEntryAndAWrongCodeChangesNothing()
+        {
+            ScreenHost.Ensure();
+            Game.NoPurchaseModeOn = false;
+
+            PopupManager.Show("ModalChildMode");
+            var entry = Shown<Modal_NoPurchaseModeEntry>();
+            Assert.NotNull(entry);
+            Assert.Contains(I2.Loc.ScriptLocalization.Script.Off, entry.m_currentSettingLabel.text);
+
+            entry.TogglePressed();
+            var toggle = Shown<Modal_NoPurchaseModeToggle>();
+            Assert.NotNull(toggle);
+            string shownCode = toggle.m_codeLabel.text;
+            Assert.Equal(4, shownCode.Split(' ').Length);
+
+            toggle.m_input.value = "no code";
+            toggle.TryEnterValidCode();
+
+            Assert.False(Game.NoPurchaseModeOn);
+            Assert.Equal(I2.Loc.ScriptLocalization.Script.NoPurchaseMode_IncorrectCode, toggle.m_bodyLabel.text);
+            Assert.Equal(string.Empty, toggle.m_input.value);
+            toggle.ClosePressed();
+        }
+    }
+}
