@@ -10,7 +10,7 @@ namespace UnityEngine
         internal static Object Create(Type t, string name)
         {
             if (t == typeof(Texture)) t = typeof(Texture2D);
-            var o = (Object)Activator.CreateInstance(t, true);
+            var o = t == typeof(Material) ? new Material((Shader)null) : (Object)Activator.CreateInstance(t, true);
             o.name = name;
             return o;
         }

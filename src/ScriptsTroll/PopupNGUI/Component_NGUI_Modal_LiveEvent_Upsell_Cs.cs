@@ -21,6 +21,7 @@ public class Component_NGUI_ModalLiveEvent_Upsell : Component_NGUI_ModalLiveEven
 	public override void InitFromDefinition(ModalDialogDefinition definition)
 	{
 		eventSaveData = (definition as EventRewardPopupDefinition)?.EventSave;
+		eventName = eventSaveData.m_eventName;
 
 		progressFullWidth = progressContainer.width - 26;
 		InitProgressDividers(eventSaveData.m_rewardProgressThresholds, true);
