@@ -17,6 +17,9 @@ namespace MergeDragons.Tests
 
         public static bool CallbackRan { get { return s_Callback; } }
 
+        /// <summary>PlayerPrefs "child_mode_on" as the Nakama sign-in of this boot left it (-1: not answered).</summary>
+        public static int ChildModeAfterSignIn { get; private set; } = -1;
+
         public static void EnsureBooted()
         {
             if (!GGServices.isReady)
@@ -26,6 +29,8 @@ namespace MergeDragons.Tests
                     StandInServers.StartAll();
                     PlayerPrefs.DeleteKey("child_mode_on");
                     GGServices.Init(() => s_Callback = true);
+                    RunUntil(() => GGServices.isReady && PlayerPrefs.HasKey("child_mode_on"));
+                    ChildModeAfterSignIn = PlayerPrefs.GetInt("child_mode_on", -1);
                 }
                 RunUntil(() => GGServices.isReady);
             }
@@ -63,11 +68,32 @@ namespace MergeDragons.Tests
         public void NakamaSignInAsksIsChildAndStoresTheAnswer()
         {
             ServiceBoot.EnsureBooted();
-            GGServices.GetFriendService();
 
-            Assert.True(ServiceBoot.RunUntil(() => PlayerPrefs.HasKey("child_mode_on")));
             // The stand-in's child list does not hold this player's servogram id: status -3, child mode off.
-            Assert.Equal(0, PlayerPrefs.GetInt("child_mode_on"));
+            int answer = ServiceBoot.ChildModeAfterSignIn >= 0 ? ServiceBoot.ChildModeAfterSignIn : PlayerPrefs.GetInt("child_mode_on", -1);
+            Assert.Equal(0, answer);
+        }
+
+        [Fact]
+        public void DeleteDataFromDeviceRemovesSavesPreferencesAndStoredValues()
+        {
+            ServiceBoot.EnsureBooted();
+            using (new TempLocalSaves())
+            {
+                if (BrataRen.MergeDragons.GGSyncManager.Instance == null)
+                    BrataRen.MergeDragons.GGSyncManager.CreateInstance(new BrataRen.MergeDragons.GGSyncManagerSQLite(), new GameObject("SyncHost").AddComponent<FPSCounterMB>());
+                GGSaveLoad.SaveSettings(new SaveData_Settings { m_playerName = "Ember" });
+                PlayerPrefs.SetInt("t4_marker", 1);
+                GGServices.GetDB().SetString("t4_db_marker", "x", true);
+                Assert.NotNull(GGSaveLoad.LoadSettings());
+
+                // The GDPR service calls the callback that GGServices.Init gave GGApp once the server deleted the data.
+                GGServices.OnDeleteDataFromDeviceCallback();
+
+                Assert.Null(GGSaveLoad.LoadSettings());
+                Assert.False(PlayerPrefs.HasKey("t4_marker"));
+                Assert.False(GGServices.GetDB().HasKey("t4_db_marker"));
+            }
         }
     }
 }
