@@ -7,8 +7,9 @@
 // class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
 // field's name where there is one, else a blank object (a new child named after the field holding that
-// component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
-// arrays and lists of these start empty. So code can set and read a label.
+// component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources,
+// and art arrays (sound bundles, sprite sets) a few of them; other arrays and lists start empty. So code can
+// set and read a label.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ namespace UnityEngine
     {
         public const string ListFile = "prefabs.txt";
         const int k_MaxDepth = 3;
+        const int k_ArtArrayLength = 4;
         static readonly Dictionary<string, GameObject> s_Assets = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         static Dictionary<string, string[]> s_Lines;
         static string s_LinesFrom;
@@ -146,12 +148,21 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
                     if (f.GetValue(c) != null) continue;
                     Type ft = f.FieldType;
-                    if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    if (ft.IsArray && Placeholder.IsArt(ft.GetElementType())) f.SetValue(c, ArtArray(ft.GetElementType(), f.Name));
+                    else if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
                     else if (Placeholder.IsArt(ft)) f.SetValue(c, Placeholder.Create(ft, f.Name));
                     else if (IsObjectType(ft) && c.transform.Find(f.Name) is Transform named) f.SetValue(c, Named(named, ft));
                     else if (depth < k_MaxDepth && IsObjectType(ft) && !ft.IsAbstract && !ft.IsInterface) f.SetValue(c, Blank(c.transform, f.Name, ft, depth));
                 }
+        }
+
+        /// <summary>An art array (a bundle of sound clips, sprites, ...) as a designer fills it: a few placeholders.</summary>
+        static Array ArtArray(Type type, string name)
+        {
+            Array a = Array.CreateInstance(type, k_ArtArrayLength);
+            for (int i = 0; i < k_ArtArrayLength; i++) a.SetValue(Placeholder.Create(type, name + "_" + i), i);
+            return a;
         }
 
         static bool IsObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || Placeholder.IsArt(t); }
