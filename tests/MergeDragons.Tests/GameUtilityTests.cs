@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using BrataRen.Framework.Core;
 using BrataRen.MergeDragons;
+using UnityEngine;
 using Xunit;
 
 namespace MergeDragons.Tests
@@ -71,6 +74,41 @@ namespace MergeDragons.Tests
                 GGFileHandler.DeleteFolder(folder, true);
             }
             Assert.False(GGFileHandler.ExistsFolder(folder));
+        }
+
+        [Fact]
+        public void Md5IsTheLowercaseHexDigestAndEpochSecondsRoundTrip()
+        {
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Tool.CalculateMD5Hash("abc"));
+            var when = new DateTime(2026, 12, 10, 18, 50, 21, DateTimeKind.Utc);
+            Assert.Equal(1796928621L, TimeUtils.ToEpochSeconds(when));
+            Assert.Equal(when, TimeUtils.FromEpochSeconds(1796928621L));
+        }
+
+        [Fact]
+        public void TimeDownMeterShowsTheTimeLeftThenItsExpiredState()
+        {
+            var meter = new GameObject("TimeDownMeter").AddComponent<ProgressMeter_TimeDown>();
+            meter.m_label_header = new GameObject("header").AddComponent<UILabel>();
+            meter.m_label_timer = new GameObject("timer").AddComponent<UILabel>();
+            meter.m_meter = new GameObject("meter").AddComponent<UISlider>();
+            meter.m_sprite_clock = new GameObject("clock");
+            meter.m_sprite_skull = new GameObject("skull");
+            meter.m_sprite_skull.SetActive(false);
+            meter.m_duration = 100f;
+            meter.m_secondsLeft = 25f;
+
+            FrameDriver.Frame();
+            Assert.Equal(0.25f, meter.m_meter.value);
+            Assert.Equal(Timer.GetDisplayString(25f, false), meter.m_label_timer.text);
+
+            meter.m_secondsLeft = -1f;
+            FrameDriver.Frame();
+            Assert.Equal(0f, meter.m_meter.value);
+            Assert.Equal(I2.Loc.ScriptLocalization.Script.Expired, meter.m_label_header.text);
+            Assert.True(meter.m_sprite_skull.activeSelf);
+            Assert.False(meter.m_sprite_clock.activeSelf);
+            UnityEngine.Object.Destroy(meter.gameObject);
         }
     }
 }
