@@ -8,7 +8,7 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// <summary>Game.Instance without Game's boot: an inactive object holds the component, so Awake does not run,
-    /// as Unity leaves it on an inactive object.</summary>
+    /// as Unity leaves it on an inactive object; the player's inner metrics start empty, as on a first launch.</summary>
     internal sealed class InertGame : IDisposable
     {
         readonly Game m_Previous;
@@ -20,6 +20,7 @@ namespace MergeDragons.Tests
             m_Object = new GameObject("InertGame");
             m_Object.SetActive(false);
             Game.Instance = m_Object.AddComponent<Game>();
+            InnerMetrics.Init(new SaveData_InnerMetrics());
         }
 
         public void Dispose()
@@ -53,7 +54,6 @@ namespace MergeDragons.Tests
         {
             using (new InertGame())
             {
-                InnerMetrics.Init(new SaveData_InnerMetrics());
                 var returnGems = new CRMServiceCurrencyGemReturnCodeImpl();
                 var code = new RedeemedCodeData { Code = "SORRY-GEMS", Product = "merge_dragons_gem_return", Amount = 30 };
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 20;
@@ -75,9 +75,9 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
-        public void WaitingGiftsFromTheServerCreditTheirCurrencies()
+        public void WaitingGiftsFromTheServerCreditTheirCurrenciesAndSayHowManyGems()
         {
-            ServiceBoot.EnsureBooted();
+            ScreenHost.Ensure();
             using (new InertGame())
             {
                 Currencies.CurrencyCaps[CurrencyID.Stone] = 100000;
@@ -91,6 +91,10 @@ namespace MergeDragons.Tests
                 Assert.True(ok);
                 Assert.Equal(gems + 20, Currencies.GetCurrencyAmount(CurrencyID.Premium));
                 Assert.Equal(stones + 10, Currencies.GetCurrencyAmount(CurrencyID.Stone));
+                string header = string.Format(I2.Loc.ScriptLocalization.Script.GemCredit_Header, 20);
+                Component_NGUI_ModalDialog1ButtonPlain notice = null;
+                Assert.True(ServiceBoot.RunUntil(() => (notice = UnityEngine.Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>()) != null && notice.Header.text == header));
+                notice.m_uiTransitioner.Hide();
             }
         }
 
