@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using BrataRen.MergeDragons;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    public class SmartTimedShopTests
+    {
+        static TimedShopMenu_ItemDefinition Item(string id, string prefab, int weight, string saleLimit = "1", string requiredDiscovery = "")
+        {
+            if (!MatchObjectDefinition.Definitions.ContainsKey(prefab))
+                MatchObjectDefinition.Definitions[prefab] = new MatchObjectDefinition { PrefabName = prefab, EnglishName = prefab };
+            string[] names = { "Timed Shop ID", "Weight", "Sale Limit", "Cost", "Prefab", "Required Discovery" };
+            string[] cells = { id, weight.ToString(), saleLimit, "25", prefab, requiredDiscovery };
+            var columns = new Dictionary<string, int>();
+            for (int i = 0; i < names.Length; i++) columns[names[i]] = i;
+            return new TimedShopMenu_ItemDefinition(new ExcelRow(columns, cells));
+        }
+
+        [Fact]
+        public void GeneratedShopHasOneItemPerSlotOnlyAmongThoseAllowed()
+        {
+            ServiceBoot.EnsureBooted();
+            var slots = new[] { Component_NGUI_TimedShopMenu.Slot1MenuItemDefinitions, Component_NGUI_TimedShopMenu.Slot2MenuItemDefinitions,
+                Component_NGUI_TimedShopMenu.Slot3MenuItemDefinitions, Component_NGUI_TimedShopMenu.SlotMysteryMenuItemDefinitions };
+            var saved = slots.Select(s => s.ToList()).ToArray();
+            var savedEntries = ShopSaveManager.SmartTimedShopEntries;
+            using (new InertGame())
+            using (new TempLocalSaves())
+            {
+                try
+                {
+                    foreach (var s in slots) s.Clear();
+                    MatchObjectDefinition.Definitions["T4_Shop_Undiscovered"] = new MatchObjectDefinition { PrefabName = "T4_Shop_Undiscovered", m_discoveryState = DiscoveryItemStateID.Undiscovered };
+                    slots[0].Add(Item("t4_a_locked", "T4_Shop_A_Locked", 1000, "1", "T4_Shop_Undiscovered"));
+                    slots[0].Add(Item("t4_a", "T4_Shop_A", 1));
+                    slots[1].Add(Item("t4_b", "T4_Shop_B", 1));
+                    slots[2].Add(Item("t4_c", "T4_Shop_C", 1));
+                    slots[3].Add(Item("t4_m", "T4_Shop_M", 1, "3-3"));
+
+                    Component_NGUI_TimedShopMenu.GenerateItemsForSmartTimedShop();
+
+                    var entries = ShopSaveManager.SmartTimedShopEntries;
+                    Assert.Equal(new[] { "T4_Shop_A", "T4_Shop_B", "T4_Shop_C", "T4_Shop_M" }, entries.Select(e => e.m_prefabId));
+                    Assert.Equal(3, entries[3].m_saleLimit);
+                    Assert.All(entries, e => Assert.Equal(0, e.m_timesPurchased));
+                    Assert.False(GGServices.GetDB().GetBool("have_new_timed_shop_items_been_seen", true));
+                }
+                finally
+                {
+                    for (int i = 0; i < slots.Length; i++) { slots[i].Clear(); slots[i].AddRange(saved[i]); }
+                    ShopSaveManager.SmartTimedShopEntries = savedEntries;
+                }
+            }
+        }
+    }
+}
