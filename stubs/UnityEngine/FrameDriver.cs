@@ -1,6 +1,7 @@
 // The stand-in's own frame driver (not a Unity API): it does the engine's part of each frame.
 // Frame() advances Time, runs Start before a behaviour's first Update, Update, the coroutines,
-// Invoke/InvokeRepeating, LateUpdate, OnGUI and the end-of-frame work (WaitForEndOfFrame, Destroy).
+// Invoke/InvokeRepeating, LateUpdate, OnGUI and the end-of-frame work (WaitForEndOfFrame, Destroy); after the
+// Updates it runs the async continuations posted to the main thread (MainThreadSynchronizationContext).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +33,13 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds (scaled by Time.timeScale).</summary>
         public static void Frame(float deltaTime = DefaultDeltaTime)
         {
+            System.Threading.SynchronizationContext previous = MainThreadSynchronizationContext.Install();
+            try { RunFrame(deltaTime); }
+            finally { MainThreadSynchronizationContext.Uninstall(previous); }
+        }
+
+        static void RunFrame(float deltaTime)
+        {
             Time.Advance(deltaTime);
             s_Behaviours.RemoveAll(mb => { if (!mb.m_Destroyed) return false; s_Registered.Remove(mb); return true; });
 
@@ -39,6 +47,7 @@ namespace UnityEngine
             foreach (Timed t in s_Timed.Where(t => t.Due <= Time.time).ToArray()) { s_Timed.Remove(t); t.Action(); }
             foreach (Func<bool> poll in s_Polls.ToArray()) if (poll()) s_Polls.Remove(poll);
             foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) mb.InvokeMessage("Update", null);
+            MainThreadSynchronizationContext.RunPosted();
             Tweens?.Invoke();
             foreach (Invocation inv in s_Invokes.Where(i => i.Due <= Time.time).ToArray())
             {
