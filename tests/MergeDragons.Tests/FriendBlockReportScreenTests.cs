@@ -56,5 +56,31 @@ namespace MergeDragons.Tests
             Assert.False(popup.reportButton.GetComponent<Collider>().enabled);
             popup.OnExitClicked();
         }
+
+        [Fact]
+        public void ReportingAPlayerNeedsADetailThenReportsThemAndThanks()
+        {
+            ScreenHost.Ensure();
+            var friend = new GGUserModel.Friend { Id = "t4-friend-3", Name = "Ash", ServogramId = "t4-servogram-3-" + System.Guid.NewGuid().ToString("N"), ProfileType = GGUserModel.Friend.Type.Player };
+            GGFriendUtils.ShowBlockOrReportUserPopup(friend, GGFriendUtils.GetDefaultBlockAction(friend));
+            Open<Component_NGUI_ModalBlockOrReport>(p => p.profileNameLabel, "Ash").OnReportUserClicked();
+
+            Component_NGUI_ModalReport report = null;
+            Assert.True(ServiceBoot.RunUntil(() => (report = Object.FindObjectOfType<Component_NGUI_ModalReport>()) != null && report.reportLabel.text.Contains("Ash")));
+            var reasons = report.reportListParent.GetComponentsInChildren<Component_NGUI_FriendReportReason>(true);
+            Assert.Equal(GGServices.GetInstogramService().GetReportReasons().Length, reasons.Length);
+            Assert.True(reasons[0].GetComponent<UIToggle>().value);
+            Assert.False(report.reportButton.isEnabled);
+
+            report.OnReasonDetailChanged("   ");
+            Assert.False(report.reportButton.isEnabled);
+            report.OnReasonDetailChanged("rude camp name");
+            Assert.True(report.reportButton.isEnabled);
+            reasons[1].OnReasonClicked();
+            report.OnReportUserClicked();
+
+            Assert.False(GGServices.GetInstogramService().CanReport(friend.ServogramId));
+            Assert.True(ServiceBoot.RunUntil(() => GameObject.Find("Modal_ReportOkay(Clone)") != null || GameObject.Find("Modal_ReportOkay") != null));
+        }
     }
 }
