@@ -11,7 +11,7 @@ namespace BrataRen.Framework.Core.App {
         /// <summary>
         /// The game's contexts, put before GGApp.Init: the shared secret of the studio's REST services (CRM,
         /// moderation; the MD_SHARED_SECRET setting), the GDPR service's hash secret (MD_GDPR_SECRET), the asset
-        /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the CRM code and gift handlers, the A/B test
+        /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the game backend's adapter (GameSparks), the CRM code and gift handlers, the A/B test
         /// implementations and the Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting).
         /// </summary>
         public static void Initialize() {
@@ -28,6 +28,9 @@ namespace BrataRen.Framework.Core.App {
             .EndContext()
             .BeginContext("ctx/assetbundleservice")
             .PutData("endpointurl", string.IsNullOrEmpty(cdnUrl) ? null : cdnUrl.TrimEnd('/'))
+            .EndContext()
+            .BeginContext("ctx/gamebackend")
+            .PutData("gameBackendAdapter", "Gamesparks")
             .EndContext()
             .BeginContext("ctx/crmservice")
             .PutData("redeemcodeimpl", createRedeemCodeImplementations())
