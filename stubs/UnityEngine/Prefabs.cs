@@ -8,8 +8,9 @@
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
 // field's name where there is one, else the object's own component of that type, else a blank object (a new
 // child named after the field holding that component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
-// an array gets its children named "<field>[0]", "<field>[1]", ... (art arrays a placeholder per such child;
-// empty where none), lists start empty.
+// an array gets its children named "<field>[0]", "<field>[1]", ... (art arrays a placeholder per such child,
+// else, with none named, a few placeholders, as a designer fills a sound bundle or sprite set; other arrays empty
+// where none), lists start empty.
 // So code can set and read a label.
 using System;
 using System.Collections;
@@ -24,6 +25,7 @@ namespace UnityEngine
     {
         public const string ListFile = "prefabs.txt";
         const int k_MaxDepth = 3;
+        const int k_ArtArrayLength = 4;
         static readonly Dictionary<string, GameObject> s_Assets = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         static Dictionary<string, string[]> s_Lines;
         static string s_LinesFrom;
@@ -169,9 +171,18 @@ namespace UnityEngine
             var items = new List<object>();
             for (Transform child; (child = parent.Find(field + "[" + items.Count + "]")) != null; )
                 items.Add(Placeholder.IsArt(elementType) ? Placeholder.Create(elementType, child.name) : Named(child, elementType));
+            if (items.Count == 0 && Placeholder.IsArt(elementType)) return ArtArray(elementType, field);
             Array array = Array.CreateInstance(elementType, items.Count);
             for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
             return array;
+        }
+
+        /// <summary>An art array (a bundle of sound clips, sprites, ...) as a designer fills it: a few placeholders.</summary>
+        static Array ArtArray(Type type, string name)
+        {
+            Array a = Array.CreateInstance(type, k_ArtArrayLength);
+            for (int i = 0; i < k_ArtArrayLength; i++) a.SetValue(Placeholder.Create(type, name + "_" + i), i);
+            return a;
         }
 
         static bool IsObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || Placeholder.IsArt(t); }

@@ -69,13 +69,20 @@ namespace MergeDragons.Tests
                 System.Environment.SetEnvironmentVariable("MD_CRM_URL", studio.UrlOf(studio.Crm));
                 try
                 {
-                    int before = Currencies.Premium;
+                    ScreenHost.Ensure();
+                    int before = Currencies.Premium, stones = Currencies.Stone;
                     bool? ok = null;
                     GGServices.GetCRMService().RedeemGift(() => ok = true, () => ok = false);
                     TestGame.Until(() => ok.HasValue);
 
                     Assert.True(ok);
                     Assert.Equal(before + 20, Currencies.Premium);
+                    Assert.Equal(stones + 10, Currencies.Stone);
+                    // and the notice that says how many gems came
+                    string header = string.Format(I2.Loc.ScriptLocalization.Script.GemCredit_Header, 20);
+                    Component_NGUI_ModalDialog1ButtonPlain notice = null;
+                    Assert.True(TestGame.Until(() => (notice = Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>()) != null && notice.Header.text == header));
+                    notice.m_uiTransitioner.Hide();
                 }
                 finally { System.Environment.SetEnvironmentVariable("MD_CRM_URL", crmUrl); }
             }

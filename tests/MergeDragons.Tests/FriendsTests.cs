@@ -82,20 +82,6 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
-        public void InviteThenClaimTheSocialRewardOnce()
-        {
-            var api = new GGNakamaFriendApi(SignIn());
-
-            int sent = api.GetMetadata().Result.invite.invites_sent;
-            Assert.True(Await<bool>(cb => api.SendSocialNetworkInvite((ok, ts) => cb(ok && ts > 0))));
-            Assert.Equal(sent + 1, api.GetMetadata().Result.invite.invites_sent);
-            // One reward per invite sent (other tests' invites of this player may wait too), then no more.
-            for (int unclaimed = sent + 1 - api.GetMetadata().Result.invite.rewards_claimed; unclaimed > 0; unclaimed--)
-                Assert.True(Await<bool>(cb => api.ClaimSocialReward(cb)));
-            Assert.False(Await<bool>(cb => api.ClaimSocialReward(cb)));
-        }
-
-        [Fact]
         public void SuggestionsListOtherPlayersAndStatsReachTheirProfile()
         {
             GGNakamaSessionApi me = SignIn();

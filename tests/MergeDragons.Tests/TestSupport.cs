@@ -198,6 +198,28 @@ namespace MergeDragons.Tests
             return true;
         }
 
+        /// <summary>The device's stored values (PlayerPrefs and the key-value store's cache over them), put back on
+        /// Dispose: for a test of a job that wipes them (deleting the player's data from the device).</summary>
+        public static IDisposable KeepDeviceData()
+        {
+            PropertyInfo values = typeof(PlayerPrefs).GetProperty("Values", BindingFlags.NonPublic | BindingFlags.Static);
+            var prefs = new Dictionary<string, object>((Dictionary<string, object>)values.GetValue(null));
+            FieldInfo cacheField = typeof(BrataRen.Framework.Services.Database.PersistencyService).GetField("localCache", BindingFlags.NonPublic | BindingFlags.Instance);
+            var cache = (Dictionary<Type, Dictionary<object, object>>)cacheField.GetValue(GGServices.GetDB());
+            var kept = new Dictionary<Type, Dictionary<object, object>>();
+            foreach (KeyValuePair<Type, Dictionary<object, object>> kv in cache) kept[kv.Key] = new Dictionary<object, object>(kv.Value);
+            return new Restore(() =>
+            {
+                var now = (Dictionary<string, object>)values.GetValue(null);
+                now.Clear();
+                foreach (KeyValuePair<string, object> kv in prefs) now[kv.Key] = kv.Value;
+                PlayerPrefs.Save();
+                var current = (Dictionary<Type, Dictionary<object, object>>)cacheField.GetValue(GGServices.GetDB());
+                current.Clear();
+                foreach (KeyValuePair<Type, Dictionary<object, object>> kv in kept) current[kv.Key] = new Dictionary<object, object>(kv.Value);
+            });
+        }
+
         /// <summary>Registers a service as the game does (ServiceLocator.LoadServices, which wakes and starts it) for
         /// one test; disposing puts back whatever was registered before, untouched, for the tests that follow.</summary>
         public static IDisposable Use(Type type, IService service)
