@@ -13,6 +13,14 @@ namespace MergeDragons.Tests
             ScreenHost.Ensure();
             var friends = GGServices.GetFriendService();
             Assert.True(ServiceBoot.RunUntil(() => friends.GetMyUserModel() != null));
+            // The run's other tests may have left this player with a dragon's worth of invites: claimed first, as the
+            // hub would on opening.
+            while (friends.CanClaimSocialDragon())
+            {
+                bool? claimedOne = null;
+                friends.TryClaimSocialDragon(ok => claimedOne = ok);
+                Assert.True(ServiceBoot.RunUntil(() => claimedOne.HasValue) && claimedOne.Value);
+            }
             // The friends hub holds the progress panel (Component_NGUI_FriendHub.SocialDragonProgress).
             GameObject panel = Object.Instantiate(Prefabs.Build("SocialDragonPanel", new Dictionary<string, string[]>
             {
