@@ -12,7 +12,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void BootRegistersThePlayerAndAForcedExitMovesTheTestToHistory()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             var ab = ServiceLocator.Instance.GetService<IABTestService>();
             Assert.True(ab.IsABTestLoaded());
             if (!ab.IsInABTest()) return; // a player forced out earlier waits 12 hours before registering again

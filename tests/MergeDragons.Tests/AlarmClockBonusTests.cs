@@ -9,7 +9,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void PurchasedAlarmsReduceSleepBy15EachAndAreKeptInThePlayerSave()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             ScreenHost.Ensure();
             using (new InertGame())
             using (new TempLocalSaves())

@@ -15,7 +15,7 @@ namespace MergeDragons.Tests
     {
         public BackendModulesS2Tests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
         }
 
         [Fact]

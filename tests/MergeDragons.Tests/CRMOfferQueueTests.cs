@@ -10,7 +10,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void RequestedOfferIsPersistedUntilTheServerAnswers()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             bool answered = false;
             string listener = EventDispatcher.AddEventListener("crm_offer_request_success", (t, p) => answered = true);
             try

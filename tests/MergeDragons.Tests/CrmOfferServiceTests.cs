@@ -15,7 +15,7 @@ namespace MergeDragons.Tests
 
         public CrmOfferServiceTests()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             InnerMetrics.Init(null);
             foreach (string key in new[] { "crm_offers", "historic_crm_offers_v2", "purchased_crm_offers" }) GGServices.GetDB().Remove(key);
             PremiumCurrencyPackDefinition.Definitions.Add(m_pack);

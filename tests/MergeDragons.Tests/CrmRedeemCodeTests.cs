@@ -11,7 +11,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void UnknownAndExpiredCodesEndInTheErrorCallback()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             var crm = ServiceLocator.Instance.GetService<ICRMService>();
 
             foreach (string code in new[] { "S5-NO-SUCH-CODE", "OLDCODE" })

@@ -9,15 +9,8 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    // The game's services as Game.Awake brings them up (GGServices.Init -> GGApp.Init -> "ggapp-init-complete"),
-    // against the servers' stand-ins; once per test run (TestGame), as the game does once per launch.
     internal static class S5Services
     {
-        public static void Ensure()
-        {
-            TestGame.Boot();
-        }
-
         // Frames until done, for at most a few seconds of wall time: the stand-in servers answer over real HTTP,
         // so each frame gives their answer a millisecond to arrive.
         public static bool RunUntil(Func<bool> done, double seconds = 10)
@@ -37,7 +30,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void GetZIDAsksTheLookupOnceAndKeepsTheAnswer()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             IPersistencyService db = GGServices.GetDB();
             db.Remove("wellezo_zid");
             var zidService = ServiceLocator.Instance.GetService<IZIDService>();

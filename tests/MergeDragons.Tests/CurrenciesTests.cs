@@ -13,7 +13,7 @@ namespace MergeDragons.Tests
 
         public CurrenciesTests()
         {
-            S5Services.Ensure(); // the chalice cap and start come through GGServices.GetDB()
+            TestGame.Boot(); // the chalice cap and start come through GGServices.GetDB()
             Globals.CurrencyBaseStorageAmounts.Clear();
             Globals.CurrencyBaseStorageAmounts.Add(CurrencyID.Emblems, 500);
             Globals.CurrencyBaseStorageAmounts.Add(CurrencyID.Stone, 300);

@@ -21,7 +21,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void FirstLaunchSyncsTheTermsOfServiceWithTheServerAndDispatchesBootComplete()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             IPersistencyService db = GGServices.GetDB();
             db.Remove("data_policy_terms_of_services_status");
             db.Remove("terms_of_services_status_synced");
@@ -69,7 +69,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void RestPostHelperAcceptsOnlyAnswersSignedWithTheSharedSecret()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             string secret = Environment.GetEnvironmentVariable("MD_GDPR_SECRET");
             AcceptToSRESTResponse accepted = null;
             int errors = 0;

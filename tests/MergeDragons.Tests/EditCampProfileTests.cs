@@ -17,7 +17,7 @@ namespace MergeDragons.Tests
 
         public EditCampProfileTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             Assert.True(SpinWait.SpinUntil(() => GGServices.GetFriendService().IsAuthenticated(), 10000));
             m_Ui = new ScreenUiS2();
             PopupManager.Show(ModalDialogDefinition.Create("ModalEditCamp").SetExternalTapClose(false), PopupAdditionMode.STACK);

@@ -14,7 +14,7 @@ namespace MergeDragons.Tests
 
         public EventBarTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             var go = new GameObject("EventBar");
             go.SetActive(false);
             m_Bar = go.AddComponent<Component_NGUI_EventBar>();

@@ -15,7 +15,7 @@ namespace MergeDragons.Tests
 
         public FacebookScoresTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             FBStandIn.SetUser("fb-me", "Me");
             FBStandIn.AddFriend("fb-ann", "Ann", 500);
             FBStandIn.AddFriend("fb-bob", "Bob", 50);

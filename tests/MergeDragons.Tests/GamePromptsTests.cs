@@ -14,7 +14,7 @@ namespace MergeDragons.Tests
 
         public GamePromptsTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             m_Ui = new ScreenUiS2();
             // The metrics that the analytics read, loaded as the game data load does.
             if (InnerMetrics.GetSaveDataObject() == null) InnerMetrics.Init(GGSaveLoad.LoadMetrics());

@@ -18,7 +18,7 @@ namespace MergeDragons.Tests
 
         public GameSessionS2Tests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
         }
 
         [Fact]
@@ -142,15 +142,8 @@ namespace MergeDragons.Tests
         }
     }
 
-    /// <summary>The game booted once per test run (TestGame), its backend signed in.</summary>
     internal static class ServicesS2
     {
-        public static void EnsureBooted()
-        {
-            TestGame.Boot();
-            Assert.True(RunFramesUntil(() => GGServices.GetGameBackendService().IsAuthenticated, 30));
-        }
-
         /// <summary>Runs frames until the condition holds, for at most the given real seconds (answers from the
         /// servers' stand-ins arrive over real HTTP, between frames).</summary>
         public static bool RunFramesUntil(Func<bool> condition, double seconds = 10)

@@ -12,7 +12,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void WaitThenDoRunsTheActionAfterTheDelayUnlessTheSceneChanged()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             var globals = new GameObject("Globals").AddComponent<Globals>();
             try
             {

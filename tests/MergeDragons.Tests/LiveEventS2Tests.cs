@@ -14,7 +14,7 @@ namespace MergeDragons.Tests
     {
         public LiveEventS2Tests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
         }
 
         static GGEventApi EventApi(string experiment)

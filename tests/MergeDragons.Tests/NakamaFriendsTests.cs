@@ -18,7 +18,7 @@ namespace MergeDragons.Tests
 
         public NakamaFriendsTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             m_Friends = GGServices.GetFriendService();
             Assert.IsType<GGNakamaFriendService>(m_Friends);
             Assert.True(SpinWait.SpinUntil(() => m_Friends.IsAuthenticated(), TimeSpan.FromSeconds(10)));

@@ -12,7 +12,7 @@ namespace MergeDragons.Tests
     {
         public OfacCheckTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
         }
 
         static string Check(OFACIntegrationService service, string ip)

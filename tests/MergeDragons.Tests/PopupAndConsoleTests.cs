@@ -14,7 +14,7 @@ namespace MergeDragons.Tests
 
         public PopupAndConsoleTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             m_Ui = new ScreenUiS2();
         }
 

@@ -13,7 +13,7 @@ namespace MergeDragons.Tests
     {
         public static void Scene()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             if (!AssetMap.IsLoaded()) AssetMap.Load(); // a load step of the game; PrefabDB asks it which assets are bundled
             S5Services.RunUntil(AssetMap.IsLoaded);
             TestGame.LeaveWorldMap(); // a screen of its own in the world map's place, with the booted game's audio manager
@@ -37,7 +37,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void ReportWithADetailIsSentAndTheSentPopupFollows()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             S5Ui.Scene();
             string reported = "s5_reported_" + System.Guid.NewGuid().ToString("N");
             PopupManager.Show(new ModalReportDefinition(new GGUserModel { Name = "Troll", ServogramId = reported }));
@@ -65,7 +65,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void ReportedPlayerSeesTheReasonOfTheWarning()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             S5Ui.Scene();
             PopupManager.Show(new ModalReportReceivedDefinition(new UserStateData { state = "REPORTED", reason = "spam", incidentTag = "s5" }));
 

@@ -15,7 +15,7 @@ namespace MergeDragons.Tests
 
         public RetentionChestsTests()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             MatchObjectDefinition.Definitions[Chest] = new MatchObjectDefinition { PrefabName = Chest, TimedUnlockSeconds = 3600 };
             VictoryChestManager.DeleteChestsInventory();
         }

@@ -10,7 +10,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void PrepareLoadsTheRewardedVideoThroughMoPubAndRaisesLoaded()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             GGAds.Init();
             bool alreadyLoaded = GGServices.GetAds().IsRewardedVideoLoaded(GGAds.ID_REWARDED_VIDEO);
             bool raised = false;
@@ -47,7 +47,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void MoPubAdapterFiresShownToListenersWhenALoadedVideoPlays()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             IAdvertising ads = GGServices.GetAds();
             ads.PrepareRewardedVideo(GGAds.ID_REWARDED_VIDEO);
             Assert.True(ServiceBoot.RunUntil(() => ads.IsRewardedVideoLoaded(GGAds.ID_REWARDED_VIDEO)));

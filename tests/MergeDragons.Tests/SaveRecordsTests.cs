@@ -25,7 +25,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void SavedDragonBookReachesTheStorageTableAndLoadsBack()
         {
-            ServicesS2.EnsureBooted();
+            TestGame.Boot();
             var book = new SaveData_DragonBook();
             book.seenBreeds.AddRange(new[] { "Dragon_Crimson", "Dragon_Fairy" });
             book.discoveredBreeds.Add("Dragon_Crimson");

@@ -9,14 +9,8 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    /// <summary>The game's services, booted once per test run as Game.Awake does (TestGame).</summary>
     internal static class ServiceBoot
     {
-        public static void EnsureBooted()
-        {
-            TestGame.Boot();
-        }
-
         /// <summary>Runs frames until the condition holds, for at most 20 s of wall time (the stand-in servers
         /// answer over real sockets).</summary>
         public static bool RunUntil(Func<bool> condition)
@@ -32,7 +26,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void InitRegistersTheGamesServicesAndCallsBackWhenReady()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
 
             Assert.True(GGServices.isReady);
             Assert.True(GGApp.IsInitCompleted);
@@ -49,7 +43,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void NakamaSignInAsksIsChildAndStoresTheAnswer()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             PlayerPrefs.DeleteKey("child_mode_on");
 
             // A sign-in of the game's Nakama session (as the friends screens start one) asks the server again.
@@ -64,7 +58,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void DeleteDataFromDeviceRemovesSavesPreferencesAndStoredValues()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             using (TestGame.KeepDeviceData()) // the booted game's, for the tests that follow
             using (new TempLocalSaves())
             {

@@ -96,7 +96,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void LevelDataReadsItsRowAndItsSavedStats()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             using (new TempLocalSaves())
             {
                 var level = new LevelData(LevelRow("t4_level_1"));

@@ -21,7 +21,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void GeneratedShopHasOneItemPerSlotOnlyAmongThoseAllowed()
         {
-            ServiceBoot.EnsureBooted();
+            TestGame.Boot();
             var slots = new[] { Component_NGUI_TimedShopMenu.Slot1MenuItemDefinitions, Component_NGUI_TimedShopMenu.Slot2MenuItemDefinitions,
                 Component_NGUI_TimedShopMenu.Slot3MenuItemDefinitions, Component_NGUI_TimedShopMenu.SlotMysteryMenuItemDefinitions };
             var saved = slots.Select(s => s.ToList()).ToArray();

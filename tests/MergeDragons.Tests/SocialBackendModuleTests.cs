@@ -11,7 +11,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void FriendListRequestIsAnsweredAndARequestWithoutSuccessCallbackIsRefused()
         {
-            S5Services.Ensure();
+            TestGame.Boot();
             // The mock adapter, as a build whose backend setting names no GameSparks picks it (the booted game's
             // contexts name GameSparks: put back after the module has taken its adapter).
             var backend = BrataRen.Framework.Context.Context.GetInstance();

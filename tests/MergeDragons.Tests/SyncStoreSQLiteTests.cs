@@ -15,7 +15,7 @@ namespace MergeDragons.Tests
 
         static GGSyncManagerSQLite StartStore(SyncHost host, bool clear)
         {
-            S5Services.Ensure(); // the boot makes the store after the services (file protection reads their settings)
+            TestGame.Boot(); // the boot makes the store after the services (file protection reads their settings)
             GGSyncManager.SetEnabled(true);
             var store = new GGSyncManagerSQLite();
             GGSyncManager.CreateInstance(store, host);
