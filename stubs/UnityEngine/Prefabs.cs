@@ -6,8 +6,9 @@
 // A name written with a leading '!' starts inactive; '#' starts a comment; a component is named by its
 // class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
-// field's name where there is one, else the object's own component of that type, else a blank object (a new
-// child named after the field holding that component); art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
+// field's name where there is one, else the object's own component of that type, else, for a GameObject or an
+// engine or UI type (a stand-in's), a blank object (a new child named after the field holding that component);
+// a field of the game's own component type that the lines don't point at stays null, as an unassigned one; art fields (sprites, clips, textures, materials) get a blank placeholder, as from Resources;
 // an array gets its children named "<field>[0]", "<field>[1]", ... (art arrays a placeholder per such child,
 // else, with none named, a few placeholders, as a designer fills a sound bundle or sprite set; other arrays empty
 // where none), lists start empty.
@@ -161,7 +162,7 @@ namespace UnityEngine
                     else if (Placeholder.IsArt(ft)) f.SetValue(c, Placeholder.Create(ft, f.Name));
                     else if (IsObjectType(ft) && c.transform.Find(f.Name) is Transform named) f.SetValue(c, Named(named, ft));
                     else if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform) && c.GetComponent(ft) is Component own && own != c) f.SetValue(c, own);
-                    else if (depth < k_MaxDepth && IsObjectType(ft) && !ft.IsAbstract && !ft.IsInterface) f.SetValue(c, Blank(c.transform, f.Name, ft, depth));
+                    else if (depth < k_MaxDepth && IsObjectType(ft) && !ft.IsAbstract && !ft.IsInterface && IsEngineType(ft)) f.SetValue(c, Blank(c.transform, f.Name, ft, depth));
                 }
         }
 
@@ -184,6 +185,11 @@ namespace UnityEngine
             for (int i = 0; i < k_ArtArrayLength; i++) a.SetValue(Placeholder.Create(type, name + "_" + i), i);
             return a;
         }
+
+        /// <summary>A GameObject or an engine or UI component (a type of the stand-ins): what a designer wires in the
+        /// prefab. A field of the game's own component type is what the prefab saved: a named child, the object's own
+        /// component, else null (a runtime field such as a cell's occupant).</summary>
+        static bool IsEngineType(Type t) { return t == typeof(GameObject) || t.Assembly == typeof(GameObject).Assembly; }
 
         static bool IsObjectType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || Placeholder.IsArt(t); }
 

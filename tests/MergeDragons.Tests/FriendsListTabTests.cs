@@ -21,6 +21,7 @@ namespace MergeDragons.Tests
                 { "FriendsHub > !FriendsTab > FriendScrollItemPrefab", new[] { "UISprite", "Component_NGUI_FriendScrollItem" } },
                 { "FriendsHub > !FriendsTab > FriendScrollItemPrefab > ShowHideButtonSprite", new[] { "UISprite", "UIButton" } },
                 { "FriendsHub > !FriendsTab > FriendScrollItemPrefab > BlockButtonSprite", new[] { "UISprite", "UIButton" } },
+                { "FriendsHub > !FriendsTab > FriendScrollItemPrefab > ProfilePic", new[] { "Component_NGUI_CampProfilePic" } },
             }));
             var tab = hub.GetComponentInChildren<Component_NGUI_FriendsTab>(true);
             tab.gameObject.SetActive(true);

@@ -10,7 +10,9 @@ namespace MergeDragons.Tests
         static readonly Dictionary<string, string[]> s_lines = Prefabs.Parse(new[]
         {
             "DailyQuestProgress = UIWidget, Component_NGUI_DailyQuest_Progress",
+            "DailyQuestProgress > itemIcon = Component_NGUI_DrawnObjectIcon",
             "RewardTile = UIWidget, Component_NGUI_CompetitionWelcomeRewardItem",
+            "RewardTile > rewardIcon = Component_NGUI_DrawnObjectIcon",
         });
 
         static T Build<T>(string name) where T : Component

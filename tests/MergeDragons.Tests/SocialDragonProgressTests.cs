@@ -25,6 +25,7 @@ namespace MergeDragons.Tests
             GameObject panel = Object.Instantiate(Prefabs.Build("SocialDragonPanel", new Dictionary<string, string[]>
             {
                 { "!SocialDragonPanel", new[] { "Component_NGUI_SocialDragonProgress" } },
+                { "SocialDragonPanel > RewardIcon", new[] { "Component_NGUI_DrawnObjectIcon" } },
             }));
             panel.SetActive(true);
             var progress = panel.GetComponent<Component_NGUI_SocialDragonProgress>();
