@@ -256,7 +256,7 @@ public class DrawnObject : MonoBehaviour
         Harvestables.Remove( this );
         EnemyBreakables.Remove( this );
         LivingDragonBreakables.Remove( this );
-        if( m_metaCell != null ) m_metaCell.Vacate( this );
+        if( m_metaCell != null && Singleton<Board>.Exists ) m_metaCell.Vacate( this );
     }
 
     public static List<DrawnObject> GetAllDrawnObjects()

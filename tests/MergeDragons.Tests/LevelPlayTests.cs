@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // A level as the player plays it: entered from the world map's level panel, its board built from the map, objects
+    // created on it from their definitions, merged, tapped, and its goals met until the level ends.
+    public class LevelPlayTests
+    {
+        internal const string k_Level = "Level_Grasslands_1";
+
+        /// Entered from the world map as its level panel's play button enters it (charging its energy): the game loads it.
+        internal static Level Enter(string levelID)
+        {
+            TestGame.Boot();
+            Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost(levelID, true));
+            Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
+            FrameDriver.Run(2);
+            return Game.Instance.CurrentLevel;
+        }
+
+        /// Back to the world map as the game goes there; the next Boot puts the test process's world map back.
+        internal static void Leave()
+        {
+            if (Game.GameState == GameStateID.InLevel) Game.Instance.Request_LoadWorldMap();
+            TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
+            Level.DeleteSaveFileAndBackup(k_Level);
+            TestGame.ResetScene();
+        }
+
+        /// The objects that stand on the board's cells.
+        internal static DrawnObject[] OnBoard()
+        {
+            return Board.Instance.AllCells.Where(c => c.Occupied).Select(c => c.Occupant).Distinct().ToArray();
+        }
+
+        [Fact]
+        public void EnteringALevelFromTheWorldMapBuildsItsBoardAndGoals()
+        {
+            try
+            {
+                Level level = Enter(k_Level);
+                Assert.Equal(k_Level, level.ID);
+                Assert.Equal(36, Board.Instance.AllCells.Count);
+                Assert.Equal(4, Board.Instance.LivingCells.Count);
+                Assert.Contains(level.Data.ActiveStarGoals, g => g.LocalID == "Grasslands_1_Heal_Land" && !g.Complete);
+                Assert.Equal(new[] { "LifeFlower_1", "LifeFlower_1", "LifeFlower_2" }, OnBoard().Select(o => o.Definition.PrefabName).OrderBy(n => n));
+            }
+            finally { Leave(); }
+        }
+    }
+}
