@@ -51,5 +51,52 @@ namespace MergeDragons.Tests
             }
             finally { Leave(); }
         }
+
+        /// The player drags the object onto the cell and lets go there (MasterObjectMover's drag and drop).
+        internal static void DragOnto(DrawnObject obj, Cell cell)
+        {
+            obj.StartingDrag();
+            obj.SetRootPosition(cell.Center.x, cell.Center.y);
+            obj.PlayerDroppedFromDrag();
+        }
+
+        static Cell[] Neighbors(Cell c) { return new[] { c.m_left, c.m_right, c.m_up, c.m_down }; }
+
+        static int Count(string prefab) { return OnBoard().Count(o => o.Definition.PrefabName == prefab); }
+
+        [Fact]
+        public void ThreeAlikeDroppedSideBySideMergeIntoTheNextOfTheirChain()
+        {
+            try
+            {
+                Enter(k_Level);
+                Cell free = Board.Instance.LivingCells.First(c => !c.Occupied && Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_1"));
+
+                DragOnto(DrawnObject.Create("LifeFlower_1"), free);
+
+                Assert.Equal(0, Count("LifeFlower_1"));
+                Assert.Equal(2, Count("LifeFlower_2"));
+                Assert.Equal("LifeFlower_2", free.Occupant.Definition.PrefabName);
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
+        public void TappingAChestDropsItsLootOnAFreeCell()
+        {
+            try
+            {
+                Enter(HomeCampTests.k_Camp);
+                DrawnObject chest = DrawnObject.CreateInFreeCell("Chest_Coin_1");
+                FrameDriver.Run(2);
+                int coins = Count("Coin_1") + Count("Coin_2"), taps = chest.m_tapsLeft;
+
+                chest.Tapped();
+
+                Assert.Equal(coins + 1, Count("Coin_1") + Count("Coin_2"));
+                Assert.Equal(taps - 1, chest.m_tapsLeft);
+            }
+            finally { Leave(); }
+        }
     }
 }

@@ -163,6 +163,10 @@ public class DrawnObject : MonoBehaviour
             m_tapsLeft = Definition.NumTaps.Random();
             m_startingTaps = m_tapsLeft;
         }
+        if( Definition != null && Definition.TapBehavior != null && ( m_tapsLeft > 0 || Definition.InfiniteTaps ) && GetComponent<Component_OnTapBehavior>() == null )
+        {
+            gameObject.AddComponent<Component_OnTapBehavior>();
+        }
         if( State == MatchStateID.InLevel || State == MatchStateID.Match )
         {
             Register();
@@ -234,6 +238,7 @@ public class DrawnObject : MonoBehaviour
         if( !IsABeing && !Definition.IsFog && Definition.Matchable && !EnemyBreakables.Contains( this ) ) EnemyBreakables.Add( this );
         if( Definition.DragonBreakable && !LivingDragonBreakables.Contains( this ) ) LivingDragonBreakables.Add( this );
         if( IsAMonster && Definition is MonsterDefinition monsterDef ) TotalDragonPower += monsterDef.DragonPower;
+        if( Game.Instance != null && Game.Instance.CurrentLevel != null && Definition.PrefabName == Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName ) GoalManager.CheckForLevelCompletion( sameDef );
     }
 
     void Unregister()
@@ -1091,6 +1096,10 @@ public class DrawnObject : MonoBehaviour
         {
             DroppedOnPotentialActionObject( under.Anchor.Occupant, true );
         }
+        if( under != null && RequiresCellPlacement && under.MeetsRequirements( false, false, false ) )
+        {
+            OccupyMetaCell( under );
+        }
         if( m_metaCell != null && RequiresCellPlacement )
         {
             OccupyMetaCell( m_metaCell );
@@ -1101,6 +1110,30 @@ public class DrawnObject : MonoBehaviour
             Globals.SwoopDropToFreeMetaCell( this );
         }
         HideDropTargetHighlightAndInfo();
+        TryMatchWithNeighbors();
+    }
+
+    /// Three or more alike standing side by side, this one among them, merge (TryActivateMatch).
+    public bool TryMatchWithNeighbors()
+    {
+        if( m_metaCell == null || Definition == null || !Definition.Matchable )
+        {
+            return false;
+        }
+        var group = new List<DrawnObject> { this };
+        var open = new Queue<Cell>( m_metaCell.Cells );
+        var seen = new HashSet<Cell>( open );
+        while( open.Count > 0 )
+        {
+            foreach( Cell next in new[] { open.Peek().m_left, open.Peek().m_right, open.Peek().m_up, open.Dequeue().m_down } )
+            {
+                if( next == null || !next.Occupied || next.Occupant.Definition != Definition || !seen.Add( next ) ) continue;
+                if( !group.Contains( next.Occupant ) ) group.Add( next.Occupant );
+                open.Enqueue( next );
+            }
+        }
+        MatchPartners = group.Count >= 3 ? group.GetRange( 1, group.Count - 1 ) : null;
+        return TryActivateMatch();
     }
 
     protected virtual void DroppedOnPotentialActionObject( DrawnObject potentialTarget, bool showFeedbackTextIfAvailable )
