@@ -98,5 +98,36 @@ namespace MergeDragons.Tests
             }
             finally { Leave(); }
         }
+
+        [Fact]
+        public void MergingTheWinningObjectEndsTheLevelWithItsReward()
+        {
+            try
+            {
+                Level level = Enter(k_Level);
+                int won = level.Data.TimesWon, rewards = level.Data.NumProgressRewardsCollected;
+                Cell free = Board.Instance.LivingCells.First(c => !c.Occupied);
+                DragOnto(DrawnObject.Create("LifeFlower_1"), free);        // two Life Flower Buds side by side
+                free = Board.Instance.LivingCells.First(c => !c.Occupied && Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_2"));
+                Assert.Equal(LevelStateID.Playing, level.State);
+
+                DragOnto(DrawnObject.Create("LifeFlower_2"), free);        // the third makes the Life Flower the level needs
+
+                Assert.Equal(LevelStateID.Complete, level.State);
+                // The land heals, the stars, time and points are tallied; a tap goes on to the bring-home menu, and the
+                // player leaves through it to the world map with the level won and its progress reward earned.
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally && InLevel_UIEventHandler.Instance.Win_Label_YourScore.text == level.Points.ToString(), 0.25f));
+                FrameDriver.Run(60);
+                Input.SetMouseButton(0, true);
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
+                Input.SetMouseButton(0, false);
+                InLevel_UIEventHandler.Instance.DoneWithBringHomeMenuClicked();
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+                Assert.Equal(won + 1, level.Data.TimesWon);
+                Assert.True(level.Data.EverCompleted);
+                Assert.Equal(rewards + 1, level.Data.NumProgressRewardsCollected);
+            }
+            finally { Leave(); }
+        }
     }
 }

@@ -15,6 +15,7 @@ public static class InputManager
 
     static bool s_mainActionDown;
     static bool s_mainActionDownLastFrame;
+    static bool s_mainActionJustPressed;    // read in LateUpdate; Update scripts see it in the frame that follows
     static Vector2 s_position;
     static Vector2 s_lastPosition;
     static bool s_draggingCamera;
@@ -25,7 +26,7 @@ public static class InputManager
     public static Vector2 MouseFingerPosition { get { return s_position; } }
     public static float MouseFingerXPercent { get { return Screen.width > 0 ? s_position.x / Screen.width : 0f; } }
     public static float MouseFingerYPercent { get { return Screen.height > 0 ? s_position.y / Screen.height : 0f; } }
-    public static bool MainActionDown { get { return s_mainActionDown && !s_mainActionDownLastFrame; } }
+    public static bool MainActionDown { get { return s_mainActionJustPressed; } }
 
     public static bool IsDown( KeyInputID key )
     {
@@ -34,7 +35,7 @@ public static class InputManager
 
     public static bool InputJustPressed( KeyInputID key )
     {
-        return key == KeyInputID.MainAction && s_mainActionDown && !s_mainActionDownLastFrame;
+        return key == KeyInputID.MainAction && s_mainActionJustPressed;
     }
 
     /// The NGUI object under the pointer (a button or panel), or null when the pointer is over the world.
@@ -120,6 +121,7 @@ public static class InputManager
             s_position = Input.mousePosition;
             s_mainActionDown = Input.GetMouseButton( 0 );
         }
+        s_mainActionJustPressed = s_mainActionDown && !s_mainActionDownLastFrame;
     }
 
     static void UpdateCameraDragAndZoom( bool objectsCanBeDragged )
