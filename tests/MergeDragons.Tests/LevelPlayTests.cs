@@ -129,5 +129,46 @@ namespace MergeDragons.Tests
             }
             finally { Leave(); }
         }
+
+        [Fact]
+        public void AMergeNeedsThreeOfOneDefinition()
+        {
+            try
+            {
+                Enter(k_Level);
+                // The free cell touches the two Life Flower Sprouts and a Life Flower Bud: a second Bud makes two of one
+                // kind and four objects in all, and nothing merges.
+                Cell free = Board.Instance.LivingCells.Single(c => !c.Occupied);
+
+                DragOnto(DrawnObject.Create("LifeFlower_2"), free);
+
+                Assert.Equal(2, Count("LifeFlower_1"));
+                Assert.Equal(2, Count("LifeFlower_2"));
+                Assert.Equal("LifeFlower_2", free.Occupant.Definition.PrefabName);
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
+        public void ADroppedObjectTakesNeitherAnOccupiedNorADeadCell()
+        {
+            try
+            {
+                Enter(k_Level);
+                Cell free = Board.Instance.LivingCells.Single(c => !c.Occupied);
+                Cell taken = Board.Instance.LivingCells.First(c => c.Occupied);
+                DrawnObject occupant = taken.Occupant, coin = DrawnObject.Create("Coin_1");
+
+                DragOnto(coin, taken);
+                Assert.Same(occupant, taken.Occupant);
+                Assert.Same(coin, free.Occupant);           // it goes to a free cell instead
+
+                Cell dead = Board.Instance.DeadCells.First(c => !c.Occupied);
+                DragOnto(coin, dead);
+                Assert.False(dead.Occupied);
+                Assert.Same(coin, free.Occupant);           // back where it stood
+            }
+            finally { Leave(); }
+        }
     }
 }
