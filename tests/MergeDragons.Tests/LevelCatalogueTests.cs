@@ -12,6 +12,10 @@ namespace MergeDragons.Tests
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "t3-levels-" + Path.GetRandomFileName());
         readonly string savedRoot = Resources.RootPath;
+        // The booted game's catalogue (with its goals), put back for the tests that play its levels.
+        readonly System.Collections.Generic.List<LevelData> savedLevels = new System.Collections.Generic.List<LevelData>(LevelDataManager.LevelData.Values);
+        readonly System.Collections.Generic.List<LevelData> savedTowerLevels = new System.Collections.Generic.List<LevelData>(LevelDataManager.LevelsThatDestroyZomblinTowers);
+        readonly int savedLevelStars = LevelDataManager.TotalLevelStarsEarned, savedHomeStars = LevelDataManager.TotalHomeStarsEarned;
 
         public LevelCatalogueTests()
         {
@@ -36,6 +40,10 @@ namespace MergeDragons.Tests
             Resources.RootPath = savedRoot;
             Directory.Delete(root, true);
             Reset();
+            foreach (LevelData level in savedLevels) LevelDataManager.LevelData[level.LevelID] = level;
+            LevelDataManager.LevelsThatDestroyZomblinTowers.AddRange(savedTowerLevels);
+            LevelDataManager.TotalLevelStarsEarned = savedLevelStars;
+            LevelDataManager.TotalHomeStarsEarned = savedHomeStars;
             GGSyncManager.Instance.ClearAllData();
             GGSaveLoad.cloudManager = null;
             GGSyncManager.SetEnabled(false);

@@ -28,6 +28,8 @@ namespace MergeDragons.Tests
             if (Game.GameState == GameStateID.InLevel) Game.Instance.Request_LoadWorldMap();
             TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
             Level.DeleteSaveFileAndBackup(k_Level);
+            // The offers that entering the level or camp asked the CRM service for are answered before the next test.
+            TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]");
             TestGame.ResetScene();
         }
 
