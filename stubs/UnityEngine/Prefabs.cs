@@ -3,6 +3,8 @@
 //     <resource path> = <Component>, <Component>, ...
 // and, where its code needs them, lines for named child objects (nested with more '>'):
 //     <resource path> > <child name> = <Component>, ...
+// A component may list the values its plain fields (strings, numbers, enums) were saved with:
+//     <resource path> = WorldMapLocation(m_levelID=Level_Home; m_unlocked=true)
 // A name written with a leading '!' starts inactive; '#' starts a comment; a component is named by its
 // class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
@@ -126,11 +128,21 @@ namespace UnityEngine
 
         static void AddComponents(GameObject go, IEnumerable<string> componentNames)
         {
-            foreach (string c in componentNames)
+            foreach (string entry in componentNames)
             {
+                // "Component(field=value; field=value)": the values the prefab saved in the component's plain fields.
+                int paren = entry.IndexOf('(');
+                string c = paren < 0 ? entry : entry.Substring(0, paren).Trim();
                 Type t = FindType(c);
-                if (t == null) Debug.LogWarning("Prefab '" + go.name + "': no component class named " + c);
-                else if (go.GetComponent(t) == null || t.GetCustomAttribute<DisallowMultipleComponent>() == null) go.AddComponent(t);
+                if (t == null) { Debug.LogWarning("Prefab '" + go.name + "': no component class named " + c); continue; }
+                Component added = go.GetComponent(t) == null || t.GetCustomAttribute<DisallowMultipleComponent>() == null ? go.AddComponent(t) : go.GetComponent(t);
+                if (paren >= 0)
+                    foreach (string[] kv in entry.Substring(paren + 1).TrimEnd(')').Split(';').Select(a => a.Split(new[] { '=' }, 2)).Where(a => a.Length == 2))
+                    {
+                        FieldInfo f = t.GetField(kv[0].Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                        if (f == null) Debug.LogWarning("Prefab '" + go.name + "': " + c + " has no field " + kv[0].Trim());
+                        else f.SetValue(added, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv[1].Trim()) : Convert.ChangeType(kv[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    }
             }
         }
 

@@ -12,11 +12,16 @@ namespace MergeDragons.Tests
     {
         internal const string k_Level = "Level_Grasslands_1";
 
-        /// Entered from the world map as its level panel's play button enters it (charging its energy): the game loads it.
+        /// Entered from the world map: its level panel opened on the level's place, and its play button pressed.
         internal static Level Enter(string levelID)
         {
             TestGame.Boot();
-            Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost(levelID, true));
+            // What the game does once its world map scene is loaded (Game.Update_FinishLoadingWorldMap): the map
+            // gathers its level locations (the test process's world map may have been loaded again by TestGame.Boot).
+            WorldMapManager.Instance.OnWorldFinishedLoading();
+            Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
+            panel.ShowForLevel(levelID);
+            panel.PlayLevelButtonClicked();
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
             FrameDriver.Run(2);
             return Game.Instance.CurrentLevel;
