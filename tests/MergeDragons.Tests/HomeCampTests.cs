@@ -17,8 +17,8 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(k_Camp);
-                DrawnObject.CreateInFreeCell("Coin_2");
-                FrameDriver.Run(2);
+                DrawnObject coin = DrawnObject.CreateInFreeCell("Coin_2");
+                Assert.True(TestGame.Until(() => coin.State == MatchStateID.InLevel));
                 string[] before = Objects();
                 Assert.Contains(before, n => n.StartsWith("Coin_2@"));
 
@@ -32,10 +32,11 @@ namespace MergeDragons.Tests
             finally { LevelPlayTests.Leave(); }
         }
 
-        /// The camp's objects by cell, as "prefab@x,y".
+        /// The camp's objects by cell, as "prefab@x,y" (but Kala's ship, which lands anew, unsaved, on an entry while a
+        /// daily quest is open).
         static string[] Objects()
         {
-            return Board.Instance.AllCells.Where(c => c.Occupied).Select(c => c.Occupant.Definition.PrefabName + "@" + c.XIndex + "," + c.YIndex).OrderBy(n => n).ToArray();
+            return Board.Instance.AllCells.Where(c => c.Occupied && c.Occupant.Definition.PrefabName != "Kala_Ship").Select(c => c.Occupant.Definition.PrefabName + "@" + c.XIndex + "," + c.YIndex).OrderBy(n => n).ToArray();
         }
     }
 }

@@ -113,7 +113,7 @@ namespace MergeDragons.Tests
 
             bool? flushed = null;
             manager.Flush(ok => flushed = ok);
-            FrameDriver.Run(3);
+            TestGame.Until(() => flushed.HasValue && error != null);
 
             Assert.False(flushed);
             Assert.Equal("CLEARFILE_DENIED", error);
