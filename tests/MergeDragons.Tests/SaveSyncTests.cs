@@ -113,7 +113,7 @@ namespace MergeDragons.Tests
 
             bool? flushed = null;
             manager.Flush(ok => flushed = ok);
-            TestGame.Until(() => flushed.HasValue && error != null);
+            FrameDriver.Run(3);
 
             Assert.False(flushed);
             Assert.Equal("CLEARFILE_DENIED", error);
