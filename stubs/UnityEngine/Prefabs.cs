@@ -5,6 +5,7 @@
 //     <resource path> > <child name> = <Component>, ...
 // A component may list the values its plain fields (strings, numbers, enums) were saved with:
 //     <resource path> = WorldMapLocation(m_levelID=Level_Home; m_unlocked=true)
+// and a reference field listed with no value ("DrawnObject(m_root=)") is one the prefab left unassigned: it stays null.
 // A name written with a leading '!' starts inactive; '#' starts a comment; a component is named by its
 // class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
@@ -33,6 +34,8 @@ namespace UnityEngine
         static Dictionary<string, string[]> s_Lines;
         static string s_LinesFrom;
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+        // Reference fields that a line lists with no value ("m_root="): the prefab saved them unassigned.
+        static readonly HashSet<string> s_Unassigned = new HashSet<string>();
 
         /// <summary>The prefab lines of the file under Resources.RootPath: resource path -> component names.</summary>
         static Dictionary<string, string[]> Lines
@@ -141,6 +144,7 @@ namespace UnityEngine
                     {
                         FieldInfo f = t.GetField(kv[0].Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                         if (f == null) Debug.LogWarning("Prefab '" + go.name + "': " + c + " has no field " + kv[0].Trim());
+                        else if (kv[1].Trim().Length == 0 && !f.FieldType.IsValueType) s_Unassigned.Add(added.GetInstanceID() + "." + f.Name);
                         else f.SetValue(added, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv[1].Trim()) : Convert.ChangeType(kv[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     }
             }
@@ -167,7 +171,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-                    if (f.GetValue(c) != null) continue;
+                    if (f.GetValue(c) != null || s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) continue;
                     Type ft = f.FieldType;
                     if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Elements(c.transform, f.Name, ft.GetElementType()));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
