@@ -93,7 +93,7 @@ namespace BrataRen.Framework.Services.DataPolicy
             }
             else
             {
-                completeProcess();
+                dialogController.Dequeue();
             }
 
             if (string.IsNullOrEmpty(originalLocale) || originalLocale != currentLocale)

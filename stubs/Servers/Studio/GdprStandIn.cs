@@ -88,8 +88,8 @@ namespace Stubs.Servers
                     if (!string.IsNullOrEmpty(email) && player.Email != null && player.Email != email) return StudioRest.Error(403, 1014, "EMAIL_MISMATCH");
                     return UserData(body, player);
                 case "/personal-data/delete":
-                    if (!ValidEmail(email)) return StudioRest.Error(400, 1011, "INVALID_EMAIL");
-                    var deleted = new Player { Email = email, DeletionRequested = true };
+                    // The game asks by its user id alone (its delete dialogs ask for no e-mail).
+                    var deleted = new Player { Email = email ?? player.Email, DeletionRequested = true };
                     m_Players[userId] = deleted;
                     return UserData(body, deleted);
                 case "/get-text": return GetText(body);

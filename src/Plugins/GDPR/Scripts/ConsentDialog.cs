@@ -109,7 +109,7 @@ public class ConsentDialog : MonoBehaviour, IGDPRControllerAware {
     }
 
     private void setConsentStatusText(ConsentStatus consentStatus) {
-        consentStatusTitle.GetComponentInChildren<Text>().text = consentStatus == ConsentStatus.ACCEPT ? Translator.Instance.GetPhrase("Consent_On") : Translator.Instance.GetPhrase("Consent_Off");
+        consentStatusTitle.GetComponentInChildren<Text>(true).text = consentStatus == ConsentStatus.ACCEPT ? Translator.Instance.GetPhrase("Consent_On") : Translator.Instance.GetPhrase("Consent_Off");
     }
 
     private void OnConsentStatusChange(bool isChecked) {
