@@ -30,7 +30,12 @@ namespace MergeDragons.Tests
             string listener = EventDispatcher.AddEventListener("gdpr-boot-complete", (t, p) => bootComplete = true);
             try
             {
-                using IDisposable gdpr = TestGame.Use(typeof(IGDPRClientService), new GDPRClientService(null));
+                var service = new GDPRClientService(null);
+                using IDisposable gdpr = TestGame.Use(typeof(IGDPRClientService), service);
+                // The first launch shows the terms of service notice; its ACCEPT ends the dialog queue.
+                var canvas = (GDPRDialogController)typeof(GDPRClientService).GetField("dialogController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(service);
+                Assert.Equal(GDPRDialogController.DialogType.Notice, canvas.CurrentDialogType);
+                canvas.transform.Find("noticeDialog/acceptButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
                 Assert.True(ServiceBoot.RunUntil(() => bootComplete && db.GetBool("terms_of_services_status_synced")));
                 Assert.Equal(ConsentStatus.NO_RESPONSE, GGServices.GetGDPRService().GetConsentStatus());
