@@ -246,7 +246,6 @@ namespace MergeDragons.Tests
             Assert.False(m_Service.ShowPrivacyPolicySettings());
             Assert.Equal(Dialog.Error, Canvas.CurrentDialogType);
             Assert.Equal("Connection Error", Canvas.transform.Find("errorDialog/errorTitle").GetComponent<TMPro.TextMeshProUGUI>().text);
-            FrameDriver.Run(10);
             Assert.Equal(ConsentStatus.DENY, m_Service.GetConsentStatus());
             Assert.False(m_DB.GetBool("consent_status_synced", false));
 
