@@ -113,7 +113,7 @@ namespace MergeDragons.Tests
 
             bool? flushed = null;
             manager.Flush(ok => flushed = ok);
-            FrameDriver.Run(3);
+            FrameDriver.RunUntil(() => error != null, 600); // the update task raises the error at its next step
 
             Assert.False(flushed);
             Assert.Equal("CLEARFILE_DENIED", error);

@@ -69,8 +69,7 @@ namespace MergeDragons.Tests
             InnerMetrics.GemsSpent = 77;
             InnerMetrics.NumAdsWatched = 3;
 
-            GGSaveLoad.SaveMetrics(InnerMetrics.GetSaveDataObject());
-            FrameDriver.Run(5);
+            GGSaveLoad.SaveMetrics(InnerMetrics.GetSaveDataObject()); // written at once (no frames: the game's own store, still running, saves into the same file)
             InnerMetrics.Init(null);
 
             GGSyncManagerSQLite relaunched = StartStore(host, false);
