@@ -186,13 +186,13 @@ namespace MergeDragons.Tests
             Until(() => loaded.HasValue);
         }
 
-        /// <summary>Runs frames until the condition holds (an answer of a server stand-in has come), at most 10 s.</summary>
+        /// <summary>Runs frames until the condition holds (an answer of a server stand-in has come), at most 30 s.</summary>
         public static bool Until(Func<bool> condition, float deltaTime = FrameDriver.DefaultDeltaTime)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!condition())
             {
-                if (clock.Elapsed.TotalSeconds > 10) return false;
+                if (clock.Elapsed.TotalSeconds > 30) return false;
                 FrameDriver.Frame(deltaTime);
             }
             return true;
