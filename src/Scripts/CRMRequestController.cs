@@ -91,8 +91,8 @@ namespace BrataRen.MergeDragons
             if (pendingRequest == null && requestQueue.Count > 0)
             {
                 OfferRequest nextRequest = requestQueue[0];
-                Request(nextRequest.experimentID, nextRequest.attributes);
                 pendingRequest = nextRequest;
+                Request(nextRequest.experimentID, nextRequest.attributes);
             }
         }
 

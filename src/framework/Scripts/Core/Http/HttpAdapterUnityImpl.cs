@@ -103,9 +103,10 @@ namespace BrataRen.Framework.Http {
 		}
 
 		static IEnumerator waitAndAnswer(Task<HttpResult> i_task, HttpResponseHandler i_responseHandler) {
-			while(!i_task.IsCompleted) {
+			// As a UnityWebRequest does, the answer comes in a later frame, never within the Post call.
+			do {
 				yield return null;
-			}
+			} while(!i_task.IsCompleted);
 			HttpResult result = i_task.Result;
 			i_responseHandler?.Invoke(result.Text, result.Error, result.Bytes, result.ErrorPayload, result.Headers);
 		}
