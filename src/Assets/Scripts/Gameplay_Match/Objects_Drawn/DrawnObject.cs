@@ -1125,7 +1125,8 @@ public class DrawnObject : MonoBehaviour
         var seen = new HashSet<Cell>( open );
         while( open.Count > 0 )
         {
-            foreach( Cell next in new[] { open.Peek().m_left, open.Peek().m_right, open.Peek().m_up, open.Dequeue().m_down } )
+            Cell cell = open.Dequeue();
+            foreach( Cell next in new[] { cell.m_left, cell.m_right, cell.m_up, cell.m_down } )
             {
                 if( next == null || !next.Occupied || next.Occupant.Definition != Definition || !seen.Add( next ) ) continue;
                 if( !group.Contains( next.Occupant ) ) group.Add( next.Occupant );
