@@ -191,11 +191,13 @@ namespace MergeDragons.Tests
                 Assert.True(Shows(Dialog.DeleteMyDataConfirmation));
                 Press("deleteMyDataConfirmationDialog/yesButton");
                 Assert.True(Shows(Dialog.DeletedData));
+                Assert.False(Application.IsQuitting);
+                // The quit still to come goes with the host, before the server is asked again (a slow answer spans 10 s of frames).
+                UnityEngine.Object.DestroyImmediate(SceneAttachment.GetHost().gameObject);
 
                 Assert.Equal(1, m_DeletedFromDevice);
                 Assert.Equal(ConsentStatus.NO_RESPONSE, m_Service.GetConsentStatus());
                 Assert.Equal(true, ServerUserData()["deletionRequested"]);
-                Assert.False(Application.IsQuitting);
             }
             finally
             {

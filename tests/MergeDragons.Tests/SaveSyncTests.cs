@@ -113,10 +113,14 @@ namespace MergeDragons.Tests
 
             bool? flushed = null;
             manager.Flush(ok => flushed = ok);
+            var logs = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (m, st, t) => { if (t != LogType.Log) logs.Add(m + st); };
+            Application.logMessageReceived += onLog;
             FrameDriver.RunUntil(() => error != null, 600); // the update task raises the error at its next step
+            Application.logMessageReceived -= onLog;
 
             Assert.False(flushed);
-            Assert.Equal("CLEARFILE_DENIED", error);
+            Assert.True("CLEARFILE_DENIED" == error, "sync error: " + error + "; logged while waiting:\n" + string.Join("\n", logs));
             Assert.False(manager.IsConnected());
         }
 
