@@ -71,6 +71,21 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void SavesMadeJustAfterAnUpdateWaitASecondForTheNextBatch()
+        {
+            var store = (GGSyncManagerSQLite)GGSyncManager.Instance;
+            store.ApplyActionToGameState(SyncType.Asynchronous, new SyncAction_ReplaceFile("Tutorial", File("step", 1)));
+            Assert.True(FrameDriver.RunUntil(() => !store.IsEmpty(), 100));
+            store.ClearAllData();
+            store.ApplyActionToGameState(SyncType.Asynchronous, new SyncAction_ReplaceFile("Tutorial", File("step", 2)));
+
+            FrameDriver.Run(30);
+            Assert.True(store.IsEmpty());
+            FrameDriver.Run(40);
+            Assert.False(store.IsEmpty());
+        }
+
+        [Fact]
         public void ASaveAndAClearFlushedTogetherReachTheStoreInOrder()
         {
             var manager = GGSyncManager.Instance;

@@ -535,6 +535,7 @@ namespace BrataRen.MergeDragons
 
         private void ResetUpdateTimer()
         {
+            _nextUpdateTime = Time.time + BATCH_UPDATE_INTERVAL;
         }
 
         private List<ISyncCommand> GenerateServerActionListFromSnapshot(GGSyncAction snapshot)
