@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.CRMService;
 using BrataRen.Framework.Services.CRMService.WellezoEOS;
+using BrataRen.Framework.Services.Database;
 using BrataRen.MergeDragons;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -39,7 +40,7 @@ namespace MergeDragons.Tests
 
             // The booted game may ask for other offers meanwhile: this one's request.
             JObject request = null;
-            TestGame.Until(() => (request = DragonPowerRequest()) != null);
+            TestGame.Until(() => (request = RequestFor("md_dragon_power_offer")) != null);
             Assert.NotNull(request);
             JObject attributes = (JObject)request["attributes"];
             Assert.True((bool)attributes["request.custom.is_payer_user"]);
@@ -48,10 +49,25 @@ namespace MergeDragons.Tests
             Assert.NotNull(attributes["request.custom.dragon_power"]);
         }
 
-        JObject DragonPowerRequest()
+        [Fact]
+        public void ARequestQueuedUnderTheOldKeyIsAskedAgainWhenOffersLoad()
+        {
+            IPersistencyService db = GGServices.GetDB();
+            db.SetString("crm_offerqueue", "[{\"eventName\":\"md_loyalty_offer\",\"eventValue\":\"7\"}]", false);
+
+            GGServices.GetCRMOfferService().LoadOffers();   // as a level load does
+
+            Assert.False(db.HasKey("crm_offerqueue"));
+            JObject request = null;
+            Assert.True(TestGame.Until(() => (request = RequestFor("md_loyalty_offer")) != null));
+            Assert.Equal("7", (string)request["attributes"]["request.custom.day_count"]);
+            Assert.True(TestGame.Until(() => db.GetString("crm_request_queue", "") == "[]"));
+        }
+
+        JObject RequestFor(string experiment)
         {
             lock (assignmentRequests)
-                return assignmentRequests.Find(r => (string)r["assignments"][0]["experiment"] == "md_dragon_power_offer");
+                return assignmentRequests.Find(r => (string)r["assignments"][0]["experiment"] == experiment);
         }
     }
 }
