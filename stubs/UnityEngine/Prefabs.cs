@@ -5,7 +5,8 @@
 //     <resource path> > <child name> = <Component>, ...
 // A component may list the values its plain fields (strings, numbers, enums) were saved with:
 //     <resource path> = WorldMapLocation(m_levelID=Level_Home; m_unlocked=true)
-// and a reference field listed with no value ("DrawnObject(m_root=)") is one the prefab left unassigned: it stays null.
+// and a reference field listed with no value ("DrawnObject(m_root=)") is one the prefab left unassigned: it stays null;
+// one listed as "new" ("DrawnObject(CustomLootBundle=new)") holds the plain serialized object the prefab saved, empty.
 // A name written with a leading '!' starts inactive; '#' starts a comment; a component is named by its
 // class name or full name. Resources.Load and asset bundles build the GameObject from the lines and, as
 // Unity's loader would, give each serialized field of a Component or GameObject type its child of the
@@ -145,6 +146,7 @@ namespace UnityEngine
                         FieldInfo f = t.GetField(kv[0].Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                         if (f == null) Debug.LogWarning("Prefab '" + go.name + "': " + c + " has no field " + kv[0].Trim());
                         else if (kv[1].Trim().Length == 0 && !f.FieldType.IsValueType) s_Unassigned.Add(added.GetInstanceID() + "." + f.Name);
+                        else if (kv[1].Trim() == "new" && f.FieldType != typeof(string)) f.SetValue(added, Activator.CreateInstance(f.FieldType));
                         else f.SetValue(added, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv[1].Trim()) : Convert.ChangeType(kv[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     }
             }
