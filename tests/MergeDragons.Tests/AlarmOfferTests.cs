@@ -15,11 +15,12 @@ namespace MergeDragons.Tests
             var kept = new SaveData_PlayerData();
             GGAlarmClockManager.OnSave(kept);
             GGAlarmClockManager.OnLoad(new SaveData_PlayerData { spawnedStarGoals = new List<int>(), purchasedAlarmIds = new List<string>(), totalSleepReduction = 0 });
+            DrawnObject alarm = null;
             try
             {
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 // as GGAlarmClockManager.SpawnFor puts it in the camp
-                DrawnObject alarm = DrawnObject.CreateInFreeCell("Alarm_Bonus_0", PrefabDB.GetPrefab("ParticleRoot_EarthImpact"), true, true, false, default(Vector3), -0.5f);
+                alarm = DrawnObject.CreateInFreeCell("Alarm_Bonus_0", PrefabDB.GetPrefab("ParticleRoot_EarthImpact"), true, true, false, default(Vector3), -0.5f);
                 FrameDriver.Run(2);
                 Assert.Equal("alarm_bonus_1", alarm.GetComponent<Component_AlarmBonus>().alarmClock.id);
 
@@ -37,6 +38,7 @@ namespace MergeDragons.Tests
             }
             finally
             {
+                if (alarm) alarm.DestroyDrawnObject();
                 LevelPlayTests.Leave();
                 GGAlarmClockManager.OnLoad(kept);
             }

@@ -18,7 +18,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void AtTenCampStarsAChestFallsWhoseTapOpensItsTimedOffer()
         {
-            TestGame.DB.SetInt("premium_timed_bundle_chests_state", 1);
+            GGServices.GetDB().SetInt("premium_timed_bundle_chests_state", 1);
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             DrawnObject chest = null;
             try
@@ -46,8 +46,8 @@ namespace MergeDragons.Tests
             {
                 if (chest) chest.DestroyDrawnObject();
                 GGServices.GetBundleService().StopBundleTimer(k_Bundle);
-                TestGame.DB.Remove(k_Bundle);
-                TestGame.DB.Remove("premium_timed_bundle_chests_state");
+                GGServices.GetDB().Remove(k_Bundle);
+                GGServices.GetDB().Remove("premium_timed_bundle_chests_state");
                 GGABTestUtils.ReadPersistedABTestConfigToContext();
                 LevelPlayTests.Leave();
             }
