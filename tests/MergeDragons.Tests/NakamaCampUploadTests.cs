@@ -25,8 +25,8 @@ namespace MergeDragons.Tests
             // A session of its own (not the booted game's, which may be signed in), pointed at the Nakama stand-in.
             session = new GGNakamaSessionApi(new GGNakamaSessionApi.ServerProfile { host = "game-server.example", port = 443, isSecure = true, serverKey = "x" });
             cloud = new GGNakamaCloudService(session);
+            TestGame.DB.SetBool("upload_camp_to_nakama_enabled", true); // (TestGame.DB boots, which puts the booted services back)
             m_Swap = TestGame.Use(typeof(ICloudService), cloud);
-            TestGame.DB.SetBool("upload_camp_to_nakama_enabled", true);
             PlayerPrefs.DeleteKey("nakama_cloud_dirty");
 
             GGSyncManager.SetEnabled(true);
