@@ -174,7 +174,13 @@ namespace UnityEngine
                     if (f.GetValue(c) != null || s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) continue;
                     Type ft = f.FieldType;
                     if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Elements(c.transform, f.Name, ft.GetElementType()));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0]))
+                    {
+                        // a list, as an array: its children "field[0]", "field[1]", ... (empty where none)
+                        var list = (IList)Activator.CreateInstance(ft);
+                        if (c.transform.Find(f.Name + "[0]") != null) foreach (object item in Elements(c.transform, f.Name, ft.GetGenericArguments()[0])) list.Add(item);
+                        f.SetValue(c, list);
+                    }
                     else if (Placeholder.IsArt(ft)) f.SetValue(c, Placeholder.Create(ft, f.Name));
                     else if (IsObjectType(ft) && c.transform.Find(f.Name) is Transform named) f.SetValue(c, Named(named, ft));
                     else if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform) && c.GetComponent(ft) is Component own && own != c) f.SetValue(c, own);
