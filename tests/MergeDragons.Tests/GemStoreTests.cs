@@ -13,8 +13,8 @@ namespace MergeDragons.Tests
         [Fact]
         public void ThePacksAreListedAndAnUnpaidPurchaseAddsNoGems()
         {
-            ScreenHost.Ensure();
             TestGame.ResetScene();
+            ScreenHost.Ensure();
             Assert.Equal(BillingStateID.Ready, Billing.State);
             int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
             int purchases = StandInStore.Purchases.Count;

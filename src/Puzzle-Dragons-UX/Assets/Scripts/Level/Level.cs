@@ -635,6 +635,7 @@ public class Level
         m_state = LevelStateID.Playing;
 
         if (Data.WindLootData != null) { Data.WindLootData.InitForNewLevel(); }
+        if (!Data.IsChallenge) { Singleton<GGChallengeLevelController>.Instance.SetAsDisabled(); }
 
         if (!ReloadIntoLevelAllowed)
         {

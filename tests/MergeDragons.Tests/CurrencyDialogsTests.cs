@@ -1,0 +1,54 @@
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// The not-enough-gems dialog (Currencies.ShowNotEnoughPremiumCurrency): its button takes the player to the gem
+    /// store; with purchases turned off the player is told gems cannot be spent instead.
+    public class CurrencyDialogsTests : System.IDisposable
+    {
+        public CurrencyDialogsTests()
+        {
+            TestGame.ResetScene();
+            ScreenHost.Ensure();
+        }
+
+        public void Dispose()
+        {
+            Game.NoPurchaseModeOn = false;
+            Component_NGUI_PremiumCurrencyMenu.SceneChangeCleanup();
+            PopupManager.SceneExitCleanup();
+            TestGame.ResetScene();
+        }
+
+        [Fact]
+        public void NotEnoughGemsDialogsButtonOpensTheGemStore()
+        {
+            var dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
+            Assert.Null(dialog);
+            Currencies.ShowNotEnoughPremiumCurrency();
+            dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
+            Assert.Equal("Not Enough Gems", dialog.Header.text);
+
+            dialog.MainButtonPressed();
+            GameObject store = WorldMap_UIEventHandler.Instance.PremiumMenu_Menu;
+            Assert.True(TestGame.Until(() => store.GetComponent<Component_NGUI_UITransition>().IsShowing));
+            Assert.NotEmpty(Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems);
+        }
+
+        [Fact]
+        public void WithPurchasesOffTheDialogSaysGemsCannotBeSpent()
+        {
+            Game.NoPurchaseModeOn = true;
+            Currencies.ShowNotEnoughPremiumCurrency();
+            var dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
+            Assert.Equal("Can't Spend Gems", dialog.Header.text);
+
+            dialog.MainButtonPressed();
+            FrameDriver.Run(20);
+            Assert.False(WorldMap_UIEventHandler.Instance.PremiumMenu_Menu.activeInHierarchy);
+        }
+    }
+}
