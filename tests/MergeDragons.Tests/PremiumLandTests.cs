@@ -1,0 +1,55 @@
+using BrataRen.MergeDragons;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// The second premium land (Component_NGUI_PremiumLand, offered by the camp HUD's land offer button): bought
+    /// through Billing, it stays locked while the store answers unpaid; paid, its land goal is complete and the
+    /// offer closes.
+    public class PremiumLandTests
+    {
+        [Fact]
+        public void ThePremiumLandUnlocksOnlyOnceItIsPaidFor()
+        {
+            Goal land = GoalManager.GetPremiumLandGoal2();
+            CampShopTests.InCamp(() =>
+            {
+                try
+                {
+                    InLevel_UIEventHandler hud = InLevel_UIEventHandler.Instance;
+                    Component_NGUI_PremiumLand offer = hud.PremiumLandPopup;
+                    hud.GetComponentInChildren<Component_UIButtonEventHandler>().Land2TimedOffer_Pressed();
+                    Assert.True(offer.gameObject.activeSelf);
+                    Assert.Equal("$4.99", offer.PriceText.text);
+                    // (no dragon power in the fresh camp yet: the land cannot be bought)
+                    Assert.False(offer.PurchaseButton.isEnabled);
+
+                    int purchases = StandInStore.Purchases.Count;
+                    hud.ShowPremiumLand2TimedOffer(true);
+                    Assert.True(offer.PurchaseButton.isEnabled);
+                    offer.Event_PurchaseButtonPressed();
+                    Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));
+                    FrameDriver.Run(5);
+                    Assert.False(StandInStore.Purchases[purchases].Paid);
+                    Assert.False(land.Complete);
+                    Assert.False(ShopSaveManager.DidPurchasePremiumLand2);
+
+                    StandInStore.ApproveNextPurchase();
+                    hud.ShowPremiumLand2TimedOffer(true);
+                    offer.Event_PurchaseButtonPressed();
+                    Assert.True(TestGame.Until(() => land.Complete));
+                    Assert.True(ShopSaveManager.DidPurchasePremiumLand2);
+                    Assert.False(offer.gameObject.activeSelf);
+                }
+                finally
+                {
+                    // the land locked again, as the camp's next entry lays it anew
+                    land.Reset();
+                    ShopSaveManager.DidPurchasePremiumLand2 = false;
+                }
+            });
+        }
+    }
+}
