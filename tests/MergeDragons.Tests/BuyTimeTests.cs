@@ -18,7 +18,7 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(LevelPlayTests.k_Level);
-                ScreenHost.Ensure();
+                PopupModalsTests.EnsureScreenUi();
                 GGChallengeLevelController.OnLoad(new SaveData_PlayerData { HasReceivedFreeTimeBoost = true });
                 GGChallengeLevelController challenge = Singleton<GGChallengeLevelController>.Instance;
                 challenge.SetSavedData(10f, 0);

@@ -11,22 +11,26 @@ namespace MergeDragons.Tests
     /// and with the gems it is bought once the purchase is confirmed.
     public class CampShopTests
     {
-        /// The camp entered with a UI for popups; run, then the camp left as the player left it and its save taken
-        /// down with the objects the test put in it (the next camp entry lays it anew).
+        /// The camp entered with a UI for popups; run, then the objects the test put in the camp taken away and
+        /// the camp left as the player leaves it.
         internal static void InCamp(System.Action test)
         {
             Wallet wallet = Wallet.Take();
             try
             {
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                ScreenHost.Ensure();
-                test();
+                PopupModalsTests.EnsureScreenUi();
+                var before = new System.Collections.Generic.HashSet<DrawnObject>(LevelPlayTests.OnBoard());
+                try { test(); }
+                finally
+                {
+                    foreach (DrawnObject added in LevelPlayTests.OnBoard()) if (!before.Contains(added)) added.DestroyDrawnObject(DeathReasonID.PurposeFulfilled);
+                }
             }
             finally
             {
                 PopupManager.SceneExitCleanup();
                 LevelPlayTests.Leave();
-                Level.DeleteSaveFileAndBackup(HomeCampTests.k_Camp);
                 wallet.Put();
             }
         }

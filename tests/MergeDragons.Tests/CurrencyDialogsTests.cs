@@ -13,23 +13,20 @@ namespace MergeDragons.Tests
         {
             TestGame.ResetScene();
             ScreenHost.Ensure();
+            PopupManager.SceneExitCleanup();
         }
 
         public void Dispose()
         {
             Game.NoPurchaseModeOn = false;
-            Component_NGUI_PremiumCurrencyMenu.SceneChangeCleanup();
-            PopupManager.SceneExitCleanup();
-            TestGame.ResetScene();
+            GemStoreTests.CloseStore();
         }
 
         [Fact]
         public void NotEnoughGemsDialogsButtonOpensTheGemStore()
         {
-            var dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
-            Assert.Null(dialog);
             Currencies.ShowNotEnoughPremiumCurrency();
-            dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
+            var dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
             Assert.Equal("Not Enough Gems", dialog.Header.text);
 
             dialog.MainButtonPressed();

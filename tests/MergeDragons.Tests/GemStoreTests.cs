@@ -23,8 +23,8 @@ namespace MergeDragons.Tests
                 Component_NGUI_PremiumCurrencyMenu.TriggerMenu();
                 GameObject menu = WorldMap_UIEventHandler.Instance.PremiumMenu_Menu;
                 Assert.True(TestGame.Until(() => menu.activeInHierarchy));
-                Component_NGUI_PremiumMenuScrollItem[] items = menu.GetComponentsInChildren<Component_NGUI_PremiumMenuScrollItem>();
-                Assert.Equal(PremiumCurrencyPackDefinition.Definitions.Count(p => p.IsCurrencyPack && !p.IsSubscription), items.Length);
+                var items = Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems;
+                Assert.Equal(PremiumCurrencyPackDefinition.Definitions.Count(p => p.IsCurrencyPack && !p.IsSubscription), items.Count);
 
                 items[0].Event_Pressed();
                 Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));
@@ -34,12 +34,16 @@ namespace MergeDragons.Tests
                 Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
                 Assert.False(menu.GetComponent<Component_NGUI_UITransition>().IsShowing);
             }
-            finally
-            {
-                Component_NGUI_PremiumCurrencyMenu.SceneChangeCleanup();
-                BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
-                TestGame.ResetScene();
-            }
+            finally { CloseStore(); }
+        }
+
+        /// The store's items taken down with the popups, as leaving the scene takes them (the world map stays).
+        internal static void CloseStore()
+        {
+            foreach (Component_NGUI_PremiumMenuScrollItem item in Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems) Object.Destroy(item.gameObject);
+            Component_NGUI_PremiumCurrencyMenu.SceneChangeCleanup();
+            BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
+            TestGame.ResetScene();
         }
     }
 }

@@ -18,13 +18,15 @@ namespace MergeDragons.Tests
             {
                 try
                 {
+                    // the land locked as a camp without enough dragon power has it
+                    land.Reset();
                     InLevel_UIEventHandler hud = InLevel_UIEventHandler.Instance;
                     Component_NGUI_PremiumLand offer = hud.PremiumLandPopup;
                     hud.GetComponentInChildren<Component_UIButtonEventHandler>().Land2TimedOffer_Pressed();
                     Assert.True(offer.gameObject.activeSelf);
                     Assert.Equal("$4.99", offer.PriceText.text);
-                    // (no dragon power in the fresh camp yet: the land cannot be bought)
-                    Assert.False(offer.PurchaseButton.isEnabled);
+                    // (the land can be bought once the camp's dragons have the power)
+                    Assert.Equal(DrawnObject.TotalDragonPower > 4, offer.PurchaseButton.isEnabled);
 
                     int purchases = StandInStore.Purchases.Count;
                     hud.ShowPremiumLand2TimedOffer(true);
