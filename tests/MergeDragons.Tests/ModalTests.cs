@@ -1,5 +1,6 @@
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 using Xunit;
 
@@ -78,6 +79,28 @@ namespace MergeDragons.Tests
 
             Assert.Equal(1, calls);
             Assert.False(modal.transition.IsShowing);
+        }
+
+        [Fact]
+        public void ATapOutsideAModalThatClosesOnExternalTapHidesIt()
+        {
+            S5Ui.Scene();
+            try
+            {
+                PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button("Title", "Body", "Okay", false, null).SetExternalTapClose(true));
+                var closer = S5Ui.Shown<Component_NGUI_CloseWithExternalTap>();
+                Component_NGUI_UITransition transition = closer.GetComponent<Component_NGUI_UITransition>();
+                Assert.True(transition.IsShowing);
+
+                // The player touches the screen where no NGUI widget is.
+                Input.SetMouseButton(0, true);
+                Assert.True(TestGame.Until(() => !transition.IsShowing));
+            }
+            finally
+            {
+                Input.SetMouseButton(0, false);
+                TestGame.ResetScene();
+            }
         }
     }
 }

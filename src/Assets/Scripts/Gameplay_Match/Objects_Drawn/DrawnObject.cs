@@ -376,6 +376,7 @@ public class DrawnObject : MonoBehaviour
         obj.TransferSortOrder( sortOrderTransferType );
         if( icon != null )
         {
+            go.transform.SetParent( icon.transform, false );
             icon.AttachDrawnObject( obj, platform, renderOrder );
         }
         return obj;

@@ -1,0 +1,46 @@
+using System.Linq;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.DragonBook;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // The dragon book, opened from the camp's HUD button: a tab per breed of the breeds sheet, and the open breed's
+    // eggs and dragons that stand in the camp.
+    public class DragonBookTests
+    {
+        [Fact]
+        public void TheHudButtonOpensTheBookOnTheBreedOfTheCampsDragons()
+        {
+            var hud = new GameObject("HUD");
+            DrawnObject dragon = null;
+            try
+            {
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                ScreenHost.Ensure();
+                dragon = DrawnObject.CreateInFreeCell("Dragon_Fire_1");
+                Assert.True(TestGame.Until(() => dragon.State == MatchStateID.InLevel));
+                int fireObjects = DragonBookBuilder.GetAllObjs().Count(o => o.Definition.ChainLocID == "Chains/FireDragons");
+
+                hud.AddComponent<Component_UIButtonEventHandler>().DragonBookButton_Pressed();
+                DragonBookView book = null;
+                Assert.True(TestGame.Until(() => (book = Object.FindObjectOfType<DragonBookView>()) != null && book.GetActiveTab() != null));
+
+                Assert.Equal(new[] { "Chains/FireDragons" }, book.GetTabs().Select(t => t.id));
+                Assert.Equal("Chains/FireDragons", book.GetActiveTab().id);
+                Assert.Equal(fireObjects, book.GetItems().Length);
+                Assert.Contains(book.GetItems(), i => i.id == dragon.GUID);
+
+                book.OnClose();
+                Assert.True(TestGame.Until(() => Object.FindObjectOfType<DragonBookView>() == null));
+            }
+            finally
+            {
+                if (dragon != null) dragon.DestroyDrawnObject();
+                Object.Destroy(hud);
+                LevelPlayTests.Leave();
+            }
+        }
+    }
+}
