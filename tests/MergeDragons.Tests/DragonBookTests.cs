@@ -18,14 +18,12 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                ScreenHost.Ensure();
                 dragon = DrawnObject.CreateInFreeCell("Dragon_Fire_1");
                 Assert.True(TestGame.Until(() => dragon.State == MatchStateID.InLevel));
                 int fireObjects = DragonBookBuilder.GetAllObjs().Count(o => o.Definition.ChainLocID == "Chains/FireDragons");
 
                 hud.AddComponent<Component_UIButtonEventHandler>().DragonBookButton_Pressed();
-                DragonBookView book = null;
-                Assert.True(TestGame.Until(() => (book = Object.FindObjectOfType<DragonBookView>()) != null && book.GetActiveTab() != null));
+                DragonBookView book = Shown();
 
                 Assert.Equal(new[] { "Chains/FireDragons" }, book.GetTabs().Select(t => t.id));
                 Assert.Equal("Chains/FireDragons", book.GetActiveTab().id);
@@ -41,6 +39,15 @@ namespace MergeDragons.Tests
                 Object.Destroy(hud);
                 LevelPlayTests.Leave();
             }
+        }
+
+        /// The dragon book once PopupManager has shown it, open on a breed.
+        internal static DragonBookView Shown()
+        {
+            DragonBookView book = null;
+            bool shown = TestGame.Until(() => (book = Object.FindObjectOfType<DragonBookView>()) != null && book.GetActiveTab() != null);
+            Assert.True(shown, book == null ? "no book" : string.Join(",", book.GetTabs().Select(t => t.id + ":" + t.state)) + " saved " + string.Join(",", GGSaveLoad.LoadDragonBook().discoveredBreeds));
+            return book;
         }
     }
 }

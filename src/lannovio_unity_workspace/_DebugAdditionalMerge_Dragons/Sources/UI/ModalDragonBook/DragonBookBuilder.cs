@@ -26,7 +26,7 @@ namespace BrataRen.MergeDragons.DragonBook
             var book = new DragonBook(tabs);
             foreach (DrawnObject obj in GetAllObjs())
             {
-                book.AddObj(obj, false);
+                book.AddObj(obj, true);
             }
             return book;
         }

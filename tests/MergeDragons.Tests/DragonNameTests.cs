@@ -1,0 +1,57 @@
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.DragonBook;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // Naming a dragon: the dragon book's rename button opens the name dialog (Modal_SetDragonName) on the dragon, and
+    // the name the player types is kept on the dragon (and in its save) and shown in the book.
+    public class DragonNameTests
+    {
+        [Fact]
+        public void TheNameTypedInTheDialogIsKeptOnTheDragonAndASymbolIsRefused()
+        {
+            DrawnObject dragon = null;
+            try
+            {
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                dragon = DrawnObject.CreateInFreeCell("Dragon_Fire_1");
+                Assert.True(TestGame.Until(() => dragon.State == MatchStateID.InLevel));
+                InLevel_UIEventHandler.Instance.ShowDragonBook();
+                DragonBookView book = DragonBookTests.Shown();
+
+                book.GetItem(dragon.GUID).OnRename();
+                Modal_SetDragonName dialog = Shown<Modal_SetDragonName>();
+
+                // A symbol: the notice says so over the dialog, the name stays; the dialog comes back once it closes.
+                string before = dragon.AsMonster.FirstName;
+                dialog.NameInputText.text = "Ember+";
+                dialog.Event_OkayPressed();
+                Shown<Component_NGUI_ModalDialog1ButtonPlain>().GetComponent<Component_NGUI_UITransition>().Hide();
+                Assert.Equal(before, dragon.AsMonster.FirstName);
+                dialog = Shown<Modal_SetDragonName>();
+
+                dialog.NameInputText.text = "Ember";
+                dialog.Event_OkayPressed();
+                Assert.Equal("\"Ember\"", dragon.AsMonster.FirstName);
+                Assert.Equal("\"Ember\"", dragon.AsMonster.GetMonsterSaveDataObject().m_name);
+                Assert.False(dialog.Transitioner.IsShowing);
+            }
+            finally
+            {
+                if (dragon != null) dragon.DestroyDrawnObject();
+                LevelPlayTests.Leave();
+            }
+        }
+
+        /// The popup of that type once PopupManager shows it.
+        static T Shown<T>() where T : Component
+        {
+            T shown = null;
+            Assert.True(TestGame.Until(() => (shown = Object.FindObjectOfType<T>()) != null && shown.GetComponent<Component_NGUI_UITransition>().IsShowing));
+            return shown;
+        }
+    }
+}
