@@ -69,7 +69,7 @@ namespace MergeDragons.Tests
 
         static Cell[] Neighbors(Cell c) { return new[] { c.m_left, c.m_right, c.m_up, c.m_down }; }
 
-        static int Count(string prefab) { return OnBoard().Count(o => o.Definition.PrefabName == prefab); }
+        internal static int Count(string prefab) { return OnBoard().Count(o => o.Definition.PrefabName == prefab); }
 
         [Fact]
         public void ThreeAlikeDroppedSideBySideMergeIntoTheNextOfTheirChain()

@@ -94,7 +94,8 @@ namespace BrataRen.MergeDragons
 
         #region Camp
 
-        // Called when the camp has loaded. Opens the feature after enough visits and draws a new quest when the day is over.
+        // Called when the camp has loaded. Opens the feature after enough visits and draws a new quest when the day is over;
+        // Kala's shop gets its new stock with the new quest (else the stock saved with the day's quest).
         public void OnEnterCamp(bool shipIsMissing)
         {
             if (!m_dailyQuest.hasFeature) return;
@@ -104,7 +105,12 @@ namespace BrataRen.MergeDragons
             if (!m_dailyQuest.isEnabled) return;
 
             if (Active == null || GetTimeRemaining() <= TimeSpan.Zero)
+            {
                 StartNewQuest();
+                Component_NGUI_TimedShopMenu.GenerateItemsForSmartTimedShop();
+            }
+            else if (Component_NGUI_TimedShopMenu.smartTimedShopIds.Count == 0)
+                Component_NGUI_TimedShopMenu.LoadItemsForSmartTimedShopFromSave();
 
             if (shipIsMissing && Active != null)
                 DrawnObject.CreateInFreeCell("Kala_Ship", PrefabDB.GetPrefab("ParticleRoot_EarthImpact"));

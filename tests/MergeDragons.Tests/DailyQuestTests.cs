@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Saving;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // Kala's daily quest: once the feature is open, entering the camp draws a quest, lands Kala's ship and stocks
+    // Kala's shop; tapping the ship shows the quest, the requested objects are handed in from the camp and the
+    // reward drops in the camp.
+    public class DailyQuestTests
+    {
+        [Fact]
+        public void EnteringTheCampDrawsAQuestThatIsHandedInAndRewarded()
+        {
+            DailyQuestManager kept = Game.Instance.DailyQuestManager;
+            List<SaveData_TimedShopEntry> keptEntries = ShopSaveManager.SmartTimedShopEntries;
+            List<TimedShopMenu_ItemDefinition> keptStock = Component_NGUI_TimedShopMenu.smartTimedShopIds;
+            bool keptSeen = GGServices.GetDB().GetBool("have_new_timed_shop_items_been_seen", true);
+            try
+            {
+                // A player who has entered the camp often enough for Kala to come, and has no quest yet.
+                Game.Instance.DailyQuestManager = new DailyQuestManager(new ExcelTextDatabase("_Data_DailyQuests"),
+                    new SaveData_DailyQuest { hasFeature = true, isEnabled = true, numOfTimesPlayerEnteredCamp = DailyQuestManager.k_campEntriesToEnable });
+                Component_NGUI_TimedShopMenu.smartTimedShopIds = new List<TimedShopMenu_ItemDefinition>();
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                DailyQuestManager quest = Game.Instance.DailyQuestManager;
+
+                Assert.True(quest.HasQuest());
+                Assert.Equal("LifeFlower_2", quest.GetRequestItemPrefab());
+                Assert.Equal(4, Component_NGUI_TimedShopMenu.smartTimedShopIds.Count);
+                DrawnObject ship = LevelPlayTests.OnBoard().Single(o => o.Definition.PrefabName == "Kala_Ship");
+
+                ship.Tapped();
+                var modal = Object.FindObjectOfType<Modal_DailyQuest>();
+                Assert.True(modal.transition.IsShowing);
+                Assert.Equal("0/" + quest.GetRequestItemCount(), modal.requestedItemProgressLabel.text);
+
+                for (int i = 0; i < quest.GetRequestItemCount(); i++) DrawnObject.CreateInFreeCell("LifeFlower_2");
+                Assert.True(TestGame.Until(() => quest.GetCountOfRequestedItemAvailableInCamp() >= quest.GetRequestItemCount()));
+                int coins = LevelPlayTests.Count("Coin_2"), helped = quest.GetNumOfHelp();
+                modal.OnGiveNow();
+                Assert.True(quest.IsCompleted());
+                modal.OnCollectReward();
+
+                Assert.False(quest.HasQuest());
+                Assert.Equal(helped + 1, quest.GetNumOfHelp());
+                Assert.True(LevelPlayTests.Count("Coin_2") > coins);
+                ship.DestroyDrawnObject();
+            }
+            finally
+            {
+                LevelPlayTests.Leave();
+                Game.Instance.DailyQuestManager = kept;
+                ShopSaveManager.SmartTimedShopEntries = keptEntries;
+                Component_NGUI_TimedShopMenu.smartTimedShopIds = keptStock;
+                GGServices.GetDB().SetBool("have_new_timed_shop_items_been_seen", keptSeen);
+            }
+        }
+    }
+}
