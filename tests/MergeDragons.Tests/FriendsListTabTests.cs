@@ -13,16 +13,7 @@ namespace MergeDragons.Tests
         {
             ScreenHost.Ensure();
             ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null);
-            // The friends hub holds the tab; the tab's row template is one of its serialized fields.
-            GameObject hub = Object.Instantiate(Prefabs.Build("FriendsHub", new Dictionary<string, string[]>
-            {
-                { "FriendsHub", new[] { "UIWidget" } },
-                { "FriendsHub > !FriendsTab", new[] { "Component_NGUI_FriendsTab" } },
-                { "FriendsHub > !FriendsTab > FriendScrollItemPrefab", new[] { "UISprite", "Component_NGUI_FriendScrollItem" } },
-                { "FriendsHub > !FriendsTab > FriendScrollItemPrefab > ShowHideButtonSprite", new[] { "UISprite", "UIButton" } },
-                { "FriendsHub > !FriendsTab > FriendScrollItemPrefab > BlockButtonSprite", new[] { "UISprite", "UIButton" } },
-                { "FriendsHub > !FriendsTab > FriendScrollItemPrefab > ProfilePic", new[] { "Component_NGUI_CampProfilePic" } },
-            }));
+            GameObject hub = Hub("FriendsTab", "Component_NGUI_FriendsTab");
             var tab = hub.GetComponentInChildren<Component_NGUI_FriendsTab>(true);
             tab.gameObject.SetActive(true);
 
@@ -38,6 +29,22 @@ namespace MergeDragons.Tests
             Assert.Contains(rows, r => r.User.Name == "Kala's Camp");
             Assert.False(tab.ErrorMessage.activeSelf);
             Object.Destroy(hub);
+        }
+
+        /// The friends hub holding one of its tabs (inactive, under the name of the tab's field), with the tab's row
+        /// template, one of its serialized fields.
+        internal static GameObject Hub(string tab, string component)
+        {
+            string t = "FriendsHub > !" + tab;
+            return Object.Instantiate(Prefabs.Build("FriendsHub", new Dictionary<string, string[]>
+            {
+                { "FriendsHub", new[] { "UIWidget" } },
+                { t, new[] { component } },
+                { t + " > FriendScrollItemPrefab", new[] { "UISprite", "Component_NGUI_FriendScrollItem" } },
+                { t + " > FriendScrollItemPrefab > ShowHideButtonSprite", new[] { "UISprite", "UIButton" } },
+                { t + " > FriendScrollItemPrefab > BlockButtonSprite", new[] { "UISprite", "UIButton" } },
+                { t + " > FriendScrollItemPrefab > ProfilePic", new[] { "Component_NGUI_CampProfilePic" } },
+            }));
         }
     }
 }

@@ -1,0 +1,48 @@
+using System;
+using System.Threading.Tasks;
+using BrataRen.MergeDragons;
+using Nakama;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace MergeDragons.Tests
+{
+    // The find friends tab of the friends hub: a player searched by friend tag through the friends service over the
+    // Nakama stand-in is shown as the search result; a tag no player has says so.
+    public class FindFriendsTabTests
+    {
+        [Fact]
+        public void SearchingAPlayersTagShowsThePlayerAndAnUnknownTagIsNotFound()
+        {
+            ScreenHost.Ensure();
+            Assert.True(TestGame.Until(() => GGServices.GetFriendService().IsAuthenticated() && GGServices.GetFriendService().GetMyUserModel() != null));
+            // Another player, signed in on another device: its friend tag is its user name.
+            string tag = "S3F" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var url = new Uri(Environment.GetEnvironmentVariable("MD_NAKAMA_URL"));
+            Task<ISession> other = new Client(url.Scheme, url.Host, url.Port, Environment.GetEnvironmentVariable("MD_NAKAMA_SERVER_KEY"))
+                .AuthenticateDeviceAsync("s3-" + tag, tag);
+            Assert.True(TestGame.Until(() => other.IsCompleted));
+
+            GameObject hub = FriendsListTabTests.Hub("FindFriendsTab", "Component_NGUI_FindFriendsTab");
+            try
+            {
+                var tab = hub.GetComponentInChildren<Component_NGUI_FindFriendsTab>(true);
+                tab.gameObject.SetActive(true);
+                Assert.True(TestGame.Until(() => tab.RefreshLabel.gameObject.activeSelf || tab.ComebackSoonContainer.activeSelf || tab.ErrorMessage.activeSelf));
+
+                tab.FriendTagInput.value = " " + tag.ToLower() + " ";
+                tab.OnSearchClicked();
+                Component_NGUI_FriendScrollItem found = null;
+                Assert.True(TestGame.Until(() => (found = Array.Find(tab.ScrollView.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(), r => r.User != null && r.User.Tag == tag)) != null));
+                Assert.True(tab.SearchResultsLabel.activeSelf);
+
+                tab.FriendTagInput.value = "NOSUCHTAG";
+                tab.OnSearchClicked();
+                Assert.True(TestGame.Until(() => tab.FriendNotFoundLabel.activeSelf));
+                Assert.False(found.gameObject.activeSelf);
+            }
+            finally { Object.Destroy(hub); }
+        }
+    }
+}
