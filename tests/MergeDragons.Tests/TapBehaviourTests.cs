@@ -1,0 +1,30 @@
+using System.Linq;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // An object's tap behaviour (Component_OnTapBehavior, from its Tap: columns): each tap drops its loot, and the
+    // last of its taps ends it when its data says it dies on tap.
+    public class TapBehaviourTests
+    {
+        [Fact]
+        public void AChestThatDiesOnTapGoesWithItsLastTap()
+        {
+            try
+            {
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                DrawnObject chest = DrawnObject.CreateInFreeCell("Chest_Coin_1");
+                FrameDriver.Run(2);
+                Assert.Equal(3, chest.m_tapsLeft);
+
+                for (int i = 0; i < 3; i++) chest.Tapped();
+
+                Assert.Equal(0, chest.m_tapsLeft);
+                Assert.True(TestGame.Until(() => !chest || !LevelPlayTests.OnBoard().Contains(chest)));
+            }
+            finally { LevelPlayTests.Leave(); }
+        }
+    }
+}
