@@ -1524,6 +1524,7 @@ public class Game : MonoBehaviour
 
 			Singleton<InLevel_UIEventHandler>.Instance.CurrentLevelReady();
 			CurrentLevel.LoadComplete_StartPlaying ();
+			CurrentLevel.ShowLevelStartTipAndStartMusic ();
 			GoalManager.EnableGoalProgression();
 
             if (CurrentLevel.Data.IsAHomeArea) {

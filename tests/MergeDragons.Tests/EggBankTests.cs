@@ -89,5 +89,24 @@ namespace MergeDragons.Tests
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             Assert.Equal(50, GGEggBankManager.GetCost());
         }
+
+        [Fact]
+        public void TheCampShowsTheBankButtonWithTheEggsCollected()
+        {
+            Resources.RootPath = savedRoot;     // the camp's own sheets and scene
+            try
+            {
+                TestGame.DB.SetString("egg_bank", "{\"isEnabled\":true,\"pricing\":{\"isFlat\":true,\"value\":50}}");
+                GGABTestUtils.ReadPersistedABTestConfigToContext();
+                GGEggBankManager.AddEgg(true);
+
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+
+                GameObject button = InLevel_UIEventHandler.Instance.Egg_Bank;
+                Assert.True(button.activeSelf);
+                Assert.Equal("1/6", button.GetComponent<BrataRen.MergeDragons.Components.Component_NGUI_EggBankButton>().StatusLabel.text);
+            }
+            finally { LevelPlayTests.Leave(); }
+        }
     }
 }

@@ -174,6 +174,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		if (Label_Debug_CameraState != null) Label_Debug_CameraState.gameObject.SetActive(DEBUG.CameraDebugStateEnabled);
 		ForceUpdateHomeStarTally(true);
 		Currencies.UpdateShopPips();
+		if (Egg_Bank != null) Egg_Bank.GetComponent<Component_NGUI_EggBankButton>().OnLevelReady();
 	}
 
 	public void ForceUpdateHomeStarTally(bool force)
