@@ -67,7 +67,13 @@ namespace MergeDragons.Tests
             obj.PlayerDroppedFromDrag();
         }
 
-        static Cell[] Neighbors(Cell c) { return new[] { c.m_left, c.m_right, c.m_up, c.m_down }; }
+        internal static Cell[] Neighbors(Cell c) { return new[] { c.m_left, c.m_right, c.m_up, c.m_down }; }
+
+        /// Takes the objects off the board that were not on it before (the camp is saved as the test leaves it).
+        internal static void TakeDownNew(DrawnObject[] before)
+        {
+            foreach (DrawnObject o in OnBoard().Except(before)) o.DestroyDrawnObject_Immediate();
+        }
 
         static int Count(string prefab) { return OnBoard().Count(o => o.Definition.PrefabName == prefab); }
 

@@ -12,9 +12,11 @@ namespace MergeDragons.Tests
         [Fact]
         public void AChestThatDiesOnTapGoesWithItsLastTap()
         {
+            DrawnObject[] before = null;
             try
             {
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                before = LevelPlayTests.OnBoard();
                 DrawnObject chest = DrawnObject.CreateInFreeCell("Chest_Coin_1");
                 FrameDriver.Run(2);
                 Assert.Equal(3, chest.m_tapsLeft);
@@ -24,7 +26,11 @@ namespace MergeDragons.Tests
                 Assert.Equal(0, chest.m_tapsLeft);
                 Assert.True(TestGame.Until(() => !chest || !LevelPlayTests.OnBoard().Contains(chest)));
             }
-            finally { LevelPlayTests.Leave(); }
+            finally
+            {
+                if (before != null) LevelPlayTests.TakeDownNew(before);     // the coins it dropped
+                LevelPlayTests.Leave();
+            }
         }
     }
 }
