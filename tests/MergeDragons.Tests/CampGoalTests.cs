@@ -12,34 +12,32 @@ namespace MergeDragons.Tests
         [Fact]
         public void MakingWhatACampGoalAsksForCompletesIt()
         {
-            Goal goal = null;
+            LevelData data = LevelDataManager.LevelData[HomeCampTests.k_Camp];
+            Goal goal = GoalManager.AllGoals.Single(g => g.LocalID == "Home_Create_LifeFlower_3");
+            bool wasComplete = goal.Complete;         // a Life Flower an earlier test made in the camp
             DrawnObject[] before = null;
             try
             {
+                goal.Reset();
                 // As the bring-home menu readies the camp's goals before a player's first camp.
                 GoalManager.InitActiveGoalsWithSaveFileData(HomeCampTests.k_Camp);
-                Level camp = LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                goal = camp.Data.ActiveStarGoals.Single(g => g.LocalID == "Home_Create_LifeFlower_3");
+                data.TryUpdateActiveGoalSetIfChainsExist();
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                Assert.Contains(goal, data.ActiveStarGoals);
                 Assert.False(goal.Complete);
                 Assert.True(InLevel_UIEventHandler.Instance.GoalButtons_Empty[goal.UIIndex].activeSelf);
 
                 before = LevelPlayTests.OnBoard();
-                // Three Life Flower Buds side by side on free cells make the Life Flower the goal asks for.
-                Cell a = Board.Instance.LivingCells.First(c => c.EmptyAndAlive && LevelPlayTests.Neighbors(c).Count(n => n != null && n.EmptyAndAlive) >= 2);
-                Cell[] next = LevelPlayTests.Neighbors(a).Where(n => n != null && n.EmptyAndAlive).Take(2).ToArray();
-                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_2"), next[0]);
-                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_2"), next[1]);
-                Assert.False(goal.Complete);
-
-                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_2"), a);
+                LevelPlayTests.MergeThreeOnFreeCells("LifeFlower_2");      // the Life Flower the goal asks for
 
                 Assert.True(goal.Complete);
             }
             finally
             {
                 if (before != null) LevelPlayTests.TakeDownNew(before);
-                goal?.Reset();
-                LevelDataManager.LevelData[HomeCampTests.k_Camp].TryUpdateActiveGoalSetIfChainsExist();
+                goal.Reset();
+                if (wasComplete) goal.ForceComplete();
+                data.TryUpdateActiveGoalSetIfChainsExist();
                 LevelPlayTests.Leave();
             }
         }

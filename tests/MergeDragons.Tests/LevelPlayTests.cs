@@ -69,6 +69,16 @@ namespace MergeDragons.Tests
 
         internal static Cell[] Neighbors(Cell c) { return new[] { c.m_left, c.m_right, c.m_up, c.m_down }; }
 
+        /// Three of one kind dropped side by side on free living cells (the third makes the merge).
+        internal static void MergeThreeOnFreeCells(string prefab)
+        {
+            Cell a = Board.Instance.LivingCells.First(c => c.EmptyAndAlive && Neighbors(c).Count(n => n != null && n.EmptyAndAlive) >= 2);
+            Cell[] next = Neighbors(a).Where(n => n != null && n.EmptyAndAlive).Take(2).ToArray();
+            DragOnto(DrawnObject.Create(prefab), next[0]);
+            DragOnto(DrawnObject.Create(prefab), next[1]);
+            DragOnto(DrawnObject.Create(prefab), a);
+        }
+
         /// Takes the objects off the board that were not on it before (the camp is saved as the test leaves it).
         internal static void TakeDownNew(DrawnObject[] before)
         {

@@ -434,7 +434,7 @@ public class DrawnObject : MonoBehaviour
         if( customLootPrefab != null )
         {
             obj.CustomLootBundle = new LootBundle();
-            obj.CustomLootBundle.AddLoot( Create_SaveData( MatchObjectDefinition.Definitions[customLootPrefab] ) );
+            obj.CustomLootBundle.AddLoot( customLootPrefab );
         }
         if( shakeCameraVerticalImpact )
         {
@@ -1340,6 +1340,7 @@ public class DrawnObject : MonoBehaviour
             }
             created.TriggerObjSpawnEvent();
             GameActionHandler.RegisterAction( GameActionTypeID.Create, created );
+            if( i == 0 ) Singleton<GGProgressionDupeController>.Instance.CreateCase( created );
         }
         LevelUtils.Stats.mergeCount++;
         return true;
