@@ -32,6 +32,36 @@ namespace MergeDragons.Tests
             finally { LevelPlayTests.Leave(); }
         }
 
+        [Fact]
+        public void TheRewardsBroughtHomeDropInALabelledLootBubble()
+        {
+            DrawnObject orb = null;
+            try
+            {
+                LevelPlayTests.Enter(k_Camp);
+                Game.Instance.Request_LoadWorldMap();
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+                // What the won level's bring-home menu saves, and the camp drops as it loads.
+                var bringHome = new SaveData_BringHome();
+                bringHome.m_drawnObjectsData.Add(DrawnObject.Create_SaveData(MatchObjectDefinition.Definitions["Coin_2"]));
+                GGSaveLoad.SaveBringHomeData(bringHome);
+
+                Game.Instance.Request_LoadHome();
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
+
+                // The bubble labelled as it drops (the camp's saved bubbles load unlabelled).
+                orb = Object.FindObjectsOfType<LootOrb>().Single(o => o.GetComponent<Component_ObjectLabel>() != null);
+                Assert.Equal(new[] { "Coin_2" }, orb.CustomLootBundle.InstanceLoot.Select(o => o.m_prefabName));
+                Assert.Equal(I2.Loc.ScriptLocalization.Get("Script/Level_OrbRewardsLable"), orb.GetComponent<Component_ObjectLabel>().Text);
+            }
+            finally
+            {
+                GGSaveLoad.ClearBringHomeData();
+                if (orb) orb.DestroyDrawnObject_Immediate();
+                LevelPlayTests.Leave();
+            }
+        }
+
         /// The camp's objects by cell, as "prefab@x,y" (but Kala's ship, which lands anew, unsaved, on an entry while a
         /// daily quest is open).
         static string[] Objects()

@@ -1189,8 +1189,9 @@ public class DrawnObject : MonoBehaviour
     public void SetLabel( string text )
     {
         m_label = text;
-        TextMesh mesh = Root.GetComponentInChildren<TextMesh>();
-        if( mesh != null ) mesh.text = text;
+        Component_ObjectLabel label = GetComponent<Component_ObjectLabel>();
+        if( label != null ) label.SetLabel( text );
+        else if( !string.IsNullOrEmpty( text ) ) Component_ObjectLabel.Create( this, text );
     }
 
     public void ClearLabel()
