@@ -62,6 +62,33 @@ namespace MergeDragons.Tests
             }
         }
 
+        [Fact]
+        public void TappingTheMonumentAsksToSendTheDragonsToWorkOnIt()
+        {
+            DrawnObject monument = null;
+            try
+            {
+                LevelPlayTests.Enter(k_Camp);
+                monument = DrawnObject.CreateInFreeCell("Monument_Dragonia_1");
+                FrameDriver.Run(2);
+                Assert.Equal(DragoniaMonument.WorkRequiredPerLevel[1], monument.GetComponent<WorkableOn>().m_workNeeded);
+
+                monument.Tapped();
+
+                var dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog2ButtonPlain>(null);
+                Assert.Equal("Send All Dragons?", dialog.Header.text);
+                dialog.MainButtonPressed();
+                Assert.True(TestGame.Until(() => dialog == null));
+                // No dragon in the camp to send: the monument says so.
+                Assert.Contains(Object.FindObjectsOfType<Localization_TextObjectToggler>(), t => t.GetText() == I2.Loc.ScriptLocalization.Script.Info_NoDragonsAvailable);
+            }
+            finally
+            {
+                if (monument) monument.DestroyDrawnObject_Immediate();
+                LevelPlayTests.Leave();
+            }
+        }
+
         /// The camp's objects by cell, as "prefab@x,y" (but Kala's ship, which lands anew, unsaved, on an entry while a
         /// daily quest is open).
         static string[] Objects()
