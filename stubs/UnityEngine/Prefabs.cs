@@ -171,10 +171,19 @@ namespace UnityEngine
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-                    if (f.GetValue(c) != null || s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) continue;
                     Type ft = f.FieldType;
+                    bool objectList = ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0]);
+                    // A list that the class begins empty is filled as an unset one.
+                    if (objectList && f.GetValue(c) is System.Collections.IList { Count: 0 } && !s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) f.SetValue(c, null);
+                    if (f.GetValue(c) != null || s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) continue;
                     if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Elements(c.transform, f.Name, ft.GetElementType()));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (objectList)
+                    {
+                        // Its children named "field[0]", "field[1]", ..., as for an array.
+                        var items = (System.Collections.IList)Activator.CreateInstance(ft);
+                        foreach (object item in Elements(c.transform, f.Name, ft.GetGenericArguments()[0])) items.Add(item);
+                        f.SetValue(c, items);
+                    }
                     else if (Placeholder.IsArt(ft)) f.SetValue(c, Placeholder.Create(ft, f.Name));
                     else if (IsObjectType(ft) && c.transform.Find(f.Name) is Transform named) f.SetValue(c, Named(named, ft));
                     else if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform) && c.GetComponent(ft) is Component own && own != c) f.SetValue(c, own);
