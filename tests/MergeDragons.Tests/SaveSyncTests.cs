@@ -15,6 +15,11 @@ namespace MergeDragons.Tests
         {
             TestGame.ResetScene();
             TestGame.Boot();
+            // The game's own store writes what it still holds before this test's store takes md_db over (a write after
+            // the file is deleted under its connection fails as a read-only database and shuts the save store down).
+            bool? written = null;
+            GGSyncManager.Instance.Flush(ok => written = ok);
+            TestGame.Until(() => written.HasValue);
             host = new GameObject("sync host").AddComponent<S3Host>();
             GGSyncManager.SetEnabled(true);
             GGSyncManager.CreateInstance(new GGSyncManagerSQLite(), host);
