@@ -67,7 +67,23 @@ namespace MergeDragons.Tests
             obj.PlayerDroppedFromDrag();
         }
 
-        static Cell[] Neighbors(Cell c) { return new[] { c.m_left, c.m_right, c.m_up, c.m_down }; }
+        internal static Cell[] Neighbors(Cell c) { return new[] { c.m_left, c.m_right, c.m_up, c.m_down }; }
+
+        /// Three of one kind dropped side by side on free living cells (the third makes the merge).
+        internal static void MergeThreeOnFreeCells(string prefab)
+        {
+            Cell a = Board.Instance.LivingCells.First(c => c.EmptyAndAlive && Neighbors(c).Count(n => n != null && n.EmptyAndAlive) >= 2);
+            Cell[] next = Neighbors(a).Where(n => n != null && n.EmptyAndAlive).Take(2).ToArray();
+            DragOnto(DrawnObject.Create(prefab), next[0]);
+            DragOnto(DrawnObject.Create(prefab), next[1]);
+            DragOnto(DrawnObject.Create(prefab), a);
+        }
+
+        /// Takes the objects off the board that were not on it before (the camp is saved as the test leaves it).
+        internal static void TakeDownNew(DrawnObject[] before)
+        {
+            foreach (DrawnObject o in OnBoard().Except(before)) o.DestroyDrawnObject_Immediate();
+        }
 
         internal static int Count(string prefab) { return OnBoard().Count(o => o.Definition.PrefabName == prefab); }
 

@@ -435,7 +435,7 @@ public class DrawnObject : MonoBehaviour
         if( customLootPrefab != null )
         {
             obj.CustomLootBundle = new LootBundle();
-            obj.CustomLootBundle.AddLoot( Create_SaveData( MatchObjectDefinition.Definitions[customLootPrefab] ) );
+            obj.CustomLootBundle.AddLoot( customLootPrefab );
         }
         if( shakeCameraVerticalImpact )
         {
@@ -1190,8 +1190,9 @@ public class DrawnObject : MonoBehaviour
     public void SetLabel( string text )
     {
         m_label = text;
-        TextMesh mesh = Root.GetComponentInChildren<TextMesh>();
-        if( mesh != null ) mesh.text = text;
+        Component_ObjectLabel label = GetComponent<Component_ObjectLabel>();
+        if( label != null ) label.SetLabel( text );
+        else if( !string.IsNullOrEmpty( text ) ) Component_ObjectLabel.Create( this, text );
     }
 
     public void ClearLabel()
@@ -1341,6 +1342,7 @@ public class DrawnObject : MonoBehaviour
             }
             created.TriggerObjSpawnEvent();
             GameActionHandler.RegisterAction( GameActionTypeID.Create, created );
+            if( i == 0 ) Singleton<GGProgressionDupeController>.Instance.CreateCase( created );
         }
         LevelUtils.Stats.mergeCount++;
         return true;

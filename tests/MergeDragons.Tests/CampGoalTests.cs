@@ -1,0 +1,45 @@
+using System.Linq;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    // The camp's goals (the Level_Home rows of the goals sheet): the HUD shows the active ones, and making what a
+    // goal asks for completes it.
+    public class CampGoalTests
+    {
+        [Fact]
+        public void MakingWhatACampGoalAsksForCompletesIt()
+        {
+            LevelData data = LevelDataManager.LevelData[HomeCampTests.k_Camp];
+            Goal goal = GoalManager.AllGoals.Single(g => g.LocalID == "Home_Create_LifeFlower_3");
+            bool wasComplete = goal.Complete;         // a Life Flower an earlier test made in the camp
+            DrawnObject[] before = null;
+            try
+            {
+                goal.Reset();
+                // As the bring-home menu readies the camp's goals before a player's first camp.
+                GoalManager.InitActiveGoalsWithSaveFileData(HomeCampTests.k_Camp);
+                data.TryUpdateActiveGoalSetIfChainsExist();
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                Assert.Contains(goal, data.ActiveStarGoals);
+                Assert.False(goal.Complete);
+                Assert.True(InLevel_UIEventHandler.Instance.GoalButtons_Empty[goal.UIIndex].activeSelf);
+
+                before = LevelPlayTests.OnBoard();
+                LevelPlayTests.MergeThreeOnFreeCells("LifeFlower_2");      // the Life Flower the goal asks for
+
+                Assert.True(goal.Complete);
+            }
+            finally
+            {
+                if (before != null) LevelPlayTests.TakeDownNew(before);
+                goal.Reset();
+                if (wasComplete) goal.ForceComplete();
+                data.TryUpdateActiveGoalSetIfChainsExist();
+                LevelPlayTests.Leave();
+            }
+        }
+    }
+}
