@@ -14,12 +14,16 @@ namespace MergeDragons.Tests
         [Fact]
         public void TheCampSavesItsObjectsAndLoadsThemAgain()
         {
+            ulong dragon = 0;
             try
             {
                 LevelPlayTests.Enter(k_Camp);
                 DrawnObject coin = DrawnObject.CreateInFreeCell("Coin_2");
-                Assert.True(TestGame.Until(() => coin.State == MatchStateID.InLevel));
+                // A dragon is saved with the camp's objects and with the player's dragons: it comes back once.
+                dragon = DrawnObject.CreateInFreeCell("Dragon_Fire_1").GUID;
+                Assert.True(TestGame.Until(() => coin.State == MatchStateID.InLevel && DrawnObject.GuidMap[dragon].State == MatchStateID.InLevel));
                 string[] before = Objects();
+                int dragons = Dragons();
                 Assert.Contains(before, n => n.StartsWith("Coin_2@"));
 
                 Game.Instance.Request_LoadWorldMap();
@@ -28,8 +32,13 @@ namespace MergeDragons.Tests
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
 
                 Assert.Equal(before, Objects());
+                Assert.Equal(dragons, Dragons());
             }
-            finally { LevelPlayTests.Leave(); }
+            finally
+            {
+                if (DrawnObject.GuidMap.TryGetValue(dragon, out DrawnObject left) && left != null) left.DestroyDrawnObject();
+                LevelPlayTests.Leave();
+            }
         }
 
         [Fact]
@@ -91,6 +100,8 @@ namespace MergeDragons.Tests
 
         /// The camp's objects by cell, as "prefab@x,y" (but Kala's ship, which lands anew, unsaved, on an entry while a
         /// daily quest is open).
+        static int Dragons() { return Object.FindObjectsOfType<Monster>().Count(m => m.State == MatchStateID.InLevel); }
+
         static string[] Objects()
         {
             return Board.Instance.AllCells.Where(c => c.Occupied && c.Occupant.Definition.PrefabName != "Kala_Ship").Select(c => c.Occupant.Definition.PrefabName + "@" + c.XIndex + "," + c.YIndex).OrderBy(n => n).ToArray();

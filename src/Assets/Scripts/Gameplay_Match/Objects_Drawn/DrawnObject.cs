@@ -522,6 +522,11 @@ public class DrawnObject : MonoBehaviour
         {
             return null;
         }
+        // Already loaded: a dragon is saved with its level's objects and with the owned monsters that the board loads too.
+        if( data.m_guid != 0 && GuidMap.TryGetValue( data.m_guid, out DrawnObject loaded ) && loaded != null && !loaded.m_isDying )
+        {
+            return null;
+        }
         DrawnObject obj = Create( data.m_prefabName );
         if( obj == null )
         {
