@@ -22,6 +22,8 @@ public class MonsterDefinition : BeingDefinition
             def.LoadRowMonsterData(row);
             AddDefinitionToDictionary(def);
         }
+        // The chains again, with the dragons' definitions in place of the plain ones (their merges go along them).
+        BuildDiscoveryChains();
     }
 
     private void LoadRowMonsterData(ExcelRow row)

@@ -12,6 +12,14 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheBootedDragonsChainLeadsFromOneDragonToTheNext()
+        {
+            TestGame.Boot();
+            MatchObjectDefinition whelp = MatchObjectDefinition.Definitions["Dragon_Fire_1"];
+            Assert.Same(MatchObjectDefinition.Definitions["Dragon_Fire_2"], whelp.ChainObj.GetNextAfter(whelp));
+        }
+
+        [Fact]
         public void ChainIsBuiltInOrderAndWalkedOneBasedAndToItsEnd()
         {
             MatchObjectDefinition first = Def("S5_1", 1), second = Def("S5_2", 2), third = Def("S5_3", 3);

@@ -128,7 +128,7 @@ public class MatchObjectDefinition
         s_currentLoadRow = 0;
     }
 
-    static void BuildDiscoveryChains()
+    protected static void BuildDiscoveryChains()
     {
         DiscoveryChain.DiscoveryChains.Clear();
         foreach (MatchObjectDefinition def in Definitions.Values.Where(d => d.HasChain).OrderBy(d => d.ChainPosition))
