@@ -175,9 +175,10 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
                     Type ft = f.FieldType;
                     bool objectList = ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(ft.GetGenericArguments()[0]);
+                    if (s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) continue;
                     // A list that the class begins empty is filled as an unset one.
-                    if (objectList && f.GetValue(c) is System.Collections.IList { Count: 0 } && !s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) f.SetValue(c, null);
-                    if (f.GetValue(c) != null || s_Unassigned.Contains(c.GetInstanceID() + "." + f.Name)) continue;
+                    object value = f.GetValue(c);
+                    if (value != null && !(objectList && value is System.Collections.IList { Count: 0 })) continue;
                     if (ft.IsArray && IsObjectType(ft.GetElementType())) f.SetValue(c, Elements(c.transform, f.Name, ft.GetElementType()));
                     else if (objectList)
                     {

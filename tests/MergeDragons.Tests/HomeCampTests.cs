@@ -26,10 +26,7 @@ namespace MergeDragons.Tests
                 int dragons = Dragons();
                 Assert.Contains(before, n => n.StartsWith("Coin_2@"));
 
-                Game.Instance.Request_LoadWorldMap();
-                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
-                Game.Instance.Request_LoadHome();
-                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
+                ReturnToTheCamp();
 
                 Assert.Equal(before, Objects());
                 Assert.Equal(dragons, Dragons());
@@ -48,15 +45,10 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(k_Camp);
-                Game.Instance.Request_LoadWorldMap();
-                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
                 // What the won level's bring-home menu saves, and the camp drops as it loads.
                 var bringHome = new SaveData_BringHome();
                 bringHome.m_drawnObjectsData.Add(DrawnObject.Create_SaveData(MatchObjectDefinition.Definitions["Coin_2"]));
-                GGSaveLoad.SaveBringHomeData(bringHome);
-
-                Game.Instance.Request_LoadHome();
-                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
+                ReturnToTheCamp(() => GGSaveLoad.SaveBringHomeData(bringHome));
 
                 // The bubble labelled as it drops (the camp's saved bubbles load unlabelled).
                 orb = Object.FindObjectsOfType<LootOrb>().Single(o => o.GetComponent<Component_ObjectLabel>() != null);
@@ -100,6 +92,16 @@ namespace MergeDragons.Tests
 
         /// The camp's objects by cell, as "prefab@x,y" (but Kala's ship, which lands anew, unsaved, on an entry while a
         /// daily quest is open).
+        /// Out to the world map and into the camp again, as the player goes; what is done on the world map in between.
+        static void ReturnToTheCamp(System.Action onTheWorldMap = null)
+        {
+            Game.Instance.Request_LoadWorldMap();
+            Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+            onTheWorldMap?.Invoke();
+            Game.Instance.Request_LoadHome();
+            Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
+        }
+
         static int Dragons() { return Object.FindObjectsOfType<Monster>().Count(m => m.State == MatchStateID.InLevel); }
 
         static string[] Objects()
