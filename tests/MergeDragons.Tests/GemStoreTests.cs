@@ -40,6 +40,8 @@ namespace MergeDragons.Tests
         /// The store's items taken down with the popups, as leaving the scene takes them (the world map stays).
         internal static void CloseStore()
         {
+            // Hidden as its close button hides it (a store left showing passed the next test's wait for it to show).
+            if (Component_NGUI_PremiumCurrencyMenu.s_menuTransitionScript != null) Component_NGUI_PremiumCurrencyMenu.s_menuTransitionScript.Hide();
             foreach (Component_NGUI_PremiumMenuScrollItem item in Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems) Object.Destroy(item.gameObject);
             Component_NGUI_PremiumCurrencyMenu.SceneChangeCleanup();
             BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
