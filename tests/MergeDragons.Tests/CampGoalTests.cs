@@ -6,7 +6,8 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     // The camp's goals (the Level_Home rows of the goals sheet): the HUD shows the active ones, and making what a
-    // goal asks for completes it.
+    // goal asks for completes it, and a completed goal drops the camp's goal reward star on the board (a purple star
+    // while the 8-hour cycle has some left).
     public class CampGoalTests
     {
         [Fact]
@@ -31,6 +32,38 @@ namespace MergeDragons.Tests
                 LevelPlayTests.MergeThreeOnFreeCells("LifeFlower_2");      // the Life Flower the goal asks for
 
                 Assert.True(goal.Complete);
+            }
+            finally
+            {
+                if (before != null) LevelPlayTests.TakeDownNew(before);
+                goal.Reset();
+                if (wasComplete) goal.ForceComplete();
+                data.TryUpdateActiveGoalSetIfChainsExist();
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
+        public void ACampGoalSkippedFromTheConsoleDropsItsRewardStar()
+        {
+            LevelData data = LevelDataManager.LevelData[HomeCampTests.k_Camp];
+            Goal goal = GoalManager.AllGoals.Single(g => g.LocalID == "Home_Create_LifeFlower_3");
+            bool wasComplete = goal.Complete;
+            DrawnObject[] before = null;
+            try
+            {
+                goal.Reset();
+                GoalManager.InitActiveGoalsWithSaveFileData(HomeCampTests.k_Camp);
+                data.TryUpdateActiveGoalSetIfChainsExist();
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                before = LevelPlayTests.OnBoard();
+                PurpleStarManager.InitFromSaveData(null);      // a new cycle: three purple stars left
+
+                ConsoleCommands.SkipQuestFromChain(data.ActiveStarGoals.IndexOf(goal));
+
+                Assert.True(goal.Complete);
+                Assert.True(TestGame.Until(() => LevelPlayTests.Count("Purple_Star_1") == 1));
+                Assert.Equal(0, LevelPlayTests.Count("FallenStar_1"));
             }
             finally
             {

@@ -59,6 +59,25 @@ namespace MergeDragons.Tests
             finally { Leave(); }
         }
 
+        [Fact]
+        public void AGoalToHaveObjectsCompletesOnceTheBoardHoldsThem()
+        {
+            Goal goal = GoalManager.AllGoals.Single(g => g.LocalID == "Grasslands_1_Have_Coin_1");
+            goal.Reset();       // (a coin an earlier test made in the level)
+            try
+            {
+                Enter(k_Level);
+                Assert.False(goal.Complete);
+                DrawnObject.CreateInFreeCell("Coin_1");
+                Assert.True(goal.Complete);
+            }
+            finally
+            {
+                goal.Reset();
+                Leave();
+            }
+        }
+
         /// The player drags the object onto the cell and lets go there (MasterObjectMover's drag and drop).
         internal static void DragOnto(DrawnObject obj, Cell cell)
         {

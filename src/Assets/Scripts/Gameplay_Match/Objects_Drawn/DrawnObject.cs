@@ -239,6 +239,7 @@ public class DrawnObject : MonoBehaviour
         if( Definition.DragonBreakable && !LivingDragonBreakables.Contains( this ) ) LivingDragonBreakables.Add( this );
         if( IsAMonster && Definition is MonsterDefinition monsterDef ) TotalDragonPower += monsterDef.DragonPower;
         if( Game.Instance != null && Game.Instance.CurrentLevel != null && Definition.PrefabName == Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName ) GoalManager.CheckForLevelCompletion( sameDef );
+        if( Game.Instance != null && Game.Instance.CurrentLevel != null ) GoalManager.HaveObjects( this );
     }
 
     void Unregister()

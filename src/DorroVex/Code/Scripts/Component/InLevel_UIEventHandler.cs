@@ -247,6 +247,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		if (goalIndex < GoalStarNewLabels.Length) GoalStarNewLabels[goalIndex].SetActive(false);
 		ForceUpdateHomeStarTally(true);
 		Singleton<AudioManager>.Instance.Play(Singleton<AudioManager>.Instance.SFX_StarAppearsOnWinScreen_Star1);
+		if (Game.InAHomeArea) goal.DropReward();
 	}
 
 	static IEnumerator HideAfter(Component_NGUI_UITransition transition, float seconds)
