@@ -172,6 +172,10 @@ public class DrawnObject : MonoBehaviour
             Register();
             OnBecomeAlive?.Invoke( this );
         }
+        // A progression dupe's glass case (on the board or on its way there) starts or picks up its offer's timer; a bought one cracks open.
+        if( State == MatchStateID.DrawOnly || Definition == null ) return;
+        if( Definition.PrefabName.StartsWith( "ProgressionDupe_Case_Purchased_" ) ) Singleton<GGProgressionDupeController>.Instance.OnProgressionDupeCasePurchasedCreation( this );
+        else if( Definition.PrefabName.StartsWith( "ProgressionDupe_Case_" ) ) Singleton<GGProgressionDupeController>.Instance.OnProgressionDupeCaseCreation( this );
     }
 
     protected virtual void Update()
@@ -460,6 +464,7 @@ public class DrawnObject : MonoBehaviour
             return null;
         }
         replacement.SetRootPosition( pos.x, pos.y );
+        replacement.CustomLootBundle = new LootBundle();    // for what its replacer puts in it (a bought dupe case)
         if( replacement.RequiresCellPlacement )
         {
             MetaCell cell = Board.Instance.GetMetaCell_CenteredOn( pos.x, pos.y, def.WidthInTiles, def.HeightInTiles, false );
