@@ -1,3 +1,4 @@
+using System.Linq;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.Components;
@@ -9,7 +10,7 @@ namespace MergeDragons.Tests
 {
     // The victory chest room: a won level's chest, kept in one of three slots (VictoryChestManager), is shown in the
     // room that the camp HUD's chest button opens; pressing a locked chest starts its unlock (its Timed Unlock Seconds),
-    // and the room then offers to open it now for its Tap Gem Cost.
+    // and the room then offers to open it now for its Tap Gem Cost (Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem).
     public class VictoryChestRoomTests
     {
         [Fact]
@@ -44,5 +45,48 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Leave();
             }
         }
-    }
+    
+        [Fact]
+        public void AnUnlockingChestOpensNowOnlyForItsGems()
+        {
+            LevelData unlocking = LevelDataManager.LevelData[LevelDataManager.LevelIDThatRewardsUnlockOn];
+            int won = unlocking.TimesWon, gems = Currencies.CurrencyAmounts[CurrencyID.Premium];
+            unlocking.TimesWon = 1;
+            DrawnObject[] before = null;
+            try
+            {
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                before = LevelPlayTests.OnBoard();
+                VictoryChestManager.AddNewChestToInventory("Chest_Victory_T1");
+                Object.FindObjectOfType<Component_NGUI_VictoryChestsEntryButton>().Event_Pressed();
+                Component_NGUI_VictoryChestRoom_ChestItem chest = PopupModalsTests.Open<Component_NGUI_ModalVictoryChestRoom>(null).chestItems[0];
+                chest.ChestPressed();
+
+                Currencies.CurrencyAmounts[CurrencyID.Premium] = 9;
+                chest.ChestPressed();
+                var confirm = PopupModalsTests.Open<Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem>(null);
+                Assert.Equal("10", confirm.labelGemCost.text);
+                confirm.ButtonPressed();
+                Assert.Equal(VictoryChestState.Unlocking, VictoryChestManager.chestsInventory[0].GetState());
+                Assert.Equal(9, Currencies.CurrencyAmounts[CurrencyID.Premium]);
+
+                Currencies.CurrencyAmounts[CurrencyID.Premium] = 10;
+                PopupManager.Show(new PurchaseConfirmationDefinition(0));
+                FrameDriver.RunUntil(() => confirm == null, 60);
+                PopupModalsTests.Open<Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem>(null).ButtonPressed();
+                Assert.Equal(0, Currencies.CurrencyAmounts[CurrencyID.Premium]);
+                Assert.Equal(VictoryChestState.Empty, VictoryChestManager.chestsInventory[0].GetState());
+                Assert.Single(LevelPlayTests.OnBoard().Except(before), o => o.Definition.PrefabName == "Chest_Victory_T1");
+            }
+            finally
+            {
+                VictoryChestManager.DeleteChestsInventory();
+                unlocking.TimesWon = won;
+                Currencies.CurrencyAmounts[CurrencyID.Premium] = gems;
+                PopupManager.SceneExitCleanup();
+                if (before != null) LevelPlayTests.TakeDownNew(before);
+                LevelPlayTests.Leave();
+            }
+        }
+}
 }

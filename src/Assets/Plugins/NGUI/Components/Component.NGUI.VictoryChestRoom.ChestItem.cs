@@ -61,7 +61,7 @@ namespace BrataRen.MergeDragons.Components
 
         public void OnEnable()
         {
-			buttonCollect.GetComponentInChildren<UILabel>().text = ScriptLocalization.Script.Chest_Room_Collect;
+			buttonCollect.GetComponentInChildren<UILabel>(true).text = ScriptLocalization.Script.Chest_Room_Collect;
         }
 
         private void SetCantUnlockState()

@@ -44,7 +44,7 @@ namespace BrataRen.MergeDragons.Components
                 _chestIndex = definition.ChestId;
                 SetChest();
 
-                buttonCollect.GetComponentInChildren<UILabel>().text = I2.Loc.ScriptLocalization.Script.Chest_Room_Collect;
+                buttonCollect.GetComponentInChildren<UILabel>(true).text = I2.Loc.ScriptLocalization.Script.Chest_Room_Collect;
             }
         }
         
