@@ -121,6 +121,7 @@ public class Monster : Being
 			InitLevelIDs();
 			InitLocalMonsterDataFromDefinition();
 			FindTemporaryHomeObject();
+			if ( MonsterState == MonsterStateID.None ) SetToIdle();
 
 			if ( !LoadedFromSave )
 			{

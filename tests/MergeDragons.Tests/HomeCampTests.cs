@@ -66,11 +66,12 @@ namespace MergeDragons.Tests
         [Fact]
         public void TappingTheMonumentAsksToSendTheDragonsToWorkOnIt()
         {
-            DrawnObject monument = null;
+            DrawnObject monument = null, dragon = null;
             try
             {
                 LevelPlayTests.Enter(k_Camp);
                 monument = DrawnObject.CreateInFreeCell("Monument_Dragonia_1");
+                dragon = DrawnObject.CreateInFreeCell("Dragon_Fire_1");
                 FrameDriver.Run(2);
                 Assert.Equal(DragoniaMonument.WorkRequiredPerLevel[1], monument.GetComponent<WorkableOn>().m_workNeeded);
 
@@ -80,11 +81,12 @@ namespace MergeDragons.Tests
                 Assert.Equal("Send All Dragons?", dialog.Header.text);
                 dialog.MainButtonPressed();
                 Assert.True(TestGame.Until(() => dialog == null));
-                // No dragon in the camp to send: the monument says so.
-                Assert.Contains(Object.FindObjectsOfType<Localization_TextObjectToggler>(), t => t.GetText() == I2.Loc.ScriptLocalization.Script.Info_NoDragonsAvailable);
+                // The camp's rested dragons are sent to work on it.
+                Assert.Same(monument, ((Monster)dragon).ActionTarget);
             }
             finally
             {
+                if (dragon) dragon.DestroyDrawnObject_Immediate();
                 if (monument) monument.DestroyDrawnObject_Immediate();
                 LevelPlayTests.Leave();
             }
@@ -93,7 +95,7 @@ namespace MergeDragons.Tests
         /// The camp's objects by cell, as "prefab@x,y" (but Kala's ship, which lands anew, unsaved, on an entry while a
         /// daily quest is open).
         /// Out to the world map and into the camp again, as the player goes; what is done on the world map in between.
-        static void ReturnToTheCamp(System.Action onTheWorldMap = null)
+        internal static void ReturnToTheCamp(System.Action onTheWorldMap = null)
         {
             Game.Instance.Request_LoadWorldMap();
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));

@@ -507,12 +507,17 @@ public class DrawnObject : MonoBehaviour
         {
             data.m_customLootData = CustomLootBundle.GetSaveDataObject();
         }
+        data.m_exists_monsterData = this is Monster;
+        if( data.m_exists_monsterData ) data.m_monsterData = ( (Monster)this ).GetMonsterSaveDataObject();
+        data.m_exists_monsterHome = Home != null;
+        if( data.m_exists_monsterHome ) data.m_monsterHomeComponent = Home.GetSaveDataObject();
         return data;
     }
 
     public static List<SaveData_DrawnObject> GetSaveDataForAllDrawnObjects()
     {
         return GetAllDrawnObjects().Where( o => !o.IsIcon && o.State != MatchStateID.DrawOnly && !o.m_isDying && o.ShouldSave() )
+                                   .OrderBy( o => o.Home == null ) // homes load before the dragons asleep in them
                                    .Select( o => o.GetSaveDataObject() ).ToList();
     }
 
@@ -550,6 +555,8 @@ public class DrawnObject : MonoBehaviour
         {
             obj.CustomLootBundle = new LootBundle( data.m_customLootData );
         }
+        if( data.m_exists_monsterHome && obj.Home != null ) obj.Home.InitFromSaveData( data.m_monsterHomeComponent );
+        if( data.m_exists_monsterData && obj is Monster monster ) monster.InitMonsterFromSaveData( data.m_monsterData );
         if( obj.RequiresCellPlacement )
         {
             MetaCell cell = Board.Instance.GetMetaCell_CenteredOn( data.m_position.x, data.m_position.y,

@@ -5,7 +5,7 @@ public enum MatchStateID
     SwoopingToCell = 1,
     ReservedForMatch = 2,
     Matching = 3,
-    Match = 4,
+    Match = InLevel, // Monster.Update reads the live state under this name
     Keyhole = 5,
     Icon = 6,
     DrawOnly = 7,
