@@ -1,5 +1,7 @@
 using System.Linq;
 using BrataRen.MergeDragons;
+using BrataRen.Framework.Context;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 using Xunit;
 
@@ -10,22 +12,34 @@ namespace MergeDragons.Tests
     /// to the game after it, or a rewarded video wakes it; the console's SleepAll / WakeAll send every dragon in and out.
     public class DragonSleepTests
     {
-        /// The camp with a dragon home put in it; afterwards every dragon out of the home, the home taken away.
+        /// The camp with a dragon home put in it; afterwards every dragon out of the home, the home and the dragons that
+        /// the test made taken away (never the camp's own), the camp left as the player leaves it.
         static void WithAHome(System.Action<Component_MonsterHome> test)
         {
             var tipsShown = new System.Collections.Generic.List<string>(TomeTip.TipsShownBefore);
-            CampShopTests.InCamp(() =>
+            Wallet wallet = Wallet.Take();
+            DrawnObject home = null;
+            Monster[] campDragons = null;
+            try
             {
-                Component_MonsterHome home = DrawnObject.CreateInFreeCell("MonsterHouse_1").Home;
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                PopupModalsTests.EnsureScreenUi();
+                campDragons = Object.FindObjectsOfType<Monster>();
+                home = DrawnObject.CreateInFreeCell("MonsterHouse_1");
                 FrameDriver.Run(2);
-                try { test(home); }
-                finally
-                {
-                    ConsoleCommands.WakeAll();
-                    TomeTip.TipsShownBefore.Clear();
-                    TomeTip.TipsShownBefore.AddRange(tipsShown);
-                }
-            });
+                test(home.Home);
+            }
+            finally
+            {
+                ConsoleCommands.WakeAll();
+                foreach (Monster made in Object.FindObjectsOfType<Monster>()) if (campDragons != null && !campDragons.Contains(made)) made.DestroyDrawnObject_Immediate();
+                if (home) home.DestroyDrawnObject_Immediate();
+                TomeTip.TipsShownBefore.Clear();
+                TomeTip.TipsShownBefore.AddRange(tipsShown);
+                PopupManager.SceneExitCleanup();
+                LevelPlayTests.Leave();
+                wallet.Put();
+            }
         }
 
         static bool AllAsleepIn(Component_MonsterHome home)
@@ -38,15 +52,10 @@ namespace MergeDragons.Tests
         {
             WithAHome(home =>
             {
-                var dragon = (Monster)DrawnObject.CreateInFreeCell("Dragon_Fire_1");
-                FrameDriver.Run(2);
-                dragon.m_workCapacityLeft = 0;
-
-                Assert.True(TestGame.Until(() => home.Sleepers.Contains(dragon)));
+                Monster dragon = PutToSleep(home);
                 Assert.Same(home, dragon.HomeCurrentlyInside);
                 Assert.False(dragon.Root.activeSelf);
                 Assert.DoesNotContain(dragon, Monster.ActiveMonsters);
-                FrameDriver.Run(2);
                 var meter = home.m_drawnObject.GetProgressBar().ProgressBar.GetComponent<Component_ProgressMeterRider>();
                 Assert.Contains(I2.Loc.ScriptLocalization.Script.Sleeping, meter.OptionalLabel_1.text);
 
@@ -59,6 +68,78 @@ namespace MergeDragons.Tests
                 Assert.Contains(dragon, Monster.ActiveMonsters);
                 Assert.True(dragon.m_workCapacityLeft >= dragon.MonsterDef.WorkCapacity);
                 Assert.True(home.m_drawnObject.GetProgressBar() == null);
+            });
+        }
+
+        /// A dragon out of work capacity, asleep in the home under its sleep meter.
+        static Monster PutToSleep(Component_MonsterHome home)
+        {
+            var dragon = (Monster)DrawnObject.CreateInFreeCell("Dragon_Fire_1");
+            FrameDriver.Run(2);
+            dragon.m_workCapacityLeft = 0;
+            Assert.True(TestGame.Until(() => home.Sleepers.Contains(dragon) && home.m_drawnObject.GetProgressBar() != null));
+            return dragon;
+        }
+
+        [Fact]
+        public void TheSleepMetersSpeedUpWakesTheSleepersForGemsWithBonusEnergy()
+        {
+            WithAHome(home =>
+            {
+                Monster dragon = PutToSleep(home);
+                Currencies.CurrencyAmounts[CurrencyID.Premium] = 100;
+
+                home.m_drawnObject.GetProgressBar().SpeedUpButton.Clicked();
+                PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null).ConfirmButtonPressed();
+                FrameDriver.Run(2);
+
+                Assert.Empty(home.Sleepers);
+                Assert.Contains(dragon, Monster.ActiveMonsters);
+                Assert.True(dragon.m_workCapacityLeft > dragon.MonsterDef.WorkCapacity);
+                Assert.True(Currencies.GetCurrencyAmount(CurrencyID.Premium) < 100);
+            });
+        }
+
+        [Fact]
+        public void InTheManualWakeTestTheHomesWakeControlWakesItsDragons()
+        {
+            Context.GetInstance().PutData("mdsettingsctx", ABTestConstants.KEY_MANUAL_WAKE_SLEEP_ENABLED, true, true);
+            try
+            {
+                WithAHome(home =>
+                {
+                    Monster dragon = PutToSleep(home);
+                    Component_DragonSleepControl control = Object.FindObjectsOfType<Component_DragonSleepControl>().Single(c => c.Home == home);
+                    Assert.True(control.gameObject.activeSelf);
+
+                    control.Event_WakeClicked();
+
+                    Assert.Empty(home.Sleepers);
+                    Assert.Contains(dragon, Monster.ActiveMonsters);
+                });
+            }
+            finally
+            {
+                Context.GetInstance().RemoveData("mdsettingsctx", ABTestConstants.KEY_MANUAL_WAKE_SLEEP_ENABLED);
+                Component_MonsterHome.FocusedHome = null;
+            }
+        }
+
+        [Fact]
+        public void RelaxAllSendsDragonsToRestInAHomeAndTappingItLetsOneOut()
+        {
+            WithAHome(home =>
+            {
+                ConsoleCommands.RelaxAll(true);
+                Assert.True(TestGame.Until(() => home.Relaxers.Count > 0));
+                Monster relaxer = home.Relaxers[0];
+                Assert.False(relaxer.Root.activeSelf);
+
+                home.m_drawnObject.Tapped();
+
+                Assert.DoesNotContain(relaxer, home.Relaxers);
+                Assert.Null(relaxer.HomeCurrentlyInside);
+                Assert.True(relaxer.Root.activeSelf);
             });
         }
 
