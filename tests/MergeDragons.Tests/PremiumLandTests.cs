@@ -7,13 +7,14 @@ namespace MergeDragons.Tests
 {
     /// The second premium land (Component_NGUI_PremiumLand, offered by the camp HUD's land offer button): bought
     /// through Billing, it stays locked while the store answers unpaid; paid, its land goal is complete and the
-    /// offer closes.
+    /// offer closes and its fog clears.
     public class PremiumLandTests
     {
         [Fact]
         public void ThePremiumLandUnlocksOnlyOnceItIsPaidFor()
         {
             Goal land = GoalManager.GetPremiumLandGoal2();
+            FogTests.Refog();
             CampShopTests.InCamp(() =>
             {
                 try
@@ -35,7 +36,7 @@ namespace MergeDragons.Tests
                     Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));
                     FrameDriver.Run(5);
                     Assert.False(StandInStore.Purchases[purchases].Paid);
-                    Assert.False(land.Complete);
+                    Assert.False(land.Complete || land.FogArea.IsUnfogged);
                     Assert.False(ShopSaveManager.DidPurchasePremiumLand2);
 
                     StandInStore.ApproveNextPurchase();
@@ -44,6 +45,7 @@ namespace MergeDragons.Tests
                     Assert.True(TestGame.Until(() => land.Complete));
                     Assert.True(ShopSaveManager.DidPurchasePremiumLand2);
                     Assert.False(offer.gameObject.activeSelf);
+                    Assert.True(land.FogArea.IsUnfogged);
                 }
                 finally
                 {
@@ -52,6 +54,7 @@ namespace MergeDragons.Tests
                     ShopSaveManager.DidPurchasePremiumLand2 = false;
                 }
             });
+            FogTests.Refog();
         }
     }
 }

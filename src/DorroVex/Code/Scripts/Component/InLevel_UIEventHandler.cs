@@ -326,20 +326,23 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
 	public void CompletePremiumLandPurchase()
 	{
+		Board.Instance.m_fogMap.GetPremiumFogArea()?.GoalComplete();
 		OnPremiumLandPurchased();
 	}
 
 	public void CompletePremiumLandPurchase2()
 	{
+		Board.Instance.m_fogMap.GetPremiumFogArea2()?.GoalComplete();
 		OnPremiumLandPurchased();
 	}
 
 	public void CompletePremiumLandPurchase3()
 	{
+		Board.Instance.m_fogMap.GetPremiumFogArea3()?.GoalComplete();
 		OnPremiumLandPurchased();
 	}
 
-	/// <summary>The land goal was forced complete by the purchase: the popup closes and the goal buttons catch up.</summary>
+	/// <summary>The land goal was forced complete by the purchase (its fog cleared): the popup closes and the goal buttons catch up.</summary>
 	void OnPremiumLandPurchased()
 	{
 		if (PremiumLandPopup != null) PremiumLandPopup.Hide();
