@@ -281,7 +281,7 @@ public class ConsoleCommands
 	{
 		if ( Game.Instance.CurrentLevel == null ) return;
 
-		foreach (Cell c in Board.Instance.DeadCells )
+		foreach (Cell c in Board.Instance.DeadCells.ToArray() )
 		{
 			c.DeathComponent.InstantHeal ( 1 );
 		}
@@ -372,7 +372,7 @@ public class ConsoleCommands
 	
 		Globals.LogUnityMessage ( "Enemies are OFF." );
 		
-		foreach (Enemy e in Enemy.Enemies) 
+		foreach (Enemy e in Enemy.Enemies.ToArray()) 
 		{
 			e.TrySetToSetToDying ( DeathReasonID.CheatUsed );
 		}

@@ -20,6 +20,7 @@ public class Cell : MonoBehaviour
     public DrawnObject Occupant;
 
     private Board m_board;
+    private float m_deadeningProgress;
     private readonly List<DrawnObject> m_offGridMatchObjects = new List<DrawnObject>();
 
     public bool Occupied { get { return Occupant != null; } }
@@ -97,8 +98,11 @@ public class Cell : MonoBehaviour
         Component_FilledWithDeath death = DeathComponent;
         if( death == null )
         {
-            if( progress >= 1f )
+            // a living cell dies once the progress of its deadening adds up to one
+            m_deadeningProgress += progress;
+            if( m_deadeningProgress >= 1f )
             {
+                m_deadeningProgress = 0f;
                 MakeDead( 1 );
             }
             return;
