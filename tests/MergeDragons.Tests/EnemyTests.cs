@@ -6,8 +6,9 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// Enemies and dead land in a level: the level's EnemyDirector spawns the Zomblins of its enemy scenario (sheet
-    /// "_Data_Enemy Scenarios", named in the level's "Enemy Scenario ID") at its Zomblin cave over time, a Zomblin
-    /// deadens living land, and the developer console's enemy and land commands (ConsoleCommands).
+    /// "_Data_Enemy Scenarios", named in the level's "Enemy Scenario ID") at its Zomblin cave over time and keeps them
+    /// with the level's save, a Zomblin deadens living land, merges and neighbour healers heal dead land, a spawner
+    /// drops loot, and the developer console's enemy and land commands (ConsoleCommands).
     public class EnemyTests
     {
         internal const string k_Level = "Level_Grasslands_2";
@@ -93,6 +94,29 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheDirectorAndItsZomblinsAreKeptWithTheLevelsSave()
+        {
+            try
+            {
+                Enter();
+                ConsoleCommands.SpawnNextEnemy();
+                Seconds(1.5f);
+                Game.Instance.Request_LoadWorldMap();
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+
+                Enter();
+
+                SaveData_EnemyDirector director = EnemyDirector.Instance.GetSaveDataObject();
+                Assert.Equal(1, director.m_totalSpawned_Normal);
+                Assert.Equal(EnemyDirectorSpawnStateID.InSpawnZone, director.m_spawnState);
+                Enemy zomblin = Enemy.Enemies.Single();
+                Vector2 at = zomblin.Position2D;
+                Assert.True(TestGame.Until(() => zomblin.Position2D != at, 0.25f));     // it goes on about its business
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
         public void EnemiesOffTakesTheZomblinsAndTheirSpawnsAwayUntilEnemiesOn()
         {
             try
@@ -149,6 +173,68 @@ namespace MergeDragons.Tests
                 Assert.True(level.Points > points);         // the healed cells' revival points
             }
             finally { LevelPlayTests.Leave(); }
+        }
+
+        [Fact]
+        public void MergingOnDeadLandHealsIt()
+        {
+            try
+            {
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                // A third Life Flower Sprout stands beside the two (as a map puts it there), and the land under it dies.
+                Cell cell = Board.Instance.LivingCells.Single(c => !c.Occupied);
+                DrawnObject sprout = DrawnObject.Create("LifeFlower_1");
+                sprout.OccupyMetaCell(Board.Instance.GetMetaCell_CenteredOn(cell.Center.x, cell.Center.y, 1, 1, false));
+                cell.MakeDead(1);
+
+                LevelPlayTests.DragOnto(sprout, cell);                  // picked up and put back down: the three merge
+
+                Assert.False(cell.Dead);
+                Assert.Equal("LifeFlower_2", cell.Occupant.Definition.PrefabName);
+            }
+            finally { LevelPlayTests.Leave(); }
+        }
+
+        [Fact]
+        public void ATappedNeighborHealerHealsTheDeadLandAroundIt()
+        {
+            try
+            {
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                Cell cell = Board.Instance.LivingCells.Single(c => !c.Occupied);
+                DrawnObject healer = DrawnObject.Create("NeighborHealer_1");
+                LevelPlayTests.DragOnto(healer, cell);
+                FrameDriver.Run(2);
+                Cell[] around = (from x in Enumerable.Range(-1, 3) from y in Enumerable.Range(-1, 3)
+                                 select Board.Instance.GetCell(cell.XIndex + x, cell.YIndex + y, false, false)).ToArray();
+                Assert.Contains(around, c => c.Dead);
+
+                healer.Tapped();
+                Seconds(1.5f);                  // its pulse, then the heal (not its 10 s wait untapped)
+
+                Assert.All(around, c => Assert.False(c.Dead));
+                Assert.False(healer.Verify());
+            }
+            finally { LevelPlayTests.Leave(); }
+        }
+
+        [Fact]
+        public void ASpawnerDropsItsLootNearbyForItsCharges()
+        {
+            try
+            {
+                Enter();
+                DrawnObject spawner = DrawnObject.Create("Spawner_Coin_1");
+                LevelPlayTests.DragOnto(spawner, Board.Instance.LivingCells.First(c => !c.Occupied));
+                FrameDriver.Run(2);
+                Assert.Equal(3, spawner.m_spawnChargesLeft);
+
+                Seconds(2.5f);                  // a pulse every 2 s
+
+                Assert.Equal(2, spawner.m_spawnChargesLeft);
+                Assert.Equal(1, LevelPlayTests.OnBoard().Count(o => o.Definition.PrefabName.StartsWith("Coin_")));
+            }
+            finally { Leave(); }
         }
     }
 }

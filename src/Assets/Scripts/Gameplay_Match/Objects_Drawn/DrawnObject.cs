@@ -167,6 +167,12 @@ public class DrawnObject : MonoBehaviour
         {
             gameObject.AddComponent<Component_OnTapBehavior>();
         }
+        // an object of a definition that spawns things gets its charges and its spawner (Component_Spawner.Init)
+        if( Definition != null && Definition.SpawnDefinition != null && !IsIcon && GetComponent<Component_Spawner>() == null )
+        {
+            if( !LoadedFromSave ) m_spawnChargesLeft = Definition.SpawnDefinition.SpawnCycleCharges;
+            gameObject.AddComponent<Component_Spawner>().Init( this );
+        }
         if( State == MatchStateID.InLevel || State == MatchStateID.Match )
         {
             Register();
@@ -546,6 +552,8 @@ public class DrawnObject : MonoBehaviour
         if( data.m_dynamicStrength > 0 ) obj.Strength = data.m_dynamicStrength;
         if( data.m_hitpoints > 0 ) obj.HP = data.m_hitpoints;
         obj.SetRootPosition( data.m_position );
+        // a saved Zomblin comes back as it came out of its nexus
+        if( obj.IsAnEnemy ) obj.AsEnemy.SpawnInit();
         if( data.m_exists_customLootBundle && data.m_customLootData != null )
         {
             obj.CustomLootBundle = new LootBundle( data.m_customLootData );
