@@ -10,8 +10,9 @@ namespace MergeDragons.Tests
     // while the 8-hour cycle has some left).
     public class CampGoalTests
     {
-        [Fact]
-        public void MakingWhatACampGoalAsksForCompletesIt()
+        /// The camp entered with its first goal active and not yet met (as the bring-home menu readies the camp's goals
+        /// before a player's first camp); the goal, and the objects the test made, are put back afterwards.
+        static void InCampWithGoal(System.Action<Goal, LevelData> test)
         {
             LevelData data = LevelDataManager.LevelData[HomeCampTests.k_Camp];
             Goal goal = GoalManager.AllGoals.Single(g => g.LocalID == "Home_Create_LifeFlower_3");
@@ -20,18 +21,11 @@ namespace MergeDragons.Tests
             try
             {
                 goal.Reset();
-                // As the bring-home menu readies the camp's goals before a player's first camp.
                 GoalManager.InitActiveGoalsWithSaveFileData(HomeCampTests.k_Camp);
                 data.TryUpdateActiveGoalSetIfChainsExist();
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                Assert.Contains(goal, data.ActiveStarGoals);
-                Assert.False(goal.Complete);
-                Assert.True(InLevel_UIEventHandler.Instance.GoalButtons_Empty[goal.UIIndex].activeSelf);
-
                 before = LevelPlayTests.OnBoard();
-                LevelPlayTests.MergeThreeOnFreeCells("LifeFlower_2");      // the Life Flower the goal asks for
-
-                Assert.True(goal.Complete);
+                test(goal, data);
             }
             finally
             {
@@ -44,19 +38,25 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void MakingWhatACampGoalAsksForCompletesIt()
+        {
+            InCampWithGoal((goal, data) =>
+            {
+                Assert.Contains(goal, data.ActiveStarGoals);
+                Assert.False(goal.Complete);
+                Assert.True(InLevel_UIEventHandler.Instance.GoalButtons_Empty[goal.UIIndex].activeSelf);
+
+                LevelPlayTests.MergeThreeOnFreeCells("LifeFlower_2");      // the Life Flower the goal asks for
+
+                Assert.True(goal.Complete);
+            });
+        }
+
+        [Fact]
         public void ACampGoalSkippedFromTheConsoleDropsItsRewardStar()
         {
-            LevelData data = LevelDataManager.LevelData[HomeCampTests.k_Camp];
-            Goal goal = GoalManager.AllGoals.Single(g => g.LocalID == "Home_Create_LifeFlower_3");
-            bool wasComplete = goal.Complete;
-            DrawnObject[] before = null;
-            try
+            InCampWithGoal((goal, data) =>
             {
-                goal.Reset();
-                GoalManager.InitActiveGoalsWithSaveFileData(HomeCampTests.k_Camp);
-                data.TryUpdateActiveGoalSetIfChainsExist();
-                LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                before = LevelPlayTests.OnBoard();
                 PurpleStarManager.InitFromSaveData(null);      // a new cycle: three purple stars left
 
                 ConsoleCommands.SkipQuestFromChain(data.ActiveStarGoals.IndexOf(goal));
@@ -64,15 +64,7 @@ namespace MergeDragons.Tests
                 Assert.True(goal.Complete);
                 Assert.True(TestGame.Until(() => LevelPlayTests.Count("Purple_Star_1") == 1));
                 Assert.Equal(0, LevelPlayTests.Count("FallenStar_1"));
-            }
-            finally
-            {
-                if (before != null) LevelPlayTests.TakeDownNew(before);
-                goal.Reset();
-                if (wasComplete) goal.ForceComplete();
-                data.TryUpdateActiveGoalSetIfChainsExist();
-                LevelPlayTests.Leave();
-            }
+            });
         }
     }
 }

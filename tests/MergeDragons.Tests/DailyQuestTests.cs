@@ -12,8 +12,9 @@ namespace MergeDragons.Tests
     // reward drops in the camp.
     public class DailyQuestTests
     {
-        [Fact]
-        public void EnteringTheCampDrawsAQuestThatIsHandedInAndRewarded()
+        /// The camp entered by a player who has entered it often enough for Kala to come, and has no quest yet; the
+        /// quest, Kala's shop and its stock are put back after the test.
+        internal static void InCampWithKala(System.Action test)
         {
             DailyQuestManager kept = Game.Instance.DailyQuestManager;
             List<SaveData_TimedShopEntry> keptEntries = ShopSaveManager.SmartTimedShopEntries;
@@ -21,11 +22,27 @@ namespace MergeDragons.Tests
             bool keptSeen = GGServices.GetDB().GetBool("have_new_timed_shop_items_been_seen", true);
             try
             {
-                // A player who has entered the camp often enough for Kala to come, and has no quest yet.
                 Game.Instance.DailyQuestManager = new DailyQuestManager(new ExcelTextDatabase("_Data_DailyQuests"),
                     new SaveData_DailyQuest { hasFeature = true, isEnabled = true, numOfTimesPlayerEnteredCamp = DailyQuestManager.k_campEntriesToEnable });
                 Component_NGUI_TimedShopMenu.smartTimedShopIds = new List<TimedShopMenu_ItemDefinition>();
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                test();
+            }
+            finally
+            {
+                LevelPlayTests.Leave();
+                Game.Instance.DailyQuestManager = kept;
+                ShopSaveManager.SmartTimedShopEntries = keptEntries;
+                Component_NGUI_TimedShopMenu.smartTimedShopIds = keptStock;
+                GGServices.GetDB().SetBool("have_new_timed_shop_items_been_seen", keptSeen);
+            }
+        }
+
+        [Fact]
+        public void EnteringTheCampDrawsAQuestThatIsHandedInAndRewarded()
+        {
+            InCampWithKala(() =>
+            {
                 DailyQuestManager quest = Game.Instance.DailyQuestManager;
 
                 Assert.True(quest.HasQuest());
@@ -49,15 +66,7 @@ namespace MergeDragons.Tests
                 Assert.Equal(helped + 1, quest.GetNumOfHelp());
                 Assert.True(LevelPlayTests.Count("Coin_2") > coins);
                 ship.DestroyDrawnObject();
-            }
-            finally
-            {
-                LevelPlayTests.Leave();
-                Game.Instance.DailyQuestManager = kept;
-                ShopSaveManager.SmartTimedShopEntries = keptEntries;
-                Component_NGUI_TimedShopMenu.smartTimedShopIds = keptStock;
-                GGServices.GetDB().SetBool("have_new_timed_shop_items_been_seen", keptSeen);
-            }
+            });
         }
     }
 }

@@ -88,57 +88,46 @@ namespace MergeDragons.Tests
                 mystery.AddRange(saved);
             }
         }
-    
+
         [Fact]
         public void TheHubsTimedShopTabSellsItsItemsOnlyForGems()
         {
-            DailyQuestManager kept = Game.Instance.DailyQuestManager;
-            List<SaveData_TimedShopEntry> keptEntries = ShopSaveManager.SmartTimedShopEntries;
-            List<TimedShopMenu_ItemDefinition> keptStock = Component_NGUI_TimedShopMenu.smartTimedShopIds;
-            bool keptSeen = GGServices.GetDB().GetBool("have_new_timed_shop_items_been_seen", true);
             int gems = Currencies.CurrencyAmounts[CurrencyID.Premium];
-            DrawnObject[] before = null;
-            try
+            DailyQuestTests.InCampWithKala(() =>
             {
-                Game.Instance.DailyQuestManager = new DailyQuestManager(new ExcelTextDatabase("_Data_DailyQuests"),
-                    new SaveData_DailyQuest { hasFeature = true, isEnabled = true, numOfTimesPlayerEnteredCamp = DailyQuestManager.k_campEntriesToEnable });
-                Component_NGUI_TimedShopMenu.smartTimedShopIds = new List<TimedShopMenu_ItemDefinition>();
-                LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                before = LevelPlayTests.OnBoard();
-                InLevel_UIEventHandler hud = InLevel_UIEventHandler.Instance;
-                hud.GetComponentInChildren<Component_UIButtonEventHandler>().UberShop_Buton_Pressed();
-                EventDelegate.Execute(hud.UberShop.TabButtons[1].GetComponent<UIButton>().onClick);
-                EventDelegate.Execute(hud.UberShop.TabButtons[0].GetComponent<UIButton>().onClick);
-                UnityEngine.FrameDriver.Run(30);
-                Assert.True(hud.TimedShopMenu_Container.GetComponent<Component_NGUI_UITransition>().IsShowing);
-                var item = Component_NGUI_TimedShopMenu.NGUI_MenuItems[0];
-                Assert.Equal(new[] { "Fire Dragon Egg", "Life Flower Bud", "Coin Chest" }, Component_NGUI_TimedShopMenu.NGUI_MenuItems.Select(i => i.m_itemName.text));
-                Assert.Equal("5", item.m_cost.text);
+                DrawnObject[] before = LevelPlayTests.OnBoard();
+                try
+                {
+                    InLevel_UIEventHandler hud = InLevel_UIEventHandler.Instance;
+                    hud.GetComponentInChildren<Component_UIButtonEventHandler>().UberShop_Buton_Pressed();
+                    EventDelegate.Execute(hud.UberShop.TabButtons[1].GetComponent<UIButton>().onClick);
+                    EventDelegate.Execute(hud.UberShop.TabButtons[0].GetComponent<UIButton>().onClick);
+                    UnityEngine.FrameDriver.Run(30);
+                    Assert.True(hud.TimedShopMenu_Container.GetComponent<Component_NGUI_UITransition>().IsShowing);
+                    var item = Component_NGUI_TimedShopMenu.NGUI_MenuItems[0];
+                    Assert.Equal(new[] { "Fire Dragon Egg", "Life Flower Bud", "Coin Chest" }, Component_NGUI_TimedShopMenu.NGUI_MenuItems.Select(i => i.m_itemName.text));
+                    Assert.Equal("5", item.m_cost.text);
 
-                Currencies.CurrencyAmounts[CurrencyID.Premium] = 4;
-                item.Event_Pressed();
-                Assert.Equal(4, Currencies.CurrencyAmounts[CurrencyID.Premium]);
-                PopupManager.SceneExitCleanup();
-                Currencies.CurrencyAmounts[CurrencyID.Premium] = 5;
-                item.Event_Pressed();
-                PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null).ConfirmButtonPressed();
-                Assert.Equal(0, Currencies.CurrencyAmounts[CurrencyID.Premium]);
-                Assert.Single(LevelPlayTests.OnBoard().Except(before), o => o.Definition.PrefabName == "Egg_Fire");
-                Assert.Equal(1, ShopSaveManager.SmartTimedShopEntries[0].m_timesPurchased);
-                hud.UberShop.CloseShopClicked();
-            }
-            finally
-            {
-                PopupManager.SceneExitCleanup();
-                Currencies.CurrencyAmounts[CurrencyID.Premium] = gems;
-                if (before != null) LevelPlayTests.TakeDownNew(before);
-                foreach (DrawnObject ship in LevelPlayTests.OnBoard().Where(o => o.Definition.PrefabName == "Kala_Ship")) ship.DestroyDrawnObject();
-                LevelPlayTests.Leave();
-                Game.Instance.DailyQuestManager = kept;
-                ShopSaveManager.SmartTimedShopEntries = keptEntries;
-                Component_NGUI_TimedShopMenu.smartTimedShopIds = keptStock;
-                GGServices.GetDB().SetBool("have_new_timed_shop_items_been_seen", keptSeen);
-            }
+                    Currencies.CurrencyAmounts[CurrencyID.Premium] = 4;
+                    item.Event_Pressed();
+                    Assert.Equal(4, Currencies.CurrencyAmounts[CurrencyID.Premium]);
+                    PopupManager.SceneExitCleanup();
+                    Currencies.CurrencyAmounts[CurrencyID.Premium] = 5;
+                    item.Event_Pressed();
+                    PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null).ConfirmButtonPressed();
+                    Assert.Equal(0, Currencies.CurrencyAmounts[CurrencyID.Premium]);
+                    Assert.Single(LevelPlayTests.OnBoard().Except(before), o => o.Definition.PrefabName == "Egg_Fire");
+                    Assert.Equal(1, ShopSaveManager.SmartTimedShopEntries[0].m_timesPurchased);
+                    hud.UberShop.CloseShopClicked();
+                }
+                finally
+                {
+                    PopupManager.SceneExitCleanup();
+                    Currencies.CurrencyAmounts[CurrencyID.Premium] = gems;
+                    LevelPlayTests.TakeDownNew(before);
+                    foreach (DrawnObject ship in LevelPlayTests.OnBoard().Where(o => o.Definition.PrefabName == "Kala_Ship")) ship.DestroyDrawnObject();
+                }
+            });
         }
-}
+    }
 }
