@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Loot that the wind blows into a level now and then (level row: "Wind Loot" names a loot table, "Wind Loot Seconds"
+// Loot that the wind blows across a level now and then (level row: "Wind Loot" names a loot table, "Wind Loot Seconds"
 // the range of seconds between drops, "Wind Loot Max" how many drops a visit gets at most). It stops once all the
 // camp's dragons are asleep.
 public class WindLoot
@@ -8,6 +8,8 @@ public class WindLoot
     public readonly LootTable Loot;
     public readonly RangeF SecondsBetweenDrops = new RangeF(60f, 120f);
     public readonly int MaxDropsPerVisit = -1;
+
+    private const float k_windSpeed = 1f;
 
     private Timer m_timer;
     private int m_dropsThisVisit;
@@ -41,8 +43,11 @@ public class WindLoot
         m_timer.Reset();
 
         string prefab = Loot.DropPrefab();
-        if (string.IsNullOrEmpty(prefab) || (Board.Instance != null && Board.Instance.BoardTooFullFor(prefab))) return;
-        if (DrawnObject.CreateInFreeCell(prefab, PrefabDB.GetPrefab("ParticleRoot_EarthImpact")) != null)
-            m_dropsThisVisit++;
+        if (string.IsNullOrEmpty(prefab)) return;
+        // The wind carries it in from the left and across the board (Component_WindCarried) for the player to catch.
+        DrawnObject blown = DrawnObject.Create(prefab);
+        if (blown == null) return;
+        blown.gameObject.AddComponent<Component_WindCarried>().Init(k_windSpeed);
+        m_dropsThisVisit++;
     }
 }

@@ -685,6 +685,9 @@ public class DrawnObject : MonoBehaviour
         }
         m_metaCell = cell;
         cell.Occupy( this );
+        // Caught and put on the land: the wind carries it no more.
+        Component_WindCarried wind = GetComponent<Component_WindCarried>();
+        if( wind != null ) Destroy( wind );
     }
 
     public void TrySwitchToSwooping()
