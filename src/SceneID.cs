@@ -6,4 +6,5 @@ public enum SceneID
     Scene_WorldMap = 3,
     Scene_WorldMap_v2 = 4,
     Scene_Level = 5,
+    Scene_Camp = 6,
 }

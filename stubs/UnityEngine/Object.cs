@@ -103,8 +103,9 @@ namespace UnityEngine
             {
                 if (!includeInactive && !go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) found.Add(go);
+                // A disabled script of an active object is found too, as in Unity (GGCamp disables itself in Awake).
                 foreach (Component c in go.m_Components)
-                    if (type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) found.Add(c);
+                    if (type.IsInstanceOfType(c)) found.Add(c);
             }
             return found.ToArray();
         }

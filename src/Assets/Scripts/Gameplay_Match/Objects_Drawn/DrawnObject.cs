@@ -144,6 +144,11 @@ public class DrawnObject : MonoBehaviour
         }
         m_originalScale = transform.localScale;
         m_restingScale = transform.localScale;
+        // A prefab that leaves its root unassigned is its own root (GGCamp moves a friend's objects by m_root).
+        if( m_root == null )
+        {
+            m_root = gameObject;
+        }
     }
 
     protected virtual void Start()
