@@ -79,7 +79,8 @@ namespace MergeDragons.Tests
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InFriendCamp && UnityEngine.Object.FindObjectOfType<GGCamp>() is GGCamp c && c.enabled));
                 GGCamp visited = UnityEngine.Object.FindObjectOfType<GGCamp>();
                 string[] shown = visited.transform.Cast<Transform>().Select(t => t.name).ToArray();
-                foreach (SaveData_DrawnObject o in camp.m_drawnObjectsData.Where(o => o.m_prefabName != "Kala_Ship"))
+                // (but Kala's ship, and the loot orbs: an orb shows only with a treasure it can draw)
+                foreach (SaveData_DrawnObject o in camp.m_drawnObjectsData.Where(o => o.m_prefabName != "Kala_Ship" && !o.m_prefabName.StartsWith("Loot_Orb")))
                     Assert.Contains(o.m_prefabName + "(Clone)", shown);
                 GGWanderer[] wandering = visited.GetComponentsInChildren<GGWanderer>();
                 Assert.Equal(Math.Min(20, dragons.OwnedMonsters.Count), wandering.Length);
