@@ -9,7 +9,8 @@ namespace MergeDragons.Tests
     /// The live event's gacha (GGGachaManager), opened by the event level's HUD button with the tiers of the event
     /// that the EOS stand-in serves (Data/eos.json): the small pull is free once per unlock period, then counts down;
     /// a paid pull is confirmed and charged in gems, one the player lacks the gems for shows the not-enough dialog;
-    /// each pull drops its tier's chest holding the event points and the drawn items.
+    /// each pull drops its tier's chest holding the event points and the drawn items; a tier's drop rates button
+    /// lists them.
     public class GachaTests
     {
         /// In the event's level with room on its board and the free pull's time as given; the player's gems, the
@@ -105,6 +106,21 @@ namespace MergeDragons.Tests
                 confirm.ConfirmButtonPressed();
                 Assert.Single(Chests());
                 Assert.Equal(5, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+            });
+        }
+
+        [Fact]
+        public void ATiersDropRatesButtonListsItsEventPointsAndEachItemsChance()
+        {
+            InEventLevel(0, () =>
+            {
+                Open().GetComponentsInChildren<Component_NGUI_LootInfoButton>(true).Single(b => b.Type == LootInfoType.GACHA_MEDIUM).ShowLootInfo();
+                Component_NGUI_ModalDialog1ButtonPlain info = null;
+                Assert.True(TestGame.Until(() => (info = Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>()) != null));
+                Assert.Equal("Coin Chest", info.Header.text);
+                Assert.Contains("Event points: 4-6", info.Body.text);
+                Assert.Contains("93.8% Coin", info.Body.text);
+                Assert.Contains("43.8% Fire Dragon Egg", info.Body.text);
             });
         }
     }
