@@ -114,7 +114,8 @@ public static class InputManager
         if( m_fingerCount > 0 )
         {
             s_position = Input.GetTouch( 0 ).position;
-            s_mainActionDown = true;
+            // A lifted finger is reported once more, in its Ended phase, where it was lifted.
+            s_mainActionDown = Input.GetTouch( 0 ).phase != TouchPhase.Ended && Input.GetTouch( 0 ).phase != TouchPhase.Canceled;
         }
         else
         {
@@ -154,7 +155,10 @@ public static class InputManager
             }
         }
 
-        bool objectIsBeingMoved = objectsCanBeDragged && MasterObjectMover.IsDraggingObject();
+        // An object held down (selected under the pointer, about to be dragged) or dragged moves, not the camera.
+        ObjectMovementStateID held = MasterObjectMover.Instance.State;
+        bool objectIsBeingMoved = objectsCanBeDragged && ( MasterObjectMover.IsDraggingObject() || held == ObjectMovementStateID.ObjectSelected_MouseDown
+            || held == ObjectMovementStateID.ObjectSelected_ReclickMouseDownOnSameObject );
         if( allowDrag && s_mainActionDown && s_mainActionDownLastFrame && !objectIsBeingMoved
             && NGUI_TouchedObject == null && m_fingerCount < 2 )
         {

@@ -1111,9 +1111,14 @@ public class DrawnObject : MonoBehaviour
         }
     }
 
+    /// The mover has set the root under the pointer: the object it is held over shows what a drop there would do.
     public void OnDrag( Vector2 delta )
     {
-        SetRootPosition( X + delta.x, Y + delta.y );
+        Cell under = Board.Instance.GetCell( X, Y );
+        if( under == null || !under.Occupied || under.Occupant == this || !UpdateDragTargetFeedback( under.Occupant ) )
+        {
+            HideDropTargetHighlightAndInfo();
+        }
     }
 
     public void PlayerDroppedFromDrag()

@@ -1,0 +1,149 @@
+using System.Linq;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// The player's input on the board: the mouse or a finger, as the engine's Input reports it, read each frame by
+    /// InputManager (Game.LateUpdate): MasterObjectMover picks up, moves and drops the object under it, or taps it;
+    /// a one-finger drag on empty land pans the camera.
+    public class PlayerInputTests
+    {
+        static Vector3 OnScreen(Vector2 world) { return CameraManager.Camera.WorldToScreenPoint(new Vector3(world.x, world.y, 0f)); }
+
+        /// A cell well inside the screen (MasterObjectMover takes no press near the screen's edges).
+        static bool Visible(Cell c)
+        {
+            Vector3 p = OnScreen(c.Center);
+            return p.x > 0.1f * Screen.width && p.x < 0.9f * Screen.width && p.y > 0.1f * Screen.height && p.y < 0.9f * Screen.height;
+        }
+
+        static bool NextToA(Cell c, string prefab) { return LevelPlayTests.Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == prefab); }
+
+        /// Nothing pressed or touched, for the tests that follow.
+        static void LetGo()
+        {
+            Input.SetMouseButton(0, false);
+            Input.SetTouches();
+            Input.mousePosition = Vector3.zero;
+            FrameDriver.Run(2);
+        }
+
+        [Fact]
+        public void AMouseDragCarriesAnObjectOntoACellWhereThreeAlikeMerge()
+        {
+            DrawnObject[] before = null;
+            bool locked = Game.Instance.ScrollLock_SavedState;
+            try
+            {
+                Game.Instance.ScrollLock_SavedState = false;        // the camera free: the held object moves, not the camera
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                Vector3 camera = CameraManager.Camera.transform.position;
+                before = LevelPlayTests.OnBoard();
+                Cell a = Board.Instance.LivingCells.First(c => c.EmptyAndAlive && Visible(c) && !NextToA(c, "LifeFlower_1")
+                    && LevelPlayTests.Neighbors(c).Count(n => n != null && n.EmptyAndAlive && !NextToA(n, "LifeFlower_1")) >= 2);
+                Cell[] next = LevelPlayTests.Neighbors(a).Where(n => n != null && n.EmptyAndAlive && !NextToA(n, "LifeFlower_1")).Take(2).ToArray();
+                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), next[0]);
+                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), next[1]);
+                Cell from = Board.Instance.LivingCells.First(c => c.EmptyAndAlive && Visible(c) && c != a && !NextToA(c, "LifeFlower_1"));
+                DrawnObject flower = DrawnObject.Create("LifeFlower_1");
+                LevelPlayTests.DragOnto(flower, from);
+                int flowers = LevelPlayTests.Count("LifeFlower_1"), buds = LevelPlayTests.Count("LifeFlower_2");
+                FrameDriver.Run(2);
+
+                Input.mousePosition = OnScreen(flower.Position2D);
+                Input.SetMouseButton(0, true);
+                FrameDriver.Run(2);
+                Input.mousePosition = OnScreen(a.Center);
+                FrameDriver.Run(2);
+                Assert.False(from.Occupied);                // picked up, and carried under the pointer
+                Assert.Same(a, Board.Instance.GetCell(flower.X, flower.Y));
+                Assert.Equal(camera, CameraManager.Camera.transform.position);
+                Input.SetMouseButton(0, false);
+                FrameDriver.Run(2);
+
+                Assert.Equal(flowers - 3, LevelPlayTests.Count("LifeFlower_1"));
+                Assert.Equal(buds + 1, LevelPlayTests.Count("LifeFlower_2"));
+                Assert.Equal("LifeFlower_2", a.Occupant.Definition.PrefabName);
+            }
+            finally
+            {
+                LetGo();
+                Game.Instance.ScrollLock_SavedState = locked;
+                if (before != null) LevelPlayTests.TakeDownNew(before);
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
+        public void AFingerTapOnAChestTapsIt()
+        {
+            DrawnObject[] before = null;
+            try
+            {
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                before = LevelPlayTests.OnBoard();
+                DrawnObject chest = DrawnObject.Create("Chest_Coin_1");
+                LevelPlayTests.DragOnto(chest, Board.Instance.LivingCells.First(c => c.EmptyAndAlive && Visible(c)));
+                FrameDriver.Run(2);
+                int coins = LevelPlayTests.Count("Coin_1") + LevelPlayTests.Count("Coin_2"), taps = chest.m_tapsLeft;
+                Vector2 at = OnScreen(chest.Position2D);
+
+                Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+                FrameDriver.Run(2);
+                Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+                FrameDriver.Run(1);
+
+                Assert.Equal(coins + 1, LevelPlayTests.Count("Coin_1") + LevelPlayTests.Count("Coin_2"));
+                Assert.Equal(taps - 1, chest.m_tapsLeft);
+            }
+            finally
+            {
+                LetGo();
+                if (before != null) LevelPlayTests.TakeDownNew(before);
+                LevelPlayTests.Leave();
+            }
+        }
+
+        /// One finger down on the land and moved, each frame's move handed on as a pan (a finger lifted ends it).
+        static float Pan(Vector2 at)
+        {
+            float x = CameraManager.Camera.transform.position.x;
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+            FrameDriver.Run(2);
+            Input.SetTouches(new Touch { position = at + new Vector2(150f, 0f), phase = TouchPhase.Moved });
+            FrameDriver.Run(1);
+            Input.SetTouches(new Touch { position = at + new Vector2(150f, 0f), phase = TouchPhase.Ended });
+            FrameDriver.Run(1);
+            Input.SetTouches();
+            return CameraManager.Camera.transform.position.x - x;
+        }
+
+        [Fact]
+        public void AOneFingerDragOnEmptyLandPansTheCameraOnceTheScrollLockIsOff()
+        {
+            bool locked = Game.Instance.ScrollLock_SavedState;
+            try
+            {
+                Game.Instance.ScrollLock_SavedState = true;         // a new player's
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                Vector2 land = OnScreen(Board.Instance.LivingCells.First(c => !c.Occupied).Center);
+                Assert.Equal(0f, Pan(land));
+                Assert.Equal(ObjectMovementStateID.None, MasterObjectMover.Instance.State);
+
+                InLevel_UIEventHandler.Instance.ScrollLockButton.Event_Pressed();
+                Assert.True(Pan(land) < -0.5f);                     // the land follows the finger
+                Assert.Equal(ObjectMovementStateID.None, MasterObjectMover.Instance.State);
+                FrameDriver.Run(30);
+                Assert.False(CameraManager.Instance.CameraInPreDragBuffer() || CameraManager.Instance.CameraBeingDragged());
+            }
+            finally
+            {
+                LetGo();
+                Game.Instance.ScrollLock_SavedState = locked;
+                LevelPlayTests.Leave();
+            }
+        }
+    }
+}
