@@ -6,8 +6,8 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// The player's input on the board: the mouse or a finger, as the engine's Input reports it, read each frame by
-    /// InputManager (Game.LateUpdate): MasterObjectMover picks up, moves and drops the object under it, or taps it;
-    /// a one-finger drag on empty land pans the camera.
+    /// InputManager (Game.LateUpdate): MasterObjectMover picks up, moves and drops the object under it, or taps it,
+    /// or sends a selected one to a tapped cell; a one-finger drag on empty land pans the camera, two fingers zoom it.
     public class PlayerInputTests
     {
         static Vector3 OnScreen(Vector2 world) { return CameraManager.Camera.WorldToScreenPoint(new Vector3(world.x, world.y, 0f)); }
@@ -76,6 +76,16 @@ namespace MergeDragons.Tests
             }
         }
 
+        /// A finger down and lifted on the spot (the lifted finger is reported once more, in its Ended phase).
+        static void Tap(Vector2 at)
+        {
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+            FrameDriver.Run(2);
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+            FrameDriver.Run(1);
+            Input.SetTouches();
+        }
+
         [Fact]
         public void AFingerTapOnAChestTapsIt()
         {
@@ -90,10 +100,7 @@ namespace MergeDragons.Tests
                 int coins = LevelPlayTests.Count("Coin_1") + LevelPlayTests.Count("Coin_2"), taps = chest.m_tapsLeft;
                 Vector2 at = OnScreen(chest.Position2D);
 
-                Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-                FrameDriver.Run(2);
-                Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
-                FrameDriver.Run(1);
+                Tap(at);
 
                 Assert.Equal(coins + 1, LevelPlayTests.Count("Coin_1") + LevelPlayTests.Count("Coin_2"));
                 Assert.Equal(taps - 1, chest.m_tapsLeft);
@@ -102,6 +109,57 @@ namespace MergeDragons.Tests
             {
                 LetGo();
                 if (before != null) LevelPlayTests.TakeDownNew(before);
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
+        public void AnObjectTappedAndThenAFreeCellTappedGoesToThatCell()
+        {
+            try
+            {
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                Cell free = Board.Instance.LivingCells.Single(c => !c.Occupied);
+                Cell from = Board.Instance.LivingCells.First(c => c.Occupied && c.Occupant.Definition.PrefabName == "LifeFlower_1");
+                DrawnObject sprout = from.Occupant;
+
+                Tap(OnScreen(sprout.Position2D));
+                Assert.Same(sprout, MasterObjectMover.Instance.m_activeObject);     // selected
+                Tap(OnScreen(free.Center));
+
+                Assert.Same(sprout, free.Occupant);
+                Assert.False(from.Occupied);
+                Assert.True(TestGame.Until(() => sprout.State == MatchStateID.InLevel && sprout.Position2D == free.Center));
+                Assert.Null(MasterObjectMover.Instance.m_activeObject);
+            }
+            finally
+            {
+                LetGo();
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
+        public void TwoFingersSpreadApartZoomTheCameraIn()
+        {
+            try
+            {
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                float zoom = CameraManager.Instance.Zoom;
+                Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2), apart = new Vector2(100f, 0f);
+
+                Input.SetTouches(new Touch { position = middle - apart, phase = TouchPhase.Began }, new Touch { position = middle + apart, phase = TouchPhase.Began });
+                FrameDriver.Run(2);
+                Input.SetTouches(new Touch { position = middle - 2 * apart, phase = TouchPhase.Moved }, new Touch { position = middle + 2 * apart, phase = TouchPhase.Moved });
+                FrameDriver.Run(1);
+
+                Assert.Equal(zoom / 2, CameraManager.Instance.Zoom, 3);
+                Assert.Equal(zoom / 2, CameraManager.Camera.orthographicSize, 3);
+                Assert.Equal(ObjectMovementStateID.None, MasterObjectMover.Instance.State);
+            }
+            finally
+            {
+                LetGo();
                 LevelPlayTests.Leave();
             }
         }
