@@ -116,7 +116,8 @@ public class PremiumCurrencyPackDefinition
 
     bool IsKind(string kind) { return string.Equals(Kind, kind, StringComparison.OrdinalIgnoreCase); }
 
-    public bool IsCurrencyPack { get { return IsKind("CurrencyPack"); } }
+    // The gem store lists the daily gems subscription with the gem packs.
+    public bool IsCurrencyPack { get { return IsKind("CurrencyPack") || IsSubscription; } }
     public bool IsSubscription { get { return IsKind("Subscription"); } }
     public bool IsStarterPack { get { return IsKind("StarterPack"); } }
     public bool IsPremiumLand { get { return IsKind("PremiumLand"); } }

@@ -7,7 +7,8 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// The gem store (Component_NGUI_PremiumCurrencyMenu): the premium currency packs of the sheet listed on the world
-    /// map's menu, and a pack pressed bought through Billing from the store stand-in, which answers unpaid.
+    /// map's menu, and a pack pressed bought through Billing from the store stand-in, which answers unpaid. The daily
+    /// gems pass is listed with them while the player has none, and asks to confirm before it is bought.
     public class GemStoreTests
     {
         [Fact]
@@ -24,9 +25,9 @@ namespace MergeDragons.Tests
                 GameObject menu = WorldMap_UIEventHandler.Instance.PremiumMenu_Menu;
                 Assert.True(TestGame.Until(() => menu.activeInHierarchy));
                 var items = Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems;
-                Assert.Equal(PremiumCurrencyPackDefinition.Definitions.Count(p => p.IsCurrencyPack && !p.IsSubscription), items.Count);
+                Assert.Equal(PremiumCurrencyPackDefinition.Definitions.Count(p => p.IsCurrencyPack), items.Count);
 
-                items[0].Event_Pressed();
+                items.First(i => !i.m_premiumCurrencyAmount_small.gameObject.activeSelf).Event_Pressed();     // a gem pack
                 Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));
                 FrameDriver.Run(5);
                 Assert.Equal("gems_small", StandInStore.Purchases.Last().ProductId);
@@ -35,6 +36,59 @@ namespace MergeDragons.Tests
                 Assert.False(menu.GetComponent<Component_NGUI_UITransition>().IsShowing);
             }
             finally { CloseStore(); }
+        }
+
+        [Fact]
+        public void TheDailyPassIsConfirmedAndStartsOnlyOncePaid()
+        {
+            TestGame.ResetScene();
+            ScreenHost.Ensure();
+            SaveData_DailyPass kept = DailyPass.GetSaveDataObject();
+            Wallet wallet = Wallet.Take();
+            int purchases = StandInStore.Purchases.Count;
+            try
+            {
+                DailyPass.InitFromSaveData(null);
+                Component_NGUI_ModalDailyPassConfirm confirm = WorldMap_UIEventHandler.Instance.Modal_DailyPassConfirm;
+                Component_NGUI_PremiumMenuScrollItem pass = OpenStoreOnPass();
+                Assert.StartsWith("30 ", pass.m_premiumCurrencyAmount_small.text);
+                pass.Event_Pressed();
+                Assert.True(confirm.m_transitioner.IsShowing);
+                Assert.Equal(purchases, StandInStore.Purchases.Count);
+
+                confirm.Event_OkayClicked();
+                Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));
+                FrameDriver.Run(5);
+                Assert.False(StandInStore.Purchases.Last().Paid);
+                Assert.Null(DailyPass.Instance);
+
+                StandInStore.ApproveNextPurchase();
+                int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+                OpenStoreOnPass().Event_Pressed();
+                confirm.Event_OkayClicked();
+                Assert.True(TestGame.Until(() => DailyPass.Instance != null));
+                Assert.Equal(gems + 100, Currencies.GetCurrencyAmount(CurrencyID.Premium));     // today's gems at once
+                Assert.Equal(29, DailyPass.Instance.DaysLeftToCollect);
+                // With a pass running, the store lists the gem packs alone.
+                Assert.Null(OpenStoreOnPass());
+            }
+            finally
+            {
+                DailyPass.InitFromSaveData(kept);
+                wallet.Put();
+                CloseStore();
+            }
+        }
+
+        /// The store opened on the world map, and its row of the daily pass, the one that shows days (null when it is
+        /// not listed).
+        static Component_NGUI_PremiumMenuScrollItem OpenStoreOnPass()
+        {
+            CloseStore();
+            ScreenHost.Ensure();
+            Component_NGUI_PremiumCurrencyMenu.TriggerMenu();
+            Assert.True(TestGame.Until(() => WorldMap_UIEventHandler.Instance.PremiumMenu_Menu.activeInHierarchy));
+            return Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems.FirstOrDefault(i => i.m_premiumCurrencyAmount_small.gameObject.activeSelf);
         }
 
         /// The store's items taken down with the popups, as leaving the scene takes them (the world map stays).
