@@ -126,9 +126,11 @@ namespace MergeDragons.Tests
         [Fact]
         public void TappingAChestDropsItsLootOnAFreeCell()
         {
+            DrawnObject[] before = null;
             try
             {
                 Enter(HomeCampTests.k_Camp);
+                before = OnBoard();
                 DrawnObject chest = DrawnObject.CreateInFreeCell("Chest_Coin_1");
                 FrameDriver.Run(2);
                 int coins = Count("Coin_1") + Count("Coin_2"), taps = chest.m_tapsLeft;
@@ -138,7 +140,11 @@ namespace MergeDragons.Tests
                 Assert.Equal(coins + 1, Count("Coin_1") + Count("Coin_2"));
                 Assert.Equal(taps - 1, chest.m_tapsLeft);
             }
-            finally { Leave(); }
+            finally
+            {
+                if (before != null) TakeDownNew(before);
+                Leave();
+            }
         }
 
         [Fact]
