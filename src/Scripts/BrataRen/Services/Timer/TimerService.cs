@@ -18,7 +18,7 @@ namespace BrataRen.MergeDragons
 	/// </summary>
 	public class TimerService : AbstractService, ITimerService
 	{
-		private const string KEY_TIMERS = "sttg/timerservice/timers";
+		private const string KEY_TIMERS = MDConsts.PERSISTENCY_KEY__TIMER_MANAGER_DATA;
 
 		[ServiceDependency(typeof(IPersistencyService))]
 		private IPersistencyService persistencyService;

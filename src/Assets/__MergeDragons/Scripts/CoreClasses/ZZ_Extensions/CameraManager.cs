@@ -154,7 +154,7 @@ public class CameraManager : MonoBehaviour
 
     public void StayInBounds()
     {
-        if( bounds.size == Vector3.zero || Camera == null )
+        if( bounds.size == Vector3.zero || Camera == null || DEBUG.CameraBoundsUnlocked )
         {
             return;
         }
