@@ -26,9 +26,9 @@ public class WorldMapLocation : MonoBehaviour
         get
         {
             LevelData data = ActiveLevelData;
-            if( m_unlocked || data == null )
+            if( m_unlocked || WorldMap_UIEventHandler.AllLevelsUnlocked || data == null )
             {
-                return m_unlocked;
+                return m_unlocked || WorldMap_UIEventHandler.AllLevelsUnlocked;
             }
             // a level opens when it starts visible, was won, or a level that unlocks it was won
             return data.StartsVisible || data.EverCompleted || data.Parents.Exists( p => p.EverCompleted );

@@ -1156,7 +1156,7 @@ public class DrawnObject : MonoBehaviour
     /// Three or more alike standing side by side, this one among them, merge (TryActivateMatch).
     public bool TryMatchWithNeighbors()
     {
-        if( m_metaCell == null || Definition == null || !Definition.Matchable )
+        if( DEBUG.DisableMatching || m_metaCell == null || Definition == null || !Definition.Matchable )
         {
             return false;
         }

@@ -25,6 +25,7 @@ public class Enemy : Being
 			return;
 		base.MainInitialization();
 		m_idleTimer = new Timer( EnemyDef.IdleTimeRange );
+		m_spawnTimer = new Timer(k_spawnIdleTimeRange);
 		Enemies.Add( this );
 	}
 	protected override void Start()
