@@ -106,41 +106,40 @@ namespace MergeDragons.Tests
         [Fact]
         public void WinEndsTheLevelHealedAndWinNextLevelMarksTheMapsChosenLevelWon()
         {
+            LevelData[] levels = { LevelDataManager.LevelData[LevelPlayTests.k_Level], LevelDataManager.LevelData[EnemyTests.k_Level] };
+            SaveData_LevelStats[] kept = levels.Select(l => l.GetSaveDataObject()).ToArray();
+            string firstWon = Game.Instance.m_levelIDJustCompletedForFirstTime;
             try
             {
                 Level level = LevelPlayTests.Enter(LevelPlayTests.k_Level);
                 ConsoleCommands.SetTimesWonSinceLastReward(2);
                 Assert.Equal(2, level.Data.TimesWonSinceLastReward);
-                ConsoleCommands.SetTimesWonSinceLastReward(0);
 
                 ConsoleCommands.Win();
 
                 Assert.Equal(LevelStateID.Complete, level.State);
                 Assert.Empty(Board.Instance.DeadCells);
-            }
-            finally { LevelPlayTests.Leave(); }
+                LevelPlayTests.Leave();
 
-            LevelData data = LevelDataManager.LevelData[EnemyTests.k_Level];
-            SaveData_LevelStats kept = data.GetSaveDataObject();
-            try
-            {
                 TestGame.Boot();
                 WorldMapManager.Instance.OnWorldFinishedLoading();
-                WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.ShowForLevel(data.LevelID);
-                WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.gameObject.SetActive(true);      // the panel open on it
-                data.TimesWon = 0;
+                Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
+                panel.ShowForLevel(EnemyTests.k_Level);
+                panel.gameObject.SetActive(true);      // the panel open on it
+                levels[1].TimesWon = 0;
 
                 ConsoleCommands.WinNextLevel();
 
-                Assert.Equal(1, data.TimesWon);
-                Assert.Equal(1, data.MaxStarsAchieved);
-                Assert.Equal(1, GGSaveLoad.LoadLevelStats(data.LevelID).m_timesWon);
+                Assert.Equal(1, levels[1].TimesWon);
+                Assert.Equal(1, levels[1].MaxStarsAchieved);
+                Assert.Equal(1, GGSaveLoad.LoadLevelStats(EnemyTests.k_Level).m_timesWon);
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
             }
             finally
             {
-                data.TimesWon = kept.m_timesWon; data.BestTime = kept.m_bestTime; data.HighScore = kept.m_highScore; data.MaxStarsAchieved = kept.m_maxStarsAchieved;
-                GGSaveLoad.SaveLevelStats(kept, data.LevelID);
+                if (Game.GameState == GameStateID.InLevel) LevelPlayTests.Leave();
+                for (int i = 0; i < levels.Length; i++) { GGSaveLoad.SaveLevelStats(kept[i], levels[i].LevelID); levels[i].LoadSaveFileData(); }
+                Game.Instance.m_levelIDJustCompletedForFirstTime = firstWon;
                 if (WorldMap_UIEventHandler.Exists) WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.gameObject.SetActive(false);
                 TestGame.ResetScene();
             }
@@ -184,20 +183,24 @@ namespace MergeDragons.Tests
         {
             Goal goal = GoalManager.AllGoals.Single(g => g.LocalID == "Grasslands_1_Have_Coin_1");
             goal.Reset();
+            bool held = false;
             try
             {
                 LevelPlayTests.Enter(LevelPlayTests.k_Level);
                 ConsoleCommands.DisableGoalProgress();
+                held = true;
                 DrawnObject coin = DrawnObject.CreateInFreeCell("Coin_1");
                 Assert.False(goal.Complete);
                 coin.DestroyDrawnObject_Immediate();
 
                 ConsoleCommands.EnableGoalProgress();
+                held = false;
                 DrawnObject.CreateInFreeCell("Coin_1");
                 Assert.True(goal.Complete);
             }
             finally
             {
+                if (held) ConsoleCommands.EnableGoalProgress();
                 goal.Reset();
                 LevelPlayTests.Leave();
             }
