@@ -125,7 +125,6 @@ namespace MergeDragons.Tests
                 WorldMapManager.Instance.OnWorldFinishedLoading();
                 Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
                 panel.ShowForLevel(EnemyTests.k_Level);
-                panel.gameObject.SetActive(true);      // the panel open on it
                 levels[1].TimesWon = 0;
 
                 ConsoleCommands.WinNextLevel();
@@ -140,7 +139,6 @@ namespace MergeDragons.Tests
                 if (Game.GameState == GameStateID.InLevel) LevelPlayTests.Leave();
                 for (int i = 0; i < levels.Length; i++) { GGSaveLoad.SaveLevelStats(kept[i], levels[i].LevelID); levels[i].LoadSaveFileData(); }
                 Game.Instance.m_levelIDJustCompletedForFirstTime = firstWon;
-                if (WorldMap_UIEventHandler.Exists) WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.gameObject.SetActive(false);
                 TestGame.ResetScene();
             }
         }

@@ -12,7 +12,7 @@ namespace MergeDragons.Tests
     {
         internal const string k_Level = "Level_Grasslands_1";
 
-        /// Entered from the world map: its level panel opened on the level's place, and its play button pressed.
+        /// Entered from the world map: its place tapped, which opens its level panel, and the panel's play button pressed.
         internal static Level Enter(string levelID)
         {
             TestGame.Boot();
@@ -20,7 +20,8 @@ namespace MergeDragons.Tests
             // gathers its level locations (the test process's world map may have been loaded again by TestGame.Boot).
             WorldMapManager.Instance.OnWorldFinishedLoading();
             Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
-            panel.ShowForLevel(levelID);
+            UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(levelID).gameObject, "OnClick", null);
+            Assert.True(panel.IsShowingFor(levelID));
             panel.PlayLevelButtonClicked();
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
             FrameDriver.Run(2);
@@ -42,6 +43,19 @@ namespace MergeDragons.Tests
         internal static DrawnObject[] OnBoard()
         {
             return Board.Instance.AllCells.Where(c => c.Occupied).Select(c => c.Occupant).Distinct().ToArray();
+        }
+
+        [Fact]
+        public void ALockedLevelsPlaceOnTheMapOpensNoPanel()
+        {
+            TestGame.Boot();
+            WorldMapManager.Instance.OnWorldFinishedLoading();
+            WorldMapLocation locked = WorldMapManager.Instance.GetLocationForLevelID("Level_Grasslands_3");
+            Assert.False(locked.Unlocked);
+
+            UICamera.Notify(locked.gameObject, "OnClick", null);
+
+            Assert.False(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.IsShowingFor("Level_Grasslands_3"));
         }
 
         [Fact]

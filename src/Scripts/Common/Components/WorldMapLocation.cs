@@ -35,4 +35,10 @@ public class WorldMapLocation : MonoBehaviour
         }
         set { m_unlocked = value; }
     }
+
+    /// Tapped on the map (NGUI's click on the place): the level's info panel opens on it, once the level is open.
+    void OnClick()
+    {
+        if( Unlocked ) WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.ShowForLevel( m_levelID );
+    }
 }
