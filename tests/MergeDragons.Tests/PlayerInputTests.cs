@@ -21,6 +21,17 @@ namespace MergeDragons.Tests
 
         static bool NextToA(Cell c, string prefab) { return LevelPlayTests.Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == prefab); }
 
+        /// Entered, and the popups that the servers' answers opened on the way in put away: a popup showing holds the
+        /// board's input (MasterObjectMover waits while a modal pauses the level).
+        static void EnterWithNothingShowing(string levelID)
+        {
+            LevelPlayTests.Enter(levelID);
+            TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]");
+            BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
+            FrameDriver.Run(2);
+            Assert.False(Game.IsModalShowingInLevel, string.Join(", ", Game.Instance.CurrentLevel.ActivePausers.Select(p => p.name)));
+        }
+
         /// Nothing pressed or touched, for the tests that follow.
         static void LetGo()
         {
@@ -38,7 +49,7 @@ namespace MergeDragons.Tests
             try
             {
                 Game.Instance.ScrollLock_SavedState = false;        // the camera free: the held object moves, not the camera
-                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                EnterWithNothingShowing(HomeCampTests.k_Camp);
                 Vector3 camera = CameraManager.Camera.transform.position;
                 before = LevelPlayTests.OnBoard();
                 Cell a = Board.Instance.LivingCells.First(c => c.EmptyAndAlive && Visible(c) && !NextToA(c, "LifeFlower_1")
@@ -92,7 +103,7 @@ namespace MergeDragons.Tests
             DrawnObject[] before = null;
             try
             {
-                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                EnterWithNothingShowing(HomeCampTests.k_Camp);
                 before = LevelPlayTests.OnBoard();
                 DrawnObject chest = DrawnObject.Create("Chest_Coin_1");
                 LevelPlayTests.DragOnto(chest, Board.Instance.LivingCells.First(c => c.EmptyAndAlive && Visible(c)));
@@ -118,7 +129,7 @@ namespace MergeDragons.Tests
         {
             try
             {
-                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                EnterWithNothingShowing(LevelPlayTests.k_Level);
                 Cell free = Board.Instance.LivingCells.Single(c => !c.Occupied);
                 Cell from = Board.Instance.LivingCells.First(c => c.Occupied && c.Occupant.Definition.PrefabName == "LifeFlower_1");
                 DrawnObject sprout = from.Occupant;
@@ -144,7 +155,7 @@ namespace MergeDragons.Tests
         {
             try
             {
-                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                EnterWithNothingShowing(LevelPlayTests.k_Level);
                 float zoom = CameraManager.Instance.Zoom;
                 Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2), apart = new Vector2(100f, 0f);
 
@@ -185,7 +196,7 @@ namespace MergeDragons.Tests
             try
             {
                 Game.Instance.ScrollLock_SavedState = true;         // a new player's
-                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                EnterWithNothingShowing(LevelPlayTests.k_Level);
                 Vector2 land = OnScreen(Board.Instance.LivingCells.First(c => !c.Occupied).Center);
                 Assert.Equal(0f, Pan(land));
                 Assert.Equal(ObjectMovementStateID.None, MasterObjectMover.Instance.State);
