@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps the energy "appointment" running while a level or camp is open: every second it credits the energy
+/// Keeps the energy "appointment" running while the world map, a level or the camp is open: every second it credits the energy
 /// cycles that have elapsed on Currencies.s_nextEnergyTime. A cheat that moves the appointment asks for an
 /// immediate update.
 /// </summary>

@@ -51,8 +51,7 @@ namespace MergeDragons.Tests
         {
             TestGame.Boot();
             Wallet wallet = Wallet.Take();
-            // the level scene's appointment keeper, which the command asks to update at once
-            var keeper = new GameObject("EnergyAppointment").AddComponent<Component_EnergyAppointment>();
+            // (the world map's appointment keeper, which the command asks to update at once)
             try
             {
                 Currencies.CurrencyCaps[CurrencyID.Energy] = 20;
@@ -73,7 +72,6 @@ namespace MergeDragons.Tests
             }
             finally
             {
-                Object.DestroyImmediate(keeper.gameObject);
                 wallet.Put();
             }
         }

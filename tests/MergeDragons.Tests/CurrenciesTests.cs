@@ -33,6 +33,19 @@ namespace MergeDragons.Tests
             Currencies.SetNewGameData();
         }
 
+        [Fact]
+        public void EnergyComesBackWhenItsAppointmentIsDue()
+        {
+            // The world map's appointment keeper (Component_EnergyAppointment) looks at the appointment every second.
+            Currencies.CurrencyAmounts[CurrencyID.Energy] = 5;
+            Currencies.s_nextEnergyTime = new TimeStamp(1);
+            UnityEngine.FrameDriver.Run(2);
+            Assert.Equal(5, Currencies.Energy);
+
+            Assert.True(TestGame.Until(() => Currencies.Energy == 6));
+            Assert.True(Currencies.s_nextEnergyTime.SecondsLeft > 1);
+        }
+
         public void Dispose()
         {
             Globals.CurrencyBaseStorageAmounts.Clear();
