@@ -14,8 +14,6 @@ namespace MergeDragons.Tests
     /// the debug switches (time scale, UI, autonomy, matching, dragon power, camera shake).
     public class ConsoleBoardCommandsTests
     {
-        static int Count(string prefab) { return LevelPlayTests.Count(prefab); }
-
         /// What the console put in the camp since the start: the new objects, and those inside new loot orbs.
         static List<string> SpawnedSince(HashSet<DrawnObject> before)
         {
@@ -29,17 +27,17 @@ namespace MergeDragons.Tests
         {
             CampShopTests.InCamp(() =>
             {
-                int chests = Count("Chest_Coin_1"), stones = Count("Stone_1"), coins = Count("Coin_2");
+                int chests = LevelPlayTests.Count("Chest_Coin_1"), stones = LevelPlayTests.Count("Stone_1"), coins = LevelPlayTests.Count("Coin_2");
 
                 ConsoleCommands.SpawnObjectType("Chest_Coin_1");
-                Assert.Equal(chests + 1, Count("Chest_Coin_1"));
+                Assert.Equal(chests + 1, LevelPlayTests.Count("Chest_Coin_1"));
                 ConsoleCommands.SpawnObjectType("Stone", 2);            // no such object: every object named so
-                Assert.Equal(stones + 2, Count("Stone_1"));
+                Assert.Equal(stones + 2, LevelPlayTests.Count("Stone_1"));
                 ConsoleCommands.SpawnMass("Chest_Coin");
-                Assert.Equal(chests + 2, Count("Chest_Coin_1"));
+                Assert.Equal(chests + 2, LevelPlayTests.Count("Chest_Coin_1"));
                 ConsoleCommands.SpawnFromList("Coin_2,Stone_1", "1,1");
-                Assert.Equal(coins + 1, Count("Coin_2"));
-                Assert.Equal(stones + 3, Count("Stone_1"));
+                Assert.Equal(coins + 1, LevelPlayTests.Count("Coin_2"));
+                Assert.Equal(stones + 3, LevelPlayTests.Count("Stone_1"));
             });
         }
 
@@ -246,11 +244,11 @@ namespace MergeDragons.Tests
 
             var kept = new SaveData_PlayerData();
             GGDailyChestsManager.OnSave(kept);
-            var location = new GameObject("Location_Grasslands_3").AddComponent<WorldMapLocation>();
             try
             {
                 TestGame.Boot();
-                location.m_levelID = "Level_Grasslands_3";       // not visible from the start
+                WorldMapManager.Instance.OnWorldFinishedLoading();
+                WorldMapLocation location = WorldMapManager.Instance.GetLocationForLevelID("Level_Grasslands_3");   // not visible from the start
                 Assert.False(location.Unlocked);
                 ConsoleCommands.ToggleLevelUnlocks();
                 Assert.True(location.Unlocked);
@@ -264,7 +262,6 @@ namespace MergeDragons.Tests
             {
                 WorldMap_UIEventHandler.AllLevelsUnlocked = false;
                 GGDailyChestsManager.OnLoad(kept);
-                Object.DestroyImmediate(location.gameObject);
             }
         }
     }

@@ -26,9 +26,10 @@ public class WorldMapLocation : MonoBehaviour
         get
         {
             LevelData data = ActiveLevelData;
-            if( m_unlocked || WorldMap_UIEventHandler.AllLevelsUnlocked || data == null )
+            bool forced = m_unlocked || WorldMap_UIEventHandler.AllLevelsUnlocked;
+            if( forced || data == null )
             {
-                return m_unlocked || WorldMap_UIEventHandler.AllLevelsUnlocked;
+                return forced;
             }
             // a level opens when it starts visible, was won, or a level that unlocks it was won
             return data.StartsVisible || data.EverCompleted || data.Parents.Exists( p => p.EverCompleted );
