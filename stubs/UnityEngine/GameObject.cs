@@ -266,6 +266,18 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(Remap(item, map));
                 return copy;
             }
+            // A serialized plain object of the engine's or a library's (an onClick EventDelegate, a UnityEvent) is
+            // copied with its serialized fields, its object references pointing into the copy, as Unity copies them.
+            Type type = value?.GetType();
+            if (type != null && type.IsClass && type.IsSerializable && type.Assembly == typeof(GameObject).Assembly && !(value is Delegate))
+            {
+                object copy = Activator.CreateInstance(type, true);
+                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsInitOnly && f.GetCustomAttribute<NonSerializedAttribute>() == null && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null))
+                            f.SetValue(copy, Remap(f.GetValue(value), map));
+                return copy;
+            }
             return value;
         }
     }

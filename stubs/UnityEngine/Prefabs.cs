@@ -17,6 +17,10 @@
 // else, with none named, a few placeholders, as a designer fills a sound bundle or sprite set; other arrays empty
 // where none), lists start empty.
 // So code can set and read a label.
+// A list of method references (NGUI's onClick EventDelegates, a UnityEvent's calls) lists its entries, joined by '+':
+//     <path> = UIButton(onClick=Component_NGUI_LevelInfoPanel.PlayLevelButtonClicked)
+// each "<Component>.<Method>" calling the component of that class on the same object, else on its nearest parent,
+// else the first in the prefab or scene object; "<object name>:<Component>.<Method>" names the object to look on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +41,8 @@ namespace UnityEngine
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
         // Reference fields that a line lists with no value ("m_root="): the prefab saved them unassigned.
         static readonly HashSet<string> s_Unassigned = new HashSet<string>();
+        // Method reference lists read from the lines, wired once the whole prefab stands: (component, field, entries).
+        static readonly List<(Component, FieldInfo, string)> s_Calls = new List<(Component, FieldInfo, string)>();
 
         /// <summary>The prefab lines of the file under Resources.RootPath: resource path -> component names.</summary>
         static Dictionary<string, string[]> Lines
@@ -124,6 +130,8 @@ namespace UnityEngine
                 }
                 AddComponents(t.gameObject, line.Value.Value);
             }
+            foreach (var (c, f, entries) in s_Calls.ToArray()) WireCalls(root, c, f, entries);
+            s_Calls.Clear();
             var parts = new List<Component>();
             root.transform.ForEachInHierarchy(go => parts.AddRange(go.m_Components));
             foreach (Component c in parts) FillFields(c, 0);
@@ -147,9 +155,36 @@ namespace UnityEngine
                         if (f == null) Debug.LogWarning("Prefab '" + go.name + "': " + c + " has no field " + kv[0].Trim());
                         else if (kv[1].Trim().Length == 0 && !f.FieldType.IsValueType) s_Unassigned.Add(added.GetInstanceID() + "." + f.Name);
                         else if (kv[1].Trim() == "new" && f.FieldType != typeof(string)) f.SetValue(added, Activator.CreateInstance(f.FieldType));
+                        else if (typeof(IList).IsAssignableFrom(f.FieldType) && f.FieldType.IsGenericType) s_Calls.Add((added, f, kv[1].Trim()));
                         else f.SetValue(added, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv[1].Trim()) : Convert.ChangeType(kv[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     }
             }
+        }
+
+        /// <summary>Fills the list field f of c with one call per entry ("[object:]Component.Method"), its target found in root.</summary>
+        static void WireCalls(GameObject root, Component c, FieldInfo f, string entries)
+        {
+            var list = (IList)(f.GetValue(c) ?? Activator.CreateInstance(f.FieldType));
+            Type call = f.FieldType.GetGenericArguments()[0];
+            foreach (string entry in entries.Split('+').Select(e => e.Trim()).Where(e => e.Length > 0))
+            {
+                int colon = entry.IndexOf(':'), dot = entry.LastIndexOf('.');
+                Type t = dot > colon + 1 ? FindType(entry.Substring(colon + 1, dot - colon - 1)) : null;
+                Component target = null;
+                if (t != null && colon > 0)
+                {
+                    string objectName = entry.Substring(0, colon).Trim();
+                    root.transform.ForEachInHierarchy(go => { if (target == null && go.name == objectName) target = go.GetComponent(t); });
+                }
+                else if (t != null)
+                {
+                    for (Transform p = c.transform; p != null && target == null; p = p.parent) target = p.GetComponent(t);
+                    if (target == null) root.transform.ForEachInHierarchy(go => { if (target == null) target = go.GetComponent(t); });
+                }
+                if (target == null) { Debug.LogWarning("Prefab '" + root.name + "': no target for " + f.Name + " entry " + entry); continue; }
+                list.Add(Activator.CreateInstance(call, target, entry.Substring(dot + 1).Trim()));
+            }
+            f.SetValue(c, list);
         }
 
         static Type FindType(string name)

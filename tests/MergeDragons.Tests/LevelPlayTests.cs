@@ -22,7 +22,7 @@ namespace MergeDragons.Tests
             Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
             UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(levelID).gameObject, "OnClick", null);
             Assert.True(panel.IsShowingFor(levelID));
-            panel.PlayLevelButtonClicked();
+            UICamera.Notify(panel.transform.Find("PlayButton").gameObject, "OnClick", null);
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
             FrameDriver.Run(2);
             return Game.Instance.CurrentLevel;
