@@ -1536,6 +1536,7 @@ public class Game : MonoBehaviour
 					DrawnObject.DrawnObjectLists.Any(e => e.Key.PrefabName.Equals("Kala_Ship"));
 				
 				DailyQuestManager.OnEnterCamp(!hasShip);
+				GGEventManager.ShowEventOverPopups();
 
                 // Refresh camp data in server
                 if (GGServices.GetFriendService().HasCampProfileBeenSet()) {
@@ -1636,6 +1637,7 @@ public class Game : MonoBehaviour
         {
             GGEventManager.LoadEvent();
         }
+        GGEventManager.ShowEventOverPopups();
     }
 
 	public void SetLevel(Level level)

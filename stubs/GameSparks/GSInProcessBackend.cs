@@ -1,7 +1,8 @@
 // Part of the GameSparks stand-in (no GameSparks server): the default GS.Handler, answering in process, in the
 // shape of the game's cloud code ("scriptData.result" = { status, type, data }) for the event keys that the code
 // sends. Players and their saved data live in memory for the run; the application settings come from
-// ApplicationSettings.json beside this file. A server stand-in replaces GS.Handler.
+// ApplicationSettings.json beside this file, the live events (ids, rewards, start and end) from LiveEvents.json beside
+// it. A server stand-in replaces GS.Handler.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -116,12 +117,16 @@ namespace GameSparks.Core
                     }
                     break;
                 case "liveEventIsActive":
-                    data["isActive"] = false;
+                    data["isActive"] = LiveEventOf(request.GetString("liveEventID"), true) != null;
                     break;
                 case "liveEventGet":
                 case "liveEventGetActive":
-                    response["error"] = Error("liveEvent", "NOT_FOUND"); // no live event runs in process
-                    return;
+                    {
+                        Dictionary<string, object> liveEvent = LiveEventOf(key == "liveEventGet" ? request.GetString("liveEventID") : null, key == "liveEventGetActive");
+                        if (liveEvent == null) { response["error"] = Error("liveEvent", "NOT_FOUND"); return; }
+                        data["liveEventData"] = liveEvent;
+                    }
+                    break;
                 case "ADHOC_mdSocialEnableSocialModuleForPlayer":
                     data["responseData"] = new Dictionary<string, object>();
                     break;
@@ -133,17 +138,37 @@ namespace GameSparks.Core
             response["scriptData"] = new Dictionary<string, object> { { "result", result } };
         }
 
+        /// <summary>A JSON file beside this file (or the file named by the setting), read anew for each request.</summary>
+        static object DataFile(string name, string setting)
+        {
+            string path = Environment.GetEnvironmentVariable(setting);
+            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); string.IsNullOrEmpty(path) && d != null; d = d.Parent)
+            {
+                string candidate = Path.Combine(d.FullName, "stubs", "GameSparks", name);
+                if (File.Exists(candidate)) path = candidate;
+            }
+            return path != null && File.Exists(path) ? Json.Deserialize(File.ReadAllText(path)) : null;
+        }
+
+        /// <summary>A live event of LiveEvents.json beside this file (or the file named by GAMESPARKS_LIVE_EVENTS_FILE): the
+        /// one of that id (any, when id is null); when running is asked, only one active now, between its start and end.</summary>
+        static Dictionary<string, object> LiveEventOf(string id, bool running)
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            foreach (object e in DataFile("LiveEvents.json", "GAMESPARKS_LIVE_EVENTS_FILE") as List<object> ?? new List<object>())
+            {
+                var liveEvent = e as Dictionary<string, object>;
+                if (liveEvent == null || (id != null && !Equals(liveEvent["ID"], id))) continue;
+                if (!running || (Equals(liveEvent["IsActive"], true) && Convert.ToInt64(liveEvent["StartDateTimestamp"]) <= now && now < Convert.ToInt64(liveEvent["EndDateTimestamp"]))) return liveEvent;
+            }
+            return null;
+        }
+
         /// <summary>The remote settings of an application, from ApplicationSettings.json beside this file (or the file named by
         /// GAMESPARKS_SETTINGS_FILE): CurrentVersion, DataMap, and ForceUpdate when this build is older than MinimumVersion.</summary>
         static Dictionary<string, object> ApplicationSettingsOf(string appId)
         {
-            string path = Environment.GetEnvironmentVariable("GAMESPARKS_SETTINGS_FILE");
-            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); string.IsNullOrEmpty(path) && d != null; d = d.Parent)
-            {
-                string candidate = Path.Combine(d.FullName, "stubs", "GameSparks", "ApplicationSettings.json");
-                if (File.Exists(candidate)) path = candidate;
-            }
-            var all = path != null && File.Exists(path) ? Json.Deserialize(File.ReadAllText(path)) as Dictionary<string, object> : null;
+            var all = DataFile("ApplicationSettings.json", "GAMESPARKS_SETTINGS_FILE") as Dictionary<string, object>;
             object app;
             if (all == null || appId == null || !all.TryGetValue(appId, out app) || !(app is Dictionary<string, object>)) return null;
             var entry = (Dictionary<string, object>)app;

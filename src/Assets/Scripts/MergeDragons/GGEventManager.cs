@@ -9,6 +9,7 @@ namespace BrataRen.MergeDragons
     using Framework.Services.GameBackend;
     using Framework.Services.GameBackend.LiveEvent;
     using Goals;
+    using UI;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -291,6 +292,21 @@ namespace BrataRen.MergeDragons
             return null;
         }
 
+
+        /// <summary>The end-of-event offers of an event that is over, one after the other: the upsell, then the double items.</summary>
+        public static void ShowEventOverPopups()
+        {
+            SaveData_Event upSell = ShouldShowUpSellPopup();
+            if (upSell != null)
+            {
+                PopupManager.Show(new EventRewardPopupDefinition("ModalDialog_LiveEvent_Upsell", upSell), PopupAdditionMode.ENQUEUE);
+            }
+            SaveData_Event doubleItems = ShouldShowEventDoublePopup();
+            if (doubleItems != null)
+            {
+                PopupManager.Show(new EventRewardPopupDefinition("ModalDialog_LiveEvent_DoubleItems", doubleItems), PopupAdditionMode.ENQUEUE);
+            }
+        }
 
         static void OnEventError(GameBackendServiceException i_ex)
         {

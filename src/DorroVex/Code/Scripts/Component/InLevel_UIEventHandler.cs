@@ -16,6 +16,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public Component_NGUI_CurrencyBar Bar_Premium;
 	public Component_NGUI_CurrencyBar Bar_Energy;
 	public GameObject Egg_Bank;
+	public Component_NGUI_EventBar EventBar;
 	public GameObject Obj_ChaliceIcon;
 	public GameObject Obj_DragonBookButton;
 	public GameObject DragonBook_Pip;
@@ -175,6 +176,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		ForceUpdateHomeStarTally(true);
 		Currencies.UpdateShopPips();
 		if (Egg_Bank != null) Egg_Bank.GetComponent<Component_NGUI_EggBankButton>().OnLevelReady();
+		// The live event's bar: in the event's level while the event runs, with the player's points.
+		bool inEvent = level != null && GGEventManager.IsPlayerInEventLevelAndEventIsPlayable(level.ID);
+		if (EventBar != null) EventBar.gameObject.SetActive(inEvent);
+		if (EventBar != null && inEvent)
+		{
+			EventBar.SetEventCurrencyIcon(GGEventManager.GetCurrentEvent());
+			GGEventManager.RefreshEventUI();
+		}
 	}
 
 	public void ForceUpdateHomeStarTally(bool force)

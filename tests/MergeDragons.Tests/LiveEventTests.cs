@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// The live event that the EOS stand-in serves (Data/eos.json: Spring Festival on Level_Grasslands_1, five reward
+    /// tiers at 100..500 points, 5 points for each object a merge creates): its bar in the event's level, and the
+    /// end-of-event offers on the first screen after the event ended.
+    public class LiveEventTests
+    {
+        /// The player's event save with the given points (and end, when given) for the test; all put back after.
+        static void WithEventSave(int points, long? endedAt, Action<SaveData_Event> test)
+        {
+            Wallet wallet = Wallet.Take();
+            TestGame.Boot();
+            Assert.True(TestGame.Until(() => GGEventManager.IsEventLoaded()));
+            SaveData_Event save = GGEventManager.GetEventSaveDataForCurrentEvent();
+            int keptPoints = save.m_eventProgress;
+            long keptEnd = save.m_timeOfEventEnd;
+            save.m_eventProgress = points;
+            if (endedAt.HasValue) save.m_timeOfEventEnd = endedAt.Value;
+            try { test(save); }
+            finally
+            {
+                save.m_eventProgress = keptPoints;
+                save.m_timeOfEventEnd = keptEnd;
+                save.m_hasUserSeenEventUpSellPopup = save.m_hasUserSeenDoubleOffer = false;
+                PopupManager.SceneExitCleanup();
+                LevelPlayTests.Leave();
+                PopupManager.SceneExitCleanup();
+                wallet.Put();
+                GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+            }
+        }
+
+        [Fact]
+        public void TheEventLevelsBarShowsThePlayersPointsAndTheyRiseAsAMergeEarnsMore()
+        {
+            WithEventSave(150, null, save =>
+            {
+                LevelPlayTests.Enter(GGEventManager.GetCurrentEvent().GetLevelId());
+                Component_NGUI_EventBar bar = InLevel_UIEventHandler.Instance.EventBar;
+                Assert.True(bar.gameObject.activeInHierarchy);
+                Assert.Equal("50/100", bar.progressLabel.text);         // the second tier runs from 100 to 200
+                Assert.Equal(new[] { "event_pip_full", "event_pip_empty", "event_pip_empty", "event_pip_empty", "event_star_empty" }, bar.progressIndicators.Select(p => p.spriteName));
+                Assert.True(bar.nextReward.gameObject.activeSelf);
+
+                // A third Life Flower dropped beside the level's two: they merge into a bigger one.
+                Cell free = Board.Instance.LivingCells.First(c => !c.Occupied && LevelPlayTests.Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_1"));
+                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), free);
+                Assert.True(save.m_eventProgress > 150);
+                Assert.True(TestGame.Until(() => bar.progressLabel.text == (save.m_eventProgress - 100) + "/100"));
+            });
+        }
+
+        [Fact]
+        public void AfterTheEventTheWorldMapOffersTheNextTierThenDoubleItemsForTheEventsTiers()
+        {
+            WithEventSave(450, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, save =>
+            {
+                LevelPlayTests.Enter(GGEventManager.GetCurrentEvent().GetLevelId());
+                Game.Instance.Request_LoadWorldMap();
+
+                Component_NGUI_ModalLiveEvent_Upsell upsell = null;
+                Assert.True(TestGame.Until(() => (upsell = UnityEngine.Object.FindObjectOfType<Component_NGUI_ModalLiveEvent_Upsell>()) != null && upsell.transitioner.IsShowing));
+                Assert.Equal("Spring Festival Is Ending", upsell.titleLabel.text);
+                Assert.Equal(5, upsell.rewardsContainer.GetComponentsInChildren<Component_NGUI_LiveEvent_RewardDisc>().Length);
+                Assert.Equal("50/100", upsell.progressLabel.text);
+                Assert.Contains("Fire Dragon Egg", upsell.EventOverItemDescription.text);
+                Assert.Equal("8", upsell.ButtonDescription.text);       // 15% of the 50 points missing to the last tier
+                Assert.True(save.m_hasUserSeenEventUpSellPopup);
+                upsell.Hide();
+
+                // Four tiers reached: four slots spin, for 170 gems, then a respin costs 20, 40, ...
+                Component_NGUI_ModalLiveEvent_DoubleItems slots = null;
+                Assert.True(TestGame.Until(() => (slots = UnityEngine.Object.FindObjectOfType<Component_NGUI_ModalLiveEvent_DoubleItems>()) != null && slots.transitioner.IsShowing));
+                Assert.Equal("Last Chance Offer", slots.titleLabel.text);
+                Assert.Equal(4, slots.rewardsContainer.GetComponentsInChildren<Component_NGUI_LiveEvent_RewardDisc_Slot>().Length);
+                Assert.Equal("170", slots.ButtonDescription.text);
+                Assert.True(save.m_hasUserSeenDoubleOffer);
+
+                Currencies.CurrencyAmounts[CurrencyID.Premium] = 200;
+                GameObject spin = slots.transform.Find("PurchaseButtonTransform").gameObject;
+                UICamera.Notify(spin, "OnClick", null);
+                Assert.Equal(30, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+                Assert.Equal("20", slots.ButtonDescription.text);
+                Assert.True(slots.CollectButton.activeSelf);
+                UICamera.Notify(spin, "OnClick", null);                 // the slots still spin: no respin yet
+                Assert.Equal(30, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+                FrameDriver.Run(120);
+                UICamera.Notify(spin, "OnClick", null);
+                Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+                Assert.Equal("40", slots.ButtonDescription.text);
+                FrameDriver.Run(120);
+                UICamera.Notify(spin, "OnClick", null);                 // 40 gems wanted, 10 there
+                Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+                slots.Hide();
+            });
+        }
+    }
+}
