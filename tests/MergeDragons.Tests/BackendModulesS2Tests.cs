@@ -47,57 +47,26 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
-        public void LiveEventModuleFindsNoRunningEvent()
+        public void LiveEventModuleReportsTheEventItsDataRunsNowAsActiveAndAnUnknownOrEndedOneAsNot()
         {
-            bool? active = null;
-            GameBackend.LiveEventModule.IsLiveEventActive("evt", a => active = a, e => throw e);
-            Assert.False(active);
+            // stubs/GameSparks/LiveEvents.json: the Spring Festival runs to 2030, the Winter Festival ended in January 2026.
+            Action<GameBackendServiceException> fail = e => throw e;
+            bool? spring = null, winter = null, unknown = null;
+            GameBackend.LiveEventModule.IsLiveEventActive("event_spring_2026", a => spring = a, fail);
+            GameBackend.LiveEventModule.IsLiveEventActive("event_winter_2025", a => winter = a, fail);
+            GameBackend.LiveEventModule.IsLiveEventActive("no_such_event", a => unknown = a, fail);
+            Assert.Equal((true, false, false), (spring.Value, winter.Value, unknown.Value));
+
+            LiveEventRO active = null;
+            GameBackend.LiveEventModule.GetActiveLiveEvent(ev => active = ev, fail);
+            var definition = new GGEventDefinition(active);
+            Assert.Equal("event_spring_2026", definition.GetID());
+            Assert.Equal("Level_Grasslands_1", definition.GetLevelId());
+            Assert.Equal(GGEventDefinition.EventState.Live, definition.GetEventState());
 
             GameBackendServiceException error = null;
-            GameBackend.LiveEventModule.GetActiveLiveEvent(ev => { }, e => error = e);
-            Assert.Contains("Cannot get active live event", error.Message);
-        }
-
-        [Fact]
-        public void AnActiveLiveEventFromTheBackendBecomesTheGamesEventDefinition()
-        {
-            // The backend's answer for a running event, as its cloud code sends it.
-            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var liveEvent = new Dictionary<string, object>
-            {
-                { "ID", "evt_spring" }, { "Name", "Spring" }, { "IsActive", true },
-                { "StartDateTimestamp", now - 3600 }, { "EndDateTimestamp", now + 86400 },
-                { "RewardData", new Dictionary<string, object> { { "ID", "r1" }, { "Tiers", new List<object> {
-                    new Dictionary<string, object> { { "Tier", 100 }, { "RewardObjectID", "Gems_1" } },
-                    new Dictionary<string, object> { { "Tier", 300 }, { "RewardObjectID", "Gems_2" } } } } } },
-                { "CustomData", "{\"level_name\":\"Level_Event_Spring\"}" },
-            };
-            string sentVersion = null;
-            GameSparks.Core.GSRequestHandler inProcess = GameSparks.Core.GS.Handler;
-            GameSparks.Core.GS.Handler = (request, respond) =>
-            {
-                if (request.GetString("eventKey") != "liveEventGetActive") { inProcess(request, respond); return; }
-                sentVersion = request.GetString("appVersion");
-                var data = new Dictionary<string, object> { { "liveEventData", liveEvent } };
-                var result = new Dictionary<string, object> { { "status", "ok" }, { "type", "ok" }, { "data", data } };
-                respond(new GameSparks.Core.GSData(new Dictionary<string, object> { { "@class", ".LogEventResponse" }, { "scriptData", new Dictionary<string, object> { { "result", result } } } }));
-            };
-            try
-            {
-                LiveEventRO found = null;
-                GameBackend.LiveEventModule.GetActiveLiveEvent(ev => found = ev, e => throw e);
-
-                Assert.Equal(UnityEngine.Application.version, sentVersion);
-                var definition = new GGEventDefinition(found);
-                Assert.Equal("evt_spring", definition.GetID());
-                Assert.Equal("Level_Event_Spring", definition.GetLevelId());
-                Assert.Equal(new[] { "Gems_1", "Gems_2" }, definition.GetRewardsIds());
-                Assert.Equal(GGEventDefinition.EventState.Live, definition.GetEventState());
-            }
-            finally
-            {
-                GameSparks.Core.GS.Handler = inProcess;
-            }
+            GameBackend.LiveEventModule.GetLiveEvent("no_such_event", ev => { }, e => error = e);
+            Assert.Contains("NOT_FOUND", error.Message);
         }
 
         [Fact]
