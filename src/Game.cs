@@ -1536,7 +1536,7 @@ public class Game : MonoBehaviour
 					DrawnObject.DrawnObjectLists.Any(e => e.Key.PrefabName.Equals("Kala_Ship"));
 				
 				DailyQuestManager.OnEnterCamp(!hasShip);
-				GGEventManager.ShowEventOverPopups();
+				GGEventManager.ShowEventPopups();
 
                 // Refresh camp data in server
                 if (GGServices.GetFriendService().HasCampProfileBeenSet()) {
@@ -1637,7 +1637,7 @@ public class Game : MonoBehaviour
         {
             GGEventManager.LoadEvent();
         }
-        GGEventManager.ShowEventOverPopups();
+        GGEventManager.ShowEventPopups();
     }
 
 	public void SetLevel(Level level)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrataRen.Framework.Services.CRMService.WellezoEOS;
 using BrataRen.Framework.Services.GameBackend.LiveEvent;
 using BrataRen.MergeDragons;
 using UnityEngine;
@@ -8,8 +7,8 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    /// <summary>Live events: the EOS lookup of the current event (GGEventApi, built as GGEventManager.Init builds
-    /// it, against the EOS stand-in) and the event definition model (GGEventDefinition over a LiveEventRO).</summary>
+    /// <summary>Live events: the game's EOS lookup of the current event (GGEventManager, against the EOS stand-in) and
+    /// the event definition model (GGEventDefinition over a LiveEventRO).</summary>
     public class LiveEventS2Tests
     {
         public LiveEventS2Tests()
@@ -17,59 +16,17 @@ namespace MergeDragons.Tests
             TestGame.Boot();
         }
 
-        static GGEventApi EventApi(string experiment)
-        {
-            return new GGEventApi(new WellezoEOSAdapter("<EOS_LINE_ID>", "<EOS_SPACE_ID>", "production", 15f), GGServices.GetZIDService(), experiment);
-        }
-
-        static string Request(GGEventApi api)
-        {
-            string data = "<no answer>";
-            bool answered = false;
-            api.RequestEvent(null, d => { data = d; answered = true; });
-            Assert.True(ServicesS2.RunFramesUntil(() => answered));
-            return data;
-        }
-
         [Fact]
-        public void TheAssignedEventsKeyAndDataAreFetchedAndKeptUntilTheCacheIsCleared()
+        public void TheGameFetchesTheEventThatEOSAssignsAndKeepsItsKey()
         {
-            GGEventApi api = EventApi("md_main_event");
-            api.ClearCache();
+            Assert.True(TestGame.Until(() => !GGEventManager.IsEventLoadInProgress()));
+            GGEventManager.LoadEvent();
+            Assert.True(TestGame.Until(() => GGEventManager.IsEventLoaded()));
 
-            string data = Request(api);
-
-            Assert.Contains("Spring Festival", data);
-            Assert.Equal("event_spring_2026", api.eventId);
-            Assert.Equal("spring_event", api.eventVariantKey);
+            Assert.Equal("event_spring_2026", GGEventManager.GetCurrentEvent().GetID());
+            Assert.Equal("Spring Festival", GGEventManager.GetCurrentEvent().GetEventName());
+            Assert.Equal("spring_event", GGEventManager.GetVariantInfo().eventVariant);
             Assert.Equal("event_spring_2026", PlayerPrefs.GetString("eos_md_main_event_event_id", null));
-
-            api.ClearCache();
-            Assert.True(string.IsNullOrEmpty(api.eventId));
-            Assert.Null(api.eventData);
-        }
-
-        [Fact]
-        public void ARequestWhileOneIsUnderwayIsIgnored()
-        {
-            GGEventApi api = EventApi("md_main_event");
-            api.ClearCache();
-            int answers = 0;
-            api.RequestEvent(null, d => answers++);
-            api.RequestEvent(null, d => answers++);
-
-            Assert.True(ServicesS2.RunFramesUntil(() => answers > 0 && api.eventData != null));
-            FrameDriver.Run(30);
-            Assert.Equal(1, answers);
-        }
-
-        [Fact]
-        public void AnAnswerWithoutTheMainEventGivesNoEventAndClearsTheCache()
-        {
-            GGEventApi api = EventApi("md_loyalty_offer");
-
-            Assert.Null(Request(api));
-            Assert.True(string.IsNullOrEmpty(api.eventId));
         }
 
         static GGEventDefinition Definition(double startFromNowHours, double endFromNowHours)

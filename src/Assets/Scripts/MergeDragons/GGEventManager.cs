@@ -293,9 +293,15 @@ namespace BrataRen.MergeDragons
         }
 
 
-        /// <summary>The end-of-event offers of an event that is over, one after the other: the upsell, then the double items.</summary>
-        public static void ShowEventOverPopups()
+        /// <summary>On a screen the player arrives at: the teaser of an event that starts soon, once a screen; the
+        /// end-of-event offers of an event that is over, one after the other: the upsell, then the double items.</summary>
+        public static void ShowEventPopups()
         {
+            if (!Game.TriggeredEventEntryPopup && ShouldShowEventTeaser())
+            {
+                Game.TriggeredEventEntryPopup = true;
+                PopupManager.Show("Modal_EventEntry", PopupAdditionMode.ENQUEUE);
+            }
             SaveData_Event upSell = ShouldShowUpSellPopup();
             if (upSell != null)
             {
