@@ -62,10 +62,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime = DefaultDeltaTime)
         {
             SynchronizationContext previous = EnterCallback();
-            // As in Unity, the engine's context stays current on the host's thread between frames, so an await in a
-            // call that the host makes between frames (a click) resumes in a frame; a thread that had a context of
-            // its own (a test runner's) gets it back.
-            try { RunFrame(deltaTime); } finally { if (previous != null) LeaveCallback(previous); }
+            try { RunFrame(deltaTime); } finally { LeaveCallback(previous); }
         }
 
         static void RunFrame(float deltaTime)
