@@ -1,7 +1,9 @@
 // Stand-in for iTween: MoveTo/MoveBy/ScaleTo take the usual Hashtable of arguments ("x", "y", "z",
 // "position", "scale", "amount", "time", "delay", "easetype", "looptype", "islocal", "name", "oncomplete",
-// "oncompletetarget", "oncompleteparams"); each tween eases to its end on the frames that
-// UnityEngine.FrameDriver runs, then sends its oncomplete message. OPTIMIZED is the game's own switch.
+// "oncompletetarget", "oncompleteparams"); PunchScale and ShakePosition swing the object by "amount" about where it
+// starts and bring it back; ValueTo runs "from" to "to", handing each value to its "onupdate" (an Action<object>).
+// Each tween eases to its end on the frames that UnityEngine.FrameDriver runs, then sends its oncomplete message.
+// OPTIMIZED is the game's own switch.
 using System;
 using System.Collections;
 using System.Linq;
@@ -35,6 +37,23 @@ public class iTween : MonoBehaviour
     public static void MoveTo(GameObject target, Hashtable args) { Vector(target, args, false, false); }
     public static void MoveBy(GameObject target, Hashtable args) { Vector(target, args, false, true); }
     public static void ScaleTo(GameObject target, Hashtable args) { Vector(target, args, true, false); }
+    public static void PunchScale(GameObject target, Hashtable args) { Swing(target, args, true, t => Vector3.one * Mathf.Sin(t * Mathf.PI)); }
+    public static void ShakePosition(GameObject target, Hashtable args)
+    {
+        Swing(target, args, false, t => t >= 1f ? Vector3.zero : new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)) * (1f - t));
+    }
+
+    public static void ValueTo(GameObject target, Hashtable args)
+    {
+        float from = Number(args, "from", 0f), to = Number(args, "to", 0f);
+        var onUpdate = (Action<object>)args["onupdate"];
+        TweenEngine.Add(new TweenRun
+        {
+            Owner = Owner, Target = target, Name = args["name"] as string, Duration = Number(args, "time", 1f), Delay = Number(args, "delay", 0f),
+            Ease = TweenEngine.EaseByName(args.ContainsKey("easetype") ? args["easetype"].ToString() : EaseType.easeOutExpo.ToString()),
+            Apply = t => onUpdate(Mathf.LerpUnclamped(from, to, t)), OnComplete = () => SendCallback(target, args, "oncomplete"),
+        });
+    }
 
     /// <summary>Stops every iTween tween on the GameObject where it is.</summary>
     public static void Stop(GameObject target)
@@ -73,6 +92,20 @@ public class iTween : MonoBehaviour
         if (loop != LoopType.none) { run.Loops = -1; run.PingPong = loop == LoopType.pingPong; }
         run.OnComplete = () => SendCallback(target, args, "oncomplete");
         TweenEngine.Add(run);
+    }
+
+    static void Swing(GameObject target, Hashtable args, bool scale, Func<float, Vector3> wave)
+    {
+        Transform tr = target.transform;
+        bool local = scale || (args.ContainsKey("islocal") && Convert.ToBoolean(args["islocal"]));
+        Func<Vector3> get = scale ? (Func<Vector3>)(() => tr.localScale) : local ? (Func<Vector3>)(() => tr.localPosition) : () => tr.position;
+        Action<Vector3> set = scale ? (Action<Vector3>)(v => tr.localScale = v) : local ? (Action<Vector3>)(v => tr.localPosition = v) : v => tr.position = v;
+        Vector3 from = Vector3.zero, amount = (Vector3)args["amount"];
+        TweenEngine.Add(new TweenRun
+        {
+            Owner = Owner, Target = target, Name = args["name"] as string, Duration = Number(args, "time", 1f), Delay = Number(args, "delay", 0f),
+            Begin = () => from = get(), Apply = t => set(from + Vector3.Scale(amount, wave(t))), OnComplete = () => SendCallback(target, args, "oncomplete"),
+        });
     }
 
     static float Number(Hashtable args, string key, float fallback) { return args.ContainsKey(key) ? Convert.ToSingle(args[key]) : fallback; }

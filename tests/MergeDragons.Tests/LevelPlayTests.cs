@@ -170,12 +170,15 @@ namespace MergeDragons.Tests
                 int won = level.Data.TimesWon, rewards = level.Data.NumProgressRewardsCollected;
                 Cell free = Board.Instance.LivingCells.First(c => !c.Occupied);
                 DragOnto(DrawnObject.Create("LifeFlower_1"), free);        // two Life Flower Buds side by side
+                com.adjust.sdk.Adjust.Events.Clear();
                 free = Board.Instance.LivingCells.First(c => !c.Occupied && Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_2"));
                 Assert.Equal(LevelStateID.Playing, level.State);
 
                 DragOnto(DrawnObject.Create("LifeFlower_2"), free);        // the third makes the Life Flower the level needs
 
                 Assert.Equal(LevelStateID.Complete, level.State);
+                // The win reaches Adjust as the level complete event, under its token (GG_ADJUST_TOKEN_LEVEL_COMPLETE).
+                Assert.Equal("YOUR_ADJUST_TOKEN_LEVEL_COMPLETE", com.adjust.sdk.Adjust.Events.Single().EventToken);
                 // The land heals, the stars, time and points are tallied; a tap goes on to the bring-home menu, and the
                 // player leaves through it to the world map with the level won and its progress reward earned.
                 Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally && InLevel_UIEventHandler.Instance.Win_Label_YourScore.text == level.Points.ToString(), 0.25f));

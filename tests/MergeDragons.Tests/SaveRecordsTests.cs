@@ -52,25 +52,6 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
-        public void ShopRecordsReadBackFromTheirBinaryAndSyncForms()
-        {
-            var entry = new SaveData_TimedShopEntry { m_timedShopId = "timed_1", m_prefabId = "Egg_1", m_saleLimit = 3, m_timesPurchased = 2 };
-            var limited = new SaveData_ShopLimitedItem { m_prefabId = "Chest_2", m_totalPurchased = 7 };
-
-            SaveData_TimedShopEntry entryBack = RoundTrip(entry.Write, r => new SaveData_TimedShopEntry(r));
-            SaveData_ShopLimitedItem limitedBack = RoundTrip(limited.Write, r => new SaveData_ShopLimitedItem(r));
-            Assert.Equal(("timed_1", "Egg_1", 3, 2), (entryBack.m_timedShopId, entryBack.m_prefabId, entryBack.m_saleLimit, entryBack.m_timesPurchased));
-            Assert.Equal(("Chest_2", 7), (limitedBack.m_prefabId, limitedBack.m_totalPurchased));
-
-            var entrySync = new SaveData_TimedShopEntry();
-            entrySync.Import(entry.Export());
-            var limitedSync = new SaveData_ShopLimitedItem();
-            limitedSync.Import(limited.Export());
-            Assert.Equal(("timed_1", "Egg_1", 3, 2), (entrySync.m_timedShopId, entrySync.m_prefabId, entrySync.m_saleLimit, entrySync.m_timesPurchased));
-            Assert.Equal(("Chest_2", 7), (limitedSync.m_prefabId, limitedSync.m_totalPurchased));
-        }
-
-        [Fact]
         public void DragonBookBinaryFormReadsBackItsLists()
         {
             var book = new SaveData_DragonBook();

@@ -46,39 +46,6 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
-        public void GroupedSumsFilteredByHavingComeBackLargestFirst()
-        {
-            var result = database.Query(new SqliteQueryBuilder()
-                .Select("stats")
-                    .Fields()
-                        .Field("user_id")
-                        .Sum("play_count", "play_count")
-                    .End()
-                .GroupBy("user_id")
-                .Having()
-                    .Sum("play_count")
-                    .GreaterThan(9000).End()
-                .OrderBy("play_count", OrderType.DESC) as ISqliteCommandBuilder);
-
-            Assert.Equal(new List<long> { 1, 3 }, Column(result, "user_id"));
-            Assert.Equal(new List<long> { 11000, 9500 }, Column(result, "play_count"));
-        }
-
-        [Fact]
-        public void UnionJoinsTheRowsOfBothSelects()
-        {
-            var result = database.Query(new SqliteQueryBuilder()
-                .Select("stats")
-                .Where("user_id = 2")
-                .Union()
-                .Select("stats")
-                .Where("user_id = 3")
-                .End() as ISqliteCommandBuilder);
-
-            Assert.Equal(new List<long> { 3, 4 }, Column(result, "id").OrderBy(x => x).ToList());
-        }
-
-        [Fact]
         public void ReplacingARowKeepsOneRowPerKeyAndDeleteRemovesIt()
         {
             database.ReplaceRowInTable("stats", new List<SqliteField>

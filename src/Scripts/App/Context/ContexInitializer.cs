@@ -13,7 +13,8 @@ namespace BrataRen.Framework.Core.App {
         /// moderation; the MD_SHARED_SECRET setting), the GDPR service's hash secret (MD_GDPR_SECRET), the asset
         /// CDN's address (MD_CDN_URL, else AssetBundleUtility's own), the game backend's adapter (GameSparks) and modules (cloud save, live
         /// events, push notifications, social), the CRM code and gift handlers, the A/B test
-        /// implementations and the Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting).
+        /// implementations, the Adjust app token of the analytics service (the GG_ADJUST_APP_TOKEN setting) and the Adjust
+        /// tokens of the AdjustEvents (GG_ADJUST_TOKEN_LAUNCH, GG_ADJUST_TOKEN_PURCHASE, GG_ADJUST_TOKEN_LEVEL_COMPLETE).
         /// </summary>
         public static void Initialize() {
             string sharedS = System.Environment.GetEnvironmentVariable("MD_SHARED_SECRET");
@@ -47,8 +48,16 @@ namespace BrataRen.Framework.Core.App {
             .EndContext()
             .BeginContext("AnalyticsService")
             .PutData("AdjustAppToken", string.IsNullOrEmpty(adjustAppToken) ? "YOUR_ADJUST_APP_TOKEN" : adjustAppToken)
-            .PutData("AdjustCustomEventTokenMap", new Dictionary<string, string>())
+            .PutData("AdjustCustomEventTokenMap", new Dictionary<string, string> {
+                { AdjustEvents.EVENT_LAUNCH, adjustEventToken("GG_ADJUST_TOKEN_LAUNCH") },
+                { AdjustEvents.EVENT_PURCHASE, adjustEventToken("GG_ADJUST_TOKEN_PURCHASE") },
+                { AdjustEvents.EVENT_LEVEL_COMPLETE, adjustEventToken("GG_ADJUST_TOKEN_LEVEL_COMPLETE") } })
             .EndContext();
+        }
+
+        static string adjustEventToken(string setting) {
+            string token = System.Environment.GetEnvironmentVariable(setting);
+            return string.IsNullOrEmpty(token) ? "YOUR_" + setting.Substring(3) : token;
         }
 
         static Dictionary<string, ICRMServiceRedeemCodeImpl> createRedeemCodeImplementations() {

@@ -6,9 +6,6 @@ using BrataRen.MergeDragons;
 // while the player has no pass. Saved as SaveData_DailyPass in the shop save.
 public class DailyPass
 {
-    public const int k_defaultDays = 30;
-    public const int k_defaultGemsPerDay = 100;
-
     public static DailyPass Instance { get; private set; }
 
     public int GemsPerDay;
@@ -27,9 +24,7 @@ public class DailyPass
 
     public static void NewDailyPassPurchased(PremiumCurrencyPackDefinition def)
     {
-        int days = def != null && def.SubscriptionDays > 0 ? def.SubscriptionDays : k_defaultDays;
-        int gems = def != null && def.NumberOfGems > 0 ? def.NumberOfGems : k_defaultGemsPerDay;
-        Start(days, gems);
+        Start(def.SubscriptionDays, def.NumberOfGems);
         // The day of the purchase counts: its gems come at once.
         Instance.TryCollectToday();
     }

@@ -5,6 +5,7 @@ using BrataRen.Framework.Core;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameBackend;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -40,15 +41,18 @@ namespace BrataRen.MergeDragons
 		public double RemoteLocalTimeDelta { get; private set; }
 
 		/// <summary>
-		/// Takes the reference time. There is no server clock in this build, so the reference is the device's UTC clock
-		/// and the delta between the two stays 0.
+		/// Asks the backend for the server's clock (CommonGBSModule.GetCurrentServerUTC) and keeps server time less
+		/// local time; until an answer comes the remote time stays dirty.
 		/// </summary>
 		public void UpdateRemoteTime()
 		{
-			RemoteLastUpdatedLocalTime = DateTime.UtcNow;
-			RemoteLastUpdatedTime = TimeUtils.ToEpochSeconds(RemoteLastUpdatedLocalTime);
-			RemoteLocalTimeDelta = RemoteLastUpdatedTime - TimeUtils.ToEpochSeconds(DateTime.UtcNow);
-			MarkRemoteTimeClear();
+			GameBackend.CommonModule.GetCurrentServerUTC(null, (payload, serverSeconds, serverMilliseconds) =>
+			{
+				RemoteLastUpdatedLocalTime = DateTime.UtcNow;
+				RemoteLastUpdatedTime = serverSeconds.Value;
+				RemoteLocalTimeDelta = RemoteLastUpdatedTime - TimeUtils.ToEpochSeconds(RemoteLastUpdatedLocalTime);
+				MarkRemoteTimeClear();
+			}, error => Debug.LogWarning("TimerService: no server time: " + error.Message));
 		}
 
 		public bool IsRemoteTimeDirty() => remoteTimeDirty;

@@ -1,5 +1,6 @@
 using System.Globalization;
 using UnityEngine;
+using BrataRen.MergeDragons.Developer;
 
 public class GuiManager : Singleton<GuiManager>
 {
