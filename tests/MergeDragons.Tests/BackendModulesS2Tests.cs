@@ -101,6 +101,34 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TimerServiceKeepsTheServerClockLessTheLocalOne()
+        {
+            ITimerService timers = GGServices.GetTimerService();
+            GameSparks.Core.GSRequestHandler inProcess = GameSparks.Core.GS.Handler;
+            GameSparks.Core.GS.Handler = (request, respond) =>
+            {
+                if (request.GetString("eventKey") != "getCurrentServerUTC") { inProcess(request, respond); return; }
+                double hourAhead = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + 3600;     // a server clock an hour ahead
+                var result = new Dictionary<string, object> { { "status", "ok" }, { "type", "ok" }, { "data", new Dictionary<string, object> { { "serverUTCAsS", hourAhead }, { "serverUTCAsMS", hourAhead * 1000 } } } };
+                respond(new GameSparks.Core.GSData(new Dictionary<string, object> { { "@class", ".LogEventResponse" }, { "scriptData", new Dictionary<string, object> { { "result", result } } } }));
+            };
+            try
+            {
+                timers.MarkRemoteTimeDirty();
+                timers.UpdateRemoteTime();
+                Assert.True(TestGame.Until(() => !timers.IsRemoteTimeDirty()));
+                Assert.InRange(timers.RemoteLocalTimeDelta, 3595, 3605);
+                Assert.InRange((timers.UtcNow() - DateTime.UtcNow).TotalMinutes, 59.9, 60.1);
+            }
+            finally
+            {
+                GameSparks.Core.GS.Handler = inProcess;
+                timers.UpdateRemoteTime();
+                TestGame.Until(() => Math.Abs(timers.RemoteLocalTimeDelta) < 5);
+            }
+        }
+
+        [Fact]
         public void PersistencyModuleKeepsNamespacedValuesMergesPartialWritesAndClears()
         {
             PersistencyGBSModule persistency = GameBackend.PersistencyModule;

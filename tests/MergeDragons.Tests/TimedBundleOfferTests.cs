@@ -59,6 +59,26 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheOfferNamesItsItemsAndTheChestBoughtWithGemsGivesThem()
+        {
+            m_Chest.Tapped();
+            Modal_TimedBundle offer = InLevel_UIEventHandler.Instance.ModalTimedBundle;
+            Assert.Equal(new[] { "Dream Flower", "Grass Dragon Nest x4", "Butterfly Dragon Whelp", "Dragon Mansion" }, offer.names.Select(n => n.text));
+            Currencies.Credit(CurrencyID.Premium, 100);
+
+            UICamera.Notify(offer.transform.Find("PurchaseButton").gameObject, "OnClick", null);
+            Assert.False(offer.transitioner.IsShowing);
+            m_Chest.Tapped();
+
+            Assert.True(TestGame.Until(() => !m_Chest));
+            LootOrb orb = UnityEngine.Object.FindObjectsOfType<LootOrb>().Single(o => o.HasCustomLoot && o.CustomLootBundle.PrefabLoot.Contains("Dreamflower_5"));
+            Assert.Equal(new[] { "Dragon_Butterfly_1_Root", "Dragon_Grass_Nest", "Dragon_Grass_Nest", "Dragon_Grass_Nest", "Dragon_Grass_Nest", "Dreamflower_5", "MonsterHouse_4" },
+                orb.CustomLootBundle.PrefabLoot.OrderBy(p => p, StringComparer.Ordinal));
+            orb.DestroyDrawnObject();
+            ShopSaveManager.PurchasedTimedBundleChests.Remove(k_Bundle);
+        }
+
+        [Fact]
         public void OnceItsTimeRanOutTheChestGivesTheConsolationItemsInsteadOfTheOffer()
         {
             m_Timer.ActivationTime = m_Timer.ActivationTime.AddSeconds(-m_Timer.Duration);    // its 20 minutes have passed

@@ -569,6 +569,11 @@ public class Component_OnTapBehavior : MonoBehaviour
 	{
 		Debug.Log("CustomCall_StarterPackGoldChestOpen---------------------------------------- 0001 ");
 
+		if(!m_owner.CustomLootBundle.HasLoot)
+		{
+			BrataRen.MergeDragons.GGServices.GetBundleService().CreateLootContentsFromBundle(BrataRen.MergeDragons.GGServices.GetBundleService().GetBundle(MDConsts.BUNDLE__STARTER_PACK_GOLDCHEST__ID), m_owner);
+		}
+
 		if(m_owner.CustomLootBundle.HasLoot )
 		{
 			SetDropCountToItemsLeftInCustomLootBundleIfAvailable();
