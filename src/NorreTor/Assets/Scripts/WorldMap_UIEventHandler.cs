@@ -63,6 +63,11 @@ public class WorldMap_UIEventHandler : Singleton<WorldMap_UIEventHandler>
 		if (RateButton != null) RateButton.SetActive(false);
 	}
 
+	public void ShowSettingsPopup()
+	{
+		PopupManager.Show(ModalDialogDefinition.Create("ModalSettings").SetExternalTapClose(false));
+	}
+
 	public void ShowEditCampPopup()
 	{
 		PopupManager.Show(ModalDialogDefinition.Create("ModalEditCamp").SetExternalTapClose(false), PopupAdditionMode.STACK);

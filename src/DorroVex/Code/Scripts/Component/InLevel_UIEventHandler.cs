@@ -301,6 +301,11 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		ModalEggBank.Show();
 	}
 
+	public void ShowSettingsPopup()
+	{
+		PopupManager.Show(ModalDialogDefinition.Create("ModalSettings").SetExternalTapClose(false));
+	}
+
 	public void ShowDragonBook()
 	{
 		PopupManager.Show("ModalDragonBook");

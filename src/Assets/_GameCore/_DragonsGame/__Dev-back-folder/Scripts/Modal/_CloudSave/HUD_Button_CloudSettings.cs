@@ -1,13 +1,20 @@
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
-/// The world map's cloud save button: shows whether cloud saving is on, and a busy mark while it syncs.
+/// The world map's cloud save button: shows whether cloud saving is on, and a busy mark while it syncs; a tap opens
+/// the cloud save settings.
 /// </summary>
 public class HUD_Button_CloudSettings : Singleton<HUD_Button_CloudSettings>
 {
     public GameObject Icon_Connected;
     public GameObject Icon_NotConnected;
     public GameObject Icon_Syncing;
+
+    public void Event_Pressed()
+    {
+        PopupManager.Show(ModalDialogDefinition.Create("ModalCloudSaveSettings").SetExternalTapClose(false));
+    }
 
     public void RefreshVisualState()
     {
