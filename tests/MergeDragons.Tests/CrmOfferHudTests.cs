@@ -10,27 +10,13 @@ namespace MergeDragons.Tests
     // (ShowOffer -> WorldMap_UIEventHandler.ShowCRMOfferButton / ShowCRMOfferPopup) and as the player presses them.
     public class CrmOfferHudTests
     {
-        // The world map scene's HUD object, with the parts these screens use.
-        static readonly Dictionary<string, string[]> s_hudLines = Prefabs.Parse(new[]
-        {
-            "WorldMapHud = WorldMap_UIEventHandler",
-            "WorldMapHud > !CRMOfferButton = UIWidget, Component_NGUI_CRMOfferButton",
-            "WorldMapHud > !CRMOffer_Menu = UIWidget, Component_NGUI_CloseWithExternalTap, Component_NGUI_UITransition, Component_NGUI_CRMOfferMenu",
-            "WorldMapHud > !CRMOffer_Menu > Grid = UIGrid",
-            "WorldMapHud > ModalCRMOffer = Modal_CRMOffer",
-            "WorldMapHud > ModalCRMOffer > transition = UIWidget, Component_NGUI_UITransition",
-            "WorldMapHud > ModalCRMOffer > offerGrid = UIGrid",
-        });
-
         [Fact]
         public void ShownOfferPutsItsButtonOnTheHudWhichOpensTheMenuWhoseRowOpensThePopup()
         {
-            S5Ui.Scene();
+            TestGame.Boot();
             var pack = new PremiumCurrencyPackDefinition { UnityID = "md_offer_stones", Kind = "CRMOffer", Cost = 0.99f };
             PremiumCurrencyPackDefinition.Definitions.Add(pack);
-            WorldMap_UIEventHandler hud = Object.Instantiate(Prefabs.Build("WorldMapHud", s_hudLines)).GetComponent<WorldMap_UIEventHandler>();
-            GameStateID state = Game.GameState;
-            Game.GameState = GameStateID.WorldMap;
+            WorldMap_UIEventHandler hud = WorldMap_UIEventHandler.Instance;
             string type = "s5hud" + System.Guid.NewGuid().ToString("N");
             var crm = GGServices.GetCRMOfferService();
             crm.LoadOffers();
@@ -47,7 +33,7 @@ namespace MergeDragons.Tests
                 EventDispatcher.DispatchEvent("crm_offer_event_update", new Dictionary<string, object> { { "offer_id", "s5_hud" }, { "timer", 3725d } });
                 Assert.Equal(Timer.GetDisplayString(3725f, false, 2), button.m_remainingTime.text);
 
-                button.Event_Pressed();
+                SettingsScreenTests.Click(button.gameObject);
                 Component_NGUI_CRMShopMenuScrollItem row = System.Array.Find(Object.FindObjectsOfType<Component_NGUI_CRMShopMenuScrollItem>(), r => r.m_offer.Id == "s5_hud");
                 Assert.True(hud.CRMOffer_Menu.activeSelf);
                 Assert.Equal("$0.99", row.m_cost.text);
@@ -64,7 +50,6 @@ namespace MergeDragons.Tests
             finally
             {
                 if (crm.GetOfferWithID("s5_hud") != null) crm.ExpireOffer("s5_hud");
-                Game.GameState = state;
                 PremiumCurrencyPackDefinition.Definitions.Remove(pack);
                 TestGame.ResetScene();
             }

@@ -69,12 +69,15 @@ namespace MergeDragons.Tests
         [Fact]
         public void VideoFailedOkayRunsTheCallbackOnceAndCloses()
         {
-            var modal = Open<Component_NGUI_VideoFailed>("S0Modal = Component_NGUI_VideoFailed", "S0Modal > transition = UIWidget, Component_NGUI_UITransition");
+            TestGame.Boot();
+            var modal = WorldMap_UIEventHandler.Instance.transform.Find("VideoFailed").GetComponent<Component_NGUI_VideoFailed>();
+            modal.transition.Show(false);
             int calls = 0;
             modal.Show(() => calls++);
 
-            modal.OnOkay();
-            modal.OnOkay();
+            GameObject okay = modal.transform.Find("OkayButton").gameObject;
+            UICamera.Notify(okay, "OnClick", null);
+            UICamera.Notify(okay, "OnClick", null);
             FrameDriver.Run(10);
 
             Assert.Equal(1, calls);

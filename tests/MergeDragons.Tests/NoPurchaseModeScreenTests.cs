@@ -17,27 +17,28 @@ namespace MergeDragons.Tests
         [Fact]
         public void SettingsChildModeOpensTheCodeEntryAndAWrongCodeChangesNothing()
         {
-            ScreenHost.Ensure();
             Game.NoPurchaseModeOn = false;
-
-            PopupManager.Show("ModalChildMode");
+            Modal_Settings settings = SettingsScreenTests.OpenFromWorldMap();
+            SettingsScreenTests.Click(settings.m_noPurchaseModeToggle.gameObject);
             var entry = Shown<Modal_NoPurchaseModeEntry>();
             Assert.NotNull(entry);
             Assert.Contains(I2.Loc.ScriptLocalization.Script.Off, entry.m_currentSettingLabel.text);
 
-            entry.TogglePressed();
+            SettingsScreenTests.Click(entry.transform.Find("ToggleButton").gameObject);
             var toggle = Shown<Modal_NoPurchaseModeToggle>();
             Assert.NotNull(toggle);
             string shownCode = toggle.m_codeLabel.text;
             Assert.Equal(4, shownCode.Split(' ').Length);
 
             toggle.m_input.value = "no code";
-            toggle.TryEnterValidCode();
+            SettingsScreenTests.Click(toggle.transform.Find("EnterButton").gameObject);
 
             Assert.False(Game.NoPurchaseModeOn);
             Assert.Equal(I2.Loc.ScriptLocalization.Script.NoPurchaseMode_IncorrectCode, toggle.m_bodyLabel.text);
             Assert.Equal(string.Empty, toggle.m_input.value);
-            toggle.ClosePressed();
+            SettingsScreenTests.Click(toggle.transform.Find("CloseButton").gameObject);
+            PopupManager.SceneExitCleanup();
+            TestGame.ResetScene();
         }
     }
 }

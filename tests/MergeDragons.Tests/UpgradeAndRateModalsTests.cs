@@ -91,20 +91,17 @@ namespace MergeDragons.Tests
         [Fact]
         public void RateAppNoHidesTheWorldMapButtonAndStopsThePrompts()
         {
-            S5Ui.Scene();
-            InnerMetrics.Init(null); // a load step: the metrics that Track reads
-            GameStateID state = Game.GameState;
-            Game.GameState = GameStateID.WorldMap;
+            TestGame.Boot();
+            WorldMap_UIEventHandler hud = WorldMap_UIEventHandler.Instance;
             try
             {
-                var hudLines = Prefabs.Parse(new[] { "WorldMapHud = WorldMap_UIEventHandler", "WorldMapHud > RateButton = UIWidget", "ModalRate = UIWidget, Component_NGUI_ModalRateApp", "ModalRate > m_uiTransitioner = UIWidget, Component_NGUI_UITransition" });
-                WorldMap_UIEventHandler hud = Object.Instantiate(Prefabs.Build("WorldMapHud", hudLines)).GetComponent<WorldMap_UIEventHandler>();
-                Component_NGUI_ModalRateApp rate = Object.Instantiate(Prefabs.Build("ModalRate", hudLines)).GetComponent<Component_NGUI_ModalRateApp>();
                 UniRate.Instance.Reset();
+                SettingsScreenTests.Click(hud.RateButton);
+                Component_NGUI_ModalRateApp rate = SettingsScreenTests.Shown<Component_NGUI_ModalRateApp>();
                 FrameDriver.Run(2);
                 Assert.Equal("+55", rate.m_rewardAmountLabel.text);
 
-                rate.Event_Button_No();
+                SettingsScreenTests.Click(rate.transform.Find("NoButton").gameObject);
 
                 Assert.False(hud.RateButton.activeSelf);
                 Assert.False(UniRate.Instance.ShouldPromptForRating());
@@ -112,7 +109,7 @@ namespace MergeDragons.Tests
             }
             finally
             {
-                Game.GameState = state;
+                hud.RateButton.SetActive(true);
                 UniRate.Instance.Reset();
                 TestGame.ResetScene();
             }
