@@ -1,6 +1,5 @@
 using System.Linq;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
 using Xunit;
@@ -9,71 +8,41 @@ namespace MergeDragons.Tests
 {
     public class HudButtonTests
     {
-        /// <summary>The UI root that a scene holds: the popup manager and the panels popups go under.</summary>
-        static UIPanelManager SceneUi()
-        {
-            TestGame.ResetScene();
-            TestGame.Boot();
-            if (!Singleton<PopupManager>.Exists)
-            {
-                var root = new GameObject("UI Root");
-                root.AddComponent<UIPanelManager>();
-                root.AddComponent<PopupManager>();
-            }
-            return Singleton<UIPanelManager>.Instance;
-        }
-
-        static string ShownPopup(UIPanelManager ui)
+        static string ShownPopup()
         {
             FrameDriver.Run(20);
-            Component_NGUI_UITransition shown = ui.ModalPanel.GetComponentsInChildren<Component_NGUI_UITransition>().FirstOrDefault(t => t.IsShowing);
+            Component_NGUI_UITransition shown = UIPanelManager.Instance.ModalPanel.GetComponentsInChildren<Component_NGUI_UITransition>().FirstOrDefault(t => t.IsShowing);
             return shown == null ? null : shown.name;
         }
 
-        static void CloseAll(UIPanelManager ui)
+        static string Pressed(Transform hud, string button)
         {
-            foreach (Component_NGUI_UITransition t in ui.ModalPanel.GetComponentsInChildren<Component_NGUI_UITransition>())
+            SettingsScreenTests.Click(hud.Find(button).gameObject);
+            string shown = ShownPopup();
+            foreach (Component_NGUI_UITransition t in UIPanelManager.Instance.ModalPanel.GetComponentsInChildren<Component_NGUI_UITransition>())
                 if (t.IsShowing) t.Hide();
             FrameDriver.Run(20);
+            return shown;
         }
 
         [Fact]
         public void CurrencyButtonsOpenTheirPopups()
         {
-            UIPanelManager ui = SceneUi();
-            var hud = new GameObject("HUD");
+            TestGame.Boot();
+            Transform map = WorldMap_UIEventHandler.Instance.transform;
+            Assert.Equal("ModalCoins", Pressed(map, "Button_Coins"));
+            Assert.Equal("ModalStone", Pressed(map, "Button_Stones"));
+            // The world map has its own energy popup; the camp's bar opens the other.
+            Assert.Equal("ModalEnergyWorldMap", Pressed(map, "Button_Energy"));
             try
             {
-                hud.AddComponent<Component_NGUI_Button_Coins>().Event_ButtonPressed();
-                Assert.Equal("ModalCoins", ShownPopup(ui));
-                CloseAll(ui);
-
-                hud.AddComponent<Component_NGUI_Button_Stones>().Event_ButtonPressed();
-                Assert.Equal("ModalStone", ShownPopup(ui));
-                CloseAll(ui);
-
-                // The boot ends on the world map, which has its own energy popup; elsewhere (a level), the other.
-                Assert.True(Game.InWorld);
-                var energy = hud.AddComponent<Component_NGUI_Button_Energy>();
-                energy.Event_ButtonPressed();
-                Assert.Equal("ModalEnergyWorldMap", ShownPopup(ui));
-                CloseAll(ui);
-                // (the boot object held still meanwhile: it has no level to play)
-                Game.GameState = GameStateID.InLevel;
-                Game.Instance.enabled = false;
-                try
-                {
-                    energy.Event_ButtonPressed();
-                    Assert.Equal("ModalEnergy", ShownPopup(ui));
-                    CloseAll(ui);
-                }
-                finally
-                {
-                    Game.GameState = GameStateID.WorldMap;
-                    Game.Instance.enabled = true;
-                }
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                Assert.Equal("ModalEnergy", Pressed(InLevel_UIEventHandler.Instance.transform, "Bar_Energy/Button_Energy"));
             }
-            finally { Object.Destroy(hud); }
+            finally
+            {
+                LevelPlayTests.Leave();
+            }
         }
     }
 }

@@ -10,43 +10,32 @@ namespace MergeDragons.Tests
     /// developer console's simulated back button that closes it, and the console's definition switches.</summary>
     public class PopupAndConsoleTests : System.IDisposable
     {
-        readonly ScreenUiS2 m_Ui;
-
         public PopupAndConsoleTests()
         {
             TestGame.Boot();
-            m_Ui = new ScreenUiS2();
         }
 
         public void Dispose()
         {
             Game.NoPurchaseModeOn = false;
             ConsoleCommands.TEST_SimulateAndroidBackButtonPress = false;
-            m_Ui.Dispose();
-        }
-
-        static Component_NGUI_PremiumPurchaseButton PremiumButton()
-        {
-            // The HUD scene's button, with its lock icon.
-            var go = new GameObject("PremiumButton");
-            go.SetActive(false);
-            var button = go.AddComponent<Component_NGUI_PremiumPurchaseButton>();
-            button.m_purchaseLockIcon = new GameObject("Lock");
-            button.m_purchaseLockIcon.transform.SetParent(go.transform);
-            return button;
+            PopupManager.SceneExitCleanup();
+            TestGame.ResetScene();
         }
 
         [Fact]
         public void InNoPurchaseModeThePremiumButtonIsLockedAndExplainsWhy()
         {
             Game.NoPurchaseModeOn = true;
-            Component_NGUI_PremiumPurchaseButton button = PremiumButton();
+            // The world map HUD's button, with its lock icon.
+            Component_NGUI_PremiumPurchaseButton button = Component_NGUI_PremiumPurchaseButton.Instance;
             try
             {
+                button.gameObject.SetActive(false);
                 button.gameObject.SetActive(true);
                 Assert.True(button.m_purchaseLockIcon.activeSelf);
 
-                button.Event_Tapped();
+                SettingsScreenTests.Click(button.gameObject);
                 FrameDriver.Run(2);
 
                 Assert.Contains(Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>(), d => d.Header.text == I2.Loc.ScriptLocalization.Script.Dialog_PurchaseFail_NoPurchaseMode_Title);
@@ -57,7 +46,8 @@ namespace MergeDragons.Tests
             }
             finally
             {
-                Object.DestroyImmediate(button.gameObject);
+                Game.NoPurchaseModeOn = false;
+                button.UpdateStatusForCurrentNoPurchaseMode();
             }
         }
 
