@@ -57,6 +57,7 @@ namespace MergeDragons.Tests
                 Modal_Settings settings = OpenFromWorldMap();
                 Assert.StartsWith("v", settings.m_versionLabel.text);
                 Assert.Equal(GGServices.GetUserService().GetUserID(), settings.m_userID.text);
+                Assert.True(TestGame.Until(() => settings.m_Zid.text.Length > 0)); // the ZID service's answer
                 foreach (ToggleButton toggle in new[] { settings.m_soundToggle, settings.m_musicToggle, settings.m_tutorialToggle, settings.m_tapConfirmToggle,
                     settings.m_campAutonomyToggle, settings.m_preferMerge5 })
                     Click(toggle.gameObject);
