@@ -42,7 +42,8 @@ public class AndroidBackPathItem
 	public static void AndroidBackButtonPressed()
 	{
 		Game game = Game.Instance;
-		if (game == null)
+		// a won level goes on through its tally and bring-home menu, which count the win (the menu takes the back key as Done)
+		if (game == null || (game.CurrentLevel != null && game.CurrentLevel.State == LevelStateID.Complete))
 		{
 			return;
 		}

@@ -494,6 +494,14 @@ public class Component_NGUI_LevelInfoPanel : MonoBehaviour
 
 	}
 
+	public void RewardedVideoButtonClicked()
+	{
+		GGAds.ShowRewardedVideo("chalice", null, (tag, data) => {
+			Game.Instance.player.IncrementRvChaliceCount();
+			Currencies.Credit(CurrencyID.Energy, MergeDragonsAppConfig.RV_CHALICE_REWARD, EnumEconEarnType.REWARDED);
+		});
+	}
+
 	public void TimeDragonPowerClicked()
 	{
 		if (m_currentLevelData.IsAHomeArea)

@@ -176,6 +176,9 @@ namespace MergeDragons.Tests
                 DragOnto(DrawnObject.Create("LifeFlower_2"), free);        // the third makes the Life Flower the level needs
 
                 Assert.Equal(LevelStateID.Complete, level.State);
+                Input.SetKey(KeyCode.Escape, false);        // the back key leaves no won level before its win is counted
+                FrameDriver.Run(2);
+                Assert.Same(level, Game.Instance.CurrentLevel);
                 // The land heals, the stars, time and points are tallied; a tap goes on to the bring-home menu, and the
                 // player leaves through it to the world map with the level won and its progress reward earned.
                 Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally && InLevel_UIEventHandler.Instance.Win_Label_YourScore.text == level.Points.ToString(), 0.25f));
@@ -183,7 +186,7 @@ namespace MergeDragons.Tests
                 Input.SetMouseButton(0, true);
                 Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
                 Input.SetMouseButton(0, false);
-                InLevel_UIEventHandler.Instance.DoneWithBringHomeMenuClicked();
+                UICamera.Notify(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform.Find("DoneButton").gameObject, "OnClick", null);
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
                 Assert.Equal(won + 1, level.Data.TimesWon);
                 Assert.True(level.Data.EverCompleted);
