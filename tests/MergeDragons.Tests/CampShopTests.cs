@@ -6,9 +6,9 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    /// The camp's shop menus (Component_NGUI_ShopMenu, opened by the HUD's shop and egg buttons): an item bought with
-    /// coins is placed in the camp and charged; one the player lacks the gems for shows the not-enough-gems dialog,
-    /// and with the gems it is bought once the purchase is confirmed.
+    /// The camp's shop menus (Component_NGUI_ShopMenu, opened by the HUD's shop and egg buttons; ShopHubTests buys with
+    /// coins): an item the player lacks the gems for shows the not-enough-gems dialog, and with the gems it is bought
+    /// into the camp once the purchase is confirmed.
     public class CampShopTests
     {
         /// The camp entered with a UI for popups; run, then the objects the test put in the camp taken away and
@@ -29,8 +29,11 @@ namespace MergeDragons.Tests
             }
             finally
             {
+                System.Console.WriteLine("MARK cleanup");
                 PopupManager.SceneExitCleanup();
+                System.Console.WriteLine("MARK leave");
                 LevelPlayTests.Leave();
+                System.Console.WriteLine("MARK left");
                 wallet.Put();
             }
         }
@@ -41,23 +44,14 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
-        public void ItemsAreBoughtIntoTheCampAndLackingGemsShowsTheDialog()
+        public void AGemItemAsksForTheGemsAndIsBoughtOnceConfirmed()
         {
             InCamp(() =>
             {
-                var buttons = InLevel_UIEventHandler.Instance.GetComponentInChildren<Component_UIButtonEventHandler>();
-                Currencies.CurrencyAmounts[CurrencyID.Emblems] = 30;
-                buttons.ShopButton_Pressed();
-                Component_NGUI_ShopMenu_Scroll_Item chest = Component_NGUI_ShopMenu.NGUI_ChestButton_ShopItems.Single();
-                int chests = Count("Chest_Coin_1");
-                chest.Event_Pressed();
-                Assert.Equal(chests + 1, Count("Chest_Coin_1"));
-                Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
-
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 5;
-                buttons.EggShopButton_Pressed();
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "EggShopButton");
                 Component_NGUI_ShopMenu_Scroll_Item egg = Component_NGUI_ShopMenu.NGUI_EggButton_ShopItems.Single();
-                egg.Event_Pressed();
+                UICamera.Notify(egg.gameObject, "OnClick", null);
                 var notEnough = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
                 Assert.Equal("Not Enough Gems", notEnough.Header.text);
                 PopupManager.SceneExitCleanup();
@@ -65,10 +59,10 @@ namespace MergeDragons.Tests
 
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 15;
                 int eggs = Count("Egg_Fire");
-                egg.Event_Pressed();
+                UICamera.Notify(egg.gameObject, "OnClick", null);
                 var confirm = PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null);
                 Assert.Equal(eggs, Count("Egg_Fire"));
-                confirm.ConfirmButtonPressed();
+                LevelPlayTests.Click(confirm, "m_confirmButton");
                 Assert.Equal(eggs + 1, Count("Egg_Fire"));
                 Assert.Equal(5, Currencies.GetCurrencyAmount(CurrencyID.Premium));
             });

@@ -105,6 +105,10 @@ namespace MergeDragons.Tests
                 GameObject button = InLevel_UIEventHandler.Instance.Egg_Bank;
                 Assert.True(button.activeSelf);
                 Assert.Equal("1/6", button.GetComponent<BrataRen.MergeDragons.Components.Component_NGUI_EggBankButton>().StatusLabel.text);
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "Egg_Bank");       // clicked, it opens the bank
+                FrameDriver.Run(2);
+                Assert.True(InLevel_UIEventHandler.Instance.ModalEggBank.GetComponent<Component_NGUI_UITransition>().IsShowing);
+                InLevel_UIEventHandler.Instance.ModalEggBank.Hide();
             }
             finally { LevelPlayTests.Leave(); }
         }

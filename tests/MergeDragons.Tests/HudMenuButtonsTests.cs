@@ -5,37 +5,34 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    // The camp HUD's menu buttons (Component_UIButtonEventHandler), each opening its menu: the shop, the egg bank and
-    // the build menu.
+    // The camp HUD's menu buttons (Component_UIButtonEventHandler), each clicked opening its menu: the shop hub, the
+    // chest shop and the build menu (the egg bank's shows with eggs in the bank: EggBankTests).
     public class HudMenuButtonsTests
     {
         [Fact]
         public void EachMenuButtonOpensItsMenu()
         {
-            var hud = new GameObject("HUD");
             try
             {
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                var buttons = hud.AddComponent<Component_UIButtonEventHandler>();
                 InLevel_UIEventHandler ui = InLevel_UIEventHandler.Instance;
 
-                buttons.UberShop_Buton_Pressed();
+                LevelPlayTests.Click(ui, "UberShopButton");
                 Assert.True(ui.UberShop.gameObject.activeInHierarchy);
-                ui.UberShop.CloseShopClicked();
+                LevelPlayTests.Click(ui.UberShop, "CloseButton");
 
-                buttons.EggBankButton_Pressed();
-                FrameDriver.Run(2);
-                Assert.True(ui.ModalEggBank.GetComponent<Component_NGUI_UITransition>().IsShowing);
-                ui.ModalEggBank.Hide();
+                LevelPlayTests.Click(ui, "ShopButton");
+                Assert.True(ui.ShopMenu_Container.GetComponent<Component_NGUI_UITransition>().IsShowing);
+                Assert.NotEmpty(Component_NGUI_ShopMenu.NGUI_ChestButton_ShopItems);
+                Component_NGUI_ShopMenu.Hide();
 
-                buttons.BuildButton_Pressed();
+                LevelPlayTests.Click(ui, "BuildButton");
                 Assert.True(ui.BuildMenu_Container.GetComponent<Component_NGUI_UITransition>().IsShowing);
                 Assert.NotEmpty(Component_NGUI_BuildMenu.NGUI_MenuItems);
                 Component_NGUI_BuildMenu.HideBuildMenu();
             }
             finally
             {
-                Object.Destroy(hud);
                 LevelPlayTests.Leave();
             }
         }

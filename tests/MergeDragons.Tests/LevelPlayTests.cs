@@ -22,10 +22,16 @@ namespace MergeDragons.Tests
             Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
             UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(levelID).gameObject, "OnClick", null);
             Assert.True(panel.IsShowingFor(levelID));
-            UICamera.Notify(panel.transform.Find("PlayButton").gameObject, "OnClick", null);
+            Click(panel, "PlayButton");
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
             FrameDriver.Run(2);
             return Game.Instance.CurrentLevel;
+        }
+
+        /// A click on the button of that path under the screen (its line's click list runs).
+        internal static void Click(Component screen, string button)
+        {
+            UICamera.Notify(screen.transform.Find(button).gameObject, "OnClick", null);
         }
 
         /// Back to the world map as the game goes there; the next Boot puts the test process's world map back.
@@ -186,7 +192,7 @@ namespace MergeDragons.Tests
                 Input.SetMouseButton(0, true);
                 Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
                 Input.SetMouseButton(0, false);
-                UICamera.Notify(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform.Find("DoneButton").gameObject, "OnClick", null);
+                Click(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform, "DoneButton");
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
                 Assert.Equal(won + 1, level.Data.TimesWon);
                 Assert.True(level.Data.EverCompleted);
