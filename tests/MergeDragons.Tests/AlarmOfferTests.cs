@@ -33,7 +33,7 @@ namespace MergeDragons.Tests
                 Assert.Equal("-75%", offer.m_discountAmount.text);
                 Assert.Equal(PremiumCurrencyPackDefinition.DefinitionMap["alarm_bonus_1"].LocalizedCost, offer.m_label_cost.text);
 
-                offer.Event_CloseButtonPressed();
+                LevelPlayTests.Click(offer, "CloseButton");
                 Assert.False(offer.m_transitioner.IsShowing);
             }
             finally

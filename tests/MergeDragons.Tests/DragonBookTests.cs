@@ -13,7 +13,6 @@ namespace MergeDragons.Tests
         [Fact]
         public void TheHudButtonOpensTheBookOnTheBreedOfTheCampsDragons()
         {
-            var hud = new GameObject("HUD");
             DrawnObject dragon = null;
             try
             {
@@ -22,7 +21,7 @@ namespace MergeDragons.Tests
                 Assert.True(TestGame.Until(() => dragon.State == MatchStateID.InLevel));
                 int fireObjects = DragonBookBuilder.GetAllObjs().Count(o => o.Definition.ChainLocID == "Chains/FireDragons");
 
-                hud.AddComponent<Component_UIButtonEventHandler>().DragonBookButton_Pressed();
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "Obj_DragonBookButton");
                 DragonBookView book = Shown();
 
                 Assert.Equal(new[] { "Chains/FireDragons" }, book.GetTabs().Select(t => t.id));
@@ -36,7 +35,6 @@ namespace MergeDragons.Tests
             finally
             {
                 if (dragon != null) dragon.DestroyDrawnObject();
-                Object.Destroy(hud);
                 LevelPlayTests.Leave();
             }
         }

@@ -227,11 +227,11 @@ namespace MergeDragons.Tests
                     Assert.Same(bar, Component_SleepingBar.activeRewardedVideoButton);
                     Monster best = home.GetBestMonster();
 
-                    bar.OnRewardedButtonClicked();
+                    LevelPlayTests.Click(bar, "rewardedVideoButton");
                     Component_WakeDragon popup = InLevel_UIEventHandler.Instance.wakeDragonPopup;
                     Assert.True(popup.transition.IsShowing);
                     Assert.Contains(best.MonsterDef.WorkCapacity.ToString(), popup.dragonDescriptionLabel.text);
-                    popup.OnConfirm();
+                    LevelPlayTests.Click(popup.transition, "ConfirmButton");
 
                     Assert.True(ServiceBoot.RunUntil(() => best.HomeCurrentlyInside == null));
                     Assert.Contains(best, Monster.ActiveMonsters);

@@ -20,7 +20,7 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Enter(GGEventManager.GetCurrentEvent().GetLevelId());
                 InLevel_UIEventHandler hud = InLevel_UIEventHandler.Instance;
 
-                hud.transform.Find("EventTimedOfferButton").GetComponent<Component_UIButtonEventHandler>().Event_TimedOffer_Pressed();
+                LevelPlayTests.Click(hud, "EventTimedOfferButton");
 
                 Component_NGUI_ModalEventTimedOffer offer = hud.Modal_EventTimedOffer;
                 Assert.True(TestGame.Until(() => offer.Transitioner.IsShowing));     // once the dragon's prefab is there

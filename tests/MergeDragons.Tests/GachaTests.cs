@@ -44,7 +44,7 @@ namespace MergeDragons.Tests
 
         static Component_NGUI_Gacha Open()
         {
-            InLevel_UIEventHandler.Instance.transform.Find("GachaButton").GetComponent<Component_UIButtonEventHandler>().GachaButton_Pressed();
+            LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "GachaButton");
             Component_NGUI_Gacha gacha = null;
             Assert.True(TestGame.Until(() => (gacha = Object.FindObjectOfType<Component_NGUI_Gacha>()) != null));
             FrameDriver.Run(2);
@@ -103,7 +103,7 @@ namespace MergeDragons.Tests
                 Open().OnMediumGachaClicked();
                 var confirm = PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null);
                 Assert.Empty(Chests());
-                confirm.ConfirmButtonPressed();
+                LevelPlayTests.Click(confirm, "m_confirmButton");
                 Assert.Single(Chests());
                 Assert.Equal(5, Currencies.GetCurrencyAmount(CurrencyID.Premium));
             });

@@ -64,6 +64,44 @@ namespace MergeDragons.Tests
             Assert.False(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.IsShowingFor("Level_Grasslands_3"));
         }
 
+        /// A level that costs more energy than the player holds: its panel offers a rewarded video, which, watched,
+        /// credits the energy (rv_chalice_reward) and counts the watch; with the energy the offer goes.
+        [Fact]
+        public void TheLevelPanelsVideoEarnsTheEnergyALevelCosts()
+        {
+            TestGame.Boot();
+            WorldMapManager.Instance.OnWorldFinishedLoading();
+            GGPlayer player = Game.Instance.player;
+            int watched = player.rvChaliceWatchCount;
+            long watchedAt = player.rvChaliceWatchTime;
+            Wallet wallet = Wallet.Take();
+            try
+            {
+                Assert.True(ServiceBoot.RunUntil(GGAds.CanShowRewardedVideo));
+                WorldMap_UIEventHandler.AllLevelsUnlocked = true;        // (Grasslands 3 opens later in the game)
+                LevelData level = LevelDataManager.LevelData["Level_Grasslands_3"];
+                Currencies.CurrencyAmounts[CurrencyID.Energy] = level.EnergyCost - 1;
+                Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
+                UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(level.LevelID).gameObject, "OnClick", null);
+                Assert.True(panel.rewardedVideoButton.activeSelf);
+                int count = player.rvChaliceWatchCount;
+
+                Click(panel, "rewardedVideoButton");
+
+                Assert.True(ServiceBoot.RunUntil(() => player.rvChaliceWatchCount == count + 1));
+                Assert.Equal(level.EnergyCost - 1 + MergeDragonsAppConfig.RV_CHALICE_REWARD, Currencies.GetCurrencyAmount(CurrencyID.Energy));
+                FrameDriver.Run(2);
+                Assert.False(panel.rewardedVideoButton.activeSelf);
+            }
+            finally
+            {
+                WorldMap_UIEventHandler.AllLevelsUnlocked = false;
+                player.rvChaliceWatchCount = watched;
+                player.rvChaliceWatchTime = watchedAt;
+                wallet.Put();
+            }
+        }
+
         [Fact]
         public void EnteringALevelFromTheWorldMapBuildsItsBoardAndGoals()
         {

@@ -23,7 +23,7 @@ namespace MergeDragons.Tests
                     land.Reset();
                     InLevel_UIEventHandler hud = InLevel_UIEventHandler.Instance;
                     Component_NGUI_PremiumLand offer = hud.PremiumLandPopup;
-                    hud.GetComponentInChildren<Component_UIButtonEventHandler>().Land2TimedOffer_Pressed();
+                    LevelPlayTests.Click(hud, "Land2TimedOfferButton");
                     Assert.True(offer.gameObject.activeSelf);
                     Assert.Equal("$4.99", offer.PriceText.text);
                     // (the land can be bought once the camp's dragons have the power)
@@ -32,7 +32,7 @@ namespace MergeDragons.Tests
                     int purchases = StandInStore.Purchases.Count;
                     hud.ShowPremiumLand2TimedOffer(true);
                     Assert.True(offer.PurchaseButton.isEnabled);
-                    offer.Event_PurchaseButtonPressed();
+                    LevelPlayTests.Click(offer, "PurchaseButton");
                     Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));
                     FrameDriver.Run(5);
                     Assert.False(StandInStore.Purchases[purchases].Paid);
@@ -41,7 +41,7 @@ namespace MergeDragons.Tests
 
                     StandInStore.ApproveNextPurchase();
                     hud.ShowPremiumLand2TimedOffer(true);
-                    offer.Event_PurchaseButtonPressed();
+                    LevelPlayTests.Click(offer, "PurchaseButton");
                     Assert.True(TestGame.Until(() => land.Complete));
                     Assert.True(ShopSaveManager.DidPurchasePremiumLand2);
                     Assert.False(offer.gameObject.activeSelf);

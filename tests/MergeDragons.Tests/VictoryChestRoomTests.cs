@@ -25,13 +25,13 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 VictoryChestManager.AddNewChestToInventory("Chest_Victory_T1");     // as the bring-home menu collects it
 
-                Object.FindObjectOfType<Component_NGUI_VictoryChestsEntryButton>().Event_Pressed();
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "VictoryChestsEntryButton");
                 var room = PopupModalsTests.Open<Component_NGUI_ModalVictoryChestRoom>(null);
                 Component_NGUI_VictoryChestRoom_ChestItem chest = room.chestItems[0];
                 Assert.Equal(MatchObjectDefinition.Definitions["Chest_Victory_T1"].Name, chest.labelName.text);
                 Assert.True(chest.buttonStartUnlocking.gameObject.activeSelf);
 
-                chest.ChestPressed();
+                LevelPlayTests.Click(chest, "buttonStartUnlocking");
 
                 Assert.Equal(VictoryChestState.Unlocking, VictoryChestManager.chestsInventory[0].GetState());
                 Assert.True(chest.buttonBuy.gameObject.activeSelf);
@@ -66,14 +66,14 @@ namespace MergeDragons.Tests
                 chest.ChestPressed();
                 var confirm = PopupModalsTests.Open<Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem>(null);
                 Assert.Equal("10", confirm.labelGemCost.text);
-                confirm.ButtonPressed();
+                LevelPlayTests.Click(confirm, "buttonBuy");
                 Assert.Equal(VictoryChestState.Unlocking, VictoryChestManager.chestsInventory[0].GetState());
                 Assert.Equal(9, Currencies.CurrencyAmounts[CurrencyID.Premium]);
 
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 10;
                 PopupManager.Show(new PurchaseConfirmationDefinition(0));
                 FrameDriver.RunUntil(() => confirm == null, 60);
-                PopupModalsTests.Open<Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem>(null).ButtonPressed();
+                LevelPlayTests.Click(PopupModalsTests.Open<Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem>(null), "buttonBuy");
                 Assert.Equal(0, Currencies.CurrencyAmounts[CurrencyID.Premium]);
                 Assert.Equal(VictoryChestState.Empty, VictoryChestManager.chestsInventory[0].GetState());
                 Assert.Single(LevelPlayTests.OnBoard().Except(before), o => o.Definition.PrefabName == "Chest_Victory_T1");
