@@ -47,14 +47,14 @@ namespace MergeDragons.Tests
             Assert.Equal("Leave", dialog.ButtonActionLabel.text);
             Assert.Equal("Stay", dialog.Button.text);
 
-            dialog.RedButtonPressed();
+            LevelPlayTests.Click(dialog, "RedButton");
             FrameDriver.RunUntil(() => dialog == null, 60);
             Assert.True(dialog == null);
             Assert.Equal(new[] { 0, 1, 1 }, new[] { confirmed, declined, closed });
 
             dialog = Open<Component_NGUI_ModalDialog2ButtonPlain>(ModalGeneric2ButtonDefinition.Presets.Simple2Button(
                 "Leave?", "Progress is saved.", "Leave", "Stay", () => confirmed++, () => declined++, () => closed++));
-            dialog.MainButtonPressed();
+            LevelPlayTests.Click(dialog, "ActionButton");
             FrameDriver.RunUntil(() => dialog == null, 60);
             Assert.Equal(new[] { 1, 1, 2 }, new[] { confirmed, declined, closed });
         }
@@ -66,7 +66,7 @@ namespace MergeDragons.Tests
             var dialog = Open<Component_NGUI_ModalDialog1ButtonPlain>(ModalGeneric1ButtonDefinition.Presets.Simple1Button(
                 "Title", "Body", "OK", true, null, true, null, () => confirmed++));
             Assert.Equal("OK", dialog.Button.text);
-            dialog.MainButtonPressed();
+            LevelPlayTests.Click(dialog, "MainButton");
             FrameDriver.RunUntil(() => dialog == null, 60);
             Assert.True(dialog == null);
             Assert.Equal(1, confirmed);
@@ -93,13 +93,13 @@ namespace MergeDragons.Tests
             dialog = Open<Component_NGUI_ModalConfirmPurchase>(ModalDialogDefinition.Presets.PurchaseConfirmation(
                 "Buy?", "A chest", CurrencyID.Stone, 1500, true, () => confirmed++, () => cancelled++));
             Assert.True(dialog.m_confirmButton.enabled);
-            dialog.ConfirmButtonPressed();
+            LevelPlayTests.Click(dialog, "m_confirmButton");
             Assert.Equal(1, confirmed);
             FrameDriver.RunUntil(() => dialog == null, 60);
 
             dialog = Open<Component_NGUI_ModalConfirmPurchase>(ModalDialogDefinition.Presets.PurchaseConfirmation(
                 "Buy?", "A chest", CurrencyID.Stone, 1500, true, () => confirmed++, () => cancelled++));
-            dialog.CloseBoxPressed();
+            LevelPlayTests.Click(dialog, "CloseBox");
             Assert.Equal(new[] { 1, 1 }, new[] { confirmed, cancelled });
             Currencies.CurrencyAmounts.Remove(CurrencyID.Stone);
             if (hadStone) Currencies.CurrencyAmounts[CurrencyID.Stone] = stone;
@@ -159,7 +159,7 @@ namespace MergeDragons.Tests
             FrameDriver.Frame();
             Assert.False(dialog.m_screenBackdrop.gameObject.activeSelf);
 
-            dialog.ConfirmButtonPressed();
+            LevelPlayTests.Click(dialog, "ConfirmButton");
             dialog.ConfirmButtonPressed();
             FrameDriver.RunUntil(() => dialog == null, 60);
             Assert.Equal(new[] { 1, 1 }, new[] { confirmed, closed });
