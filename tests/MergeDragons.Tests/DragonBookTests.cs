@@ -29,7 +29,7 @@ namespace MergeDragons.Tests
                 Assert.Equal(fireObjects, book.GetItems().Length);
                 Assert.Contains(book.GetItems(), i => i.id == dragon.GUID);
 
-                book.OnClose();
+                LevelPlayTests.Click(book, "CloseButton");
                 Assert.True(TestGame.Until(() => Object.FindObjectOfType<DragonBookView>() == null));
             }
             finally

@@ -58,12 +58,12 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 before = LevelPlayTests.OnBoard();
                 VictoryChestManager.AddNewChestToInventory("Chest_Victory_T1");
-                Object.FindObjectOfType<Component_NGUI_VictoryChestsEntryButton>().Event_Pressed();
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "VictoryChestsEntryButton");
                 Component_NGUI_VictoryChestRoom_ChestItem chest = PopupModalsTests.Open<Component_NGUI_ModalVictoryChestRoom>(null).chestItems[0];
-                chest.ChestPressed();
+                LevelPlayTests.Click(chest, "buttonStartUnlocking");
 
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 9;
-                chest.ChestPressed();
+                LevelPlayTests.Click(chest, "buttonBuy");
                 var confirm = PopupModalsTests.Open<Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem>(null);
                 Assert.Equal("10", confirm.labelGemCost.text);
                 LevelPlayTests.Click(confirm, "buttonBuy");
