@@ -22,10 +22,16 @@ namespace MergeDragons.Tests
             Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
             UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(levelID).gameObject, "OnClick", null);
             Assert.True(panel.IsShowingFor(levelID));
-            UICamera.Notify(panel.transform.Find("PlayButton").gameObject, "OnClick", null);
+            Click(panel, "PlayButton");
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Playing));
             FrameDriver.Run(2);
             return Game.Instance.CurrentLevel;
+        }
+
+        /// A click on the button of that path under the screen (its line's click list runs).
+        internal static void Click(Component screen, string button)
+        {
+            UICamera.Notify(screen.transform.Find(button).gameObject, "OnClick", null);
         }
 
         /// Back to the world map as the game goes there; the next Boot puts the test process's world map back.
@@ -56,6 +62,44 @@ namespace MergeDragons.Tests
             UICamera.Notify(locked.gameObject, "OnClick", null);
 
             Assert.False(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.IsShowingFor("Level_Grasslands_3"));
+        }
+
+        /// A level that costs more energy than the player holds: its panel offers a rewarded video, which, watched,
+        /// credits the energy (rv_chalice_reward) and counts the watch; with the energy the offer goes.
+        [Fact]
+        public void TheLevelPanelsVideoEarnsTheEnergyALevelCosts()
+        {
+            TestGame.Boot();
+            WorldMapManager.Instance.OnWorldFinishedLoading();
+            GGPlayer player = Game.Instance.player;
+            int watched = player.rvChaliceWatchCount;
+            long watchedAt = player.rvChaliceWatchTime;
+            Wallet wallet = Wallet.Take();
+            try
+            {
+                Assert.True(ServiceBoot.RunUntil(GGAds.CanShowRewardedVideo));
+                WorldMap_UIEventHandler.AllLevelsUnlocked = true;        // (Grasslands 3 opens later in the game)
+                LevelData level = LevelDataManager.LevelData["Level_Grasslands_3"];
+                Currencies.CurrencyAmounts[CurrencyID.Energy] = level.EnergyCost - 1;
+                Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
+                UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(level.LevelID).gameObject, "OnClick", null);
+                Assert.True(panel.rewardedVideoButton.activeSelf);
+                int count = player.rvChaliceWatchCount;
+
+                Click(panel, "rewardedVideoButton");
+
+                Assert.True(ServiceBoot.RunUntil(() => player.rvChaliceWatchCount == count + 1));
+                Assert.Equal(level.EnergyCost - 1 + MergeDragonsAppConfig.RV_CHALICE_REWARD, Currencies.GetCurrencyAmount(CurrencyID.Energy));
+                FrameDriver.Run(2);
+                Assert.False(panel.rewardedVideoButton.activeSelf);
+            }
+            finally
+            {
+                WorldMap_UIEventHandler.AllLevelsUnlocked = false;
+                player.rvChaliceWatchCount = watched;
+                player.rvChaliceWatchTime = watchedAt;
+                wallet.Put();
+            }
         }
 
         [Fact]
@@ -179,6 +223,9 @@ namespace MergeDragons.Tests
                 Assert.Equal(LevelStateID.Complete, level.State);
                 // The win reaches Adjust as the level complete event, under its token (GG_ADJUST_TOKEN_LEVEL_COMPLETE).
                 Assert.Equal("YOUR_ADJUST_TOKEN_LEVEL_COMPLETE", com.adjust.sdk.Adjust.Events.Single().EventToken);
+                Input.SetKey(KeyCode.Escape, false);        // the back key leaves no won level before its win is counted
+                FrameDriver.Run(2);
+                Assert.Same(level, Game.Instance.CurrentLevel);
                 // The land heals, the stars, time and points are tallied; a tap goes on to the bring-home menu, and the
                 // player leaves through it to the world map with the level won and its progress reward earned.
                 Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally && InLevel_UIEventHandler.Instance.Win_Label_YourScore.text == level.Points.ToString(), 0.25f));
@@ -186,7 +233,7 @@ namespace MergeDragons.Tests
                 Input.SetMouseButton(0, true);
                 Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
                 Input.SetMouseButton(0, false);
-                InLevel_UIEventHandler.Instance.DoneWithBringHomeMenuClicked();
+                Click(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform, "DoneButton");
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
                 Assert.Equal(won + 1, level.Data.TimesWon);
                 Assert.True(level.Data.EverCompleted);
