@@ -22,7 +22,6 @@ public class LTDescr
     internal LTDescr(TweenRun run) { m_Run = run; }
 
     public int id { get { return m_Run.Id; } }
-    public int uniqueId { get { return m_Run.Id; } }
 
     public LTDescr setEase(LeanTweenType easeType)
     {
@@ -31,15 +30,12 @@ public class LTDescr
         return this;
     }
     public LTDescr setEaseInOutQuad() { return setEase(LeanTweenType.easeInOutQuad); }
-    public LTDescr setEaseOutQuad() { return setEase(LeanTweenType.easeOutQuad); }
-    public LTDescr setEaseLinear() { return setEase(LeanTweenType.linear); }
     public LTDescr setDelay(float delay) { m_Run.Delay = delay; return this; }
     public LTDescr setOnComplete(Action onComplete) { m_Run.OnComplete = onComplete; return this; }
     /// <summary>Called each frame with the tween's value (for value tweens the eased number, else the eased 0..1 progress).</summary>
     public LTDescr setOnUpdate(Action<float> onUpdate) { m_OnUpdate = onUpdate; return this; }
     /// <summary>Plays forwards and back for ever (loops &lt;= 0) or the given number of times.</summary>
     public LTDescr setLoopPingPong(int loops = -1) { m_Run.PingPong = true; m_Run.Loops = loops <= 0 ? -1 : loops * 2; return this; }
-    public LTDescr setLoopCount(int loops) { m_Run.Loops = loops <= 0 ? -1 : loops; return this; }
 
     /// <summary>For a coroutine: waits until the tween has ended (or was cancelled).</summary>
     public IEnumerator Wait()
@@ -118,7 +114,6 @@ public static class LeanTween
     public static void resume(int uniqueId) { TweenRun r = TweenEngine.Find(uniqueId); if (r != null) r.Paused = false; }
     public static void cancel(int uniqueId) { TweenEngine.Kill(TweenEngine.Find(uniqueId), false); }
     public static void cancel(GameObject gameObject) { foreach (TweenRun r in TweenEngine.All.Where(r => r.Owner == Owner && ReferenceEquals(r.Target, gameObject))) TweenEngine.Kill(r, false); }
-    public static bool isTweening(GameObject gameObject) { return TweenEngine.All.Any(r => r.Owner == Owner && ReferenceEquals(r.Target, gameObject)); }
 
     /// <summary>Drops every LeanTween tween without calling back (a fresh start, for tests).</summary>
     public static void reset() { cancelAll(false); }

@@ -1,4 +1,4 @@
-// Stand-in for iTween: MoveTo/MoveBy/ScaleTo take the usual Hashtable of arguments ("x", "y", "z",
+// Stand-in for iTween: MoveBy/ScaleTo take the usual Hashtable of arguments ("x", "y", "z",
 // "position", "scale", "amount", "time", "delay", "easetype", "looptype", "islocal", "name", "oncomplete",
 // "oncompletetarget", "oncompleteparams"); PunchScale and ShakePosition swing the object by "amount" about where it
 // starts and bring it back; ValueTo runs "from" to "to", handing each value to its "onupdate" (an Action<object>).
@@ -34,7 +34,6 @@ public class iTween : MonoBehaviour
         return table;
     }
 
-    public static void MoveTo(GameObject target, Hashtable args) { Vector(target, args, false, false); }
     public static void MoveBy(GameObject target, Hashtable args) { Vector(target, args, false, true); }
     public static void ScaleTo(GameObject target, Hashtable args) { Vector(target, args, true, false); }
     public static void PunchScale(GameObject target, Hashtable args) { Swing(target, args, true, t => Vector3.one * Mathf.Sin(t * Mathf.PI)); }
@@ -61,7 +60,6 @@ public class iTween : MonoBehaviour
         foreach (TweenRun r in TweenEngine.All.Where(r => r.Owner == Owner && ReferenceEquals(r.Target, target))) TweenEngine.Kill(r, false);
     }
     public static void Stop() { foreach (TweenRun r in TweenEngine.All.Where(r => r.Owner == Owner)) TweenEngine.Kill(r, false); }
-    public static void StopByName(string name) { foreach (TweenRun r in TweenEngine.All.Where(r => r.Owner == Owner && r.Name == name)) TweenEngine.Kill(r, false); }
     public static int Count(GameObject target) { return TweenEngine.All.Count(r => r.Owner == Owner && ReferenceEquals(r.Target, target)); }
 
     static void Vector(GameObject target, Hashtable args, bool scale, bool by)
