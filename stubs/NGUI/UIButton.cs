@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIButton: a clickable widget whose onClick delegates run when it is clicked
-// (UICamera sends OnClick), unless it is disabled; keeps the sprite names it swaps by state.
+// (UICamera sends OnClick), unless it is disabled; keeps its normal sprite name.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,9 +7,6 @@ public class UIButton : UIButtonColor
 {
     public static UIButton current;
 
-    public string hoverSprite;
-    public string pressedSprite;
-    public string disabledSprite;
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     [System.NonSerialized] bool mEnabled = true;
@@ -50,13 +47,7 @@ public class UIButton : UIButtonColor
         UISprite s = Target<UISprite>();
         if (s == null) return;
         string normal = normalSprite;
-        switch (state)
-        {
-            case State.Hover: if (!string.IsNullOrEmpty(hoverSprite)) s.spriteName = hoverSprite; break;
-            case State.Pressed: if (!string.IsNullOrEmpty(pressedSprite)) s.spriteName = pressedSprite; break;
-            case State.Disabled: if (!string.IsNullOrEmpty(disabledSprite)) s.spriteName = disabledSprite; break;
-            default: if (normal != null) s.spriteName = normal; break;
-        }
+        if (state == State.Normal && normal != null) s.spriteName = normal;
     }
 
     /// <summary>Runs the onClick delegates, as a click on the button does.</summary>

@@ -6,7 +6,6 @@ using UnityEngine;
 public class UICamera : MonoBehaviour
 {
     public static List<UICamera> list = new List<UICamera>();
-    public static GameObject currentTouchObject;
     /// <summary>The UI object under the pointer: none unless a run sets it (no touch input is read).</summary>
     public static GameObject hoveredObject;
 
@@ -29,8 +28,6 @@ public class UICamera : MonoBehaviour
     public static void Notify(GameObject go, string funcName, object obj)
     {
         if (go == null || !go.activeInHierarchy) return;
-        currentTouchObject = go;
         go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-        currentTouchObject = null;
     }
 }

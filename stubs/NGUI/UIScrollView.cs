@@ -9,21 +9,16 @@ public class UIScrollView : MonoBehaviour
     public Movement movement = Movement.Horizontal;
     /// <summary>Where the content starts: (0, 1) is its top-left.</summary>
     public Vector2 contentPivot = new Vector2(0f, 1f);
-    public Vector3 currentMomentum = Vector3.zero;
 
     [System.NonSerialized] Vector2 mDragAmount;
 
-    /// <summary>How far the content is scrolled, 0..1 on each axis.</summary>
-    public Vector2 dragAmount { get { return mDragAmount; } }
-
-    /// <summary>Scrolls to the drag amount (0..1 on each axis) and stops any momentum.</summary>
+    /// <summary>Scrolls to the drag amount (0..1 on each axis).</summary>
     public void SetDragAmount(float x, float y, bool updateScrollbars = false)
     {
         mDragAmount = new Vector2(Mathf.Clamp01(x), Mathf.Clamp01(y));
-        currentMomentum = Vector3.zero;
     }
 
-    /// <summary>Scrolls back to the start of the content (its pivot), with no momentum.</summary>
+    /// <summary>Scrolls back to the start of the content (its pivot).</summary>
     public void ResetPosition()
     {
         SetDragAmount(contentPivot.x, 1f - contentPivot.y);

@@ -1,5 +1,5 @@
-// Stand-in for NGUI's UIToggle: an on/off check box, one of a group when group is set; shows its state on its
-// active sprite and runs onChange when it changes (if asked to).
+// Stand-in for NGUI's UIToggle: an on/off check box, one of a group when group is set; runs onChange
+// when it changes (if asked to).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,7 +9,6 @@ public class UIToggle : MonoBehaviour
     public static UIToggle current;
 
     public int group = 0;
-    public UIWidget activeSprite;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [System.NonSerialized] bool mIsActive;
@@ -22,7 +21,6 @@ public class UIToggle : MonoBehaviour
     /// <summary>Sets the state; turning on turns the others of its group off; runs onChange if notify.</summary>
     public void Set(bool state, bool notify = true)
     {
-        if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
         if (mIsActive == state) return;
         mIsActive = state;
         if (state && group != 0)

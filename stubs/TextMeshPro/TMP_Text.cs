@@ -12,10 +12,8 @@ namespace TMPro
         public TextMeshProFont font { get; set; }
         public Color color { get; set; } = Color.white;
         public float fontSize { get; set; } = 36f;
-        public bool richText { get; set; } = true;
 
         public void SetText(string sourceText) { text = sourceText; }
-        public string GetParsedText() { return System.Text.RegularExpressions.Regex.Replace(m_text, "<[^>]*>", string.Empty); }
     }
 
     /// <summary>Text drawn in the world (a mesh renderer in Unity).</summary>
