@@ -1,4 +1,4 @@
-// Stand-in for Fabric.Crashlytics (crash reporting): nothing is sent. Logs, keys, the user id and the recorded
+// Stand-in for Fabric.Crashlytics (crash reporting): nothing is sent. Logs, keys and the recorded
 // exceptions are kept here for a run to read, and written to the console (not through Debug.Log, whose handlers
 // may themselves call Crashlytics).
 using System;
@@ -13,7 +13,6 @@ namespace Fabric.Crashlytics
         public static readonly List<string> Logs = new List<string>();
         public static readonly Dictionary<string, string> Keys = new Dictionary<string, string>();
         public static readonly List<RecordedException> Exceptions = new List<RecordedException>();
-        public static string UserIdentifier { get; private set; }
 
         public static void Log(string message)
         {
@@ -28,7 +27,6 @@ namespace Fabric.Crashlytics
 
         public static void SetUserIdentifier(string identifier)
         {
-            UserIdentifier = identifier;
             Console.Out.WriteLine("[Crashlytics] user " + identifier);
         }
 

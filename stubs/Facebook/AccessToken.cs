@@ -13,13 +13,11 @@ namespace Facebook.Unity
         {
             TokenString = tokenString;
             UserId = userId;
-            ExpirationTime = expirationTime;
             Permissions = new List<string>(permissions ?? new string[0]);
         }
 
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
-        public DateTime ExpirationTime { get; private set; }
         public IEnumerable<string> Permissions { get; private set; }
 
         public override string ToString() { return "AccessToken(" + UserId + ", " + string.Join(",", Permissions) + ")"; }

@@ -1,5 +1,5 @@
 // Stand-in for the Helpshift SDK for Unity (customer support: FAQs and conversations). No Helpshift screen or server:
-// install and showFAQs are recorded and logged; requestUnreadMessagesCount answers "0" unread messages with the
+// install is logged, showFAQs recorded and logged; requestUnreadMessagesCount answers "0" unread messages with the
 // message didReceiveUnreadMessagesCount, sent (as the SDK's UnitySendMessage does) to the live objects whose
 // components have that method.
 using System.Collections.Generic;
@@ -13,12 +13,10 @@ namespace Helpshift
 
         public static HelpshiftSdk getInstance() { return s_Instance; }
 
-        public bool Installed { get; private set; }
         public readonly List<Dictionary<string, object>> ShownFAQs = new List<Dictionary<string, object>>();
 
         public void install()
         {
-            Installed = true;
             Debug.Log("[Helpshift stand-in] installed");
         }
 

@@ -37,7 +37,6 @@ namespace I2.Loc
 
         public static List<string> GetAllLanguages() { InitializeIfNeeded(); return new List<string>(s_Languages); }
         public static List<string> GetAllLanguagesCode() { InitializeIfNeeded(); return new List<string>(s_Codes); }
-        public static bool HasLanguage(string language) { InitializeIfNeeded(); return s_Languages.Any(l => string.Equals(l, language, StringComparison.OrdinalIgnoreCase)); }
 
         public static string GetLanguageCode(string language)
         {
@@ -90,8 +89,6 @@ namespace I2.Loc
                 s_Terms[row[0]] = cells;
             }
         }
-
-        public static void ResetTable() { s_Terms = null; s_Current = 0; }
 
         static void SetLanguage(int index)
         {

@@ -13,8 +13,6 @@ namespace I2.Loc
 
         public string Term { get { return mTerm; } set { mTerm = value; OnLocalize(); } }
 
-        public void SetTerm(string primary) { Term = primary; }
-
         void OnEnable() { OnLocalize(); }
 
         public void OnLocalize()

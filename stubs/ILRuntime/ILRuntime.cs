@@ -48,7 +48,6 @@ namespace ILRuntime.CLR.Method
         public CLRMethod(MethodBase method) { MethodInfo = method; }
         public MethodBase MethodInfo { get; private set; }
         public string Name { get { return MethodInfo.Name; } }
-        public int ParameterCount { get { return MethodInfo.GetParameters().Length; } }
         public bool IsStatic { get { return MethodInfo.IsStatic; } }
     }
 }
@@ -80,8 +79,6 @@ namespace ILRuntime.Runtime.Enviorment
         readonly Dictionary<MethodBase, CLRRedirectionDelegate> m_Redirections = new Dictionary<MethodBase, CLRRedirectionDelegate>();
         readonly Dictionary<Type, CLRCreateArrayInstanceDelegate> m_ArrayMakers = new Dictionary<Type, CLRCreateArrayInstanceDelegate>();
 
-        public Dictionary<MethodBase, CLRRedirectionDelegate> RedirectMap { get { return m_Redirections; } }
-
         /// <summary>Runs the handler instead of the method when interpreted code calls it (a null method is skipped).</summary>
         public void RegisterCLRMethodRedirection(MethodBase mi, CLRRedirectionDelegate func)
         {
@@ -91,12 +88,6 @@ namespace ILRuntime.Runtime.Enviorment
         public void RegisterCLRCreateArrayInstance(Type t, CLRCreateArrayInstanceDelegate createArray)
         {
             if (t != null && createArray != null) m_ArrayMakers[t] = createArray;
-        }
-
-        public object CreateArrayInstance(Type t, int size)
-        {
-            CLRCreateArrayInstanceDelegate make;
-            return m_ArrayMakers.TryGetValue(t, out make) ? make(size) : Array.CreateInstance(t, size);
         }
 
         /// <summary>Calls the redirection registered for the method with `instance` (for an instance method) then the arguments; returns its result.</summary>

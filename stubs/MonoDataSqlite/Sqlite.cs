@@ -26,7 +26,6 @@ namespace Mono.Data.Sqlite
             get { using (var c = new Ms.SqliteConnection("Data Source=:memory:")) { c.Open(); return c.ServerVersion; } }
         }
 
-        public string ConnectionString { get { return m_Inner.ConnectionString; } }
         public ConnectionState State { get { return m_Inner.State; } }
         public string DataSource { get { return m_Inner.DataSource; } }
 
@@ -139,7 +138,6 @@ namespace Mono.Data.Sqlite
         internal SqliteDataReader(Ms.SqliteDataReader inner) { m_Inner = inner; }
 
         public int FieldCount { get { return m_Inner.FieldCount; } }
-        public bool HasRows { get { return m_Inner.HasRows; } }
         public object this[int ordinal] { get { return GetValue(ordinal); } }
         public object this[string name] { get { return GetValue(m_Inner.GetOrdinal(name)); } }
 
@@ -149,10 +147,7 @@ namespace Mono.Data.Sqlite
         public string GetDataTypeName(int ordinal) { return m_Inner.GetDataTypeName(ordinal); }
         public object GetValue(int ordinal) { return m_Inner.GetValue(ordinal); }
         public int GetOrdinal(string name) { return m_Inner.GetOrdinal(name); }
-        public bool IsDBNull(int ordinal) { return m_Inner.IsDBNull(ordinal); }
         public string GetString(int ordinal) { return m_Inner.GetString(ordinal); }
-        public int GetInt32(int ordinal) { return m_Inner.GetInt32(ordinal); }
-        public long GetInt64(int ordinal) { return m_Inner.GetInt64(ordinal); }
         public double GetDouble(int ordinal) { return m_Inner.GetDouble(ordinal); }
         public void Close() { m_Inner.Close(); }
         public void Dispose() { m_Inner.Dispose(); }

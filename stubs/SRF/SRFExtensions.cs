@@ -21,14 +21,6 @@ namespace SRF
             foreach (T component in obj.GetComponents<T>()) UnityEngine.Object.Destroy(component);
         }
 
-        /// <summary>Destroys the GameObject's component of type T, if it has one; tells whether it had.</summary>
-        public static bool RemoveComponentIfExists<T>(this GameObject obj) where T : Component
-        {
-            T component = obj.GetComponent<T>();
-            if (component == null) return false;
-            UnityEngine.Object.Destroy(component);
-            return true;
-        }
     }
 
     public static class SRFIListExtensions

@@ -5,12 +5,6 @@ using System;
 namespace Sirenix.OdinInspector
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
-    public sealed class ShowInInspectorAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
-    public sealed class ReadOnlyAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
     public sealed class InfoBoxAttribute : Attribute
     {
         public InfoBoxAttribute(string message) { Message = message; }

@@ -22,27 +22,20 @@ namespace UnityEngine.Purchasing
 
         static int s_ApprovedCount;
         static int s_TransactionCounter;
-        static readonly Dictionary<string, ProductMetadata> s_Metadata = new Dictionary<string, ProductMetadata>();
-
         public static readonly List<PurchaseRecord> Purchases = new List<PurchaseRecord>();
         public static Controller Current { get; internal set; }
 
         /// <summary>Makes the next purchase pay (for tests only).</summary>
         public static void ApproveNextPurchase() { s_ApprovedCount++; }
 
-        /// <summary>Sets the store metadata (price, title) of a product before Initialize; else it has none.</summary>
-        public static void SetMetadata(string productId, ProductMetadata metadata) { s_Metadata[productId] = metadata; }
-
         internal static ProductMetadata MetadataFor(string productId)
         {
-            ProductMetadata metadata;
-            return s_Metadata.TryGetValue(productId, out metadata) ? metadata : new ProductMetadata("", productId, "", "USD", 0m);
+            return new ProductMetadata("", productId, "", "USD", 0m);
         }
 
         public static void Reset()
         {
             s_ApprovedCount = 0;
-            s_Metadata.Clear();
             Purchases.Clear();
             Current = null;
         }

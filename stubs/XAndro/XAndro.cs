@@ -1,5 +1,5 @@
 // Stand-in for XAndro, the Android store SDK through which Billing starts a purchase (XAndro.instance
-// .onLanuchBillingFlow). No store app is opened: the flow is recorded and hands the pay id straight back, so that
+// .onLanuchBillingFlow). No store app is opened: the flow is logged and hands the pay id straight back, so that
 // Billing goes on to IStoreController.InitiatePurchase, where the Unity IAP stand-in decides paid or unpaid.
 using System;
 using System.Collections.Generic;
@@ -9,12 +9,8 @@ public class XAndro
 {
     public static readonly XAndro instance = new XAndro();
 
-    /// <summary>Each billing flow started: (store product id, pay id).</summary>
-    public readonly List<KeyValuePair<string, string>> BillingFlows = new List<KeyValuePair<string, string>>();
-
     public void onLanuchBillingFlow(string productId, string payId, Action<string> onFlowDone)
     {
-        BillingFlows.Add(new KeyValuePair<string, string>(productId, payId));
         Debug.Log("[XAndro stand-in] billing flow for " + productId + " (" + payId + ")");
         if (onFlowDone != null) onFlowDone(payId);
     }
