@@ -35,7 +35,6 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
-        public static event Action quitting;
         public static event Action<bool> focusChanged;
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
@@ -65,24 +64,15 @@ namespace UnityEngine
 
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isFocused { get; internal set; } = true;
-        public static bool isBatchMode { get { return true; } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.example.app";
         public static string productName { get; set; } = "MergeDragons";
-        public static string companyName { get; set; } = "BrataRen";
-        public static string unityVersion { get { return "2019.4.0f1"; } }
-        public static string buildGUID { get { return ""; } }
-        public static string installerName { get { return ""; } }
         public static bool genuine { get { return true; } }
-        public static bool genuineCheckAvailable { get { return false; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
         /// <summary>The addresses that OpenURL was asked to open, in order.</summary>
         public static readonly List<string> OpenedURLs = new List<string>();
@@ -95,11 +85,8 @@ namespace UnityEngine
             if (IsQuitting) return;
             IsQuitting = true;
             FrameDriver.Quit();
-            quitting?.Invoke();
         }
         static readonly Dictionary<LogType, StackTraceLogType> s_StackTraceLogTypes = new Dictionary<LogType, StackTraceLogType>();
         public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) { s_StackTraceLogTypes[logType] = stackTraceType; }
-        public static StackTraceLogType GetStackTraceLogType(LogType logType) { return s_StackTraceLogTypes.TryGetValue(logType, out StackTraceLogType t) ? t : StackTraceLogType.ScriptOnly; }
-        internal static void RaiseFocus(bool focused) { isFocused = focused; focusChanged?.Invoke(focused); }
     }
 }

@@ -1,12 +1,12 @@
 // Stand-in for the Unity engine's asset types: ScriptableObject and art (textures, sprites, audio clips,
-// materials, shaders, fonts). Art is a blank placeholder that keeps what is set on it; nothing is drawn or played.
+// materials, shaders). Art is a blank placeholder that keeps what is set on it; nothing is drawn or played.
 using System;
 
 namespace UnityEngine
 {
     internal static class Placeholder
     {
-        internal static bool IsArt(Type t) { return typeof(Texture).IsAssignableFrom(t) || t == typeof(Sprite) || t == typeof(AudioClip) || t == typeof(Material) || t == typeof(Shader) || t == typeof(Font); }
+        internal static bool IsArt(Type t) { return typeof(Texture).IsAssignableFrom(t) || t == typeof(Sprite) || t == typeof(AudioClip) || t == typeof(Material) || t == typeof(Shader); }
         internal static Object Create(Type t, string name)
         {
             if (t == typeof(Texture)) t = typeof(Texture2D);
@@ -37,9 +37,6 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public class Texture2D : Texture
@@ -53,19 +50,11 @@ namespace UnityEngine
             this.width = width; this.height = height; format = textureFormat;
             m_Pixels = new Color32[Math.Max(0, width * height)];
         }
-        public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels32(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new Color32(255, 255, 255, 255), 16))); return t; } }
-        public static Texture2D blackTexture { get { return new Texture2D(4, 4); } }
-        public Color GetPixel(int x, int y) { int i = y * width + x; return i >= 0 && i < m_Pixels.Length ? (Color)m_Pixels[i] : Color.clear; }
-        public void SetPixel(int x, int y, Color color) { int i = y * width + x; if (i >= 0 && i < m_Pixels.Length) m_Pixels[i] = color; }
-        public Color[] GetPixels() { return Array.ConvertAll(m_Pixels, c => (Color)c); }
-        public void SetPixels(Color[] colors) { m_Pixels = Array.ConvertAll(colors, c => (Color32)c); }
-        public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
         public void SetPixels32(Color32[] colors) { m_Pixels = (Color32[])colors.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public bool Resize(int width, int height) { this.width = width; this.height = height; m_Pixels = new Color32[width * height]; return true; }
-        public byte[] GetRawTextureData() { var b = new byte[m_Pixels.Length * 4]; for (int i = 0; i < m_Pixels.Length; i++) { b[i * 4] = m_Pixels[i].r; b[i * 4 + 1] = m_Pixels[i].g; b[i * 4 + 2] = m_Pixels[i].b; b[i * 4 + 3] = m_Pixels[i].a; } return b; }
         /// <summary>Keeps the bytes as the image and takes the size from a PNG or JPEG header (the pixels stay
         /// blank); other data is refused and, as in Unity, leaves the 8x8 "missing image" texture.</summary>
         public bool LoadImage(byte[] data)
@@ -180,7 +169,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
@@ -206,7 +194,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
 
     public class Material : Object
@@ -219,23 +206,10 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
         public int renderQueue { get; set; } = 2000;
-        public bool HasProperty(string name) { return m_Properties.ContainsKey(name); }
-        public void SetColor(string name, Color value) { m_Properties[name] = value; }
-        public Color GetColor(string name) { return m_Properties.TryGetValue(name, out object v) ? (Color)v : Color.clear; }
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
         public float GetFloat(string name) { return m_Properties.TryGetValue(name, out object v) ? (float)v : 0f; }
         public void SetInt(string name, int value) { m_Properties[name] = (float)value; }
         public int GetInt(string name) { return (int)GetFloat(name); }
-        public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
-        public Texture GetTexture(string name) { return m_Properties.TryGetValue(name, out object v) ? v as Texture : null; }
-        public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
-        public Vector4 GetVector(string name) { return m_Properties.TryGetValue(name, out object v) ? (Vector4)v : Vector4.zero; }
     }
 
-    public class Font : Object
-    {
-        public Material material { get; set; }
-        public bool dynamic { get { return true; } }
-        public int fontSize { get; set; }
-    }
 }

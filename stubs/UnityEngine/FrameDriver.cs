@@ -1,6 +1,6 @@
 // The stand-in's own frame driver (not a Unity API): it does the engine's part of each frame.
 // Frame() advances Time, runs Start before a behaviour's first Update, Update, the coroutines,
-// Invoke/InvokeRepeating, LateUpdate, OnGUI and the end-of-frame work (WaitForEndOfFrame, Destroy).
+// Invoke, LateUpdate, OnGUI and the end-of-frame work (WaitForEndOfFrame, Destroy).
 // As Unity's UnitySynchronizationContext, an await in a script callback (or during a frame) resumes on the
 // engine's thread, in the frame after its task ends, not on a pool thread.
 using System;
@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public static class FrameDriver
     {
-        class Invocation { public MonoBehaviour Target; public string Method; public float Due; public float Repeat; }
+        class Invocation { public MonoBehaviour Target; public string Method; public float Due; }
         class Timed { public float Due; public Action Action; }
 
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
@@ -78,8 +78,8 @@ namespace UnityEngine
             Tweens?.Invoke();
             foreach (Invocation inv in s_Invokes.Where(i => i.Due <= Time.time).ToArray())
             {
-                if (inv.Repeat > 0f) inv.Due += Math.Max(inv.Repeat, 1e-4f); else s_Invokes.Remove(inv);
-                if (inv.Target.m_Destroyed) { s_Invokes.Remove(inv); continue; }
+                s_Invokes.Remove(inv);
+                if (inv.Target.m_Destroyed) continue;
                 inv.Target.InvokeMessage(inv.Method, null);
             }
             foreach (Coroutine c in s_Coroutines.ToArray()) if (!c.m_EndOfFrame) c.Step();
@@ -105,8 +105,6 @@ namespace UnityEngine
 
         /// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the engine does.</summary>
         public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
-        /// <summary>Sends OnApplicationFocus(focused) to every live behaviour.</summary>
-        public static void Focus(bool focused) { Broadcast("OnApplicationFocus", focused); }
         /// <summary>Sends OnApplicationQuit to every live behaviour.</summary>
         public static void Quit() { Broadcast("OnApplicationQuit", null); }
 
@@ -138,9 +136,9 @@ namespace UnityEngine
             foreach (Coroutine c in s_Coroutines.Where(c => match(c)).ToArray()) c.Finish();
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            s_Invokes.Add(new Invocation { Target = target, Method = method, Due = Time.time + Math.Max(0f, time), Repeat = repeat });
+            s_Invokes.Add(new Invocation { Target = target, Method = method, Due = Time.time + Math.Max(0f, time) });
         }
         internal static void CancelInvoke(MonoBehaviour target, string method) { s_Invokes.RemoveAll(i => i.Target == target && (method == null || i.Method == method)); }
         internal static bool IsInvoking(MonoBehaviour target, string method) { return s_Invokes.Any(i => i.Target == target && (method == null || i.Method == method)); }

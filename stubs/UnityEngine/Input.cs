@@ -21,9 +21,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
@@ -46,8 +44,6 @@ namespace UnityEngine
         public static Gyroscope gyro { get; } = new Gyroscope();
         /// <summary>Where the mouse is, in screen pixels; a run sets it.</summary>
         public static Vector3 mousePosition { get; set; }
-        /// <summary>The stand-in's own: the value GetAxis(name) gives until changed.</summary>
-        public static void SetAxis(string name, float value) { s_Axes[name] = value; }
         public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
         public static bool GetMouseButton(int button) { return s_Keys.TryGetValue(KeyCode.Mouse0 + button, out Change c) && c.Down; }
 

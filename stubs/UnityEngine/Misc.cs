@@ -1,6 +1,6 @@
 // Stand-ins for the Unity engine's small namespaces that the callers import: UnityEngine.Assertions
 // (Assert, failing by throwing AssertionException as Unity does in a development build),
-// UnityEngine.Profiling (Profiler: samples are not measured), UnityEngine.SocialPlatforms and UnityEngine.iOS.
+// UnityEngine.Profiling (an empty Profiler), UnityEngine.SocialPlatforms and UnityEngine.iOS.
 using System;
 
 namespace UnityEngine.Assertions
@@ -17,18 +17,8 @@ namespace UnityEngine.Assertions
             Debug.LogAssertion(userMessage == null ? message : message + "\n" + userMessage);
             throw new AssertionException(message, userMessage);
         }
-        public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
-        public static void IsFalse(bool condition, string message = null) { if (condition) Fail("Value was True", message); }
         public static void IsNull(object value, string message = null) { if (!IsNullValue(value)) Fail("Value was not Null", message); }
         public static void IsNotNull(object value, string message = null) { if (IsNullValue(value)) Fail("Value was Null", message); }
-        public static void AreEqual<T>(T expected, T actual, string message = null)
-        {
-            if (!System.Collections.Generic.EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Values are not equal.\nExpected: " + expected + " == " + actual, message);
-        }
-        public static void AreNotEqual<T>(T expected, T actual, string message = null)
-        {
-            if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Values are equal.\nExpected: " + expected + " != " + actual, message);
-        }
         static bool IsNullValue(object value) { return value == null || (value is Object o && o == null); }
     }
 }
@@ -37,8 +27,6 @@ namespace UnityEngine.Profiling
 {
     public static class Profiler
     {
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
     }
 }
 

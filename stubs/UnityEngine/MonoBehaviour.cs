@@ -13,9 +13,6 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         internal bool m_Awoken, m_Started, m_EnabledCalled;
 
-        public bool useGUILayout { get; set; }
-        public bool runInEditMode { get; set; }
-
         public static void print(object message) { Debug.Log(message); }
 
         internal static MethodInfo FindMethod(Type type, string name)
@@ -114,8 +111,7 @@ namespace UnityEngine
         #endregion
 
         #region Invoke
-        public void Invoke(string methodName, float time) { FrameDriver.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { FrameDriver.AddInvoke(this, methodName, time, repeatRate); }
+        public void Invoke(string methodName, float time) { FrameDriver.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { FrameDriver.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { FrameDriver.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return FrameDriver.IsInvoking(this, null); }

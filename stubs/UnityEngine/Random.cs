@@ -13,7 +13,6 @@ namespace UnityEngine
         /// <summary>Max exclusive, as Unity's int Range; returns min when max &lt;= min.</summary>
         public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
         public static Vector2 insideUnitCircle { get { float a = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
-        public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
         public static Vector3 onUnitSphere
         {
             get
@@ -23,6 +22,5 @@ namespace UnityEngine
             }
         }
         public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
-        public static Color ColorHSV() { return Color.HSVToRGB(value, value, value); }
     }
 }

@@ -46,9 +46,4 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// <summary>Stand-in for a 3D text mesh: keeps its text; nothing is drawn.</summary>
-    public class TextMesh : Component
-    {
-        public string text { get; set; }
-    }
 }

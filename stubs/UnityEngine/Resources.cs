@@ -64,24 +64,6 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(Load(path, type)); }
 
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static Object[] LoadAll(string path, Type type)
-        {
-            var found = new List<Object>();
-            if (RootPath == null) return found.ToArray();
-            string dir = Path.Combine(RootPath, path);
-            if (!Directory.Exists(dir)) return found.ToArray();
-            foreach (string f in Directory.GetFiles(dir))
-            {
-                Object o = Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)), type);
-                if (o != null) found.Add(o);
-            }
-            return found.ToArray();
-        }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 
     public class ResourceRequest : AsyncOperation

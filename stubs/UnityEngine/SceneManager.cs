@@ -19,9 +19,7 @@ namespace UnityEngine.SceneManagement
         public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
         public int buildIndex { get { return SceneManager.s_BuildIndices.TryGetValue(name, out int i) ? i : -1; } }
         public int handle { get { return m_Handle; } }
-        public bool isLoaded { get { int h = m_Handle; return SceneManager.s_Loaded.Any(s => s.m_Handle == h); } }
         public bool IsValid() { return m_Handle != 0; }
-        public GameObject[] GetRootGameObjects() { return GameObject.s_Live.Where(g => g.transform.parent == null).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
         public override bool Equals(object other) { return other is Scene s && s == this; }
@@ -40,7 +38,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount { get { return s_Loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return s_BuildIndices.Count; } }
         public static Scene GetActiveScene() { return s_Active; }
         public static Scene GetSceneAt(int index) { return s_Loaded[index]; }
         public static Scene GetSceneByName(string name) { return s_Loaded.FirstOrDefault(s => s.name == name); }
@@ -67,21 +64,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single) SetActiveScene(scene);
             sceneLoaded?.Invoke(scene, mode);
             if (mode == LoadSceneMode.Single) FrameDriver.Broadcast("OnLevelWasLoaded", scene.buildIndex);
-        }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            var op = new AsyncOperation { isDone = false };
-            FrameDriver.EndOfFrame(() => { LoadScene(sceneName, mode); op.Complete(); });
-            return op;
-        }
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            Scene s = GetSceneByName(sceneName);
-            s_Loaded.Remove(s);
-            sceneUnloaded?.Invoke(s);
-            return new AsyncOperation();
         }
     }
 }

@@ -48,8 +48,6 @@ namespace UnityEngine.Networking
             return request;
         }
 
-        public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation(this);

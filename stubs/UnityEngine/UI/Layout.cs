@@ -34,7 +34,6 @@ namespace UnityEngine.UI
     public class ContentSizeFitter : EventSystems.UIBehaviour
     {
         public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
-        public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
     }
 
