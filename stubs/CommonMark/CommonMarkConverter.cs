@@ -78,7 +78,6 @@ namespace CommonMark
                     ListData = new ListData
                     {
                         ListType = list.IsOrdered ? ListType.Ordered : ListType.Bullet,
-                        BulletChar = list.BulletType,
                         Start = int.TryParse(list.OrderedStart, out start) ? start : 1,
                         IsTight = !list.IsLoose,
                     }

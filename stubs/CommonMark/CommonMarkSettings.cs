@@ -22,10 +22,7 @@ namespace CommonMark
     public class CommonMarkException : Exception
     {
         public CommonMarkException(string message) : base(message) { }
-        public CommonMarkException(string message, Block block) : base(message) { BlockElement = block; }
-        public CommonMarkException(string message, Inline inline) : base(message) { InlineElement = inline; }
-
-        public Block BlockElement { get; private set; }
-        public Inline InlineElement { get; private set; }
+        public CommonMarkException(string message, Block block) : base(message) { }
+        public CommonMarkException(string message, Inline inline) : base(message) { }
     }
 }

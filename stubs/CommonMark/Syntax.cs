@@ -15,7 +15,6 @@ namespace CommonMark.Syntax
     public sealed class ListData
     {
         public ListType ListType { get; set; }
-        public char BulletChar { get; set; }
         public int Start { get; set; }
         public bool IsTight { get; set; }
     }

@@ -1,6 +1,6 @@
-// Stand-in for Fabric.Crashlytics (crash reporting): nothing is sent. Logs, keys and the recorded
-// exceptions are kept here for a run to read, and written to the console (not through Debug.Log, whose handlers
-// may themselves call Crashlytics).
+// Stand-in for Fabric.Crashlytics (crash reporting): nothing is sent. Logs, keys and the recorded exceptions are
+// written to the console (not through Debug.Log, whose handlers may themselves call Crashlytics); keys and
+// exceptions are also kept here for a run to read.
 using System;
 using System.Collections.Generic;
 
@@ -10,13 +10,11 @@ namespace Fabric.Crashlytics
     {
         public class RecordedException { public string Name; public string Reason; public string StackTrace; }
 
-        public static readonly List<string> Logs = new List<string>();
         public static readonly Dictionary<string, string> Keys = new Dictionary<string, string>();
         public static readonly List<RecordedException> Exceptions = new List<RecordedException>();
 
         public static void Log(string message)
         {
-            Logs.Add(message);
             Console.Out.WriteLine("[Crashlytics] " + message);
         }
 

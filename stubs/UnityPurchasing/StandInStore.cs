@@ -79,8 +79,6 @@ namespace UnityEngine.Purchasing
                 if (record.Result == PurchaseProcessingResult.Pending) m_Pending.Add(product.definition.id);
             }
 
-            public void ConfirmPendingPurchase(Product product) { m_Pending.Remove(product.definition.id); }
-
             public T GetExtension<T>() where T : IStoreExtension { return this is T ? (T)(object)this : default(T); }
 
             /// <summary>Nothing bought is kept by the store between runs, so nothing is restored.</summary>
