@@ -4,7 +4,6 @@ using BrataRen.MergeDragons;
 using Nakama;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace MergeDragons.Tests
 {
@@ -24,25 +23,26 @@ namespace MergeDragons.Tests
                 .AuthenticateDeviceAsync("s3-" + tag, tag);
             Assert.True(TestGame.Until(() => other.IsCompleted));
 
-            GameObject hub = FriendsListTabTests.Hub("FindFriendsTab", "Component_NGUI_FindFriendsTab");
+            Component_NGUI_FriendHub hub = FriendsListTabTests.OpenHub();
             try
             {
-                var tab = hub.GetComponentInChildren<Component_NGUI_FindFriendsTab>(true);
-                tab.gameObject.SetActive(true);
+                FriendsListTabTests.Click(hub, "FindFriendsTabButton");
+                var tab = hub.FindFriendsTab;
+                Assert.True(tab.gameObject.activeInHierarchy);
                 Assert.True(TestGame.Until(() => tab.RefreshLabel.gameObject.activeSelf || tab.ComebackSoonContainer.activeSelf || tab.ErrorMessage.activeSelf));
 
                 tab.FriendTagInput.value = " " + tag.ToLower() + " ";
-                tab.OnSearchClicked();
+                FriendsListTabTests.Click(tab, "SearchButton");
                 Component_NGUI_FriendScrollItem found = null;
                 Assert.True(TestGame.Until(() => (found = Array.Find(tab.ScrollView.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(), r => r.User != null && r.User.Tag == tag)) != null));
                 Assert.True(tab.SearchResultsLabel.activeSelf);
 
                 tab.FriendTagInput.value = "NOSUCHTAG";
-                tab.OnSearchClicked();
+                FriendsListTabTests.Click(tab, "SearchButton");
                 Assert.True(TestGame.Until(() => tab.FriendNotFoundLabel.activeSelf));
                 Assert.False(found.gameObject.activeSelf);
             }
-            finally { Object.Destroy(hub); }
+            finally { FriendsListTabTests.CloseHub(hub); }
         }
     }
 }

@@ -40,15 +40,14 @@ namespace MergeDragons.Tests
             return pal.UserId;
         }
 
-        /// The friends tab listing the player's friends, and the row of the one of the id.
-        static Component_NGUI_FriendScrollItem Row(GameObject hub, string id)
+        /// The visit button of the friend of the id in the friends hub's friends tab (shown a frame after the row).
+        static GameObject VisitButton(Component_NGUI_FriendHub hub, string id)
         {
-            var tab = hub.GetComponentInChildren<Component_NGUI_FriendsTab>(true);
-            tab.gameObject.SetActive(true);
-            tab.Refresh();
+            var tab = hub.FriendsTab;
             Component_NGUI_FriendScrollItem row = null;
-            Assert.True(ServiceBoot.RunUntil(() => (row = tab.ScrollViewParent.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(true).FirstOrDefault(r => r.User?.Id == id)) != null));
-            return row;
+            Assert.True(ServiceBoot.RunUntil(() => (row = tab.ScrollViewParent.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(true).FirstOrDefault(r => r.User?.Id == id)) != null
+                && row.GiftVisitFriendContainer.activeInHierarchy));
+            return row.transform.Find("GiftVisitFriendContainer/VisitButton").gameObject;
         }
 
         static string Uploaded(string fileId)
@@ -59,7 +58,6 @@ namespace MergeDragons.Tests
         [Fact]
         public void VisitingAFriendShowsTheirCampAndDragonsAndQuittingGoesHome()
         {
-            GameObject hub = null;
             try
             {
                 // The player's own camp, saved as the player leaves it: the friend's camp is the same save, uploaded.
@@ -71,10 +69,8 @@ namespace MergeDragons.Tests
                 SaveData_Level camp = new SaveData_Level(GGSyncManager.Instance.GetGameState("Level_Home"));
                 var dragons = new SaveData_OwnedMonsters(GGSyncManager.Instance.GetGameState("_ownedMonsters"));
                 string id = Friend("camp-visit-pal", Uploaded("Level_Home"), Uploaded("_ownedMonsters"));
-                hub = FriendsListTabTests.Hub("FriendsTab", "Component_NGUI_FriendsTab");
 
-                // Pressed within a frame, as NGUI calls a button's method (the service's answer comes back on the frame's thread).
-                Row(hub, id).Invoke("OnVisitClicked", 0f);
+                UICamera.Notify(VisitButton(FriendsListTabTests.OpenHub(), id), "OnClick", null);
 
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InFriendCamp && UnityEngine.Object.FindObjectOfType<GGCamp>() is GGCamp c && c.enabled));
                 GGCamp visited = UnityEngine.Object.FindObjectOfType<GGCamp>();
@@ -94,7 +90,6 @@ namespace MergeDragons.Tests
             }
             finally
             {
-                if (hub) UnityEngine.Object.Destroy(hub);
                 LevelPlayTests.Leave();
             }
         }
@@ -102,15 +97,15 @@ namespace MergeDragons.Tests
         [Fact]
         public void VisitingAFriendWithNoCampUploadedTellsThePlayerAndStaysOnTheMap()
         {
-            GameObject hub = null;
+            Component_NGUI_FriendHub hub = null;
             try
             {
                 ScreenHost.Ensure();
                 Assert.True(ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null));
                 string id = Friend("camp-visit-nocamp", null, null);
-                hub = FriendsListTabTests.Hub("FriendsTab", "Component_NGUI_FriendsTab");
+                hub = FriendsListTabTests.OpenHub();
 
-                Row(hub, id).Invoke("OnVisitClicked", 0f);
+                UICamera.Notify(VisitButton(hub, id), "OnClick", null);
 
                 Assert.True(ServiceBoot.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>()
                     .Any(d => d.Body.text == I2.Loc.ScriptLocalization.Dialogs.Friend_NoCamp_Error)));
@@ -120,7 +115,7 @@ namespace MergeDragons.Tests
             {
                 PopupManager.SceneExitCleanup();
                 FrameDriver.Run(2);
-                if (hub) UnityEngine.Object.Destroy(hub);
+                if (hub != null) FriendsListTabTests.CloseHub(hub);
                 TestGame.ResetScene();
             }
         }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using BrataRen.MergeDragons;
 using UnityEngine;
 using Xunit;
@@ -21,14 +20,9 @@ namespace MergeDragons.Tests
                 friends.TryClaimSocialDragon(ok => claimedOne = ok);
                 Assert.True(ServiceBoot.RunUntil(() => claimedOne.HasValue) && claimedOne.Value);
             }
-            // The friends hub holds the progress panel (Component_NGUI_FriendHub.SocialDragonProgress).
-            GameObject panel = Object.Instantiate(Prefabs.Build("SocialDragonPanel", new Dictionary<string, string[]>
-            {
-                { "!SocialDragonPanel", new[] { "Component_NGUI_SocialDragonProgress" } },
-                { "SocialDragonPanel > RewardIcon", new[] { "Component_NGUI_DrawnObjectIcon" } },
-            }));
-            panel.SetActive(true);
-            var progress = panel.GetComponent<Component_NGUI_SocialDragonProgress>();
+            // The friends hub's progress panel (Component_NGUI_FriendHub.SocialDragonProgress).
+            Component_NGUI_FriendHub hub = FriendsListTabTests.OpenHub();
+            var progress = hub.SocialDragonProgress;
             int invites = friends.GetMyUserModel().InvitesSent;
             int claimed = friends.GetMyUserModel().RewardsClaimed;
 
@@ -36,14 +30,11 @@ namespace MergeDragons.Tests
             Assert.Equal(Mathf.Clamp01(invites / 4f), progress.ProgressFill.fillAmount);
             Assert.Equal(string.Format(I2.Loc.ScriptLocalization.Script.Smart_Timed_Shop_Quantity_Left, 9 - claimed), progress.DragonsLeft.text);
 
-            // What the hub does once the invite was shared.
-            bool? sent = null;
-            friends.SocialInviteSent(ok => sent = ok);
-            Assert.True(ServiceBoot.RunUntil(() => sent.HasValue));
-            Assert.True(sent);
-            progress.UpdateUI();
+            // The hub's invite button: once the invite was shared, the progress shows one more invite sent.
+            FriendsListTabTests.Click(hub, "LowerPanelContainer/InviteButton");
+            Assert.True(TestGame.Until(() => friends.GetMyUserModel().InvitesSent == invites + 1));
             Assert.Equal(Mathf.Clamp01((invites + 1) / 4f), progress.ProgressFill.fillAmount);
-            Object.Destroy(panel);
+            FriendsListTabTests.CloseHub(hub);
         }
     }
 }
