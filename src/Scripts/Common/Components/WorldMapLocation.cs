@@ -37,6 +37,15 @@ public class WorldMapLocation : MonoBehaviour
         set { m_unlocked = value; }
     }
 
+    /// The level's name on the map (the level panel shows it too).
+    void Start()
+    {
+        if( TextToggler_LevelName != null && ActiveLevelData != null )
+        {
+            TextToggler_LevelName.SetText( ActiveLevelData.NameOnMap, null, null );
+        }
+    }
+
     /// Tapped on the map (NGUI's click on the place): the level's info panel opens on it, once the level is open.
     void OnClick()
     {

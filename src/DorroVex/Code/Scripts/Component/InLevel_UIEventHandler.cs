@@ -250,6 +250,17 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		if (Game.InAHomeArea) goal.DropReward();
 	}
 
+	/// <summary>A goal star's button (empty or full) tapped: the goal info panel shows that goal.</summary>
+	public void GoalButton1_Pressed() { ShowGoalInfoPanel(0); }
+	public void GoalButton2_Pressed() { ShowGoalInfoPanel(1); }
+	public void GoalButton3_Pressed() { ShowGoalInfoPanel(2); }
+
+	void ShowGoalInfoPanel(int goalIndex)
+	{
+		GoalManager.SetGoalInfoPanelTextAndState(goalIndex);
+		Universal_Goals_InfoPanel.GetComponent<Component_NGUI_UITransition>().Show();
+	}
+
 	static IEnumerator HideAfter(Component_NGUI_UITransition transition, float seconds)
 	{
 		yield return new WaitForSeconds(seconds);
