@@ -28,6 +28,31 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheWorldMapCountsTheLevelsLeftToUnlockTheCamp()
+        {
+            LevelData[] levels = LevelDataManager.LevelData.Values.ToArray();
+            int[] won = levels.Select(l => l.TimesWon).ToArray();
+            try
+            {
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                // Three levels beaten, but not the one that unlocks the camp.
+                foreach (LevelData l in levels) l.TimesWon = l.LevelID == Component_NGUI_ToUnlockCamp.k_levelIDThatUnlocksCamp ? 0 : 1;
+                Game.Instance.Request_LoadWorldMap();
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+                FrameDriver.Run(1);
+
+                var reminder = WorldMap_UIEventHandler.Instance.transform.Find("ToUnlockCamp").GetComponent<Component_NGUI_ToUnlockCamp>();
+                Assert.True(reminder.m_container.activeSelf);
+                Assert.Equal("Beat 3 more levels to unlock your camp", reminder.m_label.text);
+            }
+            finally
+            {
+                for (int i = 0; i < levels.Length; i++) levels[i].TimesWon = won[i];
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
         public void AGoalStarTappedShowsItsGoalInTheInfoPanelAndItsCloseButtonHidesIt()
         {
             try
