@@ -1536,6 +1536,7 @@ public class Game : MonoBehaviour
 					DrawnObject.DrawnObjectLists.Any(e => e.Key.PrefabName.Equals("Kala_Ship"));
 				
 				DailyQuestManager.OnEnterCamp(!hasShip);
+				ShowModerationNotice();
 
                 // Refresh camp data in server
                 if (GGServices.GetFriendService().HasCampProfileBeenSet()) {
@@ -1635,6 +1636,32 @@ public class Game : MonoBehaviour
         if (GGEventManager.ShouldTryFetchNewEvent())
         {
             GGEventManager.LoadEvent();
+        }
+
+        if (!string.IsNullOrEmpty(m_levelJustWon))
+        {
+            GGCRMOfferHelper.RequestLevelCompletedOffer(m_levelJustWon);
+            m_levelJustWon = string.Empty;
+            TryShowRatingDialog();
+        }
+        ShowModerationNotice();
+    }
+
+    // A ban or a warning that the player has not seen yet (the moderation service's state of the player).
+    void ShowModerationNotice()
+    {
+        BrataRen.Framework.Services.Instogram.UserStateData userState = GGServices.GetInstogramService().GetUserState();
+        if (userState == null || userState.informed)
+        {
+            return;
+        }
+        if (userState.IsBanned())
+        {
+            PopupManager.Show(new ModalBanReceivedDefinition(userState), PopupAdditionMode.STACK);
+        }
+        else if (userState.IsReported())
+        {
+            PopupManager.Show(new ModalReportReceivedDefinition(userState), PopupAdditionMode.STACK);
         }
     }
 

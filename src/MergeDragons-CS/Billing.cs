@@ -208,7 +208,7 @@ public class Billing : IStoreListener
 
                     if (productToPurchase != null && productToPurchase.availableToPurchase)
                     {
-                        m_StoreController.InitiatePurchase(productToPurchase);
+                        InitiatePurchase(productToPurchase);
                     }
                 }
             });
@@ -542,6 +542,8 @@ public class Billing : IStoreListener
         }
         else if (def.IsCRMOffer)
         {
+            Currencies.Credit(CurrencyID.Premium, def.NumberOfGems, EnumEconEarnType.IAP, null, def, args.purchasedProduct, null);
+            DropBonusItemsFromGemPack(def);
             MDCRMOffer offer = GGServices.GetCRMOfferService().GetPendingPurchaseOffer();
             if (offer != null)
             {

@@ -318,6 +318,7 @@ namespace BrataRen.MergeDragons
 
 		public static void OnDeleteDataFromDeviceCallback()
 		{
+			SaveLoad.SAVE_DISABLED = true;
 			GGSaveLoad.localManager.DeleteAllBinaryFiles();
 			GGSyncManager.Instance.ClearAllData();
 			GetDB().DeleteAll();

@@ -62,8 +62,9 @@ namespace MergeDragons.Tests
         {
             TestGame.Boot();
             // The boot's load has taken this player's gifts from the run's CRM stand-in: a CRM of its own, where
-            // they still wait, for this redeem as the load makes it.
-            string crmUrl = System.Environment.GetEnvironmentVariable("MD_CRM_URL");
+            // they still wait, for this redeem as the load makes it (its state kept in a folder of its own).
+            string crmUrl = System.Environment.GetEnvironmentVariable("MD_CRM_URL"), state = StandInState.Folder;
+            System.Environment.SetEnvironmentVariable("STANDIN_SERVERS_STATE", System.IO.Path.Combine(state, "own-crm"));
             using (StudioStandInServer studio = new StudioStandInServer().Start())
             {
                 System.Environment.SetEnvironmentVariable("MD_CRM_URL", studio.UrlOf(studio.Crm));
@@ -84,7 +85,11 @@ namespace MergeDragons.Tests
                     Assert.True(TestGame.Until(() => (notice = Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>()) != null && notice.Header.text == header));
                     notice.m_uiTransitioner.Hide();
                 }
-                finally { System.Environment.SetEnvironmentVariable("MD_CRM_URL", crmUrl); }
+                finally
+                {
+                    System.Environment.SetEnvironmentVariable("MD_CRM_URL", crmUrl);
+                    System.Environment.SetEnvironmentVariable("STANDIN_SERVERS_STATE", state);
+                }
             }
         }
 

@@ -33,6 +33,7 @@ namespace MergeDragons.Tests
                 "MergeDragons.Tests-" + Environment.ProcessId + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+            Environment.SetEnvironmentVariable("STANDIN_SERVERS_STATE", Path.Combine(folder, "servers"));
             Servers = StandInServers.StartAll();
             AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
             {

@@ -240,6 +240,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 bjc.Debug($"Cannot instantiate {mainCanvas} object.");
                 return false;
             }
+            UnityEngine.Object.DontDestroyOnLoad(canvasGO);
 
             //  INIT CANVAS SCALER
             var canvasScaler = canvasGO.GetComponentInChildren<UnityEngine.UI.CanvasScaler>();

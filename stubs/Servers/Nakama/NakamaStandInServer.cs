@@ -4,7 +4,8 @@
 // and its notifications -2 request received, -3 request accepted), notifications (list with a cacheable cursor,
 // delete), storage objects (read, write with versions and read permissions, list), and the game's RPCs
 // (is_child, get_metadata, update_user_stats, update_account, claim_social_reward, send_social_network_invite,
-// find_random_suggestions, find_user_by_tag, send_gift, friend_visit). State lives in memory for the run;
+// find_random_suggestions, find_user_by_tag, send_gift, friend_visit). State lives in memory and in a file
+// (StandInState) that the next start reads;
 // limits, gift ids and the child-flagged player ids come from Data/nakama.json.
 using System;
 using System.Collections.Generic;
@@ -16,6 +17,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
+    [JsonObject(MemberSerialization.OptIn)]
     public sealed partial class NakamaStandInServer : IDisposable
     {
         class Account
@@ -51,12 +53,12 @@ namespace Stubs.Servers
         readonly string m_ServerKey;
         readonly byte[] m_TokenKey;
         readonly Random m_Random = new Random();
-        readonly Dictionary<string, Account> m_Accounts = new Dictionary<string, Account>();
-        readonly Dictionary<string, string> m_AccountByDevice = new Dictionary<string, string>();
-        readonly Dictionary<string, Dictionary<string, Edge>> m_Edges = new Dictionary<string, Dictionary<string, Edge>>();
-        readonly Dictionary<string, List<Notification>> m_Notifications = new Dictionary<string, List<Notification>>();
-        readonly Dictionary<string, StorageObject> m_Storage = new Dictionary<string, StorageObject>();
-        long m_NotificationSeq;
+        [JsonProperty] readonly Dictionary<string, Account> m_Accounts = new Dictionary<string, Account>();
+        [JsonProperty] readonly Dictionary<string, string> m_AccountByDevice = new Dictionary<string, string>();
+        [JsonProperty] readonly Dictionary<string, Dictionary<string, Edge>> m_Edges = new Dictionary<string, Dictionary<string, Edge>>();
+        [JsonProperty] readonly Dictionary<string, List<Notification>> m_Notifications = new Dictionary<string, List<Notification>>();
+        [JsonProperty] readonly Dictionary<string, StorageObject> m_Storage = new Dictionary<string, StorageObject>();
+        [JsonProperty] long m_NotificationSeq;
 
         public string Host { get { return "127.0.0.1"; } }
         public int Port { get { return m_Http.Port; } }
@@ -70,6 +72,7 @@ namespace Stubs.Servers
             m_ServerKey = (string)m_Config["server_key"] ?? "defaultkey";
             m_TokenKey = Encoding.UTF8.GetBytes((string)m_Config["token_key"] ?? "standin-token-key");
             m_Http = new MiniHttpServer(Handle, port);
+            StandInState.Load(this, "nakama");
         }
 
         public NakamaStandInServer Start() { m_Http.Start(); return this; }
@@ -80,32 +83,39 @@ namespace Stubs.Servers
         {
             lock (m_Lock)
             {
-                string path = request.Path.TrimEnd('/');
-                if (path.StartsWith("/v2/account/authenticate/device")) return AuthenticateDevice(request);
-                if (path.StartsWith("/v2/account/authenticate/custom")) return AuthenticateCustom(request);
-                if (path == "/v2/account/session/refresh") return Refresh(request);
-                if (path == "/healthcheck") return Ok(new JObject());
-
-                Account me = Authorized(request);
-                if (me == null) return Error(401, 16, "Auth token invalid");
-
-                if (path == "/v2/account" && request.Method == "GET") return Ok(AccountJson(me));
-                if (path == "/v2/account" && request.Method == "PUT") return UpdateAccount(me, Body(request));
-                if (path == "/v2/account/session/logout") return Ok(new JObject());
-                if (path == "/v2/user" && request.Method == "GET") return GetUsers(request);
-                if (path == "/v2/friend" && request.Method == "GET") return ListFriends(me, request);
-                if (path == "/v2/friend" && request.Method == "POST") return AddFriends(me, request);
-                if (path == "/v2/friend" && request.Method == "DELETE") return DeleteFriends(me, request);
-                if (path == "/v2/friend/block" && request.Method == "POST") return BlockFriends(me, request);
-                if (path == "/v2/notification" && request.Method == "GET") return ListNotifications(me, request);
-                if (path == "/v2/notification" && request.Method == "DELETE") return DeleteNotifications(me, request);
-                if (path == "/v2/storage" && request.Method == "PUT") return WriteStorage(me, Body(request));
-                if (path == "/v2/storage" && request.Method == "POST") return ReadStorage(me, Body(request));
-                if (path == "/v2/storage/delete" && request.Method == "PUT") return DeleteStorage(me, Body(request));
-                if (path.StartsWith("/v2/storage/") && request.Method == "GET") return ListStorage(me, path.Substring("/v2/storage/".Length), request);
-                if (path.StartsWith("/v2/rpc/")) return Rpc(me, path.Substring("/v2/rpc/".Length), request);
-                return Error(404, 5, "Not found");
+                HttpResponseData response = Answer(request);
+                StandInState.Save(this, "nakama");
+                return response;
             }
+        }
+
+        HttpResponseData Answer(HttpRequestData request)
+        {
+            string path = request.Path.TrimEnd('/');
+            if (path.StartsWith("/v2/account/authenticate/device")) return AuthenticateDevice(request);
+            if (path.StartsWith("/v2/account/authenticate/custom")) return AuthenticateCustom(request);
+            if (path == "/v2/account/session/refresh") return Refresh(request);
+            if (path == "/healthcheck") return Ok(new JObject());
+
+            Account me = Authorized(request);
+            if (me == null) return Error(401, 16, "Auth token invalid");
+
+            if (path == "/v2/account" && request.Method == "GET") return Ok(AccountJson(me));
+            if (path == "/v2/account" && request.Method == "PUT") return UpdateAccount(me, Body(request));
+            if (path == "/v2/account/session/logout") return Ok(new JObject());
+            if (path == "/v2/user" && request.Method == "GET") return GetUsers(request);
+            if (path == "/v2/friend" && request.Method == "GET") return ListFriends(me, request);
+            if (path == "/v2/friend" && request.Method == "POST") return AddFriends(me, request);
+            if (path == "/v2/friend" && request.Method == "DELETE") return DeleteFriends(me, request);
+            if (path == "/v2/friend/block" && request.Method == "POST") return BlockFriends(me, request);
+            if (path == "/v2/notification" && request.Method == "GET") return ListNotifications(me, request);
+            if (path == "/v2/notification" && request.Method == "DELETE") return DeleteNotifications(me, request);
+            if (path == "/v2/storage" && request.Method == "PUT") return WriteStorage(me, Body(request));
+            if (path == "/v2/storage" && request.Method == "POST") return ReadStorage(me, Body(request));
+            if (path == "/v2/storage/delete" && request.Method == "PUT") return DeleteStorage(me, Body(request));
+            if (path.StartsWith("/v2/storage/") && request.Method == "GET") return ListStorage(me, path.Substring("/v2/storage/".Length), request);
+            if (path.StartsWith("/v2/rpc/")) return Rpc(me, path.Substring("/v2/rpc/".Length), request);
+            return Error(404, 5, "Not found");
         }
 
         static JObject Body(HttpRequestData request)

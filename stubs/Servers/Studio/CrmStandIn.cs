@@ -7,17 +7,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
+    [JsonObject(MemberSerialization.OptIn)]
     public sealed class CrmStandIn : IStudioService
     {
         readonly JObject m_Data = StandInData.Json("crm.json");
-        readonly Dictionary<string, int> m_CodeUses = new Dictionary<string, int>();
-        readonly HashSet<string> m_UserCodeUses = new HashSet<string>();
-        readonly HashSet<string> m_GiftsHandedOut = new HashSet<string>();
-        readonly Dictionary<string, long> m_FirstSeen = new Dictionary<string, long>();
+        [JsonProperty] readonly Dictionary<string, int> m_CodeUses = new Dictionary<string, int>();
+        [JsonProperty] readonly HashSet<string> m_UserCodeUses = new HashSet<string>();
+        [JsonProperty] readonly HashSet<string> m_GiftsHandedOut = new HashSet<string>();
+        [JsonProperty] readonly Dictionary<string, long> m_FirstSeen = new Dictionary<string, long>();
 
         public string Prefix { get { return "/crm"; } }
         public string BaseSuffix { get { return ""; } }

@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
+    [JsonObject(MemberSerialization.OptIn)]
     public sealed class GdprStandIn : IStudioService
     {
         class Player
@@ -23,7 +24,7 @@ namespace Stubs.Servers
         }
 
         readonly JObject m_Data = StandInData.Json("gdpr.json");
-        readonly Dictionary<string, Player> m_Players = new Dictionary<string, Player>();
+        [JsonProperty] readonly Dictionary<string, Player> m_Players = new Dictionary<string, Player>();
         readonly Random m_Random = new Random();
 
         public string Prefix { get { return "/gdpr"; } }

@@ -11,10 +11,12 @@
 // "responseTimestamp-state" for user-state.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
+    [JsonObject(MemberSerialization.OptIn)]
     public sealed class ModerationStandIn : IStudioService
     {
         class Record
@@ -27,7 +29,7 @@ namespace Stubs.Servers
         }
 
         readonly JObject m_Data = StandInData.Json("moderation.json");
-        readonly Dictionary<string, Record> m_Records = new Dictionary<string, Record>();
+        [JsonProperty] readonly Dictionary<string, Record> m_Records = new Dictionary<string, Record>();
         readonly Random m_Random = new Random();
 
         public string Prefix { get { return "/moderation"; } }

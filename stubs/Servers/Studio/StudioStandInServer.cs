@@ -2,7 +2,8 @@
 // (the base URL that the game's setting for that service names): /crm (CRM codes, gifts, user attributes and
 // segments), /gdpr/v2 (data policy), /ofac (IP check), /zid (cross-game id lookup), /ab (A/B tests), /iap
 // (receipt verification), /moderation (reports and bans), /eos (assignments and offers), /cdn (asset map and
-// bundles). Each service works from what it is sent and from its data file in Data/; state lives in memory.
+// bundles). Each service works from what it is sent and from its data file in Data/; state lives in memory;
+// the CRM's, GDPR's and moderation's is also kept in files (StandInState), for the client's next start.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -43,6 +44,7 @@ namespace Stubs.Servers
         public StudioStandInServer(int port = 0)
         {
             m_Services.AddRange(new IStudioService[] { Crm, Gdpr, Ofac, Zid, AbTests, Verifier, Moderation, Eos, Cdn });
+            foreach (IStudioService service in m_Services) if (Kept(service)) StandInState.Load(service, "studio" + service.Prefix.Replace('/', '-'));
             m_Http = new MiniHttpServer(Handle, port);
         }
 
@@ -52,12 +54,20 @@ namespace Stubs.Servers
         /// <summary>The base URL of one service, as its setting should name it (e.g. UrlOf(Gdpr) ends in "/gdpr/v2").</summary>
         public string UrlOf(IStudioService service) { return BaseUrl + service.Prefix + service.BaseSuffix; }
 
+        /// <summary>A service whose state lasts across the client's restarts (StandInState).</summary>
+        static bool Kept(IStudioService service) { return Attribute.IsDefined(service.GetType(), typeof(JsonObjectAttribute)); }
+
         HttpResponseData Handle(HttpRequestData request)
         {
             foreach (IStudioService service in m_Services)
             {
                 if (request.Path == service.Prefix || request.Path.StartsWith(service.Prefix + "/", StringComparison.Ordinal))
-                    lock (m_Lock) return service.Handle(request, request.Path.Substring(service.Prefix.Length));
+                    lock (m_Lock)
+                    {
+                        HttpResponseData response = service.Handle(request, request.Path.Substring(service.Prefix.Length));
+                        if (Kept(service)) StandInState.Save(service, "studio" + service.Prefix.Replace('/', '-'));
+                        return response;
+                    }
             }
             return StudioRest.Error(404, 404, "NOT_FOUND", "no service at " + request.Path);
         }

@@ -59,6 +59,8 @@ namespace BrataRen.Framework.Services.CRMService
 			_crmRequestController.OnNewOffer += OnNewOffer;
 
 			Billing.OnReady += OnBillingReady;
+
+			LoadOffers();
 		}
 
     public void Destroy()

@@ -16,5 +16,8 @@ namespace BrataRen.Framework.Services.Instogram
 
         /// <summary>Tells the backend the player has seen the report / ban notice.</summary>
         void SetUserInformed();
+
+        /// <summary>The player's own report / ban state as read at start; null until it is in.</summary>
+        UserStateData GetUserState();
     }
 }

@@ -95,6 +95,11 @@ namespace BrataRen.Framework.Services.Instogram
             await send(() => adapter.SetUserInformedAsync(request), "user informed");
         }
 
+        public UserStateData GetUserState()
+        {
+            return userState;
+        }
+
         private static T fillRequest<T>(T i_request) where T : GGRESTBaseRequest
         {
             IUserService userService = ServiceLocator.Instance.GetService<IUserService>();
