@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using BrataRen.Framework.Services.OFACIntegrationSDK;
 using BrataRen.MergeDragons;
+using I2.Loc;
+using Newtonsoft.Json.Linq;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace MergeDragons.Tests
@@ -19,7 +23,7 @@ namespace MergeDragons.Tests
         {
             var done = new TaskCompletionSource<string>();
             service.CheckIP(ip, status => done.TrySetResult(status), () => done.TrySetResult("callback:error"));
-            Assert.True(done.Task.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(TestGame.Until(() => done.Task.IsCompleted));
             return done.Task.Result;
         }
 
@@ -60,6 +64,42 @@ namespace MergeDragons.Tests
             Assert.Equal("unknown", response.Action);
             Assert.Equal("INVALID_IP", response.Reason);
             Assert.Equal("error", response.ClientOFACStatus);
+        }
+
+        [Fact]
+        public void APurchaseFromABlockedClientIsRefusedWithItsNoticeBeforeTheStoreIsAsked()
+        {
+            // The client's IP (the one the backend sees, 127.0.0.1) in a sanctioned range; the service's check anew.
+            var ranges = (JArray)TestGame.Servers.Studio.Ofac.Data["rejected_ranges"];
+            ranges.Add("127.0.0.0/8");
+            int purchases = StandInStore.Purchases.Count;
+            TestGame.ResetScene();
+            ScreenHost.Ensure();
+            try
+            {
+                using (TestGame.Use(typeof(IOFACIntegrationService), new OFACIntegrationService()))
+                {
+                    string status = null;
+                    GGServices.GetOFACService().CheckStatusForClient(s => status = s, () => status = "callback:error");
+                    Assert.True(TestGame.Until(() => status != null));
+                    Assert.Equal("blocked", status);
+                    Component_NGUI_PremiumCurrencyMenu.TriggerMenu();
+                    Assert.True(TestGame.Until(() => WorldMap_UIEventHandler.Instance.PremiumMenu_Menu.activeInHierarchy));
+                    Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems.First(i => !i.m_premiumCurrencyAmount_small.gameObject.activeSelf).Event_Pressed();
+
+                    Component_NGUI_ModalDialog1ButtonPlain notice = null;
+                    Assert.True(TestGame.Until(() => (notice = UnityEngine.Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>()
+                        .FirstOrDefault(d => d.gameObject.activeInHierarchy && d.Header.text == ScriptLocalization.Script.Dialog_Purchase_Incomplete_Title)) != null));
+                    Assert.Equal(purchases, StandInStore.Purchases.Count);
+                    notice.m_uiTransitioner.Hide();
+                }
+            }
+            finally
+            {
+                ranges.Remove(ranges.Last);
+                GemStoreTests.CloseStore();
+                TestGame.ResetScene();
+            }
         }
 
         [Fact]

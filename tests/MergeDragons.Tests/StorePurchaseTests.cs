@@ -84,6 +84,7 @@ namespace MergeDragons.Tests
         {
             Assert.Equal(BillingStateID.Ready, Billing.State);
             Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
+            Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > 0));     // after the OFAC check
 
             Assert.False(StandInStore.Purchases[0].Paid);
             Assert.NotEqual(2, TestGame.DB.GetInt("timedbundlechest_3", 0));
@@ -96,6 +97,7 @@ namespace MergeDragons.Tests
             StandInStore.ApproveNextPurchase();
 
             Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
+            Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > 0));     // after the OFAC check
 
             Assert.True(StandInStore.Purchases[0].Paid);
             Assert.Equal(2, TestGame.DB.GetInt("timedbundlechest_3", 0));
@@ -118,6 +120,7 @@ namespace MergeDragons.Tests
             try
             {
                 Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.DefinitionMap["timedbundlechest_3"]);
+                Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > 0));     // after the OFAC check
                 var clock = System.Diagnostics.Stopwatch.StartNew();
                 while (!InnerMetrics.HasEverFailedIapVerification && clock.Elapsed.TotalSeconds < 10) FrameDriver.Frame();
             }

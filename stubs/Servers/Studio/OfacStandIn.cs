@@ -15,6 +15,8 @@ namespace Stubs.Servers
     {
         readonly JObject m_Data = StandInData.Json("ofac.json");
 
+        /// <summary>The clients and sanctioned ranges of ofac.json, as this run holds them.</summary>
+        public JObject Data { get { return m_Data; } }
         public string Prefix { get { return "/ofac"; } }
         public string BaseSuffix { get { return ""; } }
 
