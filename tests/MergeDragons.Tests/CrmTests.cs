@@ -58,6 +58,35 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ARedeemAnswerWithABadHeaderShowsTheError()
+        {
+            TestGame.Boot();
+            int before = Currencies.Stone;
+            // The CRM's answer to this code altered on its way: its check value no longer matches.
+            TestGame.Servers.Studio.Http.OnExchange = (request, response) =>
+            {
+                if (request.Path.EndsWith("/v1/redeem/code"))
+                    response.Body = System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetString(response.Body).Replace("\"header\":\"", "\"header\":\"x"));
+            };
+            Modal_CRMCodeRedeemPopup popup = WorldMap_UIEventHandler.Instance.ModalCRMCodeRedeem;
+            try
+            {
+                WorldMap_UIEventHandler.Instance.ShowCRMCodeRedeemPopup();
+                popup.CodeInputField.value = "STONES50";
+                UICamera.Notify(popup.OKButton.gameObject, "OnClick", null);
+                Assert.True(TestGame.Until(() => popup.StatusLabel.gameObject.activeSelf));
+
+                Assert.Equal(I2.Loc.ScriptLocalization.Script.Dialog_Purchase_Fail_Title, popup.StatusLabel.text);
+                Assert.Equal(before, Currencies.Stone);
+            }
+            finally
+            {
+                TestGame.Servers.Studio.Http.OnExchange = null;
+                UICamera.Notify(popup.CloseButton.gameObject, "OnClick", null);
+            }
+        }
+
+        [Fact]
         public void GiftRedeemAtLoadCreditsTheWaitingGifts()
         {
             TestGame.Boot();
