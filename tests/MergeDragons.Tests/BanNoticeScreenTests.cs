@@ -24,6 +24,43 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void APlayerTheModerationServiceBannedSeesTheBanScreenAndItIsToldTheyWereInformed()
+        {
+            TestGame.Boot();
+            string me = BrataRen.MergeDragons.GGServices.GetUserService().GetUserID();
+            // Three other players report this one (moderation.json bans at three reports).
+            using (var http = new System.Net.Http.HttpClient())
+                for (int i = 0; i < 3; i++)
+                {
+                    string body = "{\"appId\":\"mergedragonsa\",\"userId\":\"reporter-" + i + "-" + me + "\",\"reportedUserId\":\"" + me + "\",\"reason\":{\"id\":\"cheating\"}}";
+                    Assert.True(http.PostAsync(TestGame.Servers.ModerationUrl + "/v1/report", new System.Net.Http.StringContent(body)).Result.IsSuccessStatusCode);
+                }
+            int informed = 0;
+            TestGame.Servers.Studio.Http.OnExchange = (request, response) => { if (request.Path.EndsWith("/v1/user-informed") && response.Status == 200) informed++; };
+            try
+            {
+                // The moderation service as the game starts it, then the world map as the game comes to it.
+                using (TestGame.Use(typeof(IInstogramService), new InstogramService()))
+                {
+                    Assert.True(TestGame.Until(() => BrataRen.MergeDragons.GGServices.GetInstogramService().GetUserState() != null));
+                    Game.Instance.Request_LoadWorldMap(false);
+                    Component_NGUI_ModalBanReceived shown = null;
+                    Assert.True(TestGame.Until(() => (shown = Array.Find(UnityEngine.Object.FindObjectsOfType<Component_NGUI_ModalBanReceived>(), p => p.gameObject.activeInHierarchy)) != null));
+
+                    Assert.True(TestGame.Until(() => shown.countDownLabel.text.Length > 0));
+                    Assert.Matches(@"^23h \d+m$", shown.countDownLabel.text);      // banned for a day (moderation.json)
+                    Assert.True(TestGame.Until(() => informed == 1));
+                    shown.GetComponent<Component_NGUI_UITransition>().Hide();
+                }
+            }
+            finally
+            {
+                TestGame.Servers.Studio.Http.OnExchange = null;
+                TestGame.ResetScene();
+            }
+        }
+
+        [Fact]
         public void BanNoticeCountsDownATemporaryBanAndShowsInfinityForAPermanentOne()
         {
             ScreenHost.Ensure();

@@ -2,7 +2,7 @@
 // usual appId/appVersion/platform/userId fields,
 //   /v1/report        {reportedUserId, reason: {id, category, detail}, language} -> { status }
 //                                               (one report per reporter and reported player)
-//   /v1/user-state    {}                        -> { status, state: OK|REPORTED|BANNED, incidentTag, reason, expireTimestamp }
+//   /v1/user-state    {}                        -> { status, state: OK|REPORTED|BANNED, incidentTag, reason, expireTimestamp (epoch seconds) }
 //   /v1/user-informed {incidentTag}             -> { status }            (the player has seen the warning or ban)
 // A player is REPORTED (warned), then BANNED for a while, once enough different players reported them (thresholds
 // and ban length in Data/moderation.json). Each answer's "header" is the usual check value under the studio's shared
@@ -81,7 +81,7 @@ namespace Stubs.Servers
                         {
                             { "responseTimestamp", ts }, { "status", "ok" }, { "state", r.State }, { "incidentTag", r.IncidentTag },
                             { "reason", r.State == "OK" || r.Reasons.Count == 0 ? null : r.Reasons[r.Reasons.Count - 1] },
-                            { "expireTimestamp", r.BanEnd > 0 ? (long?)r.BanEnd : null }, { "informed", r.Informed },
+                            { "expireTimestamp", r.BanEnd > 0 ? (long?)(r.BanEnd / 1000) : null }, { "informed", r.Informed },
                             { "header", StudioRest.HeaderHash(SharedSecret, ts, r.State) },
                         });
                     }
