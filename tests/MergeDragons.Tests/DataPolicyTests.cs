@@ -40,6 +40,7 @@ namespace MergeDragons.Tests
                 Assert.True(ServiceBoot.RunUntil(() => bootComplete && db.GetBool("terms_of_services_status_synced")));
                 Assert.Equal(ConsentStatus.NO_RESPONSE, GGServices.GetGDPRService().GetConsentStatus());
                 Assert.False(string.IsNullOrEmpty(db.GetString("data_policy_original_locale", null)));
+                UnityEngine.Object.DestroyImmediate(canvas.gameObject);      // kept across scene loads
             }
             finally
             {

@@ -36,6 +36,7 @@ namespace MergeDragons.Tests
 
         public void Dispose()
         {
+            if (m_Service != null && Canvas) UnityEngine.Object.DestroyImmediate(Canvas.gameObject);      // kept across scene loads
             m_Use?.Dispose();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             CultureInfo.CurrentCulture = m_Culture;
@@ -127,6 +128,32 @@ namespace MergeDragons.Tests
             Assert.Equal("accepted", server["consent"]);
             Assert.Equal(true, server["tosAccepted"]);
             Assert.Equal("de_DE", server["locale"]);
+        }
+
+        [Fact]
+        public void ANoticeLeftOpenThroughASceneLoadCanStillBeAcceptedAndIsStoredAndSynced()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            FirstLaunch();
+            Launch();
+            Assert.Equal(Dialog.Notice, Canvas.CurrentDialogType);
+            bool bootComplete = false;
+            string listener = BrataRen.Framework.Core.EventSystem.EventDispatcher.AddEventListener("gdpr-boot-complete", (t, p) => bootComplete = true);
+            try
+            {
+                // The game goes on to its first scene while the notice waits.
+                Game.Instance.Request_LoadWorldMap(false);
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+
+                Press("noticeDialog/acceptButton");
+                Press("consentDialog/acceptButton");
+
+                Assert.True(Synced());
+                Assert.True(bootComplete);
+                Assert.Equal(ConsentStatus.ACCEPT, m_Service.GetConsentStatus());
+                Assert.Equal("accepted", ServerUserData()["consent"]);
+            }
+            finally { BrataRen.Framework.Core.EventSystem.EventDispatcher.RemoveEventListener("gdpr-boot-complete", listener); }
         }
 
         [Fact]
