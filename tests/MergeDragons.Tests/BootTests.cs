@@ -41,6 +41,103 @@ namespace MergeDragons.Tests
             Assert.Equal(first[2], second[2]);
         }
 
+        [Fact]
+        public void AfterTheDeletionOfThePlayersDataTheNextStartFindsNoRowOfTheOldPlayer()
+        {
+            string folder = FreshFolder();
+            string[] first = StartProgram(nameof(BootAndDeleteMyData), folder, 0);
+
+            Assert.Equal("True", first[0]);     // the game quit after the deletion
+            Assert.Equal(0, Rows(Path.Combine(folder, "md_db.db")));
+            string[] second = StartProgram(nameof(Boot), folder, 0);
+            Assert.Equal("WorldMap", second[0]);
+            Assert.NotEqual(first[1], second[1]);
+        }
+
+        [Fact]
+        public void ASecondStartOfThePlayProgramOnTheFirstsSaveHasTheSameGems()
+        {
+            string folder = FreshFolder();
+            string[] first = StartProgram(nameof(PlayWithItsOwnServers), folder, 0);
+            string[] second = StartProgram(nameof(PlayWithItsOwnServers), folder, 0);
+
+            Assert.Equal("WorldMap", first[0]);
+            Assert.Equal(first[1], second[1]);
+            Assert.Equal(first[2], second[2]);
+        }
+
+        // Rows in the save store's table.
+        static long Rows(string dbFile)
+        {
+            using (var db = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + dbFile))
+            {
+                db.Open();
+                using (var command = db.CreateCommand())
+                {
+                    command.CommandText = "SELECT COUNT(*) FROM storage";
+                    long rows = (long)command.ExecuteScalar();
+                    db.Close();
+                    Microsoft.Data.Sqlite.SqliteConnection.ClearPool(db);
+                    return rows;
+                }
+            }
+        }
+
+        // Inside a fresh context, as examples/Play runs: the servers' stand-ins of its own (their state kept beside the
+        // save folder), the game booted to its first screen and two seconds on it, then the quit; answers the state
+        // reached, the user id and the gems.
+        static string[] PlayWithItsOwnServers(string persistentDataPath, int unused)
+        {
+            Application.SetPersistentDataPath(persistentDataPath);
+            var settings = new System.Collections.Generic.Dictionary<string, string>();
+            string state = Environment.GetEnvironmentVariable("STANDIN_SERVERS_STATE");
+            Environment.SetEnvironmentVariable("STANDIN_SERVERS_STATE", null);
+            try
+            {
+                using (Stubs.Servers.StandInServerSet servers = Stubs.Servers.StandInServers.StartAll(false))
+                {
+                    foreach (string name in servers.Settings.Keys) settings[name] = Environment.GetEnvironmentVariable(name);
+                    servers.ExportEnvironment();
+                    Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
+                    FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f);
+                    FrameDriver.Run(120);
+                    string[] result = { Game.GameState.ToString(), GGServices.GetUserService().GetUserID(), Currencies.GetCurrencyAmount(CurrencyID.Premium).ToString() };
+                    FrameDriver.Quit();
+                    FrameDriver.Run(10, 0.25f);
+                    FrameDriver.Reset();
+                    return result;
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STANDIN_SERVERS_STATE", state);
+                foreach (var kv in settings) Environment.SetEnvironmentVariable(kv.Key, kv.Value);
+            }
+        }
+
+        // Inside a fresh context: boots, then asks for the player's data to be deleted through the privacy settings'
+        // dialogs, and runs until the game quits; answers whether it quit, and the user id.
+        static string[] BootAndDeleteMyData(string persistentDataPath, int unused)
+        {
+            Application.SetPersistentDataPath(persistentDataPath);
+            Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
+            FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f);
+            string user = GGServices.GetUserService().GetUserID();
+            var gdpr = GGServices.GetGDPRService();
+            var canvas = (GDPRDialogController)gdpr.GetType().GetField("dialogController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gdpr);
+            Action<string> press = button => canvas.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            gdpr.ShowPrivacyPolicySettings();
+            press("privacySettingsDialog/deleteMyDataButton");
+            press("deleteMyDataDialog/yesButton");
+            FrameDriver.RunUntil(() => canvas.CurrentDialogType == GDPRDialogController.DialogType.DeleteMyDataConfirmation, 2000);
+            press("deleteMyDataConfirmationDialog/yesButton");
+            FrameDriver.RunUntil(() => Application.IsQuitting, 20000, 0.25f);
+            string[] result = { Application.IsQuitting.ToString(), user };
+            FrameDriver.Run(10, 0.25f);
+            FrameDriver.Reset();
+            return result;
+        }
+
         // Inside a fresh context: boots, gives the player coinsToAdd coins, quits as the program does; answers the state
         // reached, the user id, the coins, and whether the save store was migrated (saved to) before this start.
         static string[] Boot(string persistentDataPath, int coinsToAdd)
