@@ -1537,6 +1537,7 @@ public class Game : MonoBehaviour
 				
 				DailyQuestManager.OnEnterCamp(!hasShip);
 				GGEventManager.ShowEventPopups();
+				ShowModerationNotice();
 
                 // Refresh camp data in server
                 if (GGServices.GetFriendService().HasCampProfileBeenSet()) {
@@ -1638,6 +1639,32 @@ public class Game : MonoBehaviour
             GGEventManager.LoadEvent();
         }
         GGEventManager.ShowEventPopups();
+
+        if (!string.IsNullOrEmpty(m_levelJustWon))
+        {
+            GGCRMOfferHelper.RequestLevelCompletedOffer(m_levelJustWon);
+            m_levelJustWon = string.Empty;
+            TryShowRatingDialog();
+        }
+        ShowModerationNotice();
+    }
+
+    // A ban or a warning that the player has not seen yet (the moderation service's state of the player).
+    void ShowModerationNotice()
+    {
+        BrataRen.Framework.Services.Instogram.UserStateData userState = GGServices.GetInstogramService().GetUserState();
+        if (userState == null || userState.informed)
+        {
+            return;
+        }
+        if (userState.IsBanned())
+        {
+            PopupManager.Show(new ModalBanReceivedDefinition(userState), PopupAdditionMode.STACK);
+        }
+        else if (userState.IsReported())
+        {
+            PopupManager.Show(new ModalReportReceivedDefinition(userState), PopupAdditionMode.STACK);
+        }
     }
 
 	public void SetLevel(Level level)

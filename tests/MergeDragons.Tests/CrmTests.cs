@@ -58,12 +58,42 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ARedeemAnswerWithABadHeaderShowsTheError()
+        {
+            TestGame.Boot();
+            int before = Currencies.Stone;
+            // The CRM's answer to this code altered on its way: its check value no longer matches.
+            TestGame.Servers.Studio.Http.OnExchange = (request, response) =>
+            {
+                if (request.Path.EndsWith("/v1/redeem/code"))
+                    response.Body = System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetString(response.Body).Replace("\"header\":\"", "\"header\":\"x"));
+            };
+            Modal_CRMCodeRedeemPopup popup = WorldMap_UIEventHandler.Instance.ModalCRMCodeRedeem;
+            try
+            {
+                WorldMap_UIEventHandler.Instance.ShowCRMCodeRedeemPopup();
+                popup.CodeInputField.value = "STONES50";
+                UICamera.Notify(popup.OKButton.gameObject, "OnClick", null);
+                Assert.True(TestGame.Until(() => popup.StatusLabel.gameObject.activeSelf));
+
+                Assert.Equal(I2.Loc.ScriptLocalization.Script.Dialog_Purchase_Fail_Title, popup.StatusLabel.text);
+                Assert.Equal(before, Currencies.Stone);
+            }
+            finally
+            {
+                TestGame.Servers.Studio.Http.OnExchange = null;
+                UICamera.Notify(popup.CloseButton.gameObject, "OnClick", null);
+            }
+        }
+
+        [Fact]
         public void GiftRedeemAtLoadCreditsTheWaitingGifts()
         {
             TestGame.Boot();
             // The boot's load has taken this player's gifts from the run's CRM stand-in: a CRM of its own, where
-            // they still wait, for this redeem as the load makes it.
-            string crmUrl = System.Environment.GetEnvironmentVariable("MD_CRM_URL");
+            // they still wait, for this redeem as the load makes it (its state kept in a folder of its own).
+            string crmUrl = System.Environment.GetEnvironmentVariable("MD_CRM_URL"), state = StandInState.Folder;
+            System.Environment.SetEnvironmentVariable("STANDIN_SERVERS_STATE", System.IO.Path.Combine(state, "own-crm"));
             using (StudioStandInServer studio = new StudioStandInServer().Start())
             {
                 System.Environment.SetEnvironmentVariable("MD_CRM_URL", studio.UrlOf(studio.Crm));
@@ -84,7 +114,11 @@ namespace MergeDragons.Tests
                     Assert.True(TestGame.Until(() => (notice = Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>()) != null && notice.Header.text == header));
                     notice.m_uiTransitioner.Hide();
                 }
-                finally { System.Environment.SetEnvironmentVariable("MD_CRM_URL", crmUrl); }
+                finally
+                {
+                    System.Environment.SetEnvironmentVariable("MD_CRM_URL", crmUrl);
+                    System.Environment.SetEnvironmentVariable("STANDIN_SERVERS_STATE", state);
+                }
             }
         }
 
