@@ -34,6 +34,8 @@ namespace MergeDragons.Tests
             if (Game.GameState == GameStateID.InLevel) Game.Instance.Request_LoadWorldMap();
             TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
             Level.DeleteSaveFileAndBackup(k_Level);
+            // The levels' star goals to heal all land, met by a test that healed it, start again.
+            foreach (Goal heal in GoalManager.AllGoals.Where(g => g.GoalType == BrataRen.MergeDragons.Goals.GameActionTypeID.HealAllLand)) heal.Reset();
             // The offers that entering the level or camp asked the CRM service for are answered before the next test.
             TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]");
             TestGame.ResetScene();
@@ -188,6 +190,29 @@ namespace MergeDragons.Tests
                 Assert.Equal(won + 1, level.Data.TimesWon);
                 Assert.True(level.Data.EverCompleted);
                 Assert.Equal(rewards + 1, level.Data.NumProgressRewardsCollected);
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
+        public void ALevelWonWithAStarSlamsItAndReachesTheBringHomeMenu()
+        {
+            try
+            {
+                Level level = Enter(k_Level);
+                ConsoleCommands.HealAllLand();                             // the level's star goal: all its land healed
+                Assert.Equal(1, level.Data.GetNumStarGoalsComplete());
+                DragOnto(DrawnObject.Create("LifeFlower_1"), Board.Instance.LivingCells.First(c => !c.Occupied));
+                Cell free = Board.Instance.LivingCells.First(c => !c.Occupied && Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_2"));
+
+                DragOnto(DrawnObject.Create("LifeFlower_2"), free);
+
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally && InLevel_UIEventHandler.Instance.Win_Label_YourScore.text == level.Points.ToString(), 0.25f));
+                Assert.True(InLevel_UIEventHandler.Instance.Win_Star1_Full.activeSelf);
+                FrameDriver.Run(60);
+                Input.SetMouseButton(0, true);
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
+                Input.SetMouseButton(0, false);
             }
             finally { Leave(); }
         }

@@ -128,6 +128,7 @@ public class Component_FilledWithDeath : MonoBehaviour
             Game.Instance.CurrentLevel.UpdatePointsCount( points );
         }
         RemoveDeath();
+        GoalManager.HealLandCell();
     }
 
     /// The cell lives again (no points).
