@@ -218,6 +218,24 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ALevelWhoseLandAllDiesIsLostAndGoesBackToTheMap()
+        {
+            try
+            {
+                Level level = Enter(k_Level);
+                int lost = level.Data.TimesLost;
+
+                ConsoleCommands.KillTiles(Board.Instance.LivingCells.Count);
+
+                Assert.Equal(LevelStateID.Defeat, level.State);
+                Assert.True(TestGame.Until(() => InLevel_UIEventHandler.Instance.Headline_Defeat.activeSelf, 0.25f));
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap, 0.25f));
+                Assert.Equal(lost + 1, level.Data.TimesLost);
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
         public void AMergeNeedsThreeOfOneDefinition()
         {
             try

@@ -91,6 +91,12 @@ public class Cell : MonoBehaviour
             death = ( m_board != null ? m_board : Board.Instance ).AddDeathComponentToCell( this );
         }
         death.InitDeadLevel( deadLevel, gameObject, false );
+        // the last living land of a level in play died: the level is lost
+        Level level = Game.Instance != null ? Game.Instance.CurrentLevel : null;
+        if( level != null && level.State == LevelStateID.Playing && Board.Instance.LivingCells.Count == 0 )
+        {
+            Game.Instance.Defeated();
+        }
     }
 
     public void AddDeadeningProgress( float progress, int upToLevel )
