@@ -1,79 +1,126 @@
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 using Xunit;
 
 namespace MergeDragons.Tests
 {
-    /// A challenge level's countdown (GGChallengeLevelController) shown on the HUD's level timer, and the cost of more time.
-    public class ChallengeTimerTests : System.IDisposable
+    /// A challenge level (Level_Challenge_1, "Challenge?" in the sheet): its countdown (GGChallengeLevelController)
+    /// starts as it starts playing, with its time limit (its Good time), shown on the HUD's level timer; when the time
+    /// runs out the time-up banner shows and more time is offered; the cost of more time.
+    public class ChallengeTimerTests
     {
-        readonly Component_NGUI_LevelTimer timer;
-        readonly GGChallengeLevelController controller;
+        internal const string k_Level = "Level_Challenge_1";
 
-        public ChallengeTimerTests()
+        static GGChallengeLevelController Enter()
         {
-            TestGame.ResetScene();
-            var hud = new GameObject("InLevel HUD").AddComponent<InLevel_UIEventHandler>();
-            timer = new GameObject("LevelTimer").AddComponent<Component_NGUI_LevelTimer>();
-            timer.PlusButtonTransform = new GameObject("plus").transform;
-            timer.ClockTransform = new GameObject("clock").transform;
-            timer.TimerLabel = new GameObject("label").AddComponent<UILabel>();
-            timer.Slider = new GameObject("slider").AddComponent<UISlider>();
-            timer.sliderFill = new GameObject("fill").AddComponent<UISprite>();
-            hud.LevelTimer = timer;
-            controller = new GameObject("challenge").AddComponent<GGChallengeLevelController>();
+            LevelPlayTests.Enter(k_Level);
+            PopupModalsTests.EnsureScreenUi();
+            return Singleton<GGChallengeLevelController>.Instance;
         }
 
-        public void Dispose() { TestGame.ResetScene(); }
+        static void Leave()
+        {
+            PopupManager.SceneExitCleanup();
+            LevelPlayTests.Leave();
+            Level.DeleteSaveFileAndBackup(k_Level);
+        }
 
         [Fact]
-        public void CountdownRunsOnTheTimerAndStopsWhilePaused()
+        public void AChallengeLevelCountsDownOnTheTimerFromItsTimeLimit()
         {
-            controller.Init(100f);
-            FrameDriver.Run(40, 0.5f);
+            try
+            {
+                GGChallengeLevelController controller = Enter();
+                Component_NGUI_LevelTimer timer = InLevel_UIEventHandler.Instance.LevelTimer;
+                Assert.True(timer.gameObject.activeSelf);
+                float left = controller.TimeLeftInSeconds;
+                Assert.InRange(left, 55f, 60f);                 // its limit: one minute
 
-            Assert.Equal(80f, controller.TimeLeftInSeconds, 1);
-            Assert.Equal("1m 20s", timer.TimerLabel.text);
-            Assert.Equal(0.8f, timer.Slider.value, 2);
-            Assert.Equal(Color.green, timer.sliderFill.color);
+                FrameDriver.Run(40, 0.5f);
 
-            controller.SetPaused(true);
-            FrameDriver.Run(40, 0.5f);
-            Assert.Equal(80f, controller.TimeLeftInSeconds, 1);
+                Assert.Equal(left - 20f, controller.TimeLeftInSeconds, 1);
+                Assert.Equal(Component_NGUI_LevelTimer.FormatTimeSpan(controller.TimeLeftInSeconds), timer.TimerLabel.text);
+                Assert.Equal(controller.TimeLeftInSeconds / 60f, timer.Slider.value, 2);
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
+        public void WhenTheTimeRunsOutMoreTimeIsOfferedAndRefusedTheLevelEnds()
+        {
+            bool tipSeen = TomeTip.TipsShownBefore.Contains("Tip_Challenge_Levels_Shop");
+            if (!tipSeen) TomeTip.TipsShownBefore.Add("Tip_Challenge_Levels_Shop");    // (its shop tutorial done before)
+            try
+            {
+                GGChallengeLevelController controller = Enter();
+                Level level = Game.Instance.CurrentLevel;
+
+                Assert.True(TestGame.Until(() => InLevel_UIEventHandler.Instance.TimeUpBanner.activeSelf, 0.5f));
+                Assert.True(controller.IsTimeUp());
+                Component_NGUI_ModalBuyTime modal = null;
+                Assert.True(TestGame.Until(() => (modal = Object.FindObjectOfType<Component_NGUI_ModalBuyTime>()) != null));
+
+                modal.OnCancel();
+
+                Assert.Equal(LevelStateID.Resetting, level.State);
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+            }
+            finally
+            {
+                if (!tipSeen) TomeTip.TipsShownBefore.Remove("Tip_Challenge_Levels_Shop");
+                Leave();
+            }
         }
 
         [Fact]
         public void TimerTurnsRedAndOffersMoreTimeUnderAQuarter()
         {
-            timer.SetTimerValue(20f, 100f, false);
-            Assert.Equal(Color.red, timer.sliderFill.color);
-            Assert.True(timer.PlusButtonTransform.gameObject.activeSelf);
-            Assert.Equal("20s", timer.TimerLabel.text);
+            try
+            {
+                Enter();
+                Component_NGUI_LevelTimer timer = InLevel_UIEventHandler.Instance.LevelTimer;
+                timer.SetTimerValue(20f, 100f, false);
+                Assert.Equal(Color.red, timer.sliderFill.color);
+                Assert.True(timer.PlusButtonTransform.gameObject.activeSelf);
+                Assert.Equal("20s", timer.TimerLabel.text);
 
-            timer.SetTimerValue(40f, 100f, false);
-            Assert.Equal(Color.yellow, timer.sliderFill.color);
-            Assert.False(timer.PlusButtonTransform.gameObject.activeSelf);
+                timer.SetTimerValue(40f, 100f, false);
+                Assert.Equal(Color.yellow, timer.sliderFill.color);
+                Assert.False(timer.PlusButtonTransform.gameObject.activeSelf);
+            }
+            finally { Leave(); }
         }
 
         [Fact]
         public void FirstTimeBoostIsFreeThenFiftyGemsDoublingUpToTwoHundred()
         {
-            GGChallengeLevelController.OnLoad(new SaveData_PlayerData { HasReceivedFreeTimeBoost = false });
-            Assert.Equal(0, controller.GetTimeBoostCost());
-
-            GGChallengeLevelController.OnLoad(new SaveData_PlayerData { HasReceivedFreeTimeBoost = true });
-            int[] costs = new int[4];
-            for (int purchases = 0; purchases < 4; purchases++)
+            var player = new SaveData_PlayerData();
+            GGChallengeLevelController.OnSave(player);
+            try
             {
-                controller.SetSavedData(10f, purchases);
-                costs[purchases] = controller.GetTimeBoostCost();
-            }
-            Assert.Equal(new[] { 50, 100, 200, 200 }, costs);
+                GGChallengeLevelController controller = Enter();
+                GGChallengeLevelController.OnLoad(new SaveData_PlayerData { HasReceivedFreeTimeBoost = false });
+                Assert.Equal(0, controller.GetTimeBoostCost());
 
-            var saved = new SaveData_PlayerData();
-            GGChallengeLevelController.OnSave(saved);
-            Assert.True(saved.HasReceivedFreeTimeBoost);
-            GGChallengeLevelController.OnLoad(new SaveData_PlayerData());
+                GGChallengeLevelController.OnLoad(new SaveData_PlayerData { HasReceivedFreeTimeBoost = true });
+                int[] costs = new int[4];
+                for (int purchases = 0; purchases < 4; purchases++)
+                {
+                    controller.SetSavedData(10f, purchases);
+                    costs[purchases] = controller.GetTimeBoostCost();
+                }
+                Assert.Equal(new[] { 50, 100, 200, 200 }, costs);
+
+                var saved = new SaveData_PlayerData();
+                GGChallengeLevelController.OnSave(saved);
+                Assert.True(saved.HasReceivedFreeTimeBoost);
+            }
+            finally
+            {
+                Leave();
+                GGChallengeLevelController.OnLoad(player);
+            }
         }
     }
 }

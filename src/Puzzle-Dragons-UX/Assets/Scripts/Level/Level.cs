@@ -636,6 +636,7 @@ public class Level
 
         if (Data.WindLootData != null) { Data.WindLootData.InitForNewLevel(); }
         if (!Data.IsChallenge) { Singleton<GGChallengeLevelController>.Instance.SetAsDisabled(); }
+        else { Singleton<GGChallengeLevelController>.Instance.Init(Data.GetChallengeV2Data().TimeLimit); }
 
         if (!ReloadIntoLevelAllowed)
         {
