@@ -26,6 +26,13 @@ public class MatchRecipe
         return Ingredients.Contains(prefabName);
     }
 
+    /// True when the merged objects (their prefab names) hold every ingredient, as many times as it is named.
+    public bool MadeFrom(IEnumerable<string> merged)
+    {
+        List<string> left = merged.ToList();
+        return Ingredients.All(left.Remove);
+    }
+
     public static void LoadRecipes()
     {
         Recipes.Clear();

@@ -140,6 +140,28 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ThreeAlikeThatARecipeNamesMergeIntoItsResult()
+        {
+            DrawnObject[] before = null;
+            try
+            {
+                Enter(HomeCampTests.k_Camp);
+                before = OnBoard();
+                int chests = Count("Chest_Coin_1");
+
+                MergeThreeOnFreeCells("Coin_2");            // the last of the coins' chain: a recipe makes a coin chest of three
+
+                Assert.Equal(chests + 1, Count("Chest_Coin_1"));
+                Assert.Equal(before.Count(o => o.Definition.PrefabName == "Coin_2"), Count("Coin_2"));
+            }
+            finally
+            {
+                if (before != null) TakeDownNew(before);
+                Leave();
+            }
+        }
+
+        [Fact]
         public void TappingAChestDropsItsLootOnAFreeCell()
         {
             DrawnObject[] before = null;

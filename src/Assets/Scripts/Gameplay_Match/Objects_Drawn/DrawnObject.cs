@@ -1332,8 +1332,10 @@ public class DrawnObject : MonoBehaviour
         {
             return false;
         }
+        // a recipe that names the merged objects makes its result, else the next of their chain
+        MatchRecipe recipe = MatchRecipe.Recipes.FirstOrDefault( r => r.MadeFrom( MatchPartners.Select( p => p.Definition.PrefabName ).Concat( new[] { Definition.PrefabName } ) ) );
         DiscoveryChain chain = Definition.ChainObj;
-        MatchObjectDefinition next = chain != null ? chain.GetNextAfter( Definition ) : null;
+        MatchObjectDefinition next = recipe != null ? MatchObjectDefinition.Definitions[recipe.Result] : chain != null ? chain.GetNextAfter( Definition ) : null;
         if( next == null )
         {
             return false;
