@@ -1,0 +1,36 @@
+using System.Linq;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace MergeDragons.Tests
+{
+    /// Dragons at work on the board (Monster): a dragon dropped on a life flower (which has a harvest time and loot in
+    /// its definition) harvests it and drops what it gave; a dragon fights a Zomblin (Enemy) that the player taps.
+    public class DragonWorkTests
+    {
+        [Fact]
+        public void ADragonDroppedOnALifeFlowerHarvestsIt()
+        {
+            try
+            {
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                DrawnObject flower = LevelPlayTests.OnBoard().First(o => o.Definition.PrefabName == "LifeFlower_1");
+                var dragon = (Monster)DrawnObject.Create("Dragon_Fire_1");
+                dragon.SetRootPosition(flower.X, flower.Y);
+                Assert.True(flower.IsHarvestable);
+                Assert.True(TestGame.Until(() => dragon.MonsterState == MonsterStateID.Idle, 0.25f));
+
+                dragon.StartingDrag();
+                dragon.SetRootPosition(flower.m_metaCell.Center.x, flower.m_metaCell.Center.y);
+                dragon.PlayerDroppedFromDrag();
+
+                Assert.Equal(MonsterStateID.Harvest, dragon.MonsterState);
+                // what it gave, carried off and dropped (on the board or, with no free cell, in a loot bubble)
+                Assert.True(TestGame.Until(() => Object.FindObjectsOfType<DrawnObject>().Any(o => o.Definition != null && o.Definition.PrefabName == "Coin_1"), 0.25f));
+                Assert.True(flower.Verify());                   // a flower gives again and again
+            }
+            finally { LevelPlayTests.Leave(); }
+        }
+    }
+}
