@@ -6,7 +6,7 @@ namespace MergeDragons.Tests
 {
     /// Fog in the camp: the board builds its FogMap from the map's Fog layer (fog group P over three cells of
     /// Level_Home, the premium land goal's group), lays no land under it and shows the group's goal count; the fog
-    /// clears and its cells are laid when the goal completes (or the console clears all fog), and the fog map is saved
+    /// clears and its cells are laid as soon as the goal completes, when a dragon comes to the camp (or the console clears all fog), and the fog map is saved
     /// and loaded with the camp.
     public class FogTests
     {
@@ -28,6 +28,7 @@ namespace MergeDragons.Tests
         public void TheCampsFogClearsWhenItsGoalIsMetAndStaysClearInItsSave()
         {
             Goal land = GoalManager.GetPremiumLandGoal2();
+            var made = new System.Collections.Generic.List<DrawnObject>();
             try
             {
                 Refog();
@@ -37,15 +38,18 @@ namespace MergeDragons.Tests
                 Assert.Equal(DrawnObject.TotalDragonPower + " / 17", area.GetComponentInChildren<UILabel>().text);
                 Assert.All(k_FoggedX, x => Assert.True(Board.Instance.m_fogMap.FoggedAt(x, 0) && !Laid(x)));
 
-                // The camp's dragons reach the power that the goal asks for.
-                int power = DrawnObject.TotalDragonPower;
-                DrawnObject.TotalDragonPower = land.TimesToComplete;
-                GoalManager.DragonPowerChanged();
-                DrawnObject.TotalDragonPower = power;
+                // Dragons come to the camp until their power reaches what the goal asks for: the fog clears at once.
+                while (DrawnObject.TotalDragonPower < land.TimesToComplete)
+                {
+                    Assert.False(land.Complete);
+                    made.Add(DrawnObject.Create("Dragon_Fire_2"));
+                }
 
                 Assert.True(land.Complete);
                 Assert.False(area.gameObject.activeSelf);
                 Assert.All(k_FoggedX, x => Assert.True(Board.Instance.m_fogMap.IsClearAt(x, 0) && Laid(x)));
+                foreach (DrawnObject dragon in made) dragon.DestroyDrawnObject_Immediate();
+                made.Clear();
 
                 LevelPlayTests.Leave();
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
@@ -54,6 +58,7 @@ namespace MergeDragons.Tests
             }
             finally
             {
+                foreach (DrawnObject dragon in made) dragon.DestroyDrawnObject_Immediate();
                 land.Reset();
                 LevelPlayTests.Leave();
                 Refog();

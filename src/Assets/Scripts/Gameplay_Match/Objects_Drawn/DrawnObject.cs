@@ -252,7 +252,11 @@ public class DrawnObject : MonoBehaviour
         if( IsHarvestable && !Harvestables.Contains( this ) ) Harvestables.Add( this );
         if( !IsABeing && !Definition.IsFog && Definition.Matchable && !EnemyBreakables.Contains( this ) ) EnemyBreakables.Add( this );
         if( Definition.DragonBreakable && !LivingDragonBreakables.Contains( this ) ) LivingDragonBreakables.Add( this );
-        if( IsAMonster && Definition is MonsterDefinition monsterDef ) TotalDragonPower += monsterDef.DragonPower;
+        if( IsAMonster && Definition is MonsterDefinition monsterDef )
+        {
+            TotalDragonPower += monsterDef.DragonPower;
+            if( Game.GameState == GameStateID.InLevel ) GoalManager.DragonPowerChanged();     // fog and dragon power goals, at once
+        }
         if( Game.Instance != null && Game.Instance.CurrentLevel != null && Definition.PrefabName == Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName ) GoalManager.CheckForLevelCompletion( sameDef );
         if( Game.Instance != null && Game.Instance.CurrentLevel != null ) GoalManager.HaveObjects( this );
     }
@@ -267,7 +271,11 @@ public class DrawnObject : MonoBehaviour
         if( GUID != 0 && GuidMap.TryGetValue( GUID, out DrawnObject mapped ) && mapped == this )
         {
             GuidMap.Remove( GUID );
-            if( IsAMonster && Definition is MonsterDefinition monsterDef ) TotalDragonPower = Math.Max( 0, TotalDragonPower - monsterDef.DragonPower );
+            if( IsAMonster && Definition is MonsterDefinition monsterDef )
+            {
+                TotalDragonPower = Math.Max( 0, TotalDragonPower - monsterDef.DragonPower );
+                if( Game.GameState == GameStateID.InLevel ) GoalManager.DragonPowerChanged();
+            }
         }
         if( Definition != null && DrawnObjectLists.TryGetValue( Definition, out List<DrawnObject> sameDef ) )
         {
