@@ -236,6 +236,7 @@ namespace MergeDragons.Tests
             {
                 Level level = Enter(k_Level);
                 int won = level.Data.TimesWon, rewards = level.Data.NumProgressRewardsCollected;
+                level.Data.TimesWonSinceLastReward = level.Data.GetTotalWinsNeededForThisProgressReward() - 1;   // this win earns the reward
                 Cell free = Board.Instance.LivingCells.First(c => !c.Occupied);
                 DragOnto(DrawnObject.Create("LifeFlower_1"), free);        // two Life Flower Buds side by side
                 com.adjust.sdk.Adjust.Events.Clear();

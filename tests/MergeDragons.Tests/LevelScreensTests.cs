@@ -36,7 +36,8 @@ namespace MergeDragons.Tests
             {
                 LevelPlayTests.Enter(LevelPlayTests.k_Level);
                 // Three levels beaten, but not the one that unlocks the camp.
-                foreach (LevelData l in levels) l.TimesWon = l.LevelID == Component_NGUI_ToUnlockCamp.k_levelIDThatUnlocksCamp ? 0 : 1;
+                string[] beaten = { "Level_Home", LevelPlayTests.k_Level, "Level_Grasslands_3" };
+                foreach (LevelData l in levels) l.TimesWon = beaten.Contains(l.LevelID) ? 1 : 0;
                 Game.Instance.Request_LoadWorldMap();
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
                 FrameDriver.Run(1);

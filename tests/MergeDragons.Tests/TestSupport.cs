@@ -107,6 +107,8 @@ namespace MergeDragons.Tests
             GGSaveLoad.cloudManager = s_CloudSaves;
             // The player's wallet as the load left it.
             s_Wallet.Put();
+            // A test that deleted the player's data (which stops saving until the quit): the booted game saves again.
+            SaveLoad.SAVE_DISABLED = false;
             // A test that stopped the game or loaded another scene: the game goes on, back on its world map.
             Game.Instance.enabled = true;
             Game.GameState = s_GameState;
