@@ -185,5 +185,26 @@ namespace MergeDragons.Tests
                 MergeDragonsAppConfig.CHILD_MODE_ON = childMode;
             }
         }
+
+        sealed class NoLineDefinition : ModalDialogDefinition { public NoLineDefinition() : base("NoSuchPopupPrefab") { } }
+
+        [Fact]
+        public void APopupWithoutAPrefabGivesWayToTheNext()
+        {
+            TestGame.Boot();
+            try
+            {
+                PopupManager.Show(new NoLineDefinition());
+                FrameDriver.Run(2);
+                var dialog = Open<Component_NGUI_ModalDialog2ButtonPlain>(ModalGeneric2ButtonDefinition.Presets.Simple2Button("Next", "", "Yes", "No", () => { }, () => { }, () => { }));
+                Assert.NotNull(dialog);
+                Assert.Equal("Next", dialog.Header.text);
+            }
+            finally
+            {
+                PopupManager.SceneExitCleanup();
+                FrameDriver.Run(2);
+            }
+        }
     }
 }

@@ -124,6 +124,7 @@ namespace BrataRen.MergeDragons.UI
             if (popupGo == null)
             {
                 GuiManager.ErrorMessage($"Failed to add popup for definition:\n{JsonUtility.ToJson(def)}");
+                ModalDialogs.Remove(def);
                 return;
             }
 
