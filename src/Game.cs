@@ -290,6 +290,7 @@ public class Game : MonoBehaviour
                 GGEventManager.LoadEvent();
             }
         });
+        GGServices.GetFacebookAdapter().AddListener(BrataRen.Framework.Services.SocialNetwork.Facebook.FacebookEvent.LOGGED_IN, OnFacebookLoggedIn);
 
         waitForCoreBootCompleted = true;
         GGAds.Init();
@@ -302,6 +303,34 @@ public class Game : MonoBehaviour
         GGAnalyticsHelper.SendLoadEvent("game_services_init", 3);
         return true;
 	}
+
+    /// <summary>
+    /// A Facebook login turns cloud save on with the login's token: a save found in the cloud is offered, else this
+    /// game is uploaded and the Facebook account is linked to the player's friends account.
+    /// </summary>
+    private void OnFacebookLoggedIn()
+    {
+        if (CloudSaveManager.isActive)
+        {
+            return;
+        }
+        CloudSaveManager.Activate(GGServices.GetFacebookAdapter().GetCurrentAccessToken(), (result, mismatch) =>
+        {
+            if (result == GGCloudSaveManager.Result.Mismatch_Found)
+            {
+                PopupManager.Show(new CloudSaveMismatchPopupDefinition(CloudSaveMismatchPopupDefinition.Type.CLOUD_FOUND, mismatch));
+            }
+            else if (result == GGCloudSaveManager.Result.Success)
+            {
+                GGServices.GetFriendService().LinkFacebook(null);
+                GGSaveLoad.CloudSaveAll(null);
+                if (m_currentScene == SceneID.Scene_WorldMap)
+                {
+                    Singleton<HUD_Button_CloudSettings>.Instance.RefreshVisualState();
+                }
+            }
+        });
+    }
 
     #endregion
 

@@ -47,7 +47,7 @@ namespace Facebook.Unity
             else
             {
                 FBStandIn.UserData user = FBStandIn.User;
-                AccessToken.CurrentAccessToken = new AccessToken("standin-token-" + user.Id, user.Id, DateTime.UtcNow.AddDays(60), user.Permissions);
+                AccessToken.CurrentAccessToken = new AccessToken(FBStandIn.TokenPrefix + user.Id, user.Id, DateTime.UtcNow.AddDays(60), user.Permissions);
                 result = FBResult.Ok(new Dictionary<string, object> { { "user_id", user.Id }, { "access_token", AccessToken.CurrentAccessToken.TokenString } });
             }
             Debug.Log("[Facebook stand-in] LogIn (" + kind + "): " + (result.Cancelled ? "cancelled" : result.Error ?? "user " + AccessToken.CurrentAccessToken.UserId));

@@ -53,6 +53,15 @@ namespace Facebook.Unity
             AppRequests.Clear();
         }
 
+        /// <summary>The Facebook user id that an access token of this stand-in was given to (null for another token), as
+        /// Facebook answers a server that checks a token.</summary>
+        public static string UserIdOfToken(string token)
+        {
+            return token != null && token.StartsWith(TokenPrefix) ? token.Substring(TokenPrefix.Length) : null;
+        }
+
+        internal const string TokenPrefix = "standin-token-";
+
         internal static FBResult AnswerGraph(string query, HttpMethod method, IDictionary<string, string> formData)
         {
             if (!FB.IsInitialized) return FBResult.Fail("FB.Init has not been called");

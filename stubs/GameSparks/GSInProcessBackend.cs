@@ -1,6 +1,7 @@
 // Part of the GameSparks stand-in (no GameSparks server): the default GS.Handler, answering in process, in the
 // shape of the game's cloud code ("scriptData.result" = { status, type, data }) for the event keys that the code
-// sends. Players and their saved data live in memory for the run; the application settings come from
+// sends. Players and their saved data live in memory for the run (a player who syncs with a Facebook stand-in token
+// that another player synced with first shares that player's data from then on); the application settings come from
 // ApplicationSettings.json beside this file, the live events (ids, rewards, start and end) from LiveEvents.json beside
 // it. A server stand-in replaces GS.Handler.
 using System;
@@ -15,11 +16,17 @@ namespace GameSparks.Core
     {
         static readonly Dictionary<string, string> s_PlayerByDevice = new Dictionary<string, string>();
         static readonly Dictionary<string, Dictionary<string, string>> s_GameData = new Dictionary<string, Dictionary<string, string>>();
+        // Facebook user id -> the Servogram user that first synced with it; a Servogram user -> the one whose data it shares.
+        static readonly Dictionary<string, string> s_PlayerByFacebook = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> s_SharedWith = new Dictionary<string, string>();
 
-        /// <summary>Saved game data of one Servogram user id, as the event keys getGameData/setGameData keep it.</summary>
+        /// <summary>Saved game data of one Servogram user id, as the event keys getGameData/setGameData keep it (once the
+        /// user synced with a Facebook account that another user synced with first, that user's data).</summary>
         public static Dictionary<string, string> GameDataOf(string servogramUserId)
         {
             Dictionary<string, string> data;
+            string owner;
+            if (s_SharedWith.TryGetValue(servogramUserId, out owner)) servogramUserId = owner;
             if (!s_GameData.TryGetValue(servogramUserId, out data)) s_GameData[servogramUserId] = data = new Dictionary<string, string>();
             return data;
         }
@@ -28,6 +35,8 @@ namespace GameSparks.Core
         {
             s_PlayerByDevice.Clear();
             s_GameData.Clear();
+            s_PlayerByFacebook.Clear();
+            s_SharedWith.Clear();
         }
 
         public static void Answer(GSRequestData request, Action<GSData> respond)
@@ -87,7 +96,13 @@ namespace GameSparks.Core
                     }
                     break;
                 case "syncDataWithFacebookAuth":
-                    if (user == null) { response["error"] = Error("servogramUserID", "REQUIRED"); return; }
+                    {
+                        if (user == null) { response["error"] = Error("servogramUserID", "REQUIRED"); return; }
+                        string facebookId = Facebook.Unity.FBStandIn.UserIdOfToken(request.GetString("accessToken"));
+                        string first = null;
+                        if (facebookId != null && !s_PlayerByFacebook.TryGetValue(facebookId, out first)) s_PlayerByFacebook[facebookId] = user;
+                        else if (first != null && first != user) s_SharedWith[user] = first;
+                    }
                     foreach (KeyValuePair<string, string> kv in GameDataOf(user)) data[kv.Key] = kv.Value;
                     break;
                 case "isPlayerActive":

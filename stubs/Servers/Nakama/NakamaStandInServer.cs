@@ -1,5 +1,6 @@
-// Stand-in for the game's Nakama server (the one that the NakamaClient package talks to over REST): device
-// authentication and session refresh (JWT tokens signed with the key in Data/nakama.json), the account, users,
+// Stand-in for the game's Nakama server (the one that the NakamaClient package talks to over REST): device and
+// Facebook authentication (a Facebook stand-in token), linking Facebook and devices, session refresh (JWT tokens
+// signed with the key in Data/nakama.json), the account, users,
 // friends (add, list, delete, block, with Nakama's states 0 friend, 1 invite sent, 2 invite received, 3 blocked
 // and its notifications -2 request received, -3 request accepted), notifications (list with a cacheable cursor,
 // delete), storage objects (read, write with versions and read permissions, list), and the game's RPCs
@@ -20,7 +21,7 @@ namespace Stubs.Servers
     {
         class Account
         {
-            public string Id, Username, DisplayName = "", AvatarUrl = "", DeviceId, CustomId;
+            public string Id, Username, DisplayName = "", AvatarUrl = "", DeviceId, CustomId, FacebookId;
             public JObject Metadata = new JObject();
             public DateTime Created = DateTime.UtcNow, Updated = DateTime.UtcNow;
             public int InvitesSent, RewardsClaimed;
@@ -83,6 +84,7 @@ namespace Stubs.Servers
                 string path = request.Path.TrimEnd('/');
                 if (path.StartsWith("/v2/account/authenticate/device")) return AuthenticateDevice(request);
                 if (path.StartsWith("/v2/account/authenticate/custom")) return AuthenticateCustom(request);
+                if (path.StartsWith("/v2/account/authenticate/facebook")) return AuthenticateFacebook(request);
                 if (path == "/v2/account/session/refresh") return Refresh(request);
                 if (path == "/healthcheck") return Ok(new JObject());
 
@@ -92,6 +94,9 @@ namespace Stubs.Servers
                 if (path == "/v2/account" && request.Method == "GET") return Ok(AccountJson(me));
                 if (path == "/v2/account" && request.Method == "PUT") return UpdateAccount(me, Body(request));
                 if (path == "/v2/account/session/logout") return Ok(new JObject());
+                if (path == "/v2/account/link/facebook") return LinkFacebook(me, Body(request));
+                if (path == "/v2/account/unlink/facebook") return UnlinkFacebook(me, Body(request));
+                if (path == "/v2/account/link/device") return LinkDevice(me, Body(request));
                 if (path == "/v2/user" && request.Method == "GET") return GetUsers(request);
                 if (path == "/v2/friend" && request.Method == "GET") return ListFriends(me, request);
                 if (path == "/v2/friend" && request.Method == "POST") return AddFriends(me, request);
@@ -162,6 +167,54 @@ namespace Stubs.Servers
                 account.CustomId = customId;
             }
             return Ok(SessionJson(account, created, body["vars"] as JObject));
+        }
+
+        /// <summary>The Facebook user id of a Facebook stand-in access token (null for any other token).</summary>
+        static string FacebookIdOf(JObject body) { return Facebook.Unity.FBStandIn.UserIdOfToken((string)body["token"]); }
+
+        HttpResponseData AuthenticateFacebook(HttpRequestData request)
+        {
+            if (!ServerKeyOk(request)) return Error(401, 16, "Server key invalid");
+            JObject body = Body(request);
+            string facebookId = FacebookIdOf(body);
+            if (facebookId == null) return Error(401, 16, "Could not authenticate Facebook profile.");
+            Account account = m_Accounts.Values.FirstOrDefault(a => a.FacebookId == facebookId);
+            bool created = account == null;
+            if (created)
+            {
+                if (request.QueryValue("create") == "false") return Error(404, 5, "User account not found.");
+                account = NewAccount(request.QueryValue("username"));
+                account.FacebookId = facebookId;
+            }
+            return Ok(SessionJson(account, created, body["vars"] as JObject));
+        }
+
+        HttpResponseData LinkFacebook(Account me, JObject body)
+        {
+            string facebookId = FacebookIdOf(body);
+            if (facebookId == null) return Error(401, 16, "Could not authenticate Facebook profile.");
+            if (m_Accounts.Values.Any(a => a.FacebookId == facebookId && a != me)) return Error(409, 6, "Facebook ID is already in use.");
+            me.FacebookId = facebookId;
+            return Ok(new JObject());
+        }
+
+        HttpResponseData UnlinkFacebook(Account me, JObject body)
+        {
+            if (FacebookIdOf(body) == me.FacebookId) me.FacebookId = null;
+            return Ok(new JObject());
+        }
+
+        /// <summary>Links a device to the account: the device signs in to it from now on (leaving the account it signed
+        /// in to before).</summary>
+        HttpResponseData LinkDevice(Account me, JObject body)
+        {
+            string deviceId = (string)body["id"];
+            if (string.IsNullOrEmpty(deviceId) || deviceId.Length < 10 || deviceId.Length > 128) return Error(400, 3, "Device ID invalid, must be 10-128 bytes.");
+            string before;
+            if (m_AccountByDevice.TryGetValue(deviceId, out before) && m_Accounts[before].DeviceId == deviceId) m_Accounts[before].DeviceId = null;
+            m_AccountByDevice[deviceId] = me.Id;
+            if (me.DeviceId == null) me.DeviceId = deviceId;
+            return Ok(new JObject());
         }
 
         HttpResponseData Refresh(HttpRequestData request)

@@ -642,12 +642,23 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
         }
 
 
-        public void LinkFacebook( Action<bool> callback )
+        public async void LinkFacebook( Action<bool> callback )
         {
+            try
+            {
+                await _LinkFacebook();
+                callback?.Invoke( true );
+            }
+            catch ( Exception e )
+            {
+                Debug.LogWarning( "[Nakama] Linking Facebook failed: " + e.Message );
+                callback?.Invoke( false );
+            }
         }
 
         private async Task _LinkFacebook()
         {
+            await _sessionApi.client.LinkFacebookAsync( _sessionApi.session, FacebookToken() );
         }
 
         private void Logout()
@@ -925,12 +936,51 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
             i_successCallback?.Invoke( i_friendRequest.RequestKey );
         }
 
-        public void SetAsSecondaryDevice( string tag, Action<bool> callback )
+        public async void SetAsSecondaryDevice( string tag, Action<bool> callback )
         {
+            try
+            {
+                // This device joins the account that the Facebook login is linked to (the cloud save's player)
+                ISession linked = await _sessionApi.client.AuthenticateFacebookAsync( FacebookToken(), null, false );
+                await _sessionApi.client.LinkDeviceAsync( linked, GGServices.GetUserService().GetUserID() );
+                Logout();
+                callback?.Invoke( await Authenticate() );
+            }
+            catch ( Exception e )
+            {
+                Debug.LogWarning( "[Nakama] Setting as secondary device failed: " + e.Message );
+                callback?.Invoke( false );
+            }
         }
 
-        public void HijackFacebookLink( Action<bool> callback )
+        public async void HijackFacebookLink( Action<bool> callback )
         {
+            try
+            {
+                // The Facebook login leaves the account it is linked to (another device's) for this player's account
+                ISession linked = null;
+                try
+                {
+                    linked = await _sessionApi.client.AuthenticateFacebookAsync( FacebookToken(), null, false );
+                }
+                catch ( ApiResponseException e ) when ( e.StatusCode == 404 )
+                {
+                }
+                if ( linked != null )
+                    await _sessionApi.client.UnlinkFacebookAsync( linked, FacebookToken() );
+                await _LinkFacebook();
+                callback?.Invoke( true );
+            }
+            catch ( Exception e )
+            {
+                Debug.LogWarning( "[Nakama] Taking over the Facebook link failed: " + e.Message );
+                callback?.Invoke( false );
+            }
+        }
+
+        private static string FacebookToken()
+        {
+            return GGServices.GetFacebookAdapter().GetCurrentAccessToken();
         }
         /*****************************************************************
          *-------- CLASSES ----------------------------------------------

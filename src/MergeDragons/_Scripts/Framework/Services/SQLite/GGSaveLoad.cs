@@ -416,6 +416,7 @@ namespace BrataRen.MergeDragons
                 else
                 {
                     Debug.Log($"[Save] There is no pending data to save.");
+                    callback?.Invoke(true);
                 }
             }
             else

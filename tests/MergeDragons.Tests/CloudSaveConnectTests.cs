@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+using Script = I2.Loc.ScriptLocalization.Script;
+using Object = UnityEngine.Object;
+using static MergeDragons.Tests.SettingsScreenTests;
+
+namespace MergeDragons.Tests
+{
+    /// Cloud save turned on from the world map's cloud button: connect (a Facebook login) uploads this game; on a second
+    /// device (here: the same server, the local save replaced and cloud save off) connect finds the cloud save, which the
+    /// player retrieves or replaces with the local save.
+    public class CloudSaveConnectTests : IDisposable
+    {
+        readonly int m_Gems;
+
+        public CloudSaveConnectTests()
+        {
+            TestGame.Boot();
+            m_Gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+            FBStandIn.Reset();
+            FBStandIn.SetUser("2020", "Cloud Player");
+        }
+
+        public void Dispose()
+        {
+            Disconnect();
+            GameSparks.Core.GSInProcessBackend.GameDataOf(GGServices.GetUserService().GetUserID()).Clear();
+            Game.Instance.CloudSaveManager.ClearPendingAll();
+            Currencies.CurrencyAmounts[CurrencyID.Premium] = m_Gems;
+            GGSaveLoad.SaveEssentials();
+            FBStandIn.Reset();
+            TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
+            PopupManager.SceneExitCleanup();
+            TestGame.ResetScene();
+        }
+
+        /// Settings' cloud button, connect: the Facebook login turns cloud save on.
+        static void Connect()
+        {
+            Click(HUD_Button_CloudSettings.Instance.gameObject);
+            Click(Shown<Modal_CloudSaveSettings>().transform.Find("Container_NotConnected/ConnectButton").gameObject);
+        }
+
+        /// The other device: signed out of Facebook, cloud save off.
+        static void Disconnect()
+        {
+            GGServices.GetFacebookAdapter().Logout();
+            GGServices.GetDB().Remove("is_cloud_sync_enabled");
+        }
+
+        static void SaveGems(int gems)
+        {
+            Currencies.CurrencyAmounts[CurrencyID.Premium] = gems;
+            GGSaveLoad.SaveEssentials();
+        }
+
+        static int CloudGems()
+        {
+            string files = null;
+            GameBackend.PersistencyModule.GetData("save_data", (k, v) => files = v, ex => { });
+            string player = GGSaveLoad.Decompress(Convert.FromBase64String(GGJson.Deserialize<Dictionary<string, string>>(files)["_playerData"]));
+            var restored = new SaveData_PlayerData();
+            restored.Import(new GGSyncObject(player));
+            return restored.m_premium;
+        }
+
+        static bool Uploaded()
+        {
+            GGCloudSaveManager cloud = Game.Instance.CloudSaveManager;
+            return cloud.isActive && !cloud.isSyncing && !cloud.HasPending() && cloud.lastSuccessfullSync.HasValue;
+        }
+
+        static void ConfirmDialog(string header)
+        {
+            Component_NGUI_ModalDialog2ButtonPlain dialog = null;
+            Assert.True(TestGame.Until(() => (dialog = Object.FindObjectOfType<Component_NGUI_ModalDialog2ButtonPlain>()) != null
+                && dialog.gameObject.activeInHierarchy && dialog.Header.text == header), header + " not asked");
+            Click(dialog.transform.Find("ConfirmButton").gameObject);
+        }
+
+        /// The first device connects (its game goes up), the second, with other gems, connects and finds it.
+        Modal_CloudSaveFound FoundOnSecondDevice(int secondDeviceGems)
+        {
+            SaveGems(m_Gems + 100);
+            Connect();
+            Assert.True(TestGame.Until(Uploaded), "the game was not uploaded");
+            Assert.Equal(m_Gems + 100, CloudGems());
+
+            Disconnect();
+            SaveGems(secondDeviceGems);
+            Connect();
+            return Shown<Modal_CloudSaveFound>();
+        }
+
+        [Fact]
+        public void RetrieveReloadsTheGameOnTheCloudSave()
+        {
+            Modal_CloudSaveFound found = FoundOnSecondDevice(m_Gems + 7);
+            Click(found.transform.Find("RetrieveButton").gameObject);
+            ConfirmDialog(Script.RetrieveCloudSave_Header);
+            ConfirmDialog(Script.RetrieveCloudSave_Confirmed_Header);
+
+            Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap && Currencies.GetCurrencyAmount(CurrencyID.Premium) == m_Gems + 100), "not reloaded on the cloud save");
+            Assert.Equal(m_Gems + 100, GGSaveLoad.LoadPlayerData().m_premium);
+            Assert.True(Game.Instance.CloudSaveManager.isActive);
+        }
+
+        [Fact]
+        public void KeepLocalKeepsThisGameAndUploadsIt()
+        {
+            Modal_CloudSaveFound found = FoundOnSecondDevice(m_Gems + 7);
+            Click(found.transform.Find("KeepLocalButton").gameObject);
+            Click(Shown<Modal_CloudSaveUploadChoice>().transform.Find("UploadButton").gameObject);
+            ConfirmDialog("Upload");
+
+            Assert.True(TestGame.Until(() => Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>() is Component_NGUI_ModalDialog1ButtonPlain d
+                && !(d is Component_NGUI_ModalDialog2ButtonPlain) && d.gameObject.activeInHierarchy && d.Header.text == "Success!"), "no upload success");
+            Assert.Equal(m_Gems + 7, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+            Assert.Equal(m_Gems + 7, CloudGems());
+            Assert.True(Game.Instance.CloudSaveManager.isActive);
+        }
+    }
+}
