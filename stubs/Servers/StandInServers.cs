@@ -33,6 +33,7 @@ namespace Stubs.Servers
         public string ModerationUrl { get { return Studio.UrlOf(Studio.Moderation); } }
         public string EosUrl { get { return Studio.UrlOf(Studio.Eos); } }
         public string CdnUrl { get { return Studio.UrlOf(Studio.Cdn); } }
+        public string FacebookGraphUrl { get { return Studio.UrlOf(Studio.FacebookGraph); } }
 
         /// <summary>The settings that point the game at the stand-ins, by environment variable name. Each MD_*_URL is
         /// the base URL that stands for the https://....example address in the code, which appends its own paths;
@@ -48,7 +49,7 @@ namespace Stubs.Servers
                     { "MD_GDPR_URL", GdprUrl }, { "MD_GDPR_SECRET", GdprSecret },
                     { "MD_OFAC_URL", OfacUrl }, { "MD_ZID_URL", ZidUrl }, { "MD_ABTEST_URL", AbTestUrl },
                     { "MD_IAP_VERIFIER_URL", VerifierUrl }, { "MD_MODERATION_URL", ModerationUrl },
-                    { "MD_EOS_URL", EosUrl }, { "MD_CDN_URL", CdnUrl },
+                    { "MD_EOS_URL", EosUrl }, { "MD_CDN_URL", CdnUrl }, { "MD_FACEBOOK_GRAPH_URL", FacebookGraphUrl },
                 };
             }
         }

@@ -2,7 +2,8 @@
 // (the base URL that the game's setting for that service names): /crm (CRM codes, gifts, user attributes and
 // segments), /gdpr/v2 (data policy), /ofac (IP check), /zid (cross-game id lookup), /ab (A/B tests), /iap
 // (receipt verification), /moderation (reports and bans), /eos (assignments and offers), /cdn (asset map and
-// bundles). Each service works from what it is sent and from its data file in Data/; state lives in memory.
+// bundles), /graph (Facebook's profile pictures). Each service works from what it is sent and from its data file in
+// Data/; state lives in memory.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -36,13 +37,14 @@ namespace Stubs.Servers
         public readonly ModerationStandIn Moderation = new ModerationStandIn();
         public readonly EosStandIn Eos = new EosStandIn();
         public readonly CdnStandIn Cdn = new CdnStandIn();
+        public readonly FacebookGraphStandIn FacebookGraph = new FacebookGraphStandIn();
 
         public MiniHttpServer Http { get { return m_Http; } }
         public string BaseUrl { get { return m_Http.BaseUrl; } }
 
         public StudioStandInServer(int port = 0)
         {
-            m_Services.AddRange(new IStudioService[] { Crm, Gdpr, Ofac, Zid, AbTests, Verifier, Moderation, Eos, Cdn });
+            m_Services.AddRange(new IStudioService[] { Crm, Gdpr, Ofac, Zid, AbTests, Verifier, Moderation, Eos, Cdn, FacebookGraph });
             m_Http = new MiniHttpServer(Handle, port);
         }
 

@@ -17,7 +17,8 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
         {
             _successCallback = successCallback;
             _failureCallback = failureCallback;
-            SceneAttachment.AttachCoroutine(WaitForPicture(new WWW("https://graph.facebook.com/" + facebookId + "/picture?width=" + PIC_SIZE + "&height=" + PIC_SIZE)));
+            string graph = System.Environment.GetEnvironmentVariable("MD_FACEBOOK_GRAPH_URL");
+            SceneAttachment.AttachCoroutine(WaitForPicture(new WWW((string.IsNullOrEmpty(graph) ? "https://graph.facebook.com" : graph.TrimEnd('/')) + "/" + facebookId + "/picture?width=" + PIC_SIZE + "&height=" + PIC_SIZE)));
         }
 
         private IEnumerator WaitForPicture(WWW www)
