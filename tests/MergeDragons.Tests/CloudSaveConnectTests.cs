@@ -24,20 +24,28 @@ namespace MergeDragons.Tests
             TestGame.Boot();
             m_Gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
             FBStandIn.Reset();
+            ClearCloud();
             FBStandIn.SetUser("2020", "Cloud Player");
         }
 
         public void Dispose()
         {
             Disconnect();
-            GameSparks.Core.GSInProcessBackend.GameDataOf(GGServices.GetUserService().GetUserID()).Clear();
-            Game.Instance.CloudSaveManager.ClearPendingAll();
+            ClearCloud();
             Currencies.CurrencyAmounts[CurrencyID.Premium] = m_Gems;
             GGSaveLoad.SaveEssentials();
             FBStandIn.Reset();
             TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
             PopupManager.SceneExitCleanup();
             TestGame.ResetScene();
+        }
+
+        /// No cloud save on the server and none pending; cloud save off.
+        static void ClearCloud()
+        {
+            GameSparks.Core.GSInProcessBackend.GameDataOf(GGServices.GetUserService().GetUserID()).Clear();
+            Game.Instance.CloudSaveManager.ClearPendingAll();
+            GGServices.GetDB().Remove("is_cloud_sync_enabled");
         }
 
         /// Settings' cloud button, connect: the Facebook login turns cloud save on.

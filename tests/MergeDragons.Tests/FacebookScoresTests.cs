@@ -28,6 +28,9 @@ namespace MergeDragons.Tests
         {
             m_Facebook.Logout(() => { }, () => { });
             FBStandIn.Reset();
+            // The login turned the game's cloud save on and uploaded the game (Game.OnFacebookLoggedIn): off and gone again.
+            GGServices.GetDB().Remove("is_cloud_sync_enabled");
+            GameSparks.Core.GSInProcessBackend.GameDataOf(GGServices.GetUserService().GetUserID()).Clear();
         }
 
         [Fact]

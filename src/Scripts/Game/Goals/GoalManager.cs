@@ -65,6 +65,7 @@ public class GoalManager : Singleton<GoalManager>
 
 	public static void LoadGoals()
 	{
+		AllGoals.Clear();
 		LoadSheet();
 	}
 
