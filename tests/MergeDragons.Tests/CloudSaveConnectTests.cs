@@ -18,11 +18,13 @@ namespace MergeDragons.Tests
     public class CloudSaveConnectTests : IDisposable
     {
         readonly int m_Gems;
+        readonly string m_Camp;
 
         public CloudSaveConnectTests()
         {
             TestGame.Boot();
             m_Gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+            m_Camp = Camp();
             FBStandIn.Reset();
             ClearCloud();
             FBStandIn.SetUser("2020", "Cloud Player");
@@ -34,6 +36,8 @@ namespace MergeDragons.Tests
             ClearCloud();
             Currencies.CurrencyAmounts[CurrencyID.Premium] = m_Gems;
             GGSaveLoad.SaveEssentials();
+            if (m_Camp != null) GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_ReplaceFile("Level_Home", new GGSyncObject(m_Camp)));
+            else GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_ClearFile("Level_Home"));
             FBStandIn.Reset();
             TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
             PopupManager.SceneExitCleanup();
@@ -48,7 +52,7 @@ namespace MergeDragons.Tests
             GGServices.GetDB().Remove("is_cloud_sync_enabled");
         }
 
-        /// Settings' cloud button, connect: the Facebook login turns cloud save on.
+        /// The world map's cloud button (the cloud save settings), connect: the Facebook login turns cloud save on.
         static void Connect()
         {
             Click(HUD_Button_CloudSettings.Instance.gameObject);
@@ -68,13 +72,23 @@ namespace MergeDragons.Tests
             GGSaveLoad.SaveEssentials();
         }
 
-        static int CloudGems()
+        /// The camp's save file (null while the player has no camp).
+        static string Camp()
+        {
+            return Array.IndexOf(GGSyncManager.Instance.GetFilenames(), "Level_Home") < 0 ? null : GGSyncManager.Instance.GetGameState("Level_Home").WriteToJson();
+        }
+
+        static string CloudFile(string fileId)
         {
             string files = null;
             GameBackend.PersistencyModule.GetData("save_data", (k, v) => files = v, ex => { });
-            string player = GGSaveLoad.Decompress(Convert.FromBase64String(GGJson.Deserialize<Dictionary<string, string>>(files)["_playerData"]));
+            return GGSaveLoad.Decompress(Convert.FromBase64String(GGJson.Deserialize<Dictionary<string, string>>(files)[fileId]));
+        }
+
+        static int CloudGems()
+        {
             var restored = new SaveData_PlayerData();
-            restored.Import(new GGSyncObject(player));
+            restored.Import(new GGSyncObject(CloudFile("_playerData")));
             return restored.m_premium;
         }
 
@@ -92,7 +106,8 @@ namespace MergeDragons.Tests
             Click(dialog.transform.Find("ConfirmButton").gameObject);
         }
 
-        /// The first device connects (its game goes up), the second, with other gems, connects and finds it.
+        /// The first device connects (its game goes up), the second, with other gems and a camp of its own, connects and
+        /// finds it.
         Modal_CloudSaveFound FoundOnSecondDevice(int secondDeviceGems)
         {
             SaveGems(m_Gems + 100);
@@ -102,6 +117,9 @@ namespace MergeDragons.Tests
 
             Disconnect();
             SaveGems(secondDeviceGems);
+            var camp = new GGSyncObject();
+            camp.SetValue("seenOn", "second device");
+            GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_PatchFile("Level_Home", camp));
             Connect();
             return Shown<Modal_CloudSaveFound>();
         }
@@ -116,6 +134,7 @@ namespace MergeDragons.Tests
 
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap && Currencies.GetCurrencyAmount(CurrencyID.Premium) == m_Gems + 100), "not reloaded on the cloud save");
             Assert.Equal(m_Gems + 100, GGSaveLoad.LoadPlayerData().m_premium);
+            Assert.Equal(m_Camp, Camp());
             Assert.True(Game.Instance.CloudSaveManager.isActive);
         }
 
@@ -131,6 +150,8 @@ namespace MergeDragons.Tests
                 && !(d is Component_NGUI_ModalDialog2ButtonPlain) && d.gameObject.activeInHierarchy && d.Header.text == "Success!"), "no upload success");
             Assert.Equal(m_Gems + 7, Currencies.GetCurrencyAmount(CurrencyID.Premium));
             Assert.Equal(m_Gems + 7, CloudGems());
+            Assert.Contains("second device", Camp());
+            Assert.Contains("second device", CloudFile("Level_Home"));
             Assert.True(Game.Instance.CloudSaveManager.isActive);
         }
     }
