@@ -20,15 +20,12 @@ namespace MergeDragons.Tests
         public void CampStatsAndMetricsSavedThroughTheSaveStoreLoadBack()
         {
             TestGame.Boot();
-            // (one camp stats file: the camp's own, put back after)
-            SaveData_HomeStats camp = GGSaveLoad.LoadHomeStats("Level_Home");
-            var stats = new SaveData_HomeStats { m_dragonPower = 321, m_starsEarned = 12, m_bestDragon1 = "Dragon_Fire_3", m_homeSleepDiscount = 4, m_bestHomeId = "MonsterHouse_2" };
+            var stats = new SaveData_HomeStats { m_dragonPower = 321, m_starsEarned = 12, m_bestDragon1 = "Dragon_Fire_2", m_homeSleepDiscount = 4, m_bestHomeId = "MonsterHouse_2" };
             GGSaveLoad.SaveHomeStats("Level_Home_S0Test", stats);
             SaveData_HomeStats loaded = GGSaveLoad.LoadHomeStats("Level_Home_S0Test");
-            if (camp != null) GGSaveLoad.SaveHomeStats("Level_Home", camp); else GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_ClearFile(GGSaveLoad.HOME_STATS));
             Assert.Equal(321, loaded.m_dragonPower);
             Assert.Equal(12, loaded.m_starsEarned);
-            Assert.Equal("Dragon_Fire_3", loaded.m_bestDragon1);
+            Assert.Equal("Dragon_Fire_2", loaded.m_bestDragon1);
             Assert.Equal(4, loaded.m_homeSleepDiscount);
             Assert.Equal("MonsterHouse_2", loaded.m_bestHomeId);
 
