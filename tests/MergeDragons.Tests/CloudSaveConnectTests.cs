@@ -19,12 +19,15 @@ namespace MergeDragons.Tests
     {
         readonly int m_Gems;
         readonly string m_Camp;
+        readonly Dictionary<string, GGSyncObject> m_Files;
 
         public CloudSaveConnectTests()
         {
             TestGame.Boot();
             m_Gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
             m_Camp = Camp();
+            m_Files = new Dictionary<string, GGSyncObject>();
+            foreach (string file in GGSyncManager.Instance.GetFilenames()) m_Files[file] = new GGSyncObject(GGSyncManager.Instance.GetGameState(file));
             FBStandIn.Reset();
             ClearCloud();
             FBStandIn.SetUser("2020", "Cloud Player");
@@ -35,9 +38,9 @@ namespace MergeDragons.Tests
             Disconnect();
             ClearCloud();
             Currencies.CurrencyAmounts[CurrencyID.Premium] = m_Gems;
-            GGSaveLoad.SaveEssentials();
-            if (m_Camp != null) GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_ReplaceFile("Level_Home", new GGSyncObject(m_Camp)));
-            else GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_ClearFile("Level_Home"));
+            // the save as it was (a retrieve writes every file anew from the cloud's copy)
+            GGSyncManager.Instance.ClearAllData();
+            GGSaveLoad.SaveAllSyncObjects(m_Files, ok => { });
             FBStandIn.Reset();
             TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
             PopupManager.SceneExitCleanup();
