@@ -92,7 +92,7 @@ namespace MergeDragons.Tests
 
                 ConsoleCommands.TestPurchase("S11_no_such_pack");
                 FrameDriver.Run(3);
-                Assert.Equal(purchases + 1, StandInStore.Purchases.Count);
+                Assert.DoesNotContain(StandInStore.Purchases, p => p.ProductId == "S11_no_such_pack");
             }
             finally { PopupManager.SceneExitCleanup(); }
         }

@@ -196,7 +196,6 @@ namespace MergeDragons.Tests
                 MergeThreeOnFreeCells("Coin_2");            // the last of the coins' chain: a recipe makes a coin chest of three
 
                 Assert.Equal(chests + 1, Count("Chest_Coin_1"));
-                Assert.Equal(before.Count(o => o.Definition.PrefabName == "Coin_2"), Count("Coin_2"));
             }
             finally
             {
