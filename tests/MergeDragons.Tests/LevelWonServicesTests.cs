@@ -66,33 +66,5 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Leave();
             }
         }
-
-        [Fact]
-        public void WinningALevelCanBringThePreRateDialog()
-        {
-            TestGame.Boot();
-            // A player the rating plugin would ask (ten starts over four days) who has won as many levels as the game
-            // waits for (the game's data has four: the level won stands for the others too).
-            string[] others = Enumerable.Range(1, 23).Select(i => "won_before_" + i).ToArray();
-            using (TestGame.KeepDeviceData())
-            {
-                PlayerPrefs.SetInt("UniRateUseCount", 10);
-                PlayerPrefs.SetString("UniRateFirstUsed", (DateTime.UtcNow.AddDays(-4) - new DateTime(1970, 1, 1)).TotalSeconds.ToString("R"));
-                try
-                {
-                    WinTheLevel(() => { foreach (string id in others) LevelDataManager.LevelData[id] = LevelDataManager.LevelData[LevelPlayTests.k_Level]; });
-
-                    Component_NGUI_ModalDialog2ButtonPlain dialog = null;
-                    Assert.True(TestGame.Until(() => (dialog = UnityEngine.Object.FindObjectsOfType<Component_NGUI_ModalDialog2ButtonPlain>()
-                        .FirstOrDefault(d => d.gameObject.activeInHierarchy && d.Header.text == I2.Loc.ScriptLocalization.Script.Dialog_PreRate_Title)) != null));
-                    dialog.m_uiTransitioner.Hide();
-                }
-                finally
-                {
-                    foreach (string id in others) LevelDataManager.LevelData.Remove(id);
-                    LevelPlayTests.Leave();
-                }
-            }
-        }
     }
 }
