@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using BrataRen.Framework.Core.EventSystem;
 using BrataRen.MergeDragons;
@@ -20,6 +21,8 @@ namespace MergeDragons.Tests
             string type = "s5hud" + System.Guid.NewGuid().ToString("N");
             var crm = GGServices.GetCRMOfferService();
             crm.LoadOffers();
+            // The offers that earlier tests' servers' answers left are gone: this offer is the HUD's only one.
+            foreach (MDCRMOffer left in crm.GetOffers().ToArray()) crm.ExpireOffer(left.Id);
             try
             {
                 crm.MakeNewOffer(new MDCRMOffer { Id = "s5_hud", OfferType = type, BundleId = "md_offer_stones", Name = "Stones!", Description = "", Currency = "USD", Savings = 0.3f,
