@@ -26,19 +26,19 @@ namespace MergeDragons.Tests
             Component_NGUI_FriendHub hub = FriendsListTabTests.OpenHub();
             try
             {
-                FriendsListTabTests.Click(hub, "FindFriendsTabButton");
+                LevelPlayTests.Click(hub, "FindFriendsTabButton");
                 var tab = hub.FindFriendsTab;
                 Assert.True(tab.gameObject.activeInHierarchy);
                 Assert.True(TestGame.Until(() => tab.RefreshLabel.gameObject.activeSelf || tab.ComebackSoonContainer.activeSelf || tab.ErrorMessage.activeSelf));
 
                 tab.FriendTagInput.value = " " + tag.ToLower() + " ";
-                FriendsListTabTests.Click(tab, "SearchButton");
+                LevelPlayTests.Click(tab, "SearchButton");
                 Component_NGUI_FriendScrollItem found = null;
                 Assert.True(TestGame.Until(() => (found = Array.Find(tab.ScrollView.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(), r => r.User != null && r.User.Tag == tag)) != null));
                 Assert.True(tab.SearchResultsLabel.activeSelf);
 
                 tab.FriendTagInput.value = "NOSUCHTAG";
-                FriendsListTabTests.Click(tab, "SearchButton");
+                LevelPlayTests.Click(tab, "SearchButton");
                 Assert.True(TestGame.Until(() => tab.FriendNotFoundLabel.activeSelf));
                 Assert.False(found.gameObject.activeSelf);
             }

@@ -40,15 +40,10 @@ namespace MergeDragons.Tests
             return hub;
         }
 
-        internal static void Click(Component parent, string path)
-        {
-            UICamera.Notify(parent.transform.Find(path).gameObject, "OnClick", null);
-        }
-
         /// The hub's close button, and the frames of its fading out.
         internal static void CloseHub(Component_NGUI_FriendHub hub)
         {
-            if (hub.gameObject.activeInHierarchy) Click(hub, "CloseButton");
+            if (hub.gameObject.activeInHierarchy) LevelPlayTests.Click(hub, "CloseButton");
             Assert.True(TestGame.Until(() => !hub.gameObject.activeSelf));
         }
     }

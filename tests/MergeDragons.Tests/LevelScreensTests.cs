@@ -9,8 +9,6 @@ namespace MergeDragons.Tests
     /// the level panel, the goal star's info panel, the to-win panel, the level options.
     public class LevelScreensTests
     {
-        static void Click(Transform under, string path) { UICamera.Notify(under.Find(path).gameObject, "OnClick", null); }
-
         [Fact]
         public void TheMapsPlacesAndTheLevelPanelShowTheLevelsName()
         {
@@ -70,7 +68,7 @@ namespace MergeDragons.Tests
                 Assert.Equal(goal.Text, goal.TimesToComplete == 1 ? hud.Universal_Goals_GoalTextWide.text : hud.Universal_Goals_GoalText.text);
                 Assert.True(goal.EverViewed);
 
-                Click(info.transform, "CloseButton");
+                LevelPlayTests.Click(info.transform, "CloseButton");
                 Assert.True(TestGame.Until(() => !info.activeSelf));
             }
             finally { LevelPlayTests.Leave(); }
@@ -103,11 +101,11 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Enter(LevelPlayTests.k_Level);
                 Transform hud = InLevel_UIEventHandler.Instance.transform;
 
-                Click(hud, "LevelOptionsButton");
+                LevelPlayTests.Click(hud, "LevelOptionsButton");
                 var options = hud.Find("LevelOptions").GetComponent<Component_NGUI_ModalLevelOptions>();
                 Assert.True(options.m_uiTransitioner.IsShowing);
                 FrameDriver.Run(2);
-                Click(options.transform, "WorldButton");
+                LevelPlayTests.Click(options.transform, "WorldButton");
 
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
             }

@@ -31,7 +31,7 @@ namespace MergeDragons.Tests
             Assert.Equal(string.Format(I2.Loc.ScriptLocalization.Script.Smart_Timed_Shop_Quantity_Left, 9 - claimed), progress.DragonsLeft.text);
 
             // The hub's invite button: once the invite was shared, the progress shows one more invite sent.
-            FriendsListTabTests.Click(hub, "LowerPanelContainer/InviteButton");
+            LevelPlayTests.Click(hub, "LowerPanelContainer/InviteButton");
             Assert.True(TestGame.Until(() => friends.GetMyUserModel().InvitesSent == invites + 1));
             Assert.Equal(Mathf.Clamp01((invites + 1) / 4f), progress.ProgressFill.fillAmount);
             FriendsListTabTests.CloseHub(hub);
