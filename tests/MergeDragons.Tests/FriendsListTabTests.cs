@@ -16,6 +16,7 @@ namespace MergeDragons.Tests
                 var tab = hub.FriendsTab;
                 Assert.True(tab.gameObject.activeInHierarchy);
                 Assert.True(ServiceBoot.RunUntil(() => !tab.Spinner.activeSelf && tab.ScrollViewParent.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(true).Length >= 2));
+                FrameDriver.Run(1); // a list answered at once replaces rows of an earlier opening, destroyed at the frame's end
 
                 var rows = tab.ScrollViewParent.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(true);
                 Assert.True(rows[0].IsOwnProfile);
