@@ -43,7 +43,8 @@ public class AndroidBackPathItem
 	{
 		Game game = Game.Instance;
 		// a won level goes on through its tally and bring-home menu, which count the win (the menu takes the back key as Done)
-		if (game == null || (game.CurrentLevel != null && game.CurrentLevel.State == LevelStateID.Complete))
+		// a popup on screen (PopupManager marks it Component_NGUI_IsModal) takes the back key itself
+		if (game == null || Component_NGUI_IsModal.AreAnyPopupsShowing() || (game.CurrentLevel != null && game.CurrentLevel.State == LevelStateID.Complete))
 		{
 			return;
 		}

@@ -60,11 +60,15 @@ namespace MergeDragons.Tests
             var transition = dialog.GetComponent<Component_NGUI_UITransition>();
             Assert.True(transition.IsShowing);
 
+            AndroidBackPathItem.AddLevel("Level_Grasslands_1");
             ConsoleCommands.SimulateAndroidBackButtonPress();
             FrameDriver.Run(2);
 
             Assert.False(transition.IsShowing);
             Assert.False(ConsoleCommands.TEST_SimulateAndroidBackButtonPress);
+            // the dialog took the key: the back path's level is not entered
+            Assert.Equal(GameStateID.WorldMap, Game.GameState);
+            AndroidBackPathItem.LevelJustWonOrLost("Level_Grasslands_1");
         }
 
         [Fact]
