@@ -16,6 +16,7 @@ namespace MergeDragons.Tests
                 var tab = hub.FriendsTab;
                 Assert.True(tab.gameObject.activeInHierarchy);
                 Assert.True(ServiceBoot.RunUntil(() => !tab.Spinner.activeSelf && tab.ScrollViewParent.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(true).Length >= 2));
+                FrameDriver.Run(1); // a list answered at once replaces rows of an earlier opening, destroyed at the frame's end
 
                 var rows = tab.ScrollViewParent.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(true);
                 Assert.True(rows[0].IsOwnProfile);
@@ -40,15 +41,10 @@ namespace MergeDragons.Tests
             return hub;
         }
 
-        internal static void Click(Component parent, string path)
-        {
-            UICamera.Notify(parent.transform.Find(path).gameObject, "OnClick", null);
-        }
-
         /// The hub's close button, and the frames of its fading out.
         internal static void CloseHub(Component_NGUI_FriendHub hub)
         {
-            if (hub.gameObject.activeInHierarchy) Click(hub, "CloseButton");
+            if (hub.gameObject.activeInHierarchy) LevelPlayTests.Click(hub, "CloseButton");
             Assert.True(TestGame.Until(() => !hub.gameObject.activeSelf));
         }
     }
