@@ -21,6 +21,8 @@ namespace MergeDragons.Tests
         internal static T Open<T>(ModalDialogDefinition def) where T : Component
         {
             if (def != null) PopupManager.Show(def);
+            // a frame first: a dialog that a cleanup took down goes at the frame's end, the one asked for comes in its Update
+            FrameDriver.Run(1);
             FrameDriver.RunUntil(() => Object.FindObjectOfType<T>() != null, 10);
             return Object.FindObjectOfType<T>();
         }
