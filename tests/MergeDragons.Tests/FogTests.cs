@@ -31,6 +31,7 @@ namespace MergeDragons.Tests
             var made = new System.Collections.Generic.List<DrawnObject>();
             try
             {
+                land.Reset(); // an earlier test's dragons may have met it
                 Refog();
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 Component_FogArea area = land.FogArea;
