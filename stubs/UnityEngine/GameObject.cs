@@ -48,6 +48,12 @@ namespace UnityEngine
             }
         }
 
+        bool ActiveInAsset()
+        {
+            for (Transform t = transform; t != null; t = t.parent) if (!t.gameObject.m_ActiveSelf) return false;
+            return !m_Destroyed;
+        }
+
         public bool CompareTag(string tag) { return this.tag == tag; }
 
         internal void MarkAsset() { m_IsAsset = true; transform.ForEachInHierarchy(go => s_Live.Remove(go)); }
@@ -123,9 +129,12 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var found = new List<Component>();
+            // in a prefab asset, which is never active, as in Unity the objects active in the asset itself count
+            bool inAsset = false;
+            for (Transform t = transform; t != null; t = t.parent) inAsset |= t.gameObject.m_IsAsset;
             transform.ForEachInHierarchy(go =>
             {
-                if (includeInactive || go.activeInHierarchy) found.AddRange(go.GetComponents(type));
+                if (includeInactive || go.activeInHierarchy || (inAsset && go.ActiveInAsset())) found.AddRange(go.GetComponents(type));
             });
             return found.ToArray();
         }

@@ -66,11 +66,6 @@ namespace MergeDragons.Tests
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
                 ScreenHost.Ensure();
                 Assert.True(ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null));
-                // (without the loot orbs that earlier tests left in it: GGCamp finds no DrawnObject in an orb's
-                // treasure prefab, as the Unity stand-in's GetComponentInChildren skips a prefab asset's objects)
-                SaveData_Level own = GGSaveLoad.LoadLevelData(HomeCampTests.k_Camp);
-                own.m_drawnObjectsData.RemoveAll(o => o.m_prefabName.StartsWith("Loot_Orb"));
-                GGSaveLoad.SaveLevelData(own, HomeCampTests.k_Camp);
                 SaveData_Level camp = new SaveData_Level(GGSyncManager.Instance.GetGameState("Level_Home"));
                 var dragons = new SaveData_OwnedMonsters(GGSyncManager.Instance.GetGameState("_ownedMonsters"));
                 string id = Friend("camp-visit-pal", Uploaded("Level_Home"), Uploaded("_ownedMonsters"));
