@@ -25,6 +25,9 @@ namespace MergeDragons.Tests
                 Game.Instance.DailyQuestManager = new DailyQuestManager(new ExcelTextDatabase("_Data_DailyQuests"),
                     new SaveData_DailyQuest { hasFeature = true, isEnabled = true, numOfTimesPlayerEnteredCamp = DailyQuestManager.k_campEntriesToEnable });
                 Component_NGUI_TimedShopMenu.smartTimedShopIds = new List<TimedShopMenu_ItemDefinition>();
+                // no ship left in the camp by an earlier test (one saved on a cell since fogged stands off the board)
+                SaveData_Level camp = GGSaveLoad.LoadLevelData(HomeCampTests.k_Camp);
+                if (camp != null && camp.m_drawnObjectsData.RemoveAll(o => o.m_prefabName == "Kala_Ship") > 0) GGSaveLoad.SaveLevelData(camp, HomeCampTests.k_Camp);
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 test();
             }
