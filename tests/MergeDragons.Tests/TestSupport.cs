@@ -201,10 +201,13 @@ namespace MergeDragons.Tests
             return true;
         }
 
-        /// <summary>The device's stored values (PlayerPrefs and the key-value store's cache over them), put back on
-        /// Dispose: for a test of a job that wipes them (deleting the player's data from the device).</summary>
+        /// <summary>The device's stored values (PlayerPrefs, the key-value store's cache over them and the save store's
+        /// files), put back on Dispose: for a test of a job that wipes them (deleting the player's data from the device).</summary>
         public static IDisposable KeepDeviceData()
         {
+            GGSyncManager store = GGSyncManager.Instance;
+            var files = new Dictionary<string, GGSyncObject>();
+            if (store != null) foreach (string file in store.GetFilenames()) files[file] = new GGSyncObject(store.GetGameState(file));
             PropertyInfo values = typeof(PlayerPrefs).GetProperty("Values", BindingFlags.NonPublic | BindingFlags.Static);
             var prefs = new Dictionary<string, object>((Dictionary<string, object>)values.GetValue(null));
             FieldInfo cacheField = typeof(BrataRen.Framework.Services.Database.PersistencyService).GetField("localCache", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -220,6 +223,11 @@ namespace MergeDragons.Tests
                 var current = (Dictionary<Type, Dictionary<object, object>>)cacheField.GetValue(GGServices.GetDB());
                 current.Clear();
                 foreach (KeyValuePair<Type, Dictionary<object, object>> kv in kept) current[kv.Key] = new Dictionary<object, object>(kv.Value);
+                if (files.Count == 0 || GGSyncManager.Instance != store) return;
+                store.ClearAllData();
+                bool? saved = null;
+                GGSaveLoad.SaveAllSyncObjects(files, ok => saved = ok);
+                Until(() => saved.HasValue);
             });
         }
 
