@@ -31,7 +31,7 @@ namespace MergeDragons.Tests
                 Component_NGUI_CRMOfferButton button = hud.CRMOfferButton;
                 Assert.True(button.gameObject.activeSelf);
                 Assert.Equal(type + "_button", button.Background.spriteName);
-                Assert.Equal("Stones_1 x100", Object.FindObjectOfType<Component_NGUI_CRMOfferMenu_Item>().m_itemDesc.text); // the popup's item row
+                Assert.Contains(Object.FindObjectsOfType<Component_NGUI_CRMOfferMenu_Item>(), i => i.m_itemDesc.text == "Stones_1 x100"); // the popup's item row (beside an earlier test's popup)
 
                 EventDispatcher.DispatchEvent("crm_offer_event_update", new Dictionary<string, object> { { "offer_id", "s5_hud" }, { "timer", 3725d } });
                 Assert.Equal(Timer.GetDisplayString(3725f, false, 2), button.m_remainingTime.text);
