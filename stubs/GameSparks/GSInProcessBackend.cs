@@ -1,6 +1,6 @@
 // Part of the GameSparks stand-in (no GameSparks server): the default GS.Handler, answering in process, in the
 // shape of the game's cloud code ("scriptData.result" = { status, type, data }) for the event keys that the code
-// sends. Players and their saved data live in memory for the run; the application settings come from
+// sends. Players, their saved data and push ids live in memory for the run; the application settings come from
 // ApplicationSettings.json beside this file, the live events (ids, rewards, start and end) from LiveEvents.json beside
 // it. A server stand-in replaces GS.Handler.
 using System;
@@ -15,6 +15,10 @@ namespace GameSparks.Core
     {
         static readonly Dictionary<string, string> s_PlayerByDevice = new Dictionary<string, string>();
         static readonly Dictionary<string, Dictionary<string, string>> s_GameData = new Dictionary<string, Dictionary<string, string>>();
+        static readonly Dictionary<string, string> s_PushIds = new Dictionary<string, string>();
+
+        /// <summary>The push id that a Servogram user id's client registered (pushNotificationsRegisterClient), or null.</summary>
+        public static string PushIdOf(string servogramUserId) { string id; return s_PushIds.TryGetValue(servogramUserId, out id) ? id : null; }
 
         /// <summary>Saved game data of one Servogram user id, as the event keys getGameData/setGameData keep it.</summary>
         public static Dictionary<string, string> GameDataOf(string servogramUserId)
@@ -28,6 +32,7 @@ namespace GameSparks.Core
         {
             s_PlayerByDevice.Clear();
             s_GameData.Clear();
+            s_PushIds.Clear();
         }
 
         public static void Answer(GSRequestData request, Action<GSData> respond)
@@ -97,6 +102,7 @@ namespace GameSparks.Core
                     type = "WARNING_MAPPING_NOT_REQUIRED";
                     break;
                 case "pushNotificationsRegisterClient":
+                    s_PushIds[user] = request.GetString("pushID");
                     data["registrationId"] = "standin-" + request.GetString("clientPlatform") + "-" + request.GetString("pushID");
                     break;
                 case "getCurrentServerUTC":

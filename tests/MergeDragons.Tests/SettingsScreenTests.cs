@@ -1,4 +1,6 @@
 using System;
+using BrataRen.Framework.PushNotification;
+using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Tools;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
@@ -141,6 +143,30 @@ namespace MergeDragons.Tests
         static Func<bool> Open<T>() where T : Component
         {
             return () => Object.FindObjectOfType<T>() is T t && t.gameObject.activeInHierarchy;
+        }
+
+        [Fact]
+        public void TurningNotificationsOnRegistersThisDevicesPushIdWithTheBackend()
+        {
+            bool notifications = Game.Instance.Notifications.isLocalNotificationsOn;
+            Modal_Settings settings = OpenFromWorldMap();
+            TestGame.DB.Remove("sttg/pushnotification/permission");
+            // A player not asked yet, as GGServices registers the service; the backend holds an older push id.
+            IDisposable push = TestGame.Use(typeof(IPushNotification), PushNotificationService.GetPlatformService());
+            try
+            {
+                Game.Instance.Notifications.isLocalNotificationsOn = false;
+                GameBackend.PushNotificationModule.RegisterClient("old", id => { }, e => throw e);
+                Click(settings.m_notificationsToggle.gameObject);
+                Assert.StartsWith("gcm-", GameSparks.Core.GSInProcessBackend.PushIdOf(GGServices.GetUserService().GetUserID()));
+            }
+            finally
+            {
+                push.Dispose();
+                Game.Instance.Notifications.isLocalNotificationsOn = notifications;
+                PopupManager.SceneExitCleanup();
+                TestGame.ResetScene();
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameBackend;
 
 namespace BrataRen.Framework.PushNotification {
 	/// <summary>
@@ -35,6 +36,9 @@ namespace BrataRen.Framework.PushNotification {
 		}
 
 		public void Start() {
+			if(permissionGranted) {
+				GCM.Register(registerClient);
+			}
 		}
 
 		public void Destroy() {
@@ -49,11 +53,20 @@ namespace BrataRen.Framework.PushNotification {
 			permissionGranted = true;
 			persistencyService?.SetBool(KEY_PERMISSION_GRANTED, true, true);
 			bjc.Info("Registered for notifications.");
+			GCM.Register(registerClient);
 		}
 
 		public bool HasPermission() {
 			return permissionGranted;
 		}
 		#endregion
+
+		/// <summary>
+		/// Hands the device's push id to the backend, as PushNotificationGBSModule.RegisterClient asks: when the game
+		/// starts and when the player registers.
+		/// </summary>
+		void registerClient(string i_pushId) {
+			GameBackend.PushNotificationModule?.RegisterClient(i_pushId, id => bjc.Info("Push registration id: " + id), ex => bjc.Warning(ex.Message));
+		}
 	}
 }
