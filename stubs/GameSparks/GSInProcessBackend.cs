@@ -1,7 +1,7 @@
 // Part of the GameSparks stand-in (no GameSparks server): the default GS.Handler, answering in process, in the
 // shape of the game's cloud code ("scriptData.result" = { status, type, data }) for the event keys that the code
-// sends. Players and their saved data live in memory for the run (a player who syncs with a Facebook stand-in token
-// that another player synced with first shares that player's data from then on); the application settings come from
+// sends. Players, their saved data and push ids live in memory for the run (a player who syncs with a Facebook
+// stand-in token that another player synced with first shares that player's data from then on); the application settings come from
 // ApplicationSettings.json beside this file, the live events (ids, rewards, start and end) from LiveEvents.json beside
 // it. A server stand-in replaces GS.Handler.
 using System;
@@ -19,6 +19,10 @@ namespace GameSparks.Core
         // Facebook user id -> the Servogram user that first synced with it; a Servogram user -> the one whose data it shares.
         static readonly Dictionary<string, string> s_PlayerByFacebook = new Dictionary<string, string>();
         static readonly Dictionary<string, string> s_SharedWith = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> s_PushIds = new Dictionary<string, string>();
+
+        /// <summary>The push id that a Servogram user id's client registered (pushNotificationsRegisterClient), or null.</summary>
+        public static string PushIdOf(string servogramUserId) { string id; return s_PushIds.TryGetValue(servogramUserId, out id) ? id : null; }
 
         /// <summary>Saved game data of one Servogram user id, as the event keys getGameData/setGameData keep it (once the
         /// user synced with a Facebook account that another user synced with first, that user's data).</summary>
@@ -37,6 +41,7 @@ namespace GameSparks.Core
             s_GameData.Clear();
             s_PlayerByFacebook.Clear();
             s_SharedWith.Clear();
+            s_PushIds.Clear();
         }
 
         public static void Answer(GSRequestData request, Action<GSData> respond)
@@ -112,6 +117,7 @@ namespace GameSparks.Core
                     type = "WARNING_MAPPING_NOT_REQUIRED";
                     break;
                 case "pushNotificationsRegisterClient":
+                    s_PushIds[user] = request.GetString("pushID");
                     data["registrationId"] = "standin-" + request.GetString("clientPlatform") + "-" + request.GetString("pushID");
                     break;
                 case "getCurrentServerUTC":
