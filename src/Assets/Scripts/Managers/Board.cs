@@ -1572,7 +1572,7 @@ public class Board : Singleton<Board> {
 
     // Checks for empty cell count vs self dims vs hardcoded requirements.
     public bool BoardTooFullFor(string prefabName) {
-        return BoardTooFullFor(MatchObjectDefinition.Definitions[prefabName]);
+        return MatchObjectDefinition.Definitions.ContainsKey(prefabName) && BoardTooFullFor(MatchObjectDefinition.Definitions[prefabName]);
     }
 
     // Checks for empty cell count vs self dims vs hardcoded requirements.
