@@ -6,7 +6,7 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// Dragons at work on the board (Monster): a dragon dropped on a life flower (which has a harvest time and loot in
-    /// its definition) harvests it and drops what it gave; a dragon fights a Zomblin (Enemy) that the player taps.
+    /// its definition) harvests it and drops what it gave; a dragon near a Zomblin (Enemy) fights it off.
     public class DragonWorkTests
     {
         [Fact]
@@ -31,6 +31,31 @@ namespace MergeDragons.Tests
                 Assert.True(flower.Verify());                   // a flower gives again and again
             }
             finally { LevelPlayTests.Leave(); }
+        }
+
+        [Fact]
+        public void ADragonNearAZomblinFightsItOff()
+        {
+            try
+            {
+                LevelPlayTests.Enter(EnemyTests.k_Level);
+                Assert.True(TestGame.Until(() => Enemy.Enemies.Count > 0, 0.25f));      // the level's first Zomblin, out of its cave
+                Enemy zomblin = Enemy.Enemies[0];
+                int reported = Fabric.Crashlytics.Crashlytics.Exceptions.Count;
+                var dragon = (Monster)DrawnObject.Create("Dragon_Fire_1");
+                dragon.SetRootPosition(zomblin.X + 1f, zomblin.Y);
+
+                Assert.True(TestGame.Until(() => dragon.MonsterState == MonsterStateID.Attack && dragon.EnemyTarget == zomblin, 0.25f));
+                Assert.True(TestGame.Until(() => !Enemy.Enemies.Contains(zomblin), 0.25f));
+
+                Assert.True(zomblin.Killed);
+                Assert.DoesNotContain(Fabric.Crashlytics.Crashlytics.Exceptions.Skip(reported), e => e.Reason.Contains("Dragon_Fire_1"));   // (its attack range is in its data)
+            }
+            finally
+            {
+                LevelPlayTests.Leave();
+                Level.DeleteSaveFileAndBackup(EnemyTests.k_Level);
+            }
         }
     }
 }
