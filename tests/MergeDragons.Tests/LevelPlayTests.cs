@@ -308,6 +308,34 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ADefeatedLevelLeftBeforeItsDefeatShowsItWhenEnteredAgain()
+        {
+            try
+            {
+                Level level = Enter(k_Level);
+                int lost = level.Data.TimesLost;
+                ConsoleCommands.KillTiles(Board.Instance.LivingCells.Count);
+                Assert.Equal(LevelStateID.Defeat, level.State);
+                Click(InLevel_UIEventHandler.Instance.transform, "LevelOptionsButton");      // left at once, its land saved dead
+                FrameDriver.Run(2);
+                Click(InLevel_UIEventHandler.Instance.transform, "LevelOptions/WorldButton");
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+                Assert.Equal(lost, level.Data.TimesLost);
+
+                WorldMapManager.Instance.OnWorldFinishedLoading();
+                UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(k_Level).gameObject, "OnClick", null);
+                Click(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript, "PlayButton");
+
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.InLevel && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.State == LevelStateID.Defeat));
+                Assert.True(TestGame.Until(() => InLevel_UIEventHandler.Instance.Headline_Defeat.activeSelf, 0.25f));
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap, 0.25f));
+                Assert.Equal(lost + 1, level.Data.TimesLost);
+                Assert.False(Level.LevelSaveFileExists(k_Level));
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
         public void AMergeNeedsThreeOfOneDefinition()
         {
             try
