@@ -151,6 +151,31 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheInfoBarShowsTheObjectATapSelectsUntilItIsLetGo()
+        {
+            try
+            {
+                EnterWithNothingShowing(LevelPlayTests.k_Level);
+                var bar = InLevel_UIEventHandler.Instance.transform.Find("ObjectInfoBar").GetComponent<Component_ObjectInfoBar>();
+                Cell free = Board.Instance.LivingCells.Single(c => !c.Occupied);
+                DrawnObject sprout = Board.Instance.LivingCells.First(c => c.Occupied && c.Occupant.Definition.PrefabName == "LifeFlower_1").Occupant;
+
+                Tap(OnScreen(sprout.Position2D));
+                Assert.Equal(sprout.Definition.InfoPanelHeadlineText, bar.ObjectName.text);
+                Assert.Equal(sprout.GetDescriptionForInfoBar(), bar.ObjectDesc.text);
+                Tap(OnScreen(free.Center));                 // sent to the free cell, and let go
+
+                Assert.Equal(I2.Loc.ScriptLocalization.Script.Selection_Nothing, bar.ObjectName.text);
+                Assert.Equal(string.Empty, bar.ObjectDesc.text);
+            }
+            finally
+            {
+                LetGo();
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
         public void TwoFingersSpreadApartZoomTheCameraIn()
         {
             try

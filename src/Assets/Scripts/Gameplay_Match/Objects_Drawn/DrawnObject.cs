@@ -1112,11 +1112,13 @@ public class DrawnObject : MonoBehaviour
     public virtual void Select()
     {
         Selected = true;
+        Singleton<Component_ObjectInfoBar>.Instance.ShowFor( this );
     }
 
     public virtual void Deselect()
     {
         Selected = false;
+        Singleton<Component_ObjectInfoBar>.Instance.ObjectDeselected( this );
     }
 
     public void StartingDrag()
