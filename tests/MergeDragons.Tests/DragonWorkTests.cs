@@ -36,13 +36,14 @@ namespace MergeDragons.Tests
         [Fact]
         public void ADragonNearAZomblinFightsItOff()
         {
+            Monster dragon = null;
             try
             {
                 LevelPlayTests.Enter(EnemyTests.k_Level);
                 Assert.True(TestGame.Until(() => Enemy.Enemies.Count > 0, 0.25f));      // the level's first Zomblin, out of its cave
                 Enemy zomblin = Enemy.Enemies[0];
                 int reported = Fabric.Crashlytics.Crashlytics.Exceptions.Count;
-                var dragon = (Monster)DrawnObject.Create("Dragon_Fire_1");
+                dragon = (Monster)DrawnObject.Create("Dragon_Fire_1");
                 dragon.SetRootPosition(zomblin.X + 1f, zomblin.Y);
 
                 Assert.True(TestGame.Until(() => dragon.MonsterState == MonsterStateID.Attack && dragon.EnemyTarget == zomblin, 0.25f));
@@ -53,6 +54,7 @@ namespace MergeDragons.Tests
             }
             finally
             {
+                if (dragon) dragon.DestroyDrawnObject_Immediate();
                 LevelPlayTests.Leave();
                 Level.DeleteSaveFileAndBackup(EnemyTests.k_Level);
             }
