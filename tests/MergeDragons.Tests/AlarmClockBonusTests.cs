@@ -10,7 +10,6 @@ namespace MergeDragons.Tests
         public void PurchasedAlarmsReduceSleepBy15EachAndAreKeptInThePlayerSave()
         {
             TestGame.Boot();
-            ScreenHost.Ensure();
             using (new InertGame())
             using (new TempLocalSaves())
             {

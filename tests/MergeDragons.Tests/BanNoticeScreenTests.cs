@@ -63,7 +63,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void BanNoticeCountsDownATemporaryBanAndShowsInfinityForAPermanentOne()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             long inTwoAndAHalfHours = TimeUtils.ToEpochSeconds(DateTime.UtcNow.AddHours(2.5));
 
             var temporary = Show(new UserStateData { state = UserStateData.STATE_BANNED, reason = "spam", expireTimestamp = inTwoAndAHalfHours });

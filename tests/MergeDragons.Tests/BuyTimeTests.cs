@@ -18,7 +18,6 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(LevelPlayTests.k_Level);
-                PopupModalsTests.EnsureScreenUi();
                 GGChallengeLevelController.OnLoad(new SaveData_PlayerData { HasReceivedFreeTimeBoost = true });
                 GGChallengeLevelController challenge = Singleton<GGChallengeLevelController>.Instance;
                 challenge.SetSavedData(10f, 0);

@@ -11,7 +11,7 @@ namespace MergeDragons.Tests
     /// into the camp once the purchase is confirmed.
     public class CampShopTests
     {
-        /// The camp entered with a UI for popups; run, then the objects the test put in the camp taken away and
+        /// The camp entered; run, then the objects the test put in the camp taken away and
         /// the camp left as the player leaves it.
         internal static void InCamp(System.Action test)
         {
@@ -19,7 +19,6 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                PopupModalsTests.EnsureScreenUi();
                 var before = new System.Collections.Generic.HashSet<DrawnObject>(LevelPlayTests.OnBoard());
                 try { test(); }
                 finally

@@ -45,7 +45,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void AudioManagerPlaysEachSoundOnItsOwnPlayerAndStopsALoopById()
         {
-            PopupModalsTests.EnsureScreenUi();
+            TestGame.Boot();
             AudioManager audio = AudioManager.Instance;
             int before = Object.FindObjectsOfType<Component_PlayingAudio>().Length;
 

@@ -15,7 +15,6 @@ namespace MergeDragons.Tests
         static GGChallengeLevelController Enter()
         {
             LevelPlayTests.Enter(k_Level);
-            PopupModalsTests.EnsureScreenUi();
             return Singleton<GGChallengeLevelController>.Instance;
         }
 

@@ -100,7 +100,8 @@ namespace MergeDragons.Tests
         [Fact]
         public void RatingCommandsPromptShowThePreRateDialogAndResetADecline()
         {
-            using var ui = new ScreenUiS2();
+            TestGame.Boot();
+            PopupModalsTests.CloseAll();
             UniRate rate = UniRate.Instance;
             int uses = rate.usesUntilPrompt;
             float days = rate.daysUntilPrompt;
@@ -122,7 +123,7 @@ namespace MergeDragons.Tests
                 ConsoleCommands.ShowPreRateDialog();
                 FrameDriver.Run(2);
                 Assert.Equal(1, preRates());
-                PopupManager.SceneExitCleanup();
+                PopupModalsTests.CloseAll();
 
                 rate.usesUntilPrompt = 0;
                 rate.daysUntilPrompt = 0;
@@ -143,6 +144,7 @@ namespace MergeDragons.Tests
                 rate.usesUntilPrompt = uses;
                 rate.daysUntilPrompt = days;
                 rate.Reset();
+                PopupModalsTests.CloseAll();
             }
         }
 

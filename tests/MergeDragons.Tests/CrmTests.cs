@@ -20,14 +20,11 @@ namespace MergeDragons.Tests
             return ok;
         }
 
+        /// The world map's code-redeem popup, opened as the settings open it.
         static Modal_CRMCodeRedeemPopup OpenCodePopup()
         {
-            var lines = Prefabs.Parse(new[] {
-                "CRMCodePopup = Modal_CRMCodeRedeemPopup",
-                "CRMCodePopup > m_transitioner = UIWidget, Component_NGUI_UITransition" });
-            var popup = Object.Instantiate(Prefabs.Build("CRMCodePopup", lines)).GetComponent<Modal_CRMCodeRedeemPopup>();
-            popup.Show();
-            return popup;
+            WorldMap_UIEventHandler.Instance.ShowCRMCodeRedeemPopup();
+            return WorldMap_UIEventHandler.Instance.ModalCRMCodeRedeem;
         }
 
         [Fact]
@@ -55,6 +52,7 @@ namespace MergeDragons.Tests
             Assert.Equal("Success!", popup.StatusLabel.text);
             Assert.Equal(before + 5, Currencies.Premium);
             Assert.True(popup.CloseButton.gameObject.activeSelf);
+            popup.OnClick_CloseButton();
         }
 
         [Fact]
@@ -99,7 +97,7 @@ namespace MergeDragons.Tests
                 System.Environment.SetEnvironmentVariable("MD_CRM_URL", studio.UrlOf(studio.Crm));
                 try
                 {
-                    ScreenHost.Ensure();
+                    TestGame.Boot();
                     int before = Currencies.Premium, stones = Currencies.Stone;
                     bool? ok = null;
                     GGServices.GetCRMService().RedeemGift(() => ok = true, () => ok = false);
@@ -196,6 +194,7 @@ namespace MergeDragons.Tests
 
                 Assert.True(popup.StatusLabel.gameObject.activeSelf);
                 Assert.Equal("Purchase Failed", popup.StatusLabel.text);
+                popup.OnClick_CloseButton();
             }
         }
 

@@ -12,14 +12,15 @@ namespace MergeDragons.Tests
         public CurrencyDialogsTests()
         {
             TestGame.ResetScene();
-            ScreenHost.Ensure();
-            PopupManager.SceneExitCleanup();
+            TestGame.Boot();
+            PopupModalsTests.CloseAll();
         }
 
         public void Dispose()
         {
             Game.NoPurchaseModeOn = false;
             GemStoreTests.CloseStore();
+            PopupModalsTests.CloseAll();
         }
 
         [Fact]

@@ -23,7 +23,6 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
-                PopupModalsTests.EnsureScreenUi();
                 campDragons = Object.FindObjectsOfType<Monster>();
                 home = DrawnObject.CreateInFreeCell("MonsterHouse_1");
                 FrameDriver.Run(2);

@@ -12,14 +12,13 @@ namespace MergeDragons.Tests
     /// it, over the Nakama friends service: picture choice, name validation and saving the profile.</summary>
     public class EditCampProfileTests : System.IDisposable
     {
-        readonly ScreenUiS2 m_Ui;
         readonly Component_NGUI_EditCampProfile m_Modal;
 
         public EditCampProfileTests()
         {
             TestGame.Boot();
             Assert.True(SpinWait.SpinUntil(() => GGServices.GetFriendService().IsAuthenticated(), 10000));
-            m_Ui = new ScreenUiS2();
+            PopupModalsTests.CloseAll();
             PopupManager.Show(ModalDialogDefinition.Create("ModalEditCamp").SetExternalTapClose(false), PopupAdditionMode.STACK);
             FrameDriver.Run(2);
             m_Modal = Object.FindObjectsOfType<Component_NGUI_EditCampProfile>().Single();
@@ -27,7 +26,7 @@ namespace MergeDragons.Tests
 
         public void Dispose()
         {
-            m_Ui.Dispose();
+            PopupModalsTests.CloseAll();
         }
 
         [Fact]

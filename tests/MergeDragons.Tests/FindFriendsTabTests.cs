@@ -14,7 +14,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void SearchingAPlayersTagShowsThePlayerAndAnUnknownTagIsNotFound()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             Assert.True(TestGame.Until(() => GGServices.GetFriendService().IsAuthenticated() && GGServices.GetFriendService().GetMyUserModel() != null));
             // Another player, signed in on another device: its friend tag is its user name.
             string tag = "S3F" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();

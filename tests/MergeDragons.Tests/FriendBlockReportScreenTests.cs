@@ -23,7 +23,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void BlockingAFriendFromTheBlockOrReportPopupAsksAgainThenBlocks()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             var friend = new GGUserModel.Friend { Id = "t4-friend-1", Name = "Ember", ServogramId = "t4-servogram-1", ProfileType = GGUserModel.Friend.Type.Player };
 
             Assert.True(GGFriendUtils.ShowBlockOrReportUserPopup(friend, GGFriendUtils.GetDefaultBlockAction(friend)));
@@ -44,7 +44,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void AnAlreadyReportedPlayerCannotBeReportedAgain()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             var friend = new GGUserModel.Friend { Id = "t4-friend-2", Name = "Cinder", ServogramId = "t4-servogram-2-" + System.Guid.NewGuid().ToString("N"), ProfileType = GGUserModel.Friend.Type.Player };
             var instogram = GGServices.GetInstogramService();
             instogram.SubmitReport(friend.ServogramId, instogram.GetReportReasons()[0], "en");
@@ -60,7 +60,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void ReportingAPlayerNeedsADetailThenReportsThemAndThanks()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             var friend = new GGUserModel.Friend { Id = "t4-friend-3", Name = "Ash", ServogramId = "t4-servogram-3-" + System.Guid.NewGuid().ToString("N"), ProfileType = GGUserModel.Friend.Type.Player };
             GGFriendUtils.ShowBlockOrReportUserPopup(friend, GGFriendUtils.GetDefaultBlockAction(friend));
             Open<Component_NGUI_ModalBlockOrReport>(p => p.profileNameLabel, "Ash").OnReportUserClicked();

@@ -64,7 +64,7 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 Game.Instance.Request_LoadWorldMap();
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
-                ScreenHost.Ensure();
+                TestGame.Boot();
                 Assert.True(ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null));
                 // (without the loot orbs that earlier tests left in it: GGCamp finds no DrawnObject in an orb's
                 // treasure prefab, as the Unity stand-in's GetComponentInChildren skips a prefab asset's objects)
@@ -105,7 +105,7 @@ namespace MergeDragons.Tests
             Component_NGUI_FriendHub hub = null;
             try
             {
-                ScreenHost.Ensure();
+                TestGame.Boot();
                 Assert.True(ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null));
                 string id = Friend("camp-visit-nocamp", null, null);
                 hub = FriendsListTabTests.OpenHub();

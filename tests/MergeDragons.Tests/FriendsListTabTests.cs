@@ -32,7 +32,7 @@ namespace MergeDragons.Tests
         /// friends hub shows, on its friends tab.
         internal static Component_NGUI_FriendHub OpenHub()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             Assert.True(ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null));
             Transform hud = WorldMap_UIEventHandler.Instance.transform;
             UICamera.Notify(hud.Find("FriendsButton").gameObject, "OnClick", null);

@@ -10,12 +10,10 @@ namespace MergeDragons.Tests
     /// (UniRate prompt, or the feedback dialog and the declined mark) and the negative feedback email.</summary>
     public class GamePromptsTests : System.IDisposable
     {
-        readonly ScreenUiS2 m_Ui;
-
         public GamePromptsTests()
         {
             TestGame.Boot();
-            m_Ui = new ScreenUiS2();
+            PopupModalsTests.CloseAll();
             // The metrics that the analytics read, loaded as the game data load does.
             if (InnerMetrics.GetSaveDataObject() == null) InnerMetrics.Init(GGSaveLoad.LoadMetrics());
             // (a dialog left open closes as declined)
@@ -25,7 +23,7 @@ namespace MergeDragons.Tests
 
         public void Dispose()
         {
-            m_Ui.Dispose();
+            PopupModalsTests.CloseAll();
         }
 
         static Component_NGUI_ModalDialog2ButtonPlain ShowPreRate()

@@ -153,28 +153,4 @@ namespace MergeDragons.Tests
             return condition();
         }
     }
-
-    /// <summary>The screen UI that the world map scene holds (its panels and the popup queue) and the audio
-    /// manager that the game data load instantiates from its prefab; disposing takes them down.</summary>
-    internal sealed class ScreenUiS2 : IDisposable
-    {
-        readonly GameObject m_Root;
-        readonly GameObject m_Audio;
-
-        public ScreenUiS2()
-        {
-            TestGame.LeaveWorldMap();
-            m_Root = new GameObject("UI Root");
-            m_Root.AddComponent<UIPanelManager>();
-            m_Root.AddComponent<BrataRen.MergeDragons.UI.PopupManager>();
-            m_Audio = Singleton<AudioManager>.Exists ? null : Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
-        }
-
-        public void Dispose()
-        {
-            BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
-            Object.DestroyImmediate(m_Root);
-            if (m_Audio != null) Object.DestroyImmediate(m_Audio);
-        }
-    }
 }

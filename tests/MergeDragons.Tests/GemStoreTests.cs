@@ -15,7 +15,7 @@ namespace MergeDragons.Tests
         public void ThePacksAreListedAndAnUnpaidPurchaseAddsNoGems()
         {
             TestGame.ResetScene();
-            ScreenHost.Ensure();
+            TestGame.Boot();
             Assert.Equal(BillingStateID.Ready, Billing.State);
             int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
             int purchases = StandInStore.Purchases.Count;
@@ -42,7 +42,7 @@ namespace MergeDragons.Tests
         public void TheDailyPassIsConfirmedAndStartsOnlyOncePaid()
         {
             TestGame.ResetScene();
-            ScreenHost.Ensure();
+            TestGame.Boot();
             SaveData_DailyPass kept = DailyPass.GetSaveDataObject();
             Wallet wallet = Wallet.Take();
             int purchases = StandInStore.Purchases.Count;
@@ -85,7 +85,7 @@ namespace MergeDragons.Tests
         static Component_NGUI_PremiumMenuScrollItem OpenStoreOnPass()
         {
             CloseStore();
-            ScreenHost.Ensure();
+            TestGame.Boot();
             Component_NGUI_PremiumCurrencyMenu.TriggerMenu();
             Assert.True(TestGame.Until(() => WorldMap_UIEventHandler.Instance.PremiumMenu_Menu.activeInHierarchy));
             return Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems.FirstOrDefault(i => i.m_premiumCurrencyAmount_small.gameObject.activeSelf);

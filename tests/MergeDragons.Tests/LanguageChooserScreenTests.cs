@@ -11,7 +11,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void ChoosingALanguageAndSavingSwitchesTheGamesLanguage()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             LanguageManager.Initialize();
             string before = LocalizationManager.CurrentLanguageCode;
             try

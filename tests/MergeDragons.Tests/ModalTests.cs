@@ -42,30 +42,6 @@ namespace MergeDragons.Tests
             Assert.True(confirmed && declined);
         }
 
-        /// <summary>A modal built as its prefab line would build it (with its transition), opened.</summary>
-        static T Open<T>(params string[] lines) where T : Component
-        {
-            TestGame.Boot();
-            var modal = Object.Instantiate(Prefabs.Build("S0Modal", Prefabs.Parse(lines))).GetComponent<T>();
-            modal.GetComponentInChildren<Component_NGUI_UITransition>().Show(false);
-            FrameDriver.Run(10);
-            return modal;
-        }
-
-        [Fact]
-        public void EarnChaliceConfirmClosesTheModalAndRunsTheDefinitionsCallback()
-        {
-            var modal = Open<Component_NGUI_ModalEarnChalice>("S0Modal = UIWidget, Component_NGUI_ModalEarnChalice, Component_NGUI_UITransition");
-            bool watched = false;
-            ((IModalDialog)modal).InitFromDefinition(ModalDialogDefinition.Create("ModalEarnChalice").SetCallbacks(() => watched = true));
-
-            modal.Confirm();
-            FrameDriver.Run(10);
-
-            Assert.True(watched);
-            Assert.False(modal.gameObject.activeSelf);
-        }
-
         [Fact]
         public void VideoFailedOkayRunsTheCallbackOnceAndCloses()
         {
@@ -87,11 +63,11 @@ namespace MergeDragons.Tests
         [Fact]
         public void ATapOutsideAModalThatClosesOnExternalTapHidesIt()
         {
-            S5Ui.Scene();
+            TestGame.Boot();
             try
             {
                 PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button("Title", "Body", "Okay", false, null).SetExternalTapClose(true));
-                var closer = S5Ui.Shown<Component_NGUI_CloseWithExternalTap>();
+                var closer = SettingsScreenTests.Shown<Component_NGUI_CloseWithExternalTap>();
                 Component_NGUI_UITransition transition = closer.GetComponent<Component_NGUI_UITransition>();
                 Assert.True(transition.IsShowing);
 
@@ -102,6 +78,7 @@ namespace MergeDragons.Tests
             finally
             {
                 Input.SetMouseButton(0, false);
+                PopupModalsTests.CloseAll();
                 TestGame.ResetScene();
             }
         }

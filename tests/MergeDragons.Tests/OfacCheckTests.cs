@@ -74,7 +74,7 @@ namespace MergeDragons.Tests
             ranges.Add("127.0.0.0/8");
             int purchases = StandInStore.Purchases.Count;
             TestGame.ResetScene();
-            ScreenHost.Ensure();
+            TestGame.Boot();
             try
             {
                 using (TestGame.Use(typeof(IOFACIntegrationService), new OFACIntegrationService()))

@@ -10,12 +10,11 @@ namespace MergeDragons.Tests
     /// <summary>The NGUI modals of survey 1 as PopupManager opens them from their definitions, and their buttons.</summary>
     public class PopupModalsTests : IDisposable
     {
-        /// <summary>The screen UI that a scene holds: the panel manager, the popup manager and the audio manager.</summary>
-        internal static void EnsureScreenUi()
+        /// <summary>Takes down every popup left on the scene's popup root, shown or stacked, as leaving the scene would.</summary>
+        internal static void CloseAll()
         {
-            if (!UIPanelManager.Exists) new GameObject("UI Root").AddComponent<UIPanelManager>();
-            if (!PopupManager.Exists) new GameObject("PopupManager").AddComponent<PopupManager>();
-            if (!AudioManager.Exists) Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
+            PopupManager.SceneExitCleanup();
+            foreach (Transform popup in UIPanelManager.Instance.ModalPanel.transform) Object.DestroyImmediate(popup.gameObject);
         }
 
         internal static T Open<T>(ModalDialogDefinition def) where T : Component
@@ -27,13 +26,13 @@ namespace MergeDragons.Tests
 
         public PopupModalsTests()
         {
-            EnsureScreenUi();
+            TestGame.Boot();
+            CloseAll();
         }
 
         public void Dispose()
         {
-            PopupManager.SceneExitCleanup();
-            FrameDriver.Run(2);
+            CloseAll();
         }
 
         [Fact]
@@ -117,7 +116,6 @@ namespace MergeDragons.Tests
         [Fact]
         public void CloudSaveFoundComparesProgressAndKeepingLocalOffersTheUploadChoice()
         {
-            if (!HUD_Button_CloudSettings.Exists) new GameObject("HUD_Button_CloudSettings").AddComponent<HUD_Button_CloudSettings>();
             var found = Open<Modal_CloudSaveFound>(new CloudSaveMismatchPopupDefinition(CloudSaveMismatchPopupDefinition.Type.CLOUD_FOUND, Mismatch(10, 100, 25, 300, "0.0.1")));
             Assert.Equal("Stars: 25", found.m_label_starProgress_cloud.text);
             Assert.Equal("Stars: 10", found.m_label_starProgress_local.text);

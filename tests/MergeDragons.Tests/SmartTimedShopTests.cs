@@ -62,7 +62,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void MysteryItemLootInfoListsEachItemsChanceByWeight()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             var mystery = Component_NGUI_TimedShopMenu.SlotMysteryMenuItemDefinitions;
             var saved = mystery.ToList();
             try

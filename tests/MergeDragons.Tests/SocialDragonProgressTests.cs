@@ -9,7 +9,7 @@ namespace MergeDragons.Tests
         [Fact]
         public void EachInviteSentFillsAQuarterOfTheSocialDragonProgress()
         {
-            ScreenHost.Ensure();
+            TestGame.Boot();
             var friends = GGServices.GetFriendService();
             Assert.True(ServiceBoot.RunUntil(() => friends.GetMyUserModel() != null));
             // The run's other tests may have left this player with a dragon's worth of invites: claimed first, as the

@@ -120,6 +120,7 @@ namespace MergeDragons.Tests
                 UnityEngine.SceneManagement.SceneManager.LoadScene("Scene_WorldMap", UnityEngine.SceneManagement.LoadSceneMode.Additive);
                 UnityEngine.SceneManagement.SceneManager.SetActiveScene(UnityEngine.SceneManagement.SceneManager.GetSceneAt(UnityEngine.SceneManagement.SceneManager.sceneCount - 1));
                 s_BootRoots = new HashSet<GameObject>(LiveObjects().FindAll(g => g.transform.parent == null && (Persistent(g) || !before.Contains(g))));
+                Singleton<WorldMapManager>.Instance.OnWorldFinishedLoading(); // the end of the game's world map load: its locations
             }
             EnsureAudio();
         }
@@ -138,16 +139,6 @@ namespace MergeDragons.Tests
         public static void ResetScene()
         {
             foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !s_BootRoots.Contains(g) && !Persistent(g)))
-                UnityEngine.Object.DestroyImmediate(go);
-            EnsureAudio();
-        }
-
-        /// <summary>Takes the world map scene down too, for a test that puts a screen of its own in its place (its
-        /// level locations cannot be named in prefab lines, so code that asks the world map for the highest unlocked
-        /// level finds none); the next Boot brings the world map back.</summary>
-        public static void LeaveWorldMap()
-        {
-            foreach (GameObject go in LiveObjects().FindAll(g => g.transform.parent == null && !Persistent(g)))
                 UnityEngine.Object.DestroyImmediate(go);
             EnsureAudio();
         }

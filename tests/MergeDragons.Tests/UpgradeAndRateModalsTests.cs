@@ -18,13 +18,13 @@ namespace MergeDragons.Tests
         [Fact]
         public void UpgradeConfirmationShowsBothObjectsTheBonusAndAnUnaffordableCostInRed()
         {
-            S5Ui.Scene();
+            TestGame.Boot();
             Currencies.CurrencyAmounts[CurrencyID.Premium] = 10;
             int confirmed = 0, closed = 0;
             PopupManager.Show(new UpgradeConfirmationDefinition(Def("Temple 1", 1), Def("Temple 2", 2), Def("Life Orb", 1), 3, 50)
                 .SetCallbacks(() => confirmed++, () => closed++));
 
-            Component_NGUI_ModalUpgradeConfirm popup = S5Ui.Shown<Component_NGUI_ModalUpgradeConfirm>();
+            Component_NGUI_ModalUpgradeConfirm popup = SettingsScreenTests.Shown<Component_NGUI_ModalUpgradeConfirm>();
 
             Assert.NotNull(popup);
             Assert.StartsWith("Temple 1\n(", popup.FromDescription.text);
@@ -36,13 +36,14 @@ namespace MergeDragons.Tests
             popup.OnClick();
             Assert.Equal(1, confirmed);
             Assert.Equal(0, closed);
+            PopupModalsTests.CloseAll();
             TestGame.ResetScene();
         }
 
         [Fact]
         public void TempleUpgradeButtonFollowsTheTempleAndOpensTheConfirmationForTheNextTemple()
         {
-            S5Ui.Scene();
+            TestGame.Boot();
             Currencies.CurrencyAmounts[CurrencyID.Premium] = 100;
             var loot = new LootTable("S5_TempleLoot");
             loot.Items.Add(new LootTablePair("S5_Orb", null, 1f));
@@ -71,7 +72,7 @@ namespace MergeDragons.Tests
                 Assert.Equal("40", button.UpgradeCost.text);
 
                 button.OnUpgradeClicked();
-                Component_NGUI_ModalUpgradeConfirm confirm = S5Ui.Shown<Component_NGUI_ModalUpgradeConfirm>();
+                Component_NGUI_ModalUpgradeConfirm confirm = SettingsScreenTests.Shown<Component_NGUI_ModalUpgradeConfirm>();
                 Assert.StartsWith("Temple\n", confirm.FromDescription.text);
                 Assert.StartsWith("Great Temple\n", confirm.ToDescription.text);
                 Assert.Equal("Orb x6", confirm.BonusDescription.text);
@@ -84,6 +85,7 @@ namespace MergeDragons.Tests
             {
                 DiscoveryChain.DiscoveryChains.Remove("S5 Temples");
                 MatchObjectDefinition.Definitions.Remove("S5_Orb");
+                PopupModalsTests.CloseAll();
                 TestGame.ResetScene();
             }
         }
