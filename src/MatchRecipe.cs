@@ -21,11 +21,6 @@ public class MatchRecipe
         Result = result;
     }
 
-    public bool Uses(string prefabName)
-    {
-        return Ingredients.Contains(prefabName);
-    }
-
     /// True when the merged objects (their prefab names) hold every ingredient, as many times as it is named.
     public bool MadeFrom(IEnumerable<string> merged)
     {

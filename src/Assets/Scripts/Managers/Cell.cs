@@ -36,7 +36,6 @@ public class Cell : MonoBehaviour
     public bool EmptyAndAlive { get { return !Occupied && !Dead && ( !IsKeyhole || IsUnlocked ); } }
     public Vector2 Center { get { return Board.MapGridToWorld( XIndex + 0.5f, YIndex + 0.5f ); } }
     public Renderer Renderer { get { return GetComponentInChildren<Renderer>(); } }
-    public List<DrawnObject> OffGridMatchObjects { get { return m_offGridMatchObjects; } }
 
     public void Initialize( Board board, int xIndex, int yIndex )
     {

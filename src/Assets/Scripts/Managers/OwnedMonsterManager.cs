@@ -18,8 +18,6 @@ public static class OwnedMonsterManager
         return s_data;
     }
 
-    public static IEnumerable<SaveData_DrawnObject> AllMonsters { get { return s_data.OwnedMonsters.Values; } }
-
     public static void UpdateMonsterData( Monster monster )
     {
         if( monster == null || monster.IsIcon || monster.Definition == null )

@@ -75,9 +75,4 @@ public static class Tween
         iTween.ValueTo(CameraManager.Instance.gameObject, iTween.Hash("name", "Camera Fade", "from", ScreenFadeAlpha, "to", 1f, "time", seconds,
             "looptype", iTween.LoopType.none, "easetype", iTween.EaseType.linear, "onupdate", (Action<object>)(alpha => ScreenFadeAlpha = (float)alpha)));
     }
-
-    public static void FadeCameraIn()
-    {
-        ScreenFadeAlpha = 0f;
-    }
 }

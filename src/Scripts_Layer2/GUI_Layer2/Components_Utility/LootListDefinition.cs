@@ -39,14 +39,4 @@ public class LootListDefinition
     }
 
     public List<ItemAmountPair> GetAllLootPairs() { return new List<ItemAmountPair>(Items); }
-
-    public int TotalCount
-    {
-        get
-        {
-            int total = 0;
-            foreach (ItemAmountPair pair in Items) total += pair.Count;
-            return total;
-        }
-    }
 }

@@ -10,8 +10,6 @@ public class Component_ProjectileLauncher : MonoBehaviour
     private readonly List<DrawnObject> m_targets = new List<DrawnObject>();
     private float m_timeToNextShot;
 
-    public bool IsShooting { get { return m_targets.Count > 0; } }
-
     public void StartShootingAt( DrawnObject target )
     {
         if( target != null && !m_targets.Contains( target ) )

@@ -1068,11 +1068,6 @@ public class DrawnObject : MonoBehaviour
         OnObjectSpawn?.Invoke( this );
     }
 
-    protected void TriggerMergeStartEvent()
-    {
-        OnMergeStart?.Invoke( this );
-    }
-
     #endregion
 
     #region Carry, drag, select

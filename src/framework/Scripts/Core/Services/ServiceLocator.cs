@@ -69,18 +69,6 @@ namespace BrataRen.Framework.Services
 		}
 
 		public bool HasService<T>() where T : class => GetService<T>() != null;
-
-		public void DestroyServices()
-		{
-			for(int i = loadOrder.Count - 1; i >= 0; i--) {
-				IService service;
-				if(services.TryGetValue(loadOrder[i], out service)) {
-					service.Destroy();
-				}
-			}
-			loadOrder.Clear();
-			services.Clear();
-		}
 		#endregion
 
 		#region Private methods

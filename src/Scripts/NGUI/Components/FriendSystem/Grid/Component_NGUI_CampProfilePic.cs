@@ -14,8 +14,6 @@ public class Component_NGUI_CampProfilePic : MonoBehaviour
     private string m_pictureUrl;
     private System.Action<string> m_onClicked;
 
-    public string PictureUrl { get { return m_pictureUrl; } }
-
     public void Init(string pictureUrl, System.Action<string> onClicked = null)
     {
         m_pictureUrl = pictureUrl;

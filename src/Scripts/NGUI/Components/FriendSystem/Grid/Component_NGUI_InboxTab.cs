@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The inbox tab of the friend hub: lists the gifts received from friends; when one is collected it hands the
-/// drawn gift to the hub's callback, which closes the hub and follows the gift.
+/// The inbox tab of the friend hub: lists the gifts received from friends; the hub gives it the callback for a
+/// collected gift, which closes the hub and follows the gift.
 /// </summary>
 public class Component_NGUI_InboxTab : MonoBehaviour
 {
@@ -15,15 +15,6 @@ public class Component_NGUI_InboxTab : MonoBehaviour
     public void SetGiftCollectedCallback(Action<DrawnObject> onGiftCollected)
     {
         m_onGiftCollected = onGiftCollected;
-    }
-
-    /// <summary>Called by an inbox item once its gift was collected and placed in the world.</summary>
-    public void OnGiftCollected(DrawnObject giftObj)
-    {
-        if (m_onGiftCollected != null)
-        {
-            m_onGiftCollected(giftObj);
-        }
     }
 
     private void OnEnable()
