@@ -88,12 +88,8 @@ namespace MergeDragons.Tests
         [Fact]
         public void TimeDownMeterShowsTheTimeLeftThenItsExpiredState()
         {
-            var meter = new GameObject("TimeDownMeter").AddComponent<ProgressMeter_TimeDown>();
-            meter.m_label_header = new GameObject("header").AddComponent<UILabel>();
-            meter.m_label_timer = new GameObject("timer").AddComponent<UILabel>();
-            meter.m_meter = new GameObject("meter").AddComponent<UISlider>();
-            meter.m_sprite_clock = new GameObject("clock");
-            meter.m_sprite_skull = new GameObject("skull");
+            // the meter over a progression dupe's case (GGProgressionDupeController)
+            var meter = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("NGUI_InWorld_TimedownMeter_Dupe")).GetComponentInChildren<ProgressMeter_TimeDown>();
             meter.m_sprite_skull.SetActive(false);
             meter.m_duration = 100f;
             meter.m_secondsLeft = 25f;
@@ -108,7 +104,7 @@ namespace MergeDragons.Tests
             Assert.Equal(I2.Loc.ScriptLocalization.Script.Expired, meter.m_label_header.text);
             Assert.True(meter.m_sprite_skull.activeSelf);
             Assert.False(meter.m_sprite_clock.activeSelf);
-            UnityEngine.Object.Destroy(meter.gameObject);
+            UnityEngine.Object.Destroy(meter.transform.root.gameObject);
         }
     }
 }

@@ -70,17 +70,17 @@ namespace MergeDragons.Tests
                 mystery.Clear();
                 mystery.Add(Item("t4_gold", "T4_Mystery_Gold", 3, "2-4"));
                 mystery.Add(Item("t4_silver", "T4_Mystery_Silver", 1, "1"));
-                var button = new UnityEngine.GameObject("LootInfoButton").AddComponent<Component_NGUI_LootInfoButton>();
-                button.Type = LootInfoType.KALA_MYSTERY_ITEM;
+                var item = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("NGUI_TimedShopMenu_Mystery_Item"));
 
-                button.ShowLootInfo();
+                UICamera.Notify(item.transform.Find("LootInfoButton").gameObject, "OnClick", null);
 
                 string header = I2.Loc.LocalizationManager.GetTermTranslation("Dialogs/Smart_Timed_Shop_Kala_Mystery_Item_Label");
                 Component_NGUI_ModalDialog1ButtonPlain info = null;
                 Assert.True(ServiceBoot.RunUntil(() => (info = UnityEngine.Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>().FirstOrDefault(p => p.Header.text == header)) != null));
                 Assert.Contains("75.0% T4_Mystery_Gold", info.Body.text);
                 Assert.Contains("25.0% T4_Mystery_Silver", info.Body.text);
-                UnityEngine.Object.Destroy(button.gameObject);
+                UnityEngine.Object.Destroy(item);
+                PopupModalsTests.CloseAll();
             }
             finally
             {
