@@ -7,25 +7,18 @@ namespace MergeDragons.Tests
 {
     public class NoPurchaseModeScreenTests
     {
-        static T Shown<T>() where T : Component
-        {
-            T found = null;
-            ServiceBoot.RunUntil(() => (found = Object.FindObjectOfType<T>()) != null && found.gameObject.activeInHierarchy);
-            return found;
-        }
-
         [Fact]
         public void SettingsChildModeOpensTheCodeEntryAndAWrongCodeChangesNothing()
         {
             Game.NoPurchaseModeOn = false;
             Modal_Settings settings = SettingsScreenTests.OpenFromWorldMap();
             SettingsScreenTests.Click(settings.m_noPurchaseModeToggle.gameObject);
-            var entry = Shown<Modal_NoPurchaseModeEntry>();
+            var entry = SettingsScreenTests.Shown<Modal_NoPurchaseModeEntry>();
             Assert.NotNull(entry);
             Assert.Contains(I2.Loc.ScriptLocalization.Script.Off, entry.m_currentSettingLabel.text);
 
             SettingsScreenTests.Click(entry.transform.Find("ToggleButton").gameObject);
-            var toggle = Shown<Modal_NoPurchaseModeToggle>();
+            var toggle = SettingsScreenTests.Shown<Modal_NoPurchaseModeToggle>();
             Assert.NotNull(toggle);
             string shownCode = toggle.m_codeLabel.text;
             Assert.Equal(4, shownCode.Split(' ').Length);
