@@ -64,7 +64,7 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 Game.Instance.Request_LoadWorldMap();
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
-                ScreenHost.Ensure();
+                TestGame.Boot();
                 Assert.True(ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null));
                 SaveData_Level camp = new SaveData_Level(GGSyncManager.Instance.GetGameState("Level_Home"));
                 var dragons = new SaveData_OwnedMonsters(GGSyncManager.Instance.GetGameState("_ownedMonsters"));
@@ -100,7 +100,7 @@ namespace MergeDragons.Tests
             Component_NGUI_FriendHub hub = null;
             try
             {
-                ScreenHost.Ensure();
+                TestGame.Boot();
                 Assert.True(ServiceBoot.RunUntil(() => GGServices.GetFriendService().GetMyUserModel() != null));
                 string id = Friend("camp-visit-nocamp", null, null);
                 hub = FriendsListTabTests.OpenHub();
