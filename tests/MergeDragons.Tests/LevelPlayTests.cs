@@ -114,7 +114,7 @@ namespace MergeDragons.Tests
                 Assert.Equal(36, Board.Instance.AllCells.Count);
                 Assert.Equal(4, Board.Instance.LivingCells.Count);
                 Assert.Contains(level.Data.ActiveStarGoals, g => g.LocalID == "Grasslands_1_Heal_Land" && !g.Complete);
-                Assert.Equal(new[] { "LifeFlower_1", "LifeFlower_1", "LifeFlower_2" }, OnBoard().Select(o => o.Definition.PrefabName).OrderBy(n => n));
+                Assert.Equal(new[] { "LifeFlower_1", "LifeFlower_1", "LifeFlower_2", "TomeTip_1" }, OnBoard().Select(o => o.Definition.PrefabName).OrderBy(n => n));
             }
             finally { Leave(); }
         }
