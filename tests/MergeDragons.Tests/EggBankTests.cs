@@ -15,6 +15,7 @@ namespace MergeDragons.Tests
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "t3-eggbank-" + Path.GetRandomFileName());
         readonly string savedRoot = Resources.RootPath;
+        readonly string savedVariant = TestGame.DB.GetString("egg_bank", null);     // the A/B test's, as the boot served it
 
         public EggBankTests()
         {
@@ -33,8 +34,10 @@ namespace MergeDragons.Tests
             Resources.RootPath = savedRoot;
             Directory.Delete(root, true);
             ClearStatics();
+            GGEggBankItemDropManager.Init();        // the game's own sheets again, for the tests that follow
             GGEggBankManager.CollectedEggs.Clear();
-            TestGame.DB.Remove("egg_bank");
+            if (savedVariant != null) TestGame.DB.SetString("egg_bank", savedVariant);
+            else TestGame.DB.Remove("egg_bank");
             GGABTestUtils.ReadPersistedABTestConfigToContext();
         }
 

@@ -21,10 +21,7 @@ namespace MergeDragons.Tests
             try
             {
                 LevelPlayTests.Enter(LevelPlayTests.k_Level);
-                // Placed on the level's free cell as its map's entities are (Board.LoadCellFromMapData_Entities).
-                Cell free = Board.Instance.LivingCells.Single(c => !c.Occupied);
-                DrawnObject tome = MatchObjectDefinition.Definitions["TomeTip_1"].CreateInMetaCell(new MetaCell(free.XIndex, free.YIndex, 1, 1), true, true);
-                FrameDriver.Run(2);
+                DrawnObject tome = LevelPlayTests.OnBoard().Single(o => o.Definition.PrefabName == "TomeTip_1");     // its map's
                 Component_TomeTipObj tomeTip = tome.GetComponent<Component_TomeTipObj>();
                 Assert.True(tomeTip.m_bouncingArrow.activeSelf);
                 Assert.True(tome.ObjContainer.m_object.activeSelf);     // its question mark, the tip not yet viewed

@@ -42,6 +42,8 @@ namespace MergeDragons.Tests
             Level.DeleteSaveFileAndBackup(k_Level);
             // The levels' star goals to heal all land, met by a test that healed it, start again.
             foreach (Goal heal in GoalManager.AllGoals.Where(g => g.GoalType == BrataRen.MergeDragons.Goals.GameActionTypeID.HealAllLand)) heal.Reset();
+            // The victory chest a won level gave goes.
+            BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory.VictoryChestManager.DeleteChestsInventory();
             // The offers that entering the level or camp asked the CRM service for are answered before the next test.
             TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]");
             TestGame.ResetScene();
@@ -257,6 +259,8 @@ namespace MergeDragons.Tests
                 Input.SetMouseButton(0, true);
                 Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
                 Input.SetMouseButton(0, false);
+                // The menu gives the level's victory chest (its Timed Chest Prefix, tier 1, basic or big).
+                Assert.Contains(BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory.VictoryChestManager.chestsInventory, c => c.m_chestPrefabName.StartsWith("Chest_Victory_T1"));
                 Click(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform, "DoneButton");
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
                 Assert.Equal(won + 1, level.Data.TimesWon);

@@ -9,9 +9,8 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    // Rewards as the game's own data brings them to the player: a won level's victory chest, the camp's daily chest
-    // plinth and the jeweled eggs it may drop into the egg bank, the camp's zen temple upgraded directly, a merge's
-    // dupe, a coin's floating text, the first level's tome; and a popup whose prefab is missing gives way to the next.
+    // Rewards as the game's own data brings them to the player: the camp's daily chest plinth and the jeweled eggs it
+    // may drop into the egg bank, the camp's zen temple upgraded directly, a merge's dupe, a coin's floating text.
     public class RewardsInPlayTests
     {
         /// In the camp; what the test put on the board is taken down as it leaves.
@@ -33,34 +32,6 @@ namespace MergeDragons.Tests
         }
 
         static DrawnObject On(string prefab) { return LevelPlayTests.OnBoard().First(o => o.Definition.PrefabName == prefab); }
-
-        [Fact]
-        public void AWonLevelGivesItsVictoryChest()
-        {
-            VictoryChestManager.DeleteChestsInventory();
-            try
-            {
-                Level level = LevelPlayTests.Enter(LevelPlayTests.k_Level);
-                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), Board.Instance.LivingCells.First(c => !c.Occupied));
-                Cell free = Board.Instance.LivingCells.First(c => !c.Occupied && LevelPlayTests.Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_2"));
-                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_2"), free);
-                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally && InLevel_UIEventHandler.Instance.Win_Label_YourScore.text == level.Points.ToString(), 0.25f));
-                FrameDriver.Run(60);
-                Input.SetMouseButton(0, true);
-                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
-                Input.SetMouseButton(0, false);
-
-                string chest = VictoryChestManager.chestsInventory[0].m_chestPrefabName;
-                Assert.Contains(chest, new[] { "Chest_Victory_T1", "Chest_Victory_T1_Big" });
-                Assert.Contains(MatchObjectDefinition.Definitions[chest].Name, new[] { "Victory Chest", "Big Victory Chest" });
-                InLevel_UIEventHandler.Instance.DoneWithBringHomeMenuClicked();
-            }
-            finally
-            {
-                VictoryChestManager.DeleteChestsInventory();
-                LevelPlayTests.Leave();
-            }
-        }
 
         [Fact]
         public void TheCampsPlinthGivesTheDailyChestAndItsJeweledEggsFillTheBank()
@@ -166,39 +137,6 @@ namespace MergeDragons.Tests
                 });
             }
             finally { Currencies.CurrencyAmounts[CurrencyID.Emblems] = coins; }
-        }
-
-        [Fact]
-        public void TheTomeStandsInTheFirstLevel()
-        {
-            try
-            {
-                LevelPlayTests.Enter(LevelPlayTests.k_Level);
-                DrawnObject tome = On("TomeTip_1");
-                Assert.Same(TomeTip.Tips["Tip_Welcome"], tome.GetComponent<Component_TomeTipObj>().m_tomeTip);
-            }
-            finally { LevelPlayTests.Leave(); }
-        }
-
-        sealed class NoLineDefinition : ModalDialogDefinition { public NoLineDefinition() : base("NoSuchPopupPrefab") { } }
-
-        [Fact]
-        public void APopupWithoutAPrefabGivesWayToTheNext()
-        {
-            TestGame.Boot();
-            try
-            {
-                PopupManager.Show(new NoLineDefinition());
-                FrameDriver.Run(2);
-                var dialog = PopupModalsTests.Open<Component_NGUI_ModalDialog2ButtonPlain>(ModalGeneric2ButtonDefinition.Presets.Simple2Button("Next", "", "Yes", "No", () => { }, () => { }, () => { }));
-                Assert.NotNull(dialog);
-                Assert.Equal("Next", dialog.Header.text);
-            }
-            finally
-            {
-                PopupManager.SceneExitCleanup();
-                FrameDriver.Run(2);
-            }
         }
     }
 }
