@@ -69,6 +69,7 @@ namespace MergeDragons.Tests
             // the dialog took the key: the back path's level is not entered
             Assert.Equal(GameStateID.WorldMap, Game.GameState);
             AndroidBackPathItem.LevelJustWonOrLost("Level_Grasslands_1");
+            Assert.True(FrameDriver.RunUntil(() => dialog == null, 60));     // gone once hidden (a later test's Open found it)
         }
 
         [Fact]
