@@ -14,6 +14,7 @@ namespace MergeDragons.Tests
             TestGame.ResetScene();
             ScreenHost.Ensure();
             PopupManager.SceneExitCleanup();
+            FrameDriver.Run(2);         // the popup an earlier test left is destroyed at the frame's end
         }
 
         public void Dispose()
