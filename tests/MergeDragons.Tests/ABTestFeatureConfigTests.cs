@@ -17,6 +17,7 @@ namespace MergeDragons.Tests
         // The booted game's saved A/B test, put back afterwards with its features, as GGServices persists them on
         // register success.
         readonly string m_BootConfig;
+        readonly string m_EggBank = TestGame.DB.GetString(ABTestConstants.KEY_EGG_BANK_ENABLED, null);
 
         public ABTestFeatureConfigTests()
         {
@@ -28,6 +29,9 @@ namespace MergeDragons.Tests
         {
             GGABTestUtils.DeleteAllABTestData();
             m_DB.Remove("sttg/abservice/abconfig");
+            // The served egg bank variant again, also for a player no longer in the test (AbTestClientTests' exit).
+            if (m_EggBank != null) m_DB.SetString(ABTestConstants.KEY_EGG_BANK_ENABLED, m_EggBank);
+            GGABTestUtils.ReadPersistedABTestConfigToContext();
             if (string.IsNullOrEmpty(m_BootConfig)) return;
             m_DB.SetString("sttg/abservice/abconfig", m_BootConfig, true);
             if (GGServices.GetABTestService().IsInABTest()) GGABTestUtils.PersistAndLoadToContextABTestConfigOnRegisterSuccess();

@@ -17,15 +17,25 @@ namespace MergeDragons.Tests
             Assert.True(ab.IsABTestLoaded());
             if (!ab.IsInABTest()) return; // a player forced out earlier waits 12 hours before registering again
 
-            string testKey = ab.GetRegisteredTest().TestKey;
-            Assert.Contains(testKey, GGServices.GetDB().GetString("sttg/abservice/abconfig", ""));
+            string eggBank = GGServices.GetDB().GetString(ABTestConstants.KEY_EGG_BANK_ENABLED, null);      // the test's feature, as served
+            try
+            {
+                string testKey = ab.GetRegisteredTest().TestKey;
+                Assert.Contains(testKey, GGServices.GetDB().GetString("sttg/abservice/abconfig", ""));
 
-            Assert.True(ab.ForceToExitCurrentTest());
-            S5Services.RunUntil(() => !GGServices.GetDB().GetString("sttg/abservice/config", "").Contains(testKey));
+                Assert.True(ab.ForceToExitCurrentTest());
+                S5Services.RunUntil(() => !GGServices.GetDB().GetString("sttg/abservice/config", "").Contains(testKey));
 
-            Assert.False(ab.IsInABTest());
-            Assert.Contains(testKey, GGServices.GetDB().GetString("sttg/abservice/abtest_history", ""));
-            Assert.DoesNotContain(testKey, GGServices.GetDB().GetString("sttg/abservice/config", "")); // the server heard of the exit
+                Assert.False(ab.IsInABTest());
+                Assert.Contains(testKey, GGServices.GetDB().GetString("sttg/abservice/abtest_history", ""));
+                Assert.DoesNotContain(testKey, GGServices.GetDB().GetString("sttg/abservice/config", "")); // the server heard of the exit
+            }
+            finally
+            {
+                // The exit deleted the test's features: the served egg bank variant is put back for the tests that follow.
+                if (eggBank != null) GGServices.GetDB().SetString(ABTestConstants.KEY_EGG_BANK_ENABLED, eggBank);
+                GGABTestUtils.ReadPersistedABTestConfigToContext();
+            }
         }
     }
 }
