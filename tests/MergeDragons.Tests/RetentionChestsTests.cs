@@ -12,6 +12,7 @@ namespace MergeDragons.Tests
     public class RetentionChestsTests : IDisposable
     {
         const string Chest = "T2_Chest_Victory";
+        readonly List<DailyChestDefinition> m_GameChests = DailyChestDefinition.Definitions;     // the game's sheet's
 
         public RetentionChestsTests()
         {
@@ -24,7 +25,7 @@ namespace MergeDragons.Tests
         {
             MatchObjectDefinition.Definitions.Remove(Chest);
             VictoryChestManager.DeleteChestsInventory();
-            DailyChestDefinition.Definitions.Clear();
+            DailyChestDefinition.Definitions = m_GameChests;
         }
 
         [Fact]
