@@ -53,7 +53,7 @@ namespace MergeDragons.Tests
                         plinth.Tapped();
                         FrameDriver.Run(2);
                     }
-                    Assert.Contains(LevelPlayTests.OnBoard().Except(before), o => o.Definition.PrefabName == "Chest_Coin_1");
+                    Assert.Contains(LevelPlayTests.OnBoard().Except(before), o => DailyChestDefinition.Definitions.Any(d => d.ChestId == o.Definition.PrefabName));   // the ladder's chest
                     plinth.Tapped();            // none until the next day
                     Assert.Null(GGDailyChestsManager.TryClaimChest());
 
