@@ -8,9 +8,9 @@ namespace MergeDragons.Tests
         static Component_NGUI_UITransition Modal(float delayIn = 0f, float delayOut = 0f)
         {
             TestGame.Boot();
-            var go = new GameObject("S0Modal");
-            go.AddComponent<UIWidget>();
-            var transition = go.AddComponent<Component_NGUI_UITransition>();
+            // the battery settings' popup, as the popup layer makes it
+            var go = NGUITools.AddChild(UIPanelManager.Instance.ModalPanel.gameObject, PrefabDB.GetPrefab("ModalBattery"));
+            var transition = go.GetComponent<Component_NGUI_UITransition>();
             transition.m_transInSeconds = 0.2f;
             transition.m_transOutSeconds = 0.2f;
             transition.m_delayTransInBySeconds = delayIn;
