@@ -1114,6 +1114,7 @@ public class DrawnObject : MonoBehaviour
     {
         Selected = false;
         Singleton<Component_ObjectInfoBar>.Instance.ObjectDeselected( this );
+        MasterObjectMover.Instance.DeselectIfActiveObject( this, true );
     }
 
     public void StartingDrag()
