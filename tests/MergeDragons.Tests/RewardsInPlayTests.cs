@@ -56,6 +56,10 @@ namespace MergeDragons.Tests
                     Assert.Contains(LevelPlayTests.OnBoard().Except(before), o => DailyChestDefinition.Definitions.Any(d => d.ChestId == o.Definition.PrefabName));   // the ladder's chest
                     plinth.Tapped();            // none until the next day
                     Assert.Null(GGDailyChestsManager.TryClaimChest());
+                    FrameDriver.Run(1);         // the plinth shows no chest, its small flames and the countdown
+                    Assert.False(plinth.transform.Find("Chest").gameObject.activeSelf);
+                    Assert.True(plinth.transform.Find("LeftFlameSmall").gameObject.activeSelf);
+                    Assert.NotNull(plinth.GetComponentInChildren<Component_ProgressMeter>(true));
 
                     On("JeweledEggNormal").Tapped();
                     Assert.Equal(1, GGEggBankManager.GetCollectedEggsCount());
