@@ -168,13 +168,18 @@ namespace Stubs.Servers
             JObject body = Body(request);
             string customId = (string)body["id"];
             if (string.IsNullOrEmpty(customId) || customId.Length < 6 || customId.Length > 128) return Error(400, 3, "Custom ID invalid, must be 6-128 bytes.");
-            Account account = m_Accounts.Values.FirstOrDefault(a => a.CustomId == customId);
+            return SignIn(request, body, m_Accounts.Values.FirstOrDefault(a => a.CustomId == customId), a => a.CustomId = customId);
+        }
+
+        /// <summary>A session on the account found by its id, else (unless create=false) on a new account given that id.</summary>
+        HttpResponseData SignIn(HttpRequestData request, JObject body, Account account, Action<Account> giveId)
+        {
             bool created = account == null;
             if (created)
             {
                 if (request.QueryValue("create") == "false") return Error(404, 5, "User account not found.");
                 account = NewAccount(request.QueryValue("username"));
-                account.CustomId = customId;
+                giveId(account);
             }
             return Ok(SessionJson(account, created, body["vars"] as JObject));
         }
@@ -188,15 +193,7 @@ namespace Stubs.Servers
             JObject body = Body(request);
             string facebookId = FacebookIdOf(body);
             if (facebookId == null) return Error(401, 16, "Could not authenticate Facebook profile.");
-            Account account = m_Accounts.Values.FirstOrDefault(a => a.FacebookId == facebookId);
-            bool created = account == null;
-            if (created)
-            {
-                if (request.QueryValue("create") == "false") return Error(404, 5, "User account not found.");
-                account = NewAccount(request.QueryValue("username"));
-                account.FacebookId = facebookId;
-            }
-            return Ok(SessionJson(account, created, body["vars"] as JObject));
+            return SignIn(request, body, m_Accounts.Values.FirstOrDefault(a => a.FacebookId == facebookId), a => a.FacebookId = facebookId);
         }
 
         HttpResponseData LinkFacebook(Account me, JObject body)
