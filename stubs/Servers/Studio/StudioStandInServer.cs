@@ -45,7 +45,7 @@ namespace Stubs.Servers
         public StudioStandInServer(int port = 0)
         {
             m_Services.AddRange(new IStudioService[] { Crm, Gdpr, Ofac, Zid, AbTests, Verifier, Moderation, Eos, Cdn, FacebookGraph });
-            foreach (IStudioService service in m_Services) if (Kept(service)) StandInState.Load(service, "studio" + service.Prefix.Replace('/', '-'));
+            foreach (IStudioService service in m_Services) if (Kept(service)) StandInState.Load(service, StateName(service));
             m_Http = new MiniHttpServer(Handle, port);
         }
 
@@ -57,6 +57,7 @@ namespace Stubs.Servers
 
         /// <summary>A service whose state lasts across the client's restarts (StandInState).</summary>
         static bool Kept(IStudioService service) { return Attribute.IsDefined(service.GetType(), typeof(JsonObjectAttribute)); }
+        static string StateName(IStudioService service) { return "studio" + service.Prefix.Replace('/', '-'); }
 
         HttpResponseData Handle(HttpRequestData request)
         {
@@ -66,7 +67,7 @@ namespace Stubs.Servers
                     lock (m_Lock)
                     {
                         HttpResponseData response = service.Handle(request, request.Path.Substring(service.Prefix.Length));
-                        if (Kept(service)) StandInState.Save(service, "studio" + service.Prefix.Replace('/', '-'));
+                        if (Kept(service)) StandInState.Save(service, StateName(service));
                         return response;
                     }
             }
