@@ -19,15 +19,14 @@ namespace MergeDragons.Tests
     {
         readonly int m_Gems;
         readonly string m_Camp;
-        readonly Dictionary<string, GGSyncObject> m_Files;
+        readonly IDisposable m_Files;
 
         public CloudSaveConnectTests()
         {
             TestGame.Boot();
             m_Gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
             m_Camp = Camp();
-            m_Files = new Dictionary<string, GGSyncObject>();
-            foreach (string file in GGSyncManager.Instance.GetFilenames()) m_Files[file] = new GGSyncObject(GGSyncManager.Instance.GetGameState(file));
+            m_Files = TestGame.KeepSaveFiles();
             FBStandIn.Reset();
             ClearCloud();
             FBStandIn.SetUser("2020", "Cloud Player");
@@ -39,8 +38,7 @@ namespace MergeDragons.Tests
             ClearCloud();
             Currencies.CurrencyAmounts[CurrencyID.Premium] = m_Gems;
             // the save as it was (a retrieve writes every file anew from the cloud's copy)
-            GGSyncManager.Instance.ClearAllData();
-            GGSaveLoad.SaveAllSyncObjects(m_Files, ok => { });
+            m_Files.Dispose();
             FBStandIn.Reset();
             TestGame.Until(() => Game.GameState == GameStateID.WorldMap);
             PopupManager.SceneExitCleanup();

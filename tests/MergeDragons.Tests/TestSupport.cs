@@ -196,9 +196,7 @@ namespace MergeDragons.Tests
         /// files), put back on Dispose: for a test of a job that wipes them (deleting the player's data from the device).</summary>
         public static IDisposable KeepDeviceData()
         {
-            GGSyncManager store = GGSyncManager.Instance;
-            var files = new Dictionary<string, GGSyncObject>();
-            if (store != null) foreach (string file in store.GetFilenames()) files[file] = new GGSyncObject(store.GetGameState(file));
+            IDisposable saveFiles = KeepSaveFiles();
             PropertyInfo values = typeof(PlayerPrefs).GetProperty("Values", BindingFlags.NonPublic | BindingFlags.Static);
             var prefs = new Dictionary<string, object>((Dictionary<string, object>)values.GetValue(null));
             FieldInfo cacheField = typeof(BrataRen.Framework.Services.Database.PersistencyService).GetField("localCache", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -214,6 +212,18 @@ namespace MergeDragons.Tests
                 var current = (Dictionary<Type, Dictionary<object, object>>)cacheField.GetValue(GGServices.GetDB());
                 current.Clear();
                 foreach (KeyValuePair<Type, Dictionary<object, object>> kv in kept) current[kv.Key] = new Dictionary<object, object>(kv.Value);
+                saveFiles.Dispose();
+            });
+        }
+
+        /// <summary>The save store's files, put back on Dispose as they were (the store emptied, then each file saved).</summary>
+        public static IDisposable KeepSaveFiles()
+        {
+            GGSyncManager store = GGSyncManager.Instance;
+            var files = new Dictionary<string, GGSyncObject>();
+            if (store != null) foreach (string file in store.GetFilenames()) files[file] = new GGSyncObject(store.GetGameState(file));
+            return new Restore(() =>
+            {
                 if (files.Count == 0 || GGSyncManager.Instance != store) return;
                 store.ClearAllData();
                 bool? saved = null;
