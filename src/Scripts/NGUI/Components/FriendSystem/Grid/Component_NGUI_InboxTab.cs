@@ -1,4 +1,5 @@
 using System;
+using BrataRen.MergeDragons;
 using UnityEngine;
 
 /// <summary>
@@ -19,6 +20,8 @@ public class Component_NGUI_InboxTab : MonoBehaviour
 
     private void OnEnable()
     {
+        // The requests are read as the inbox opens: an invite accepted since turns its player into a friend
+        GGServices.GetFriendService().GetRequestsList(null, null);
         if (Grid != null)
         {
             Grid.repositionNow = true;
