@@ -50,7 +50,8 @@ namespace MergeDragons.Tests
                     Assert.True(TestGame.Until(() => shown.countDownLabel.text.Length > 0));
                     Assert.Matches(@"^23h \d+m$", shown.countDownLabel.text);      // banned for a day (moderation.json)
                     Assert.True(TestGame.Until(() => informed == 1));
-                    shown.GetComponent<Component_NGUI_UITransition>().Hide();
+                    LevelPlayTests.Click(shown, "CloseButton");
+                    Assert.False(shown.GetComponent<Component_NGUI_UITransition>().IsShowing);
                 }
             }
             finally
@@ -69,11 +70,11 @@ namespace MergeDragons.Tests
             var temporary = Show(new UserStateData { state = UserStateData.STATE_BANNED, reason = "spam", expireTimestamp = inTwoAndAHalfHours });
             Assert.Matches(@"^2h \d+m$", temporary.countDownLabel.text);
             Assert.False(string.IsNullOrEmpty(temporary.reportReasonLabel.text));
-            temporary.OnExitClicked();
+            LevelPlayTests.Click(temporary, "CloseButton");
 
             var permanent = Show(new UserStateData { state = UserStateData.STATE_BANNED, reason = "cheating" });
             Assert.Equal("∞", permanent.countDownLabel.text);
-            permanent.OnExitClicked();
+            LevelPlayTests.Click(permanent, "CloseButton");
         }
     }
 }

@@ -32,6 +32,8 @@ namespace MergeDragons.Tests
                 Assert.True(button.gameObject.activeSelf);
                 Assert.Equal(type + "_button", button.Background.spriteName);
                 Assert.Contains(Object.FindObjectsOfType<Component_NGUI_CRMOfferMenu_Item>(), i => i.m_itemDesc.text == "Stones_1 x100"); // the popup's item row (beside an earlier test's popup)
+                LevelPlayTests.Click(hud.ModalCRMOffer, "CloseButton");
+                Assert.False(hud.ModalCRMOffer.IsShowingOffer());
 
                 EventDispatcher.DispatchEvent("crm_offer_event_update", new Dictionary<string, object> { { "offer_id", "s5_hud" }, { "timer", 3725d } });
                 Assert.Equal(Timer.GetDisplayString(3725f, false, 2), button.m_remainingTime.text);
@@ -43,9 +45,11 @@ namespace MergeDragons.Tests
                 Assert.Equal("-30%", row.m_discount.text);
                 Assert.Equal(type + "_icon", row.m_icon.spriteName);
 
-                row.Event_Pressed();
+                SettingsScreenTests.Click(row.gameObject);
                 FrameDriver.Run(2);
                 Assert.Empty(Component_NGUI_CRMOfferMenu.NGUI_MenuItems);
+                Assert.True(hud.ModalCRMOffer.IsShowingOffer());
+                Assert.True(hud.ModalCRMOffer.GetComponent<Component_NGUI_UITransition>().IsShowing);
 
                 crm.ExpireOffer("s5_hud");
                 Assert.False(button.gameObject.activeSelf);

@@ -1,4 +1,7 @@
+using System.Linq;
 using BrataRen.MergeDragons;
+using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace MergeDragons.Tests
@@ -29,7 +32,21 @@ namespace MergeDragons.Tests
                 Assert.Equal("+3000", offer.GoldAmountLabel.text);
                 Assert.Equal(PremiumCurrencyPackDefinition.GetTimedEventOffer().LocalizedCost, offer.PriceLabel.text);
                 Assert.True(GGServices.GetDB().GetBool(shownKey));
-                offer.Hide();
+
+                // Bought: the store stand-in answers unpaid, and the offer's items stay off the board.
+                int purchases = StandInStore.Purchases.Count, onBoard = LevelPlayTests.OnBoard().Length;
+                LevelPlayTests.Click(offer, "BuyButton");
+                Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));
+                FrameDriver.Run(5);
+                Assert.Equal(PremiumCurrencyPackDefinition.GetTimedEventOffer().UnityID, StandInStore.Purchases.Last().ProductId);
+                Assert.False(StandInStore.Purchases.Last().Paid);
+                Assert.Equal(onBoard, LevelPlayTests.OnBoard().Length);
+                Assert.False(offer.Transitioner.IsShowing);
+
+                LevelPlayTests.Click(hud, "EventTimedOfferButton");
+                Assert.True(TestGame.Until(() => offer.Transitioner.IsShowing));
+                LevelPlayTests.Click(offer, "CloseButton");
+                Assert.False(offer.Transitioner.IsShowing);
             }
             finally
             {

@@ -31,10 +31,10 @@ namespace MergeDragons.Tests
             Assert.NotNull(blockOrReport);
             Assert.Equal(I2.Loc.ScriptLocalization.Dialogs.Block_Report_Question, blockOrReport.actionLabel.text);
 
-            blockOrReport.OnBlockUserClicked();
+            LevelPlayTests.Click(blockOrReport, "BlockButton");
             var confirm = Open<Component_NGUI_ModalBlockUnBlock>(p => p.profileNameLabel, "Ember");
             Assert.Equal(I2.Loc.ScriptLocalization.Dialogs.Block_Question, confirm.question.text);
-            confirm.OnActionButtonClicked();
+            LevelPlayTests.Click(confirm, "ActionButton");
 
             Assert.True(friend.IsBlocked);
             // A blocked friend is not offered the popup again.
@@ -54,7 +54,7 @@ namespace MergeDragons.Tests
 
             Assert.Equal(I2.Loc.ScriptLocalization.Dialogs.Block_Reporting_User_Already_Reported, popup.actionLabel.text);
             Assert.False(popup.reportButton.GetComponent<Collider>().enabled);
-            popup.OnExitClicked();
+            LevelPlayTests.Click(popup, "CloseButton");
         }
 
         [Fact]
@@ -63,7 +63,7 @@ namespace MergeDragons.Tests
             TestGame.Boot();
             var friend = new GGUserModel.Friend { Id = "t4-friend-3", Name = "Ash", ServogramId = "t4-servogram-3-" + System.Guid.NewGuid().ToString("N"), ProfileType = GGUserModel.Friend.Type.Player };
             GGFriendUtils.ShowBlockOrReportUserPopup(friend, GGFriendUtils.GetDefaultBlockAction(friend));
-            Open<Component_NGUI_ModalBlockOrReport>(p => p.profileNameLabel, "Ash").OnReportUserClicked();
+            LevelPlayTests.Click(Open<Component_NGUI_ModalBlockOrReport>(p => p.profileNameLabel, "Ash"), "reportButton");
 
             Component_NGUI_ModalReport report = null;
             Assert.True(ServiceBoot.RunUntil(() => (report = Object.FindObjectOfType<Component_NGUI_ModalReport>()) != null && report.reportLabel.text.Contains("Ash")));
@@ -76,8 +76,8 @@ namespace MergeDragons.Tests
             Assert.False(report.reportButton.isEnabled);
             report.OnReasonDetailChanged("rude camp name");
             Assert.True(report.reportButton.isEnabled);
-            reasons[1].OnReasonClicked();
-            report.OnReportUserClicked();
+            SettingsScreenTests.Click(reasons[1].gameObject);
+            LevelPlayTests.Click(report, "reportButton");
 
             Assert.False(GGServices.GetInstogramService().CanReport(friend.ServogramId));
             Assert.True(ServiceBoot.RunUntil(() => GameObject.Find("Modal_ReportOkay(Clone)") != null || GameObject.Find("Modal_ReportOkay") != null));

@@ -69,7 +69,7 @@ namespace MergeDragons.Tests
                 Assert.Equal("8-12", gacha.resourceRewardCountLabel_Large.text);
                 Assert.True(gacha.GetComponentInChildren<Component_NGUI_GachaFree>().GachaFreeUIContainer.activeSelf);
 
-                gacha.OnSmallGachaClicked();
+                LevelPlayTests.Click(gacha, "SmallGachaButton");
 
                 // The small tier's chest: 2 event points (Coin_2) and one draw of its items.
                 LootBundle loot = Assert.Single(Chests()).CustomLootBundle;
@@ -83,6 +83,8 @@ namespace MergeDragons.Tests
                 Assert.Equal("5", gacha.costLabel_Small.text);
                 Assert.False(gacha.GetComponentInChildren<Component_NGUI_GachaFree>().GachaFreeUIContainer.activeSelf);
                 Assert.StartsWith("Free in 2 hours", gacha.GetComponentInChildren<Component_NGUI_GachaCountdown>().CountdownText.text);
+                LevelPlayTests.Click(gacha, "CloseButton");
+                Assert.False(gacha.GetComponent<Component_NGUI_UITransition>().IsShowing);
             });
         }
 
@@ -92,7 +94,7 @@ namespace MergeDragons.Tests
             InEventLevel(System.DateTime.UtcNow.ToFileTimeUtc(), () =>
             {
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 4;
-                Open().OnSmallGachaClicked();
+                LevelPlayTests.Click(Open(), "SmallGachaButton");
                 var notEnough = PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null);
                 Assert.Equal("Not Enough Gems", notEnough.Header.text);
                 Assert.Empty(Chests());
@@ -100,11 +102,13 @@ namespace MergeDragons.Tests
                 FrameDriver.Run(2);
 
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 20;
-                Open().OnMediumGachaClicked();
+                Component_NGUI_Gacha gacha = Open();
+                LevelPlayTests.Click(gacha, "MediumGachaButton");
                 var confirm = PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null);
                 Assert.Empty(Chests());
                 LevelPlayTests.Click(confirm, "m_confirmButton");
                 Assert.Single(Chests());
+                Assert.True(!gacha || !gacha.GetComponent<Component_NGUI_UITransition>().IsShowing);
                 Assert.Equal(5, Currencies.GetCurrencyAmount(CurrencyID.Premium));
             });
         }
@@ -114,7 +118,7 @@ namespace MergeDragons.Tests
         {
             InEventLevel(0, () =>
             {
-                Open().GetComponentsInChildren<Component_NGUI_LootInfoButton>(true).Single(b => b.Type == LootInfoType.GACHA_MEDIUM).ShowLootInfo();
+                LevelPlayTests.Click(Open(), "LootInfo_Medium");
                 Component_NGUI_ModalDialog1ButtonPlain info = null;
                 Assert.True(TestGame.Until(() => (info = Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>()) != null));
                 Assert.Equal("Coin Chest", info.Header.text);

@@ -15,13 +15,14 @@ namespace MergeDragons.Tests
             return shown == null ? null : shown.name;
         }
 
+        /// The popup that the button opens, closed by its close button.
         static string Pressed(Transform hud, string button)
         {
             SettingsScreenTests.Click(hud.Find(button).gameObject);
             string shown = ShownPopup();
             foreach (Component_NGUI_UITransition t in UIPanelManager.Instance.ModalPanel.GetComponentsInChildren<Component_NGUI_UITransition>())
-                if (t.IsShowing) t.Hide();
-            FrameDriver.Run(20);
+                if (t.IsShowing) LevelPlayTests.Click(t, "CloseButton");
+            Assert.Null(ShownPopup());
             return shown;
         }
 

@@ -28,12 +28,12 @@ namespace MergeDragons.Tests
 
             report.OnReasonDetailChanged("rude camp name");
             Assert.True(report.reportButton.isEnabled);
-            report.OnReportUserClicked();
+            LevelPlayTests.Click(report, "reportButton");
 
             Assert.False(GGServices.GetInstogramService().CanReport(reported)); // once per player
             Component_NGUI_ModalReportOkay sent = SettingsScreenTests.Shown<Component_NGUI_ModalReportOkay>();
             Assert.NotNull(sent);
-            sent.OnExitClicked();
+            LevelPlayTests.Click(sent, "OkayButton");
             FrameDriver.Run(60);
             Assert.Null(Object.FindObjectOfType<Component_NGUI_ModalReportOkay>()); // closed and let go by PopupManager
             PopupModalsTests.CloseAll();
@@ -51,7 +51,7 @@ namespace MergeDragons.Tests
 
             Assert.NotNull(warning);
             Assert.False(string.IsNullOrEmpty(warning.reportReasonLabel.text));
-            warning.OnExitClicked();
+            LevelPlayTests.Click(warning, "CloseButton");
             FrameDriver.Run(60);
             Assert.Null(Object.FindObjectOfType<Component_NGUI_ModalReportReceived>());
             PopupModalsTests.CloseAll();
