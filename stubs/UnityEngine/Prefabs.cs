@@ -20,7 +20,8 @@
 // A list of method references (NGUI's onClick EventDelegates, a UnityEvent's calls) lists its entries, joined by '+':
 //     <path> = UIButton(onClick=Component_NGUI_LevelInfoPanel.PlayLevelButtonClicked)
 // each "<Component>.<Method>" calling the component of that class on the same object, else on its nearest parent,
-// else the first in the prefab or scene object; "<object name>:<Component>.<Method>" names the object to look on.
+// else the first in the prefab or scene object; "<object name>:<Component>.<Method>" names the object to look on;
+// "<Component>.<Method>(<field>)" passes that field of the list's own component (UIInput(onChange=X.M(value))).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -182,7 +183,12 @@ namespace UnityEngine
                     if (target == null) root.transform.ForEachInHierarchy(go => { if (target == null) target = go.GetComponent(t); });
                 }
                 if (target == null) { Debug.LogWarning("Prefab '" + root.name + "': no target for " + f.Name + " entry " + entry); continue; }
-                list.Add(Activator.CreateInstance(call, target, entry.Substring(dot + 1).Trim()));
+                // "Method(field)": the argument is that field or property of the list's own component (an input's value), as the inspector binds it.
+                string method = entry.Substring(dot + 1).Trim();
+                int open = method.IndexOf('(');
+                object added = Activator.CreateInstance(call, target, open < 0 ? method : method.Substring(0, open));
+                if (open > 0 && added is EventDelegate d) { d.parameters[0].obj = c; d.parameters[0].field = method.Substring(open + 1).TrimEnd(')').Trim(); }
+                list.Add(added);
             }
             f.SetValue(c, list);
         }

@@ -72,9 +72,9 @@ namespace MergeDragons.Tests
             Assert.True(reasons[0].GetComponent<UIToggle>().value);
             Assert.False(report.reportButton.isEnabled);
 
-            report.OnReasonDetailChanged("   ");
+            report.detailInput.value = "   "; // typed
             Assert.False(report.reportButton.isEnabled);
-            report.OnReasonDetailChanged("rude camp name");
+            report.detailInput.value = "rude camp name"; // typed
             Assert.True(report.reportButton.isEnabled);
             SettingsScreenTests.Click(reasons[1].gameObject);
             LevelPlayTests.Click(report, "reportButton");

@@ -23,10 +23,10 @@ namespace MergeDragons.Tests
             Assert.NotNull(report);
             Assert.Contains("Troll", report.reportLabel.text);
             Assert.False(report.reportButton.isEnabled);
-            report.OnReasonDetailChanged("   ");
+            report.detailInput.value = "   "; // typed
             Assert.False(report.reportButton.isEnabled); // blanks are no detail
 
-            report.OnReasonDetailChanged("rude camp name");
+            report.detailInput.value = "rude camp name"; // typed
             Assert.True(report.reportButton.isEnabled);
             LevelPlayTests.Click(report, "reportButton");
 
