@@ -10,6 +10,8 @@ namespace UnityEngine
         internal static Object Create(Type t, string name)
         {
             if (t == typeof(Texture)) t = typeof(Texture2D);
+            // A blank sprite is one world unit square (100 pixels at 100 per unit), so what draws it has a size to tap.
+            if (t == typeof(Sprite)) return Sprite.Create(new Texture2D { name = name, width = 100, height = 100 }, new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
             var o = t == typeof(Material) ? new Material((Shader)Create(typeof(Shader), name)) : (Object)Activator.CreateInstance(t, true);
             o.name = name;
             return o;

@@ -36,7 +36,9 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
+        // Serialized as Unity's m_Sprite: a prefab line's SpriteRenderer gets its blank sprite from the loader.
+        [SerializeField] Sprite m_Sprite;
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Color color { get; set; } = Color.white;
         internal override Vector3 LocalSize { get { return sprite != null ? sprite.bounds.size : Vector3.zero; } }
     }

@@ -125,6 +125,43 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void AFingerTapOnAZomblinSendsADragonThatKillsIt()
+        {
+            Monster dragon = null;
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
+            try
+            {
+                EnterWithNothingShowing(EnemyTests.k_Level);
+                Application.logMessageReceived += onLog;
+                Assert.True(TestGame.Until(() => Enemy.Enemies.Count > 0, 0.25f));
+                Enemy zomblin = Enemy.Enemies[0];
+                dragon = (Monster)DrawnObject.Create("Dragon_Fire_1");      // far off, out of its own reach of the Zomblin
+                Cell far = Board.Instance.LivingCells.OrderByDescending(c => (c.Center - zomblin.Position2D).sqrMagnitude).First();
+                dragon.SetRootPosition(far.Center.x, far.Center.y);
+                // The Zomblin out of its cave, over land that no object covers (a tap there finds the object on the cell).
+                Assert.True(TestGame.Until(() => Board.Instance.GetCell(zomblin.DrawnX, zomblin.DrawnY) is Cell c ? !c.Occupied : true, 0.25f));
+                Assert.NotEqual(MonsterStateID.Attack, dragon.MonsterState);
+
+                Tap(OnScreen(zomblin.DrawnCenter));
+
+                Assert.Equal(MonsterStateID.Attack, dragon.MonsterState);
+                Assert.Same(zomblin, dragon.EnemyTarget);
+                Assert.True(TestGame.Until(() => !Enemy.Enemies.Contains(zomblin), 0.25f));
+                Assert.True(zomblin.Killed);
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                LetGo();
+                if (dragon) dragon.DestroyDrawnObject_Immediate();
+                LevelPlayTests.Leave();
+                Level.DeleteSaveFileAndBackup(EnemyTests.k_Level);
+            }
+        }
+
+        [Fact]
         public void AnObjectTappedAndThenAFreeCellTappedGoesToThatCell()
         {
             try
