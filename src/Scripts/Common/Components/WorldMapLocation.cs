@@ -37,8 +37,19 @@ public class WorldMapLocation : MonoBehaviour
         set { m_unlocked = value; }
     }
 
-    /// The level's name on the map (the level panel shows it too).
+    /// The level's name on the map (the level panel shows it too), named again when the language changes (I2's localize event).
     void Start()
+    {
+        SetLevelName();
+        I2.Loc.LocalizationManager.OnLocalizeEvent += SetLevelName;
+    }
+
+    void OnDestroy()
+    {
+        I2.Loc.LocalizationManager.OnLocalizeEvent -= SetLevelName;
+    }
+
+    void SetLevelName()
     {
         if( TextToggler_LevelName != null && ActiveLevelData != null )
         {
