@@ -68,6 +68,48 @@ namespace MergeDragons.Tests
             Assert.False(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.IsShowingFor("Level_Grasslands_3"));
         }
 
+        /// Grasslands 2 won by play opens Grasslands 3 (its row's Level Unlocks), whose place then enters it for its energy.
+        [Fact]
+        public void WinningALevelOpensTheLevelItUnlocksForItsEnergy()
+        {
+            LevelData[] levels = { LevelDataManager.LevelData[EnemyTests.k_Level], LevelDataManager.LevelData["Level_Grasslands_3"] };
+            SaveData_LevelStats[] kept = levels.Select(l => l.GetSaveDataObject()).ToArray();
+            try
+            {
+                TestGame.Boot();
+                WorldMapManager.Instance.OnWorldFinishedLoading();
+                Assert.False(WorldMapManager.Instance.GetLocationForLevelID("Level_Grasslands_3").Unlocked);
+                Level level = Enter(EnemyTests.k_Level);
+                DEBUG.EnemiesOff = true;
+                MergeThreeOnFreeCells("LifeFlower_2");                     // the Life Flower the level needs
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally && InLevel_UIEventHandler.Instance.Win_Label_YourScore.text == level.Points.ToString(), 0.25f));
+                FrameDriver.Run(60);
+                Input.SetMouseButton(0, true);
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
+                Input.SetMouseButton(0, false);
+                Click(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform, "DoneButton");
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+                TestGame.Boot();                                            // (the player's wallet as the load left it)
+                int energy = Currencies.GetCurrencyAmount(CurrencyID.Energy);
+
+                Level next = Enter("Level_Grasslands_3");
+
+                Assert.Equal("Level_Grasslands_3", next.ID);
+                Assert.Equal(energy - next.Data.EnergyCost, Currencies.GetCurrencyAmount(CurrencyID.Energy));
+            }
+            finally
+            {
+                DEBUG.EnemiesOff = false;
+                Leave();
+                for (int i = 0; i < levels.Length; i++)                     // the levels' saves and stats as they were
+                {
+                    Level.DeleteSaveFileAndBackup(levels[i].LevelID);
+                    GGSaveLoad.SaveLevelStats(kept[i], levels[i].LevelID);
+                    levels[i].LoadSaveFileData();
+                }
+            }
+        }
+
         /// A level that costs more energy than the player holds: its panel offers a rewarded video, which, watched,
         /// credits the energy (rv_chalice_reward) and counts the watch; with the energy the offer goes.
         [Fact]
@@ -79,10 +121,12 @@ namespace MergeDragons.Tests
             int watched = player.rvChaliceWatchCount;
             long watchedAt = player.rvChaliceWatchTime;
             Wallet wallet = Wallet.Take();
+            LevelData opening = LevelDataManager.LevelData[EnemyTests.k_Level];
+            int openingWon = opening.TimesWon;
             try
             {
                 Assert.True(ServiceBoot.RunUntil(GGAds.CanShowRewardedVideo));
-                WorldMap_UIEventHandler.AllLevelsUnlocked = true;        // (Grasslands 3 opens later in the game)
+                opening.TimesWon = 1;                                   // Grasslands 2 won opens Grasslands 3
                 LevelData level = LevelDataManager.LevelData["Level_Grasslands_3"];
                 Currencies.CurrencyAmounts[CurrencyID.Energy] = level.EnergyCost - 1;
                 Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
@@ -99,7 +143,7 @@ namespace MergeDragons.Tests
             }
             finally
             {
-                WorldMap_UIEventHandler.AllLevelsUnlocked = false;
+                opening.TimesWon = openingWon;
                 player.rvChaliceWatchCount = watched;
                 player.rvChaliceWatchTime = watchedAt;
                 wallet.Put();
