@@ -12,9 +12,15 @@ namespace MergeDragons.Tests
     {
         internal const string k_Level = "Level_Challenge_1";
 
+        /// Entered from the world map; its start tip (Tip_Challenge_Stage1), which holds the clock, closed by its button.
         static GGChallengeLevelController Enter()
         {
+            bool seen = TomeTip.TipsShownBefore.Contains("Tip_Challenge_Stage1");
             LevelPlayTests.Enter(k_Level);
+            TomeTipWindowComponent window = InLevel_UIEventHandler.Instance.TomeTipWindowComponent;
+            Assert.True(seen || window.IsShowing && window.m_bodyLabel.text == TomeTip.Tips["Tip_Challenge_Stage1"].CurrentStep.Text);
+            if (window.IsShowing) LevelPlayTests.Click(window, "m_doneButton");
+            if (!seen) TomeTip.TipsShownBefore.Remove("Tip_Challenge_Stage1");
             return Singleton<GGChallengeLevelController>.Instance;
         }
 
