@@ -1,6 +1,8 @@
 // Part of the GameSparks stand-in (no GameSparks server): the default GS.Handler, answering in process, in the
 // shape of the game's cloud code ("scriptData.result" = { status, type, data }) for the event keys that the code
-// sends. Players, their saved data and push ids live in memory for the run (a player who syncs with a Facebook
+// sends. Players, their saved data, Facebook links and push ids live in memory and, as a real server keeps them, in a
+// file (Stubs.Servers.StandInState) that the run's first request reads, so a restart or another device on the same
+// state folder finds them (a player who syncs with a Facebook
 // stand-in token that another player synced with first shares that player's data from then on); the application settings come from
 // ApplicationSettings.json beside this file, the live events (ids, rewards, start and end) from LiveEvents.json beside
 // it. A server stand-in replaces GS.Handler.
@@ -8,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Facebook.MiniJSON;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace GameSparks.Core
@@ -20,6 +23,18 @@ namespace GameSparks.Core
         static readonly Dictionary<string, string> s_PlayerByFacebook = new Dictionary<string, string>();
         static readonly Dictionary<string, string> s_SharedWith = new Dictionary<string, string>();
         static readonly Dictionary<string, string> s_PushIds = new Dictionary<string, string>();
+        static bool s_Loaded;
+
+        /// <summary>What the server keeps across runs: the dictionaries above.</summary>
+        [JsonObject(MemberSerialization.OptIn)]
+        sealed class Kept
+        {
+            [JsonProperty] Dictionary<string, string> PlayerByDevice { get { return s_PlayerByDevice; } }
+            [JsonProperty] Dictionary<string, Dictionary<string, string>> GameData { get { return s_GameData; } }
+            [JsonProperty] Dictionary<string, string> PlayerByFacebook { get { return s_PlayerByFacebook; } }
+            [JsonProperty] Dictionary<string, string> SharedWith { get { return s_SharedWith; } }
+            [JsonProperty] Dictionary<string, string> PushIds { get { return s_PushIds; } }
+        }
 
         /// <summary>The push id that a Servogram user id's client registered (pushNotificationsRegisterClient), or null.</summary>
         public static string PushIdOf(string servogramUserId) { string id; return s_PushIds.TryGetValue(servogramUserId, out id) ? id : null; }
@@ -46,11 +61,14 @@ namespace GameSparks.Core
 
         public static void Answer(GSRequestData request, Action<GSData> respond)
         {
+            if (!s_Loaded) Stubs.Servers.StandInState.Load(new Kept(), "gamesparks");
+            s_Loaded = true;
             string requestClass = request.GetString("@class") ?? "";
             var response = new Dictionary<string, object> { { "@class", requestClass.Replace("Request", "Response") } };
             if (requestClass == ".DeviceAuthenticationRequest") Authenticate(request, response);
             else if (requestClass == ".LogEventRequest") LogEvent(request, response);
             else response["error"] = Error("@class", "UNRECOGNISED");
+            Stubs.Servers.StandInState.Save(new Kept(), "gamesparks");
             respond(new GSData(response));
         }
 
