@@ -291,6 +291,7 @@ public class Game : MonoBehaviour
             }
         });
         GGServices.GetFacebookAdapter().AddListener(BrataRen.Framework.Services.SocialNetwork.Facebook.FacebookEvent.LOGGED_IN, OnFacebookLoggedIn);
+        GGServices.GetFacebookAdapter().AddListener(BrataRen.Framework.Services.SocialNetwork.Facebook.FacebookEvent.LOGGED_OUT, OnFacebookLoggedOut);
 
         waitForCoreBootCompleted = true;
         GGAds.Init();
@@ -324,12 +325,24 @@ public class Game : MonoBehaviour
             {
                 GGServices.GetFriendService().LinkFacebook(null);
                 GGSaveLoad.CloudSaveAll(null);
-                if (m_currentScene == SceneID.Scene_WorldMap)
+                if (HUD_Button_CloudSettings.Exists)
                 {
                     Singleton<HUD_Button_CloudSettings>.Instance.RefreshVisualState();
                 }
             }
         });
+    }
+
+    /// <summary>
+    /// A Facebook logout (the cloud save settings' disconnect button) turns cloud save off and refreshes the HUD's cloud button.
+    /// </summary>
+    private void OnFacebookLoggedOut()
+    {
+        CloudSaveManager.Deactivate();
+        if (HUD_Button_CloudSettings.Exists)
+        {
+            HUD_Button_CloudSettings.Instance.RefreshVisualState();
+        }
     }
 
     #endregion

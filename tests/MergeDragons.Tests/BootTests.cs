@@ -162,10 +162,10 @@ namespace MergeDragons.Tests
             return result;
         }
 
-        static string[] StartProgram(string method, string persistentDataPath, int coinsToAdd)
+        internal static string[] StartProgram(string method, string persistentDataPath, int coinsToAdd, Type declaring = null)
         {
             Assembly tests = new FreshProgram().LoadFromAssemblyPath(typeof(BootTests).Assembly.Location);
-            MethodInfo boot = tests.GetType(typeof(BootTests).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo boot = tests.GetType((declaring ?? typeof(BootTests)).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
             return (string[])boot.Invoke(null, new object[] { persistentDataPath, coinsToAdd });
         }
 
@@ -180,7 +180,7 @@ namespace MergeDragons.Tests
             }
         }
 
-        static string FreshFolder()
+        internal static string FreshFolder()
         {
             // Under this test process's own folder (TestSupport.cs), removed when the process ends.
             string path = Path.Combine(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), "MergeDragonsBoot_" + Path.GetRandomFileName());

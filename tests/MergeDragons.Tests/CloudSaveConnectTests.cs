@@ -13,19 +13,17 @@ using static MergeDragons.Tests.SettingsScreenTests;
 namespace MergeDragons.Tests
 {
     /// Cloud save turned on from the world map's cloud button: connect (a Facebook login) uploads this game; on a second
-    /// device (here: the same server, the local save replaced and cloud save off) connect finds the cloud save, which the
-    /// player retrieves or replaces with the local save.
+    /// device (a program of its own, or here: the same server, the local save replaced and cloud save off) connect finds
+    /// the cloud save, which the player retrieves or replaces with the local save; disconnect turns cloud save off.
     public class CloudSaveConnectTests : IDisposable
     {
         readonly int m_Gems;
-        readonly string m_Camp;
         readonly IDisposable m_Files;
 
         public CloudSaveConnectTests()
         {
             TestGame.Boot();
             m_Gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
-            m_Camp = Camp();
             m_Files = TestGame.KeepSaveFiles();
             FBStandIn.Reset();
             ClearCloud();
@@ -125,18 +123,42 @@ namespace MergeDragons.Tests
             return Shown<Modal_CloudSaveFound>();
         }
 
-        [Fact]
-        public void RetrieveReloadsTheGameOnTheCloudSave()
+        /// Inside a fresh context (BootTests.StartProgram), as a second device runs: a save folder of its own, the test
+        /// process's servers and their kept state; boots, connects the same Facebook user and retrieves the cloud save found,
+        /// reloaded once it holds the given gems; answers the camp and whether cloud save is on.
+        static string[] SecondDeviceRetrieves(string persistentDataPath, int gems)
         {
-            Modal_CloudSaveFound found = FoundOnSecondDevice(m_Gems + 7);
-            Click(found.transform.Find("RetrieveButton").gameObject);
+            Application.SetPersistentDataPath(persistentDataPath);
+            FBStandIn.SetUser("2020", "Cloud Player");
+            Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
+            FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap, 200000, 0.25f);
+            Connect();
+            Click(Shown<Modal_CloudSaveFound>().transform.Find("RetrieveButton").gameObject);
             ConfirmDialog(Script.RetrieveCloudSave_Header);
             ConfirmDialog(Script.RetrieveCloudSave_Confirmed_Header);
+            Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap && Currencies.GetCurrencyAmount(CurrencyID.Premium) == gems), "not reloaded on the cloud save");
+            string[] result = { Camp(), Game.Instance.CloudSaveManager.isActive.ToString() };
+            FrameDriver.Quit();
+            FrameDriver.Run(10, 0.25f);
+            FrameDriver.Reset();
+            return result;
+        }
 
-            Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap && Currencies.GetCurrencyAmount(CurrencyID.Premium) == m_Gems + 100), "not reloaded on the cloud save");
-            Assert.Equal(m_Gems + 100, GGSaveLoad.LoadPlayerData().m_premium);
-            Assert.Equal(m_Camp, Camp());
-            Assert.True(Game.Instance.CloudSaveManager.isActive);
+        [Fact]
+        public void ASecondDeviceFindsTheCloudSaveAndRetrievesIt()
+        {
+            SaveGems(m_Gems + 100);
+            var camp = new GGSyncObject();
+            camp.SetValue("seenOn", "first device");
+            GGSyncManager.Instance.ApplyActionToGameState(SyncType.Offline, new SyncAction_PatchFile("Level_Home", camp));
+            Connect();
+            Assert.True(TestGame.Until(Uploaded), "the game was not uploaded");
+
+            string[] second = BootTests.StartProgram(nameof(SecondDeviceRetrieves), BootTests.FreshFolder(), m_Gems + 100, typeof(CloudSaveConnectTests));
+
+            Assert.Equal(Camp(), second[0]);
+            Assert.Contains("first device", second[0]);
+            Assert.Equal("True", second[1]);
         }
 
         [Fact]
@@ -154,6 +176,33 @@ namespace MergeDragons.Tests
             Assert.Contains("second device", Camp());
             Assert.Contains("second device", CloudFile("Level_Home"));
             Assert.True(Game.Instance.CloudSaveManager.isActive);
+        }
+
+        [Fact]
+        public void DisconnectInTheCampTurnsCloudSaveOff()
+        {
+            LevelPlayTests.Enter(HomeCampTests.k_Camp);
+            try
+            {
+                HUD_Button_CloudSettings button = HUD_Button_CloudSettings.Instance;
+                Assert.True(button.Icon_NotConnected.activeSelf && !button.Icon_Connected.activeSelf);
+                Connect();
+                Assert.True(TestGame.Until(Uploaded), "the game was not uploaded");
+                Assert.True(button.Icon_Connected.activeSelf && !button.Icon_NotConnected.activeSelf);
+
+                Click(button.gameObject);
+                Modal_CloudSaveSettings settings = null;
+                Assert.True(TestGame.Until(() => (settings = Object.FindObjectOfType<Modal_CloudSaveSettings>()) != null && settings.Container_Connected_Facebook.activeInHierarchy));
+                Click(settings.Container_Connected_Facebook.transform.Find("DisconnectButton").gameObject);
+
+                Assert.False(Game.Instance.CloudSaveManager.isActive);
+                Assert.False(GGServices.GetFacebookAdapter().IsLoggedIn());
+                Assert.True(button.Icon_NotConnected.activeSelf && !button.Icon_Connected.activeSelf);
+            }
+            finally
+            {
+                LevelPlayTests.Leave();
+            }
         }
     }
 }

@@ -2,14 +2,19 @@ using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
-/// The world map's cloud save button: shows whether cloud saving is on, and a busy mark while it syncs; a tap opens
-/// the cloud save settings.
+/// The world map's and the camp's cloud save button: shows whether cloud saving is on, and a busy mark while it
+/// syncs; a tap opens the cloud save settings.
 /// </summary>
 public class HUD_Button_CloudSettings : Singleton<HUD_Button_CloudSettings>
 {
     public GameObject Icon_Connected;
     public GameObject Icon_NotConnected;
     public GameObject Icon_Syncing;
+
+    void Start()
+    {
+        RefreshVisualState();
+    }
 
     public void Event_Pressed()
     {
