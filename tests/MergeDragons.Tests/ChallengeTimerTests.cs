@@ -60,7 +60,7 @@ namespace MergeDragons.Tests
                 Component_NGUI_ModalBuyTime modal = null;
                 Assert.True(TestGame.Until(() => (modal = Object.FindObjectOfType<Component_NGUI_ModalBuyTime>()) != null));
 
-                modal.OnCancel();
+                LevelPlayTests.Click(modal, "CancelButton");
 
                 Assert.Equal(LevelStateID.Resetting, level.State);
                 Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));

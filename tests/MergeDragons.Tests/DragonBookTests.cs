@@ -1,13 +1,14 @@
 using System.Linq;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.DragonBook;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 using Xunit;
 
 namespace MergeDragons.Tests
 {
     // The dragon book, opened from the camp's HUD button: a tab per breed of the breeds sheet, and the open breed's
-    // eggs and dragons that stand in the camp.
+    // eggs and dragons that stand in the camp; a row's merge button merges its dragon with its likes.
     public class DragonBookTests
     {
         [Fact]
@@ -35,6 +36,38 @@ namespace MergeDragons.Tests
             finally
             {
                 if (dragon != null) dragon.DestroyDrawnObject();
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
+        public void TheRowsMergeButtonMergesThatDragonWithItsLikes()
+        {
+            DrawnObject[] before = null;
+            try
+            {
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                before = LevelPlayTests.OnBoard();
+                DrawnObject[] dragons = Enumerable.Range(0, 3).Select(_ => DrawnObject.CreateInFreeCell("Dragon_Fire_1")).ToArray();
+                Assert.True(TestGame.Until(() => dragons.All(d => d.State == MatchStateID.InLevel)));
+                int whelps = LevelPlayTests.Count("Dragon_Fire_1");
+
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "Obj_DragonBookButton");
+                LevelPlayTests.Click(Shown().GetItem(dragons[0].GUID), "mergeButton");
+                LevelPlayTests.Click(SettingsScreenTests.Shown<Component_NGUI_ModalDialog2ButtonPlain>(), "ActionButton");
+
+                Assert.True(TestGame.Until(() => LevelPlayTests.Count("Dragon_Fire_1") == whelps - 3 && LevelPlayTests.Count("Dragon_Fire_2") > 0));
+            }
+            finally
+            {
+                PopupManager.SceneExitCleanup();
+                if (before != null)
+                {
+                    // The merge may have taken the camp's own whelp: one stands in its place again (the camp never saves empty of dragons).
+                    DrawnObject[] taken = before.Except(LevelPlayTests.OnBoard()).ToArray();
+                    LevelPlayTests.TakeDownNew(before);
+                    foreach (DrawnObject whelp in taken) DrawnObject.CreateInFreeCell(whelp.Definition.PrefabName);
+                }
                 LevelPlayTests.Leave();
             }
         }

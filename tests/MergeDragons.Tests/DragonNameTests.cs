@@ -19,22 +19,22 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Enter(HomeCampTests.k_Camp);
                 dragon = DrawnObject.CreateInFreeCell("Dragon_Fire_1");
                 Assert.True(TestGame.Until(() => dragon.State == MatchStateID.InLevel));
-                InLevel_UIEventHandler.Instance.ShowDragonBook();
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "Obj_DragonBookButton");
                 DragonBookView book = DragonBookTests.Shown();
 
-                book.GetItem(dragon.GUID).OnRename();
+                LevelPlayTests.Click(book.GetItem(dragon.GUID), "renameContainer/RenameButton");
                 Modal_SetDragonName dialog = Shown<Modal_SetDragonName>();
 
                 // A symbol: the notice says so over the dialog, the name stays; the dialog comes back once it closes.
                 string before = dragon.AsMonster.FirstName;
                 dialog.NameInputText.text = "Ember+";
-                dialog.Event_OkayPressed();
-                Shown<Component_NGUI_ModalDialog1ButtonPlain>().GetComponent<Component_NGUI_UITransition>().Hide();
+                LevelPlayTests.Click(dialog, "OkayButton");
+                LevelPlayTests.Click(Shown<Component_NGUI_ModalDialog1ButtonPlain>(), "MainButton");
                 Assert.Equal(before, dragon.AsMonster.FirstName);
                 dialog = Shown<Modal_SetDragonName>();
 
                 dialog.NameInputText.text = "Ember";
-                dialog.Event_OkayPressed();
+                LevelPlayTests.Click(dialog, "OkayButton");
                 Assert.Equal("\"Ember\"", dragon.AsMonster.FirstName);
                 Assert.Equal("\"Ember\"", dragon.AsMonster.GetMonsterSaveDataObject().m_name);
                 Assert.False(dialog.Transitioner.IsShowing);

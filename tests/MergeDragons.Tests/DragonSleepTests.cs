@@ -88,8 +88,8 @@ namespace MergeDragons.Tests
                 Monster dragon = PutToSleep(home);
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 100;
 
-                home.m_drawnObject.GetProgressBar().SpeedUpButton.Clicked();
-                PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null).ConfirmButtonPressed();
+                SettingsScreenTests.Click(home.m_drawnObject.GetProgressBar().SpeedUpButton.gameObject);
+                LevelPlayTests.Click(PopupModalsTests.Open<Component_NGUI_ModalConfirmPurchase>(null), "m_confirmButton");
                 FrameDriver.Run(2);
 
                 Assert.Empty(home.Sleepers);

@@ -32,7 +32,7 @@ namespace MergeDragons.Tests
                 Assert.True(window.IsShowing);
                 Assert.Equal(tip.CurrentStep.Text, window.m_bodyLabel.text);
                 Assert.False(tomeTip.m_bouncingArrow.activeSelf);
-                window.Event_NextPressed();
+                SettingsScreenTests.Click(window.m_doneButton);
                 Assert.True(tip.EverViewed);
                 Assert.False(tome.ObjContainer.m_object.activeSelf);
                 Assert.Contains(tome, LevelPlayTests.OnBoard());           // the tip is not deleted on done

@@ -1,7 +1,6 @@
 using System.Linq;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
-using UnityEngine;
 using Xunit;
 
 namespace MergeDragons.Tests
@@ -16,9 +15,8 @@ namespace MergeDragons.Tests
             string before = LocalizationManager.CurrentLanguageCode;
             try
             {
-                PopupManager.Show(ModalDialogDefinition.Create("ModalLanguageChooser").SetExternalTapClose(false));
-                Modal_LanguageSelector chooser = null;
-                Assert.True(ServiceBoot.RunUntil(() => (chooser = Object.FindObjectOfType<Modal_LanguageSelector>()) != null));
+                SettingsScreenTests.Click(SettingsScreenTests.OpenFromWorldMap().transform.Find("LanguageButton").gameObject);
+                Modal_LanguageSelector chooser = SettingsScreenTests.Shown<Modal_LanguageSelector>();
 
                 var items = chooser.GetComponentsInChildren<LanguageSelectorItem>();
                 var french = items.First(i => i.label_languageName.text == "Français");
@@ -29,11 +27,14 @@ namespace MergeDragons.Tests
                 Assert.True(french.selectionHighlight.activeSelf);
                 Assert.False(english.selectionHighlight.activeSelf);
 
-                chooser.Event_SaveAndExit();
+                SettingsScreenTests.Click(chooser.transform.Find("SaveAndExitButton").gameObject);
                 Assert.Equal("fr", LocalizationManager.CurrentLanguageCode);
+                Assert.False(chooser.m_transitioner.IsShowing);
             }
             finally
             {
+                PopupManager.SceneExitCleanup();
+                TestGame.ResetScene();
                 LanguageManager.PlayerSelectedNewLanguage("English");
                 LocalizationManager.CurrentLanguageCode = before;
             }

@@ -186,6 +186,32 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheBatterySliderSetsTheFrameRateAndDoneSavesIt()
+        {
+            float before = Modal_Battery.GetPerformanceAsFloat();
+            try
+            {
+                Modal_Settings settings = OpenFromWorldMap();
+                Click(settings.transform.Find("BatteryButton").gameObject);
+                Modal_Battery battery = Shown<Modal_Battery>();
+                battery.Slider.value = 0f; // dragged to battery saving
+                Assert.Equal(BatterySliderNotch.GetNotchForSliderValue(0f).FPS_Target, Application.targetFrameRate);
+
+                Click(battery.transform.Find("DoneButton").gameObject);
+                Closed(battery);
+                Assert.Equal(0f, GGSaveLoad.LoadSettings().m_performanceVsBatteryRatio);
+            }
+            finally
+            {
+                Modal_Battery.InitPerformanceWithFloat(before);
+                Modal_Battery.SetApplicationFrameRate();
+                GGSaveLoad.SaveSettings(SaveData_Settings.GetSaveDataObject());
+                PopupManager.SceneExitCleanup();
+                TestGame.ResetScene();
+            }
+        }
+
+        [Fact]
         public void ChildModeWithTheRightCodeTurnsOnAndShowsItsConfirmation()
         {
             try

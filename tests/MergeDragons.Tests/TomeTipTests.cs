@@ -22,7 +22,7 @@ namespace MergeDragons.Tests
                 Assert.True(window.IsShowing);
                 Assert.Equal(TomeTip.Tips["Tip_Welcome"].CurrentStep.Text, window.m_bodyLabel.text);
 
-                window.Event_NextPressed();
+                SettingsScreenTests.Click(window.m_doneButton);
 
                 Assert.False(window.IsShowing);
                 Assert.Contains("Tip_Welcome", TomeTip.TipsShownBefore);
@@ -54,7 +54,7 @@ namespace MergeDragons.Tests
                 Assert.True(TestGame.Until(() => window.IsShowing));
                 Assert.False(cinematic.IsInCinematic());
                 Assert.True(cinematic.HUD.activeSelf);
-                window.Event_NextPressed();
+                SettingsScreenTests.Click(window.m_doneButton);
             }
             finally
             {
