@@ -4,6 +4,7 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.CRMService;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.UI;
 using Stubs.Servers;
 using UnityEngine;
 using Xunit;
@@ -42,17 +43,28 @@ namespace MergeDragons.Tests
         [Fact]
         public void CodePopupRedeemsAnEightCharacterCodeAndShowsSuccess()
         {
-            TestGame.Boot();
-            int before = Currencies.Premium;
-            Modal_CRMCodeRedeemPopup popup = OpenCodePopup();
-            popup.CodeInputField.value = "ONCEONLY";
-            popup.OnClick_OKButton();
-            TestGame.Until(() => popup.StatusLabel.gameObject.activeSelf);
+            try
+            {
+                // The camp's settings' Redeem Code button.
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                int before = Currencies.Premium;
+                SettingsScreenTests.Click(InLevel_UIEventHandler.Instance.transform.Find("SettingsButton").gameObject);
+                LevelPlayTests.Click(SettingsScreenTests.Shown<Modal_Settings>(), "RedeemCodeButton");
+                Modal_CRMCodeRedeemPopup popup = SettingsScreenTests.Shown<Modal_CRMCodeRedeemPopup>();
+                popup.CodeInputField.value = "ONCEONLY";
+                LevelPlayTests.Click(popup, "OKButton");
+                TestGame.Until(() => popup.StatusLabel.gameObject.activeSelf);
 
-            Assert.Equal("Success!", popup.StatusLabel.text);
-            Assert.Equal(before + 5, Currencies.Premium);
-            Assert.True(popup.CloseButton.gameObject.activeSelf);
-            popup.OnClick_CloseButton();
+                Assert.Equal("Success!", popup.StatusLabel.text);
+                Assert.Equal(before + 5, Currencies.Premium);
+                LevelPlayTests.Click(popup, "CloseButton");
+                Assert.False(popup.m_transitioner.IsShowing);
+            }
+            finally
+            {
+                PopupManager.SceneExitCleanup();
+                LevelPlayTests.Leave();
+            }
         }
 
         [Fact]

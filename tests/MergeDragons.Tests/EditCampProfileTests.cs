@@ -8,8 +8,8 @@ using Object = UnityEngine.Object;
 
 namespace MergeDragons.Tests
 {
-    /// <summary>The edit camp profile modal (Component_NGUI_EditCampProfile), opened as the world map's handler opens
-    /// it, over the Nakama friends service: picture choice, name validation and saving the profile.</summary>
+    /// <summary>The edit camp profile modal (Component_NGUI_EditCampProfile), opened by the camp's settings' Edit Profile
+    /// button, over the Nakama friends service: picture choice, name validation and saving the profile.</summary>
     public class EditCampProfileTests : System.IDisposable
     {
         readonly Component_NGUI_EditCampProfile m_Modal;
@@ -18,15 +18,16 @@ namespace MergeDragons.Tests
         {
             TestGame.Boot();
             Assert.True(SpinWait.SpinUntil(() => GGServices.GetFriendService().IsAuthenticated(), 10000));
-            PopupModalsTests.CloseAll();
-            PopupManager.Show(ModalDialogDefinition.Create("ModalEditCamp").SetExternalTapClose(false), PopupAdditionMode.STACK);
-            FrameDriver.Run(2);
-            m_Modal = Object.FindObjectsOfType<Component_NGUI_EditCampProfile>().Single();
+            LevelPlayTests.Enter(HomeCampTests.k_Camp);
+            SettingsScreenTests.Click(InLevel_UIEventHandler.Instance.transform.Find("SettingsButton").gameObject);
+            LevelPlayTests.Click(SettingsScreenTests.Shown<Modal_Settings>(), "EditProfileContainer/EditProfileButton");
+            m_Modal = SettingsScreenTests.Shown<Component_NGUI_EditCampProfile>();
         }
 
         public void Dispose()
         {
             PopupModalsTests.CloseAll();
+            LevelPlayTests.Leave();
         }
 
         [Fact]
@@ -48,7 +49,7 @@ namespace MergeDragons.Tests
             string before = GGServices.GetFriendService().GetMyUserModel().CampName;
             m_Modal.CampNameInput.value = "www.dragons.com";
 
-            m_Modal.OnCampProfileSaveClicked();
+            LevelPlayTests.Click(m_Modal, "SaveButton");
             FrameDriver.Run(2);
 
             Assert.Contains(Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>(), d => d.Body.text == I2.Loc.ScriptLocalization.Script.String_Not_Valid);
@@ -61,10 +62,12 @@ namespace MergeDragons.Tests
             UICamera.Notify(m_Modal.ProfilePics[6].gameObject, "OnClick", null);
             m_Modal.CampNameInput.value = "  Emberfall ";
 
-            m_Modal.OnCampProfileSaveClicked();
+            LevelPlayTests.Click(m_Modal, "SaveButton");
 
             Assert.True(ServicesS2.RunFramesUntil(() => GGServices.GetFriendService().GetMyUserModel().CampName == "Emberfall"));
             Assert.Equal("Profile_picture_7", GGServices.GetFriendService().GetMyUserModel().ProfilePicUrl);
+            LevelPlayTests.Click(SettingsScreenTests.Shown<Component_NGUI_ModalDialog1ButtonPlain>(), "MainButton");
+            Assert.True(TestGame.Until(() => !m_Modal || !m_Modal.gameObject.activeInHierarchy));
         }
     }
 }

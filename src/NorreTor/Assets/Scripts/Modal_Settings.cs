@@ -351,13 +351,15 @@ public class Modal_Settings : MonoBehaviour, IModalDialog
 	}
     public void OnShowEditProfileClicked()
     {
-        Singleton<WorldMap_UIEventHandler>.Instance.ShowEditCampPopup();
+        if (Game.InWorld) Singleton<WorldMap_UIEventHandler>.Instance.ShowEditCampPopup();
+        else Singleton<InLevel_UIEventHandler>.Instance.ShowEditCampPopup();
         Event_Done();
     }
 
 	public void OnClick_CRMRedeemCode()
 	{
-		Singleton<WorldMap_UIEventHandler>.Instance.ShowCRMCodeRedeemPopup();
+		if (Game.InWorld) Singleton<WorldMap_UIEventHandler>.Instance.ShowCRMCodeRedeemPopup();
+		else Singleton<InLevel_UIEventHandler>.Instance.ShowCRMCodeRedeemPopup();
 		Event_Done();
 	}
 	public void OnClick_GDRPPrivacyPolicyButton()

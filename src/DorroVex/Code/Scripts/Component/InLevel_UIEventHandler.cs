@@ -98,6 +98,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public Component_NGUI_ModalDailyPassConfirm Modal_DailyPassConfirm;
 	public Component_NGUI_ModalEventTimedOffer Modal_EventTimedOffer;
 	public Component_WakeDragon wakeDragonPopup;
+	public Modal_CRMCodeRedeemPopup ModalCRMCodeRedeem;
 	#endregion
 
 	#region Win and defeat screens
@@ -324,6 +325,16 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public void ShowSettingsPopup()
 	{
 		PopupManager.Show(ModalDialogDefinition.Create("ModalSettings").SetExternalTapClose(false));
+	}
+
+	public void ShowEditCampPopup()
+	{
+		PopupManager.Show(ModalDialogDefinition.Create("ModalEditCamp").SetExternalTapClose(false), PopupAdditionMode.STACK);
+	}
+
+	public void ShowCRMCodeRedeemPopup()
+	{
+		ModalCRMCodeRedeem.Show();
 	}
 
 	public void ShowDragonBook()
