@@ -123,6 +123,19 @@ namespace MergeDragons.Tests
             return Shown<Modal_CloudSaveFound>();
         }
 
+        /// Inside a fresh context, the game started again on its save folder (to its camp or the world map): whether cloud save is on.
+        static string[] Restarts(string persistentDataPath, int unused)
+        {
+            Application.SetPersistentDataPath(persistentDataPath);
+            Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
+            FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f);
+            string[] result = { Game.Instance.CloudSaveManager.isActive.ToString() };
+            FrameDriver.Quit();
+            FrameDriver.Run(10, 0.25f);
+            FrameDriver.Reset();
+            return result;
+        }
+
         /// Inside a fresh context (BootTests.StartProgram), as a second device runs: a save folder of its own, the test
         /// process's servers and their kept state; boots, connects the same Facebook user and retrieves the cloud save found,
         /// reloaded once it holds the given gems; answers the camp and whether cloud save is on.
@@ -154,11 +167,14 @@ namespace MergeDragons.Tests
             Connect();
             Assert.True(TestGame.Until(Uploaded), "the game was not uploaded");
 
-            string[] second = BootTests.StartProgram(nameof(SecondDeviceRetrieves), BootTests.FreshFolder(), m_Gems + 100, typeof(CloudSaveConnectTests));
+            string secondFolder = BootTests.FreshFolder();
+            string[] second = BootTests.StartProgram(nameof(SecondDeviceRetrieves), secondFolder, m_Gems + 100, typeof(CloudSaveConnectTests));
 
             Assert.Equal(Camp(), second[0]);
             Assert.Contains("first device", second[0]);
             Assert.Equal("True", second[1]);
+            // started again, the second device keeps cloud save on
+            Assert.Equal("True", BootTests.StartProgram(nameof(Restarts), secondFolder, 0, typeof(CloudSaveConnectTests))[0]);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using Xunit;
@@ -7,6 +8,7 @@ namespace MergeDragons.Tests
 {
     public class LanguageChooserScreenTests
     {
+        /// Saved on the world map, the language shows at once on the map's places and in the level panel.
         [Fact]
         public void ChoosingALanguageAndSavingSwitchesTheGamesLanguage()
         {
@@ -30,6 +32,12 @@ namespace MergeDragons.Tests
                 SettingsScreenTests.Click(chooser.transform.Find("SaveAndExitButton").gameObject);
                 Assert.Equal("fr", LocalizationManager.CurrentLanguageCode);
                 Assert.False(chooser.m_transitioner.IsShowing);
+
+                WorldMapManager.Instance.OnWorldFinishedLoading();
+                WorldMapLocation place = WorldMapManager.Instance.GetLocationForLevelID(LevelPlayTests.k_Level);
+                Assert.Equal("Prairies 1", place.TextToggler_LevelName.GetText());
+                UICamera.Notify(place.gameObject, "OnClick", null);
+                Assert.Equal("Prairies 1", WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.Label_LevelName.text);
             }
             finally
             {

@@ -26,31 +26,6 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
-        public void ALanguageSavedOnTheWorldMapRenamesItsPlacesAndTheLevelPanelAtOnce()
-        {
-            try
-            {
-                Modal_Settings settings = SettingsScreenTests.OpenFromWorldMap();
-                WorldMapManager.Instance.OnWorldFinishedLoading();
-                WorldMapLocation place = WorldMapManager.Instance.GetLocationForLevelID(LevelPlayTests.k_Level);
-                SettingsScreenTests.Click(settings.transform.Find("LanguageButton").gameObject);
-                Modal_LanguageSelector chooser = SettingsScreenTests.Shown<Modal_LanguageSelector>();
-                SettingsScreenTests.Click(chooser.GetComponentsInChildren<LanguageSelectorItem>().First(i => i.LanguageCode == "fr").gameObject);
-                chooser.Event_SaveAndExit();       // its save button (the chooser took the settings screen's place)
-
-                Assert.Equal("Prairies 1", place.TextToggler_LevelName.GetText());
-                UICamera.Notify(place.gameObject, "OnClick", null);
-                Assert.Equal("Prairies 1", WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.Label_LevelName.text);
-            }
-            finally
-            {
-                LanguageManager.PlayerSelectedNewLanguage("English");
-                BrataRen.MergeDragons.UI.PopupManager.SceneExitCleanup();
-                TestGame.ResetScene();
-            }
-        }
-
-        [Fact]
         public void TheWorldMapCountsTheLevelsLeftToUnlockTheCamp()
         {
             LevelData[] levels = LevelDataManager.LevelData.Values.ToArray();

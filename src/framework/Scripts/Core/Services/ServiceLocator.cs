@@ -69,6 +69,17 @@ namespace BrataRen.Framework.Services
 		}
 
 		public bool HasService<T>() where T : class => GetService<T>() != null;
+
+		/// <summary>
+		/// The app quits: Destroy on each running service, the last started first (the database keeps what was set).
+		/// </summary>
+		public void DestroyServices()
+		{
+			for(int i = loadOrder.Count - 1; i >= 0; i--) {
+				run(loadOrder[i], services[loadOrder[i]].Destroy);
+			}
+			loadOrder.Clear();
+		}
 		#endregion
 
 		#region Private methods
