@@ -277,9 +277,12 @@ namespace MergeDragons.Tests
         [Fact]
         public void MergingTheWinningObjectEndsTheLevelWithItsReward()
         {
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
             try
             {
                 Level level = Enter(k_Level);
+                Application.logMessageReceived += onLog;
                 int won = level.Data.TimesWon, rewards = level.Data.NumProgressRewardsCollected;
                 level.Data.TimesWonSinceLastReward = level.Data.GetTotalWinsNeededForThisProgressReward() - 1;   // this win earns the reward
                 Cell free = Board.Instance.LivingCells.First(c => !c.Occupied);
@@ -310,8 +313,16 @@ namespace MergeDragons.Tests
                 Assert.Equal(won + 1, level.Data.TimesWon);
                 Assert.True(level.Data.EverCompleted);
                 Assert.Equal(rewards + 1, level.Data.NumProgressRewardsCollected);
+                // Nothing on the way logs an error (a prefab or data row missing), the level complete offer shown on the map included.
+                Assert.True(TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]"));
+                FrameDriver.Run(2);
+                Assert.Empty(errors);
             }
-            finally { Leave(); }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                Leave();
+            }
         }
 
         [Fact]
