@@ -1,3 +1,4 @@
+using System.Linq;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
@@ -49,6 +50,49 @@ namespace MergeDragons.Tests
                 Assert.Equal(controller.TimeLeftInSeconds / 60f, timer.Slider.value, 2);
             }
             finally { Leave(); }
+        }
+
+        /// Won once by play, the challenge is played again at its second stage: its tip (Tip_Challenge_Stage2), closed
+        /// by its button, and its Great time (45 s) on the clock.
+        [Fact]
+        public void AChallengeWonOnceIsPlayedAgainAtItsSecondStage()
+        {
+            LevelData data = LevelDataManager.LevelData[k_Level];
+            SaveData_LevelStats kept = data.GetSaveDataObject();
+            SaveData_BringHome bringHome = GGSaveLoad.LoadBringHomeData();
+            bool seen = TomeTip.TipsShownBefore.Contains("Tip_Challenge_Stage2");
+            try
+            {
+                Enter();
+                Level level = Game.Instance.CurrentLevel;
+                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), Board.Instance.LivingCells.First(c => !c.Occupied));
+                Cell free = Board.Instance.LivingCells.First(c => !c.Occupied && LevelPlayTests.Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_2"));
+                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_2"), free);     // the Life Flower it asks for
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally, 0.25f));
+                FrameDriver.Run(60, 0.25f);     // the tally to its end
+                Input.SetMouseButton(0, true);
+                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
+                Input.SetMouseButton(0, false);
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform, "DoneButton");
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+
+                LevelPlayTests.Enter(k_Level);
+
+                TomeTipWindowComponent window = InLevel_UIEventHandler.Instance.TomeTipWindowComponent;
+                Assert.True(window.IsShowing);
+                Assert.Equal(TomeTip.Tips["Tip_Challenge_Stage2"].CurrentStep.Text, window.m_bodyLabel.text);
+                LevelPlayTests.Click(window, "m_doneButton");
+                Assert.False(window.IsShowing);
+                Assert.InRange(Singleton<GGChallengeLevelController>.Instance.TimeLeftInSeconds, 40f, 45f);
+            }
+            finally
+            {
+                if (!seen) TomeTip.TipsShownBefore.Remove("Tip_Challenge_Stage2");
+                Leave();
+                GGSaveLoad.SaveLevelStats(kept, k_Level);
+                data.LoadSaveFileData();
+                if (bringHome != null) GGSaveLoad.SaveBringHomeData(bringHome); else GGSaveLoad.ClearBringHomeData();  // (the eggs the win chose)
+            }
         }
 
         [Fact]
