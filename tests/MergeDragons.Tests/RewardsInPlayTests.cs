@@ -10,7 +10,7 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     // Rewards as the game's own data brings them to the player: the camp's daily chest plinth and the jeweled eggs it
-    // may drop into the egg bank, the camp's zen temple upgraded directly, a merge's dupe, a coin's floating text.
+    // may drop into the egg bank (each leaving a magic coin bag), the camp's zen temple upgraded directly, a merge's dupe, a coin's floating text.
     public class RewardsInPlayTests
     {
         /// In the camp; what the test put on the board is taken down as it leaves.
@@ -61,7 +61,17 @@ namespace MergeDragons.Tests
                     Assert.True(plinth.transform.Find("LeftFlameSmall").gameObject.activeSelf);
                     Assert.NotNull(plinth.GetComponentInChildren<Component_ProgressMeter>(true));
 
-                    On("JeweledEggNormal").Tapped();
+                    var errors = new System.Collections.Generic.List<string>();
+                    Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
+                    Application.logMessageReceived += onLog;
+                    try
+                    {
+                        On("JeweledEggNormal").Tapped();
+                        FrameDriver.Run(120);   // it flies to the bank's button and leaves a magic coin bag
+                    }
+                    finally { Application.logMessageReceived -= onLog; }
+                    Assert.Empty(errors);
+                    Assert.Contains(LevelPlayTests.OnBoard(), o => o.Definition.PrefabName.StartsWith("Magic_Coin_"));
                     Assert.Equal(1, GGEggBankManager.GetCollectedEggsCount());
                     Assert.Equal("Egg_Fire", GGDecisionEggManager.GetEgg(EggContentSlot.Decision1));     // the decision egg's choice
                 });
