@@ -102,10 +102,7 @@ namespace MergeDragons.Tests
                     FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f);
                     FrameDriver.Run(120);
                     string[] result = { Game.GameState.ToString(), GGServices.GetUserService().GetUserID(), Currencies.GetCurrencyAmount(CurrencyID.Premium).ToString() };
-                    FrameDriver.Quit();
-                    FrameDriver.Run(10, 0.25f);
-                    FrameDriver.Reset();
-                    return result;
+                    return Quit(result);
                 }
             }
             finally
@@ -156,6 +153,12 @@ namespace MergeDragons.Tests
                 Game.GameState.ToString(), GGServices.GetUserService().GetUserID(),
                 Currencies.GetCurrencyAmount(CurrencyID.Emblems).ToString(), (hadSave && GGSaveLoad.IsMigrated()).ToString()
             };
+            return Quit(result);
+        }
+
+        /// Inside a fresh context, its program's end: it quits, as examples/Play does, and its engine lets go of its objects; answers the result.
+        internal static string[] Quit(string[] result)
+        {
             FrameDriver.Quit();
             FrameDriver.Run(10, 0.25f);
             FrameDriver.Reset();

@@ -130,15 +130,12 @@ namespace MergeDragons.Tests
             Object.Instantiate(Resources.Load<GameObject>("Game")).name = "Game";
             FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f);
             string[] result = { Game.Instance.CloudSaveManager.isActive.ToString() };
-            FrameDriver.Quit();
-            FrameDriver.Run(10, 0.25f);
-            FrameDriver.Reset();
-            return result;
+            return BootTests.Quit(result);
         }
 
         /// Inside a fresh context (BootTests.StartProgram), as a second device runs: a save folder of its own, the test
         /// process's servers and their kept state; boots, connects the same Facebook user and retrieves the cloud save found,
-        /// reloaded once it holds the given gems; answers the camp and whether cloud save is on.
+        /// reloaded once it holds the given gems; answers the camp, whether cloud save is on and the gems saved.
         static string[] SecondDeviceRetrieves(string persistentDataPath, int gems)
         {
             Application.SetPersistentDataPath(persistentDataPath);
@@ -150,11 +147,8 @@ namespace MergeDragons.Tests
             ConfirmDialog(Script.RetrieveCloudSave_Header);
             ConfirmDialog(Script.RetrieveCloudSave_Confirmed_Header);
             Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap && Currencies.GetCurrencyAmount(CurrencyID.Premium) == gems), "not reloaded on the cloud save");
-            string[] result = { Camp(), Game.Instance.CloudSaveManager.isActive.ToString() };
-            FrameDriver.Quit();
-            FrameDriver.Run(10, 0.25f);
-            FrameDriver.Reset();
-            return result;
+            string[] result = { Camp(), Game.Instance.CloudSaveManager.isActive.ToString(), GGSaveLoad.LoadPlayerData().m_premium.ToString() };
+            return BootTests.Quit(result);
         }
 
         [Fact]
@@ -173,6 +167,7 @@ namespace MergeDragons.Tests
             Assert.Equal(Camp(), second[0]);
             Assert.Contains("first device", second[0]);
             Assert.Equal("True", second[1]);
+            Assert.Equal((m_Gems + 100).ToString(), second[2]);
             // started again, the second device keeps cloud save on
             Assert.Equal("True", BootTests.StartProgram(nameof(Restarts), secondFolder, 0, typeof(CloudSaveConnectTests))[0]);
         }

@@ -57,6 +57,7 @@ namespace MergeDragons.Tests
 
                 Assert.Equal("Success!", popup.StatusLabel.text);
                 Assert.Equal(before + 5, Currencies.Premium);
+                Assert.True(popup.CloseButton.gameObject.activeSelf);
                 LevelPlayTests.Click(popup, "CloseButton");
                 Assert.False(popup.m_transitioner.IsShowing);
             }

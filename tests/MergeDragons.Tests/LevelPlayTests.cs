@@ -277,12 +277,10 @@ namespace MergeDragons.Tests
         [Fact]
         public void MergingTheWinningObjectEndsTheLevelWithItsReward()
         {
-            var errors = new System.Collections.Generic.List<string>();
-            Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
             try
             {
                 Level level = Enter(k_Level);
-                Application.logMessageReceived += onLog;
+                using var errors = new LoggedErrors();
                 int won = level.Data.TimesWon, rewards = level.Data.NumProgressRewardsCollected;
                 level.Data.TimesWonSinceLastReward = level.Data.GetTotalWinsNeededForThisProgressReward() - 1;   // this win earns the reward
                 Cell free = Board.Instance.LivingCells.First(c => !c.Occupied);
@@ -316,13 +314,9 @@ namespace MergeDragons.Tests
                 // Nothing on the way logs an error (a prefab or data row missing), the level complete offer shown on the map included.
                 Assert.True(TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]"));
                 FrameDriver.Run(2);
-                Assert.Empty(errors);
+                Assert.Empty(errors.Messages);
             }
-            finally
-            {
-                Application.logMessageReceived -= onLog;
-                Leave();
-            }
+            finally { Leave(); }
         }
 
         [Fact]

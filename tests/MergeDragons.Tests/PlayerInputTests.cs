@@ -128,12 +128,10 @@ namespace MergeDragons.Tests
         public void AFingerTapOnAZomblinSendsADragonThatKillsIt()
         {
             Monster dragon = null;
-            var errors = new System.Collections.Generic.List<string>();
-            Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
             try
             {
                 EnterWithNothingShowing(EnemyTests.k_Level);
-                Application.logMessageReceived += onLog;
+                using var errors = new LoggedErrors();
                 Assert.True(TestGame.Until(() => Enemy.Enemies.Count > 0, 0.25f));
                 Enemy zomblin = Enemy.Enemies[0];
                 dragon = (Monster)DrawnObject.Create("Dragon_Fire_1");      // far off, out of its own reach of the Zomblin
@@ -149,11 +147,10 @@ namespace MergeDragons.Tests
                 Assert.Same(zomblin, dragon.EnemyTarget);
                 Assert.True(TestGame.Until(() => !Enemy.Enemies.Contains(zomblin), 0.25f));
                 Assert.True(zomblin.Killed);
-                Assert.Empty(errors);
+                Assert.Empty(errors.Messages);
             }
             finally
             {
-                Application.logMessageReceived -= onLog;
                 LetGo();
                 if (dragon) dragon.DestroyDrawnObject_Immediate();
                 LevelPlayTests.Leave();

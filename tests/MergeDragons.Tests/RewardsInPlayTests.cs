@@ -61,16 +61,13 @@ namespace MergeDragons.Tests
                     Assert.True(plinth.transform.Find("LeftFlameSmall").gameObject.activeSelf);
                     Assert.NotNull(plinth.GetComponentInChildren<Component_ProgressMeter>(true));
 
-                    var errors = new System.Collections.Generic.List<string>();
-                    Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
-                    Application.logMessageReceived += onLog;
-                    try
+                    var errors = new LoggedErrors();
+                    using (errors)
                     {
                         On("JeweledEggNormal").Tapped();
                         FrameDriver.Run(120);   // it flies to the bank's button and leaves a magic coin bag
                     }
-                    finally { Application.logMessageReceived -= onLog; }
-                    Assert.Empty(errors);
+                    Assert.Empty(errors.Messages);
                     Assert.Contains(LevelPlayTests.OnBoard(), o => o.Definition.PrefabName.StartsWith("Magic_Coin_"));
                     Assert.Equal(1, GGEggBankManager.GetCollectedEggsCount());
                     Assert.Equal("Egg_Fire", GGDecisionEggManager.GetEgg(EggContentSlot.Decision1));     // the decision egg's choice

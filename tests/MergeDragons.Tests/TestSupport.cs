@@ -250,6 +250,15 @@ namespace MergeDragons.Tests
         }
     }
 
+    /// <summary>The errors and exceptions that the game logs from its making until Dispose.</summary>
+    internal sealed class LoggedErrors : IDisposable
+    {
+        public readonly List<string> Messages = new List<string>();
+        public LoggedErrors() { Application.logMessageReceived += OnLog; }
+        void OnLog(string message, string stack, LogType type) { if (type == LogType.Error || type == LogType.Exception) Messages.Add(message); }
+        public void Dispose() { Application.logMessageReceived -= OnLog; }
+    }
+
     /// <summary>The player's wallet (Currencies and the base storage of Globals), as a test found it.</summary>
     internal sealed class Wallet
     {
