@@ -57,13 +57,21 @@ namespace MergeDragons.Tests
                 var modal = Object.FindObjectOfType<Modal_DailyQuest>();
                 Assert.True(modal.transition.IsShowing);
                 Assert.Equal("0/" + quest.GetRequestItemCount(), modal.requestedItemProgressLabel.text);
+                Assert.False(modal.giveNowButton.gameObject.activeSelf);
+                UICamera.Notify(modal.transform.Find("CloseButton").gameObject, "OnClick", null);
+                Assert.True(TestGame.Until(() => !modal.gameObject.activeInHierarchy));
 
                 for (int i = 0; i < quest.GetRequestItemCount(); i++) DrawnObject.CreateInFreeCell("LifeFlower_2");
                 Assert.True(TestGame.Until(() => quest.GetCountOfRequestedItemAvailableInCamp() >= quest.GetRequestItemCount()));
                 int coins = LevelPlayTests.Count("Coin_2"), helped = quest.GetNumOfHelp();
-                modal.OnGiveNow();
+                ship.Tapped();                                              // the closed quest opens again, each tap
+                Assert.True(modal.transition.IsShowing);
+                UICamera.Notify(modal.giveNowButton.gameObject, "OnClick", null);
                 Assert.True(quest.IsCompleted());
-                modal.OnCollectReward();
+                UICamera.Notify(modal.transform.Find("CloseButton").gameObject, "OnClick", null);
+                Assert.True(TestGame.Until(() => !modal.gameObject.activeInHierarchy));
+                ship.Tapped();
+                UICamera.Notify(modal.collectRewardButton.gameObject, "OnClick", null);
 
                 Assert.False(quest.HasQuest());
                 Assert.Equal(helped + 1, quest.GetNumOfHelp());

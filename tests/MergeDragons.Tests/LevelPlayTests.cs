@@ -315,6 +315,10 @@ namespace MergeDragons.Tests
                 Assert.True(TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]"));
                 FrameDriver.Run(2);
                 Assert.Empty(errors.Messages);
+                // The world map's loot button shows what waits to go home.
+                var loot = WorldMap_UIEventHandler.Instance.transform.Find("LevelLootWorldButton").GetComponent<Component_NGUI_LevelLootWorldButton>();
+                Assert.True(loot.gameObject.activeSelf);
+                Assert.Equal(GGSaveLoad.LoadBringHomeData().m_drawnObjectsData.Count.ToString(), loot.m_labelCount.text);
             }
             finally { Leave(); }
         }

@@ -191,7 +191,7 @@ namespace BrataRen.MergeDragons
         public void OnTap()
         {
             if (!HasQuest()) return;
-            Modal_DailyQuest modal = UnityEngine.Object.FindObjectOfType<Modal_DailyQuest>();
+            Modal_DailyQuest modal = UnityEngine.Object.FindObjectOfType<Modal_DailyQuest>(true);
             if (modal != null) modal.Show();
         }
 

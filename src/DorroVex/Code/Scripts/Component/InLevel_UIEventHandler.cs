@@ -310,6 +310,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		if (saveData != null)
 		{
 			GGSaveLoad.SaveBringHomeData(saveData);
+			Component_NGUI_LevelLootWorldButton.CurrentLevelRewardCount = saveData.m_drawnObjectsData.Count;
 		}
 		Component_NGUI_BringHomeMenu.HideMenu();
 		Game.Instance.CurrentLevel.BringHomeMenuDone();

@@ -29,6 +29,7 @@ public static class SaveLoad
         if (bringHome.m_drawnObjectsData == null) bringHome.m_drawnObjectsData = new System.Collections.Generic.List<SaveData_DrawnObject>();
         bringHome.m_drawnObjectsData.Add(data);
         GGSaveLoad.SaveBringHomeData(bringHome);
+        Component_NGUI_LevelLootWorldButton.CurrentLevelRewardCount = bringHome.m_drawnObjectsData.Count;
     }
 
     // An object taken home from a level is no longer that level's reward: it is saved as a plain object.
