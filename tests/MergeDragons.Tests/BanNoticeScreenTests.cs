@@ -49,6 +49,7 @@ namespace MergeDragons.Tests
 
                     Assert.True(TestGame.Until(() => shown.countDownLabel.text.Length > 0));
                     Assert.Matches(@"^23h \d+m$", shown.countDownLabel.text);      // banned for a day (moderation.json)
+                    Assert.Contains("Cheating", shown.reportReasonLabel.text);     // the reason the reports gave, in words
                     Assert.True(TestGame.Until(() => informed == 1));
                     LevelPlayTests.Click(shown, "CloseButton");
                     Assert.False(shown.GetComponent<Component_NGUI_UITransition>().IsShowing);

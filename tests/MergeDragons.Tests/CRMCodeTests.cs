@@ -27,7 +27,7 @@ namespace MergeDragons.Tests
             using (new InertGame())
             {
                 var returnGems = new CRMServiceCurrencyGemReturnCodeImpl();
-                var code = new RedeemedCodeData { Code = "SORRY-GEMS", Product = "merge_dragons_gem_return", Amount = 30 };
+                var code = new RedeemedCodeData { Code = "SORRYGEM", Product = "merge_dragons_gem_return", Amount = 30 };
                 Currencies.CurrencyAmounts[CurrencyID.Premium] = 20;
                 Assert.False(returnGems.CompleteRedeem(code));
                 Assert.Equal(20, Currencies.GetCurrencyAmount(CurrencyID.Premium));

@@ -14,7 +14,7 @@ namespace MergeDragons.Tests
             TestGame.Boot();
             var crm = ServiceLocator.Instance.GetService<ICRMService>();
 
-            foreach (string code in new[] { "S5-NO-SUCH-CODE", "OLDCODE" })
+            foreach (string code in new[] { "S5-NO-SUCH-CODE", "OLDCODE1" })
             {
                 bool? redeemed = null;
                 crm.RedeemPromoCode(code, () => redeemed = true, () => redeemed = false);

@@ -33,10 +33,10 @@ namespace MergeDragons.Tests
         {
             TestGame.Boot();
             int before = Currencies.Premium;
-            Assert.True(Redeem(GGServices.GetCRMService(), "WELCOME100"));
+            Assert.True(Redeem(GGServices.GetCRMService(), "WELCOME1"));
             Assert.Equal(before + 100, Currencies.Premium);
             // Once per player: the second redeem is refused and credits nothing.
-            Assert.False(Redeem(GGServices.GetCRMService(), "WELCOME100"));
+            Assert.False(Redeem(GGServices.GetCRMService(), "WELCOME1"));
             Assert.Equal(before + 100, Currencies.Premium);
         }
 
@@ -175,7 +175,7 @@ namespace MergeDragons.Tests
                 {
                     int before = Currencies.Premium;
 
-                    Assert.False(Redeem(GGServices.GetCRMService(), "COINS25"));
+                    Assert.False(Redeem(GGServices.GetCRMService(), "COINS025"));
                     Assert.Equal(before, Currencies.Premium);
                 }
             }
@@ -191,7 +191,7 @@ namespace MergeDragons.Tests
             TestGame.Boot();
             ICRMService crm = GGServices.GetCRMService();
             Assert.False(Redeem(crm, "NOSUCHCODE"));
-            Assert.False(Redeem(crm, "OLDCODE"));
+            Assert.False(Redeem(crm, "OLDCODE1"));
             Assert.False(Redeem(crm, ""));
         }
 
