@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 
@@ -405,6 +406,12 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public void ShowProgressionDupeOffer(DrawnObject glassCase, string itemInCase)
 	{
 		ModalProgressionDupeOffer.Show(glassCase, itemInCase);
+	}
+
+	public void ShowDecisionEggSelection(GGEggBankItemDefinition egg)
+	{
+		GGDecisionEggManager.ProcessedEgg = egg;
+		ModalDecisionEgg.Show();
 	}
 
 	public void HideDecisionEggSelection()

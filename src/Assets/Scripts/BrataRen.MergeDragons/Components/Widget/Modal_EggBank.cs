@@ -47,6 +47,16 @@ namespace BrataRen.MergeDragons.Components
             OnEggBankUpdated();
         }
 
+        private void OnEnable()
+        {
+            GGEggBankManager.Updated += OnEggBankUpdated;
+        }
+
+        private void OnDisable()
+        {
+            GGEggBankManager.Updated -= OnEggBankUpdated;
+        }
+
         private void OnEggBankUpdated()
         {
             int eggCount = GGEggBankManager.GetCollectedEggsCount();
