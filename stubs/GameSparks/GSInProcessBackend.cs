@@ -50,6 +50,11 @@ namespace GameSparks.Core
             return data;
         }
 
+        /// <summary>How far the server's clock runs ahead of the machine's: time passing, as a test's own call sets it.</summary>
+        public static TimeSpan ClockAhead;
+
+        static DateTimeOffset Now { get { return DateTimeOffset.UtcNow + ClockAhead; } }
+
         public static void Reset()
         {
             s_PlayerByDevice.Clear();
@@ -139,7 +144,7 @@ namespace GameSparks.Core
                     data["registrationId"] = "standin-" + request.GetString("clientPlatform") + "-" + request.GetString("pushID");
                     break;
                 case "getCurrentServerUTC":
-                    long ms = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                    long ms = Now.ToUnixTimeMilliseconds();
                     data["callbackPayload"] = request.GetString("callbackPayload");
                     data["serverUTCAsS"] = ms / 1000.0;
                     data["serverUTCAsMS"] = (double)ms;
@@ -193,7 +198,7 @@ namespace GameSparks.Core
         /// one of that id (any, when id is null); when running is asked, only one active now, between its start and end.</summary>
         static Dictionary<string, object> LiveEventOf(string id, bool running)
         {
-            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            long now = Now.ToUnixTimeSeconds();
             foreach (object e in DataFile("LiveEvents.json", "GAMESPARKS_LIVE_EVENTS_FILE") as List<object> ?? new List<object>())
             {
                 var liveEvent = e as Dictionary<string, object>;

@@ -71,9 +71,9 @@ namespace MergeDragons.Tests
 
                 LevelPlayTests.Click(gacha, "SmallGachaButton");
 
-                // The small tier's chest: 2 event points (Coin_2) and one draw of its items.
+                // The small tier's chest: 2 event points (the event's currency) and one draw of its items.
                 LootBundle loot = Assert.Single(Chests()).CustomLootBundle;
-                Assert.Equal(new[] { "Coin_2", "Coin_2" }, loot.PrefabLoot.Take(2));
+                Assert.Equal(new[] { "Spring_Coin_1", "Spring_Coin_1" }, loot.PrefabLoot.Take(2));
                 Assert.Contains(string.Join(",", loot.PrefabLoot.Skip(2)), new[] { "Coin_1,Coin_1", "Egg_Fire" });
                 Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
 

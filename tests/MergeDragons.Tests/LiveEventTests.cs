@@ -7,28 +7,31 @@ using Xunit;
 
 namespace MergeDragons.Tests
 {
-    /// The live event that the EOS stand-in serves (Data/eos.json: Spring Festival on Level_Grasslands_1, five reward
-    /// tiers at 100..500 points, 5 points for each object a merge creates): its bar in the event's level, and the
-    /// end-of-event offers on the first screen after the event ended.
+    /// The live event that the EOS stand-in serves (Data/eos.json: Spring Festival on Level_Grasslands_1, teased now, from
+    /// 1 March 2029 to 2030, five reward tiers at 100..500 points, 5 points for each object a merge creates, one for each
+    /// of its coins tapped): its teaser in the camp, its bar and coins in the event's level, and the end-of-event
+    /// offers on the first screen after the event ended.
     public class LiveEventTests
     {
-        /// The player's event save with the given points (and end, when given) for the test; all put back after.
-        static void WithEventSave(int points, long? endedAt, Action<SaveData_Event> test)
+        /// A day into the event.
+        static readonly DateTimeOffset k_EventDay = DateTimeOffset.FromUnixTimeSeconds(1867017600).AddDays(1);
+
+        /// The player's event save with the given points for the test; all put back after.
+        static void WithEventSave(int points, Action<SaveData_Event> test)
         {
             Wallet wallet = Wallet.Take();
             TestGame.Boot();
             Assert.True(TestGame.Until(() => GGEventManager.IsEventLoaded()));
             SaveData_Event save = GGEventManager.GetEventSaveDataForCurrentEvent();
             int keptPoints = save.m_eventProgress;
-            long keptEnd = save.m_timeOfEventEnd;
+            bool keptTeased = save.m_hasTeaserBeenShown;
             save.m_eventProgress = points;
-            if (endedAt.HasValue) save.m_timeOfEventEnd = endedAt.Value;
             try { test(save); }
             finally
             {
                 save.m_eventProgress = keptPoints;
-                save.m_timeOfEventEnd = keptEnd;
                 save.m_hasUserSeenEventUpSellPopup = save.m_hasUserSeenDoubleOffer = false;
+                save.m_hasTeaserBeenShown = keptTeased;
                 PopupManager.SceneExitCleanup();
                 LevelPlayTests.Leave();
                 PopupManager.SceneExitCleanup();
@@ -37,10 +40,75 @@ namespace MergeDragons.Tests
             }
         }
 
+        /// The time passed to the given one: the game's backend's clock, which the game reads as it starts
+        /// (TimerService.UpdateRemoteTime); the clock put back after.
+        internal static void At(DateTimeOffset time, Action test)
+        {
+            SetClock(time - DateTimeOffset.UtcNow);
+            try { test(); }
+            finally { SetClock(TimeSpan.Zero); }
+        }
+
+        static void SetClock(TimeSpan ahead)
+        {
+            GameSparks.Core.GSInProcessBackend.ClockAhead = ahead;
+            GGServices.GetTimerService().UpdateRemoteTime();
+            Assert.True(TestGame.Until(() => Math.Abs(GGServices.GetTimerService().RemoteLocalTimeDelta - ahead.TotalSeconds) < 60));
+        }
+
+        [Fact]
+        public void TheComingEventsTeaserShowsAsTheCampOfSevenDragonPowerLoadsAndItsButtonClosesIt()
+        {
+            ulong[] dragons = { };
+            WithEventSave(0, save =>
+            {
+                Assert.Equal(GGEventDefinition.EventState.Countdown, GGEventManager.GetCurrentEvent().GetEventState());
+                Assert.True(TestGame.Until(() => GGEventManager.GetCurrentEvent().GetEventTeaserTexture() != null));  // from the CDN
+                try
+                {
+                    LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                    dragons = new[] { DrawnObject.CreateInFreeCell("Dragon_Fire_2").GUID, DrawnObject.CreateInFreeCell("Dragon_Fire_1").GUID };
+                    save.m_hasTeaserBeenShown = false;
+                    HomeCampTests.ReturnToTheCamp();            // loaded as the game's start loads it (Request_LoadHome)
+
+                    Modal_EventEntry teaser = null;
+                    Assert.True(TestGame.Until(() => (teaser = UnityEngine.Object.FindObjectOfType<Modal_EventEntry>()) != null && teaser.Transitioner.IsShowing));
+                    Assert.Equal("Starts in", teaser.TimePrefix.text);
+                    Assert.True(save.m_hasTeaserBeenShown);
+                    LevelPlayTests.Click(teaser, "CancelButton");
+                    Assert.False(teaser.Transitioner.IsShowing);
+                }
+                finally
+                {
+                    foreach (ulong dragon in dragons) if (DrawnObject.GuidMap.TryGetValue(dragon, out DrawnObject left) && left != null) left.DestroyDrawnObject_Immediate();
+                }
+            });
+        }
+
+        [Fact]
+        public void TheEventsCoinTappedInItsLevelAddsItsPoint()
+        {
+            WithEventSave(150, save => At(k_EventDay, () =>
+            {
+                try
+                {
+                    PlayerInputTests.EnterWithNothingShowing(GGEventManager.GetCurrentEvent().GetLevelId());
+                    DrawnObject coin = DrawnObject.Create(GGEventManager.GetCurrentEvent().GetEventResourceId());
+                    LevelPlayTests.DragOnto(coin, Board.Instance.LivingCells.First(c => c.EmptyAndAlive && PlayerInputTests.Visible(c)));
+                    FrameDriver.Run(2);
+
+                    PlayerInputTests.Tap(PlayerInputTests.OnScreen(coin.Position2D));
+
+                    Assert.Equal(151, save.m_eventProgress);
+                }
+                finally { PlayerInputTests.LetGo(); }
+            }));
+        }
+
         [Fact]
         public void TheEventLevelsBarShowsThePlayersPointsAndTheyRiseAsAMergeEarnsMore()
         {
-            WithEventSave(150, null, save =>
+            WithEventSave(150, save => At(k_EventDay, () =>
             {
                 LevelPlayTests.Enter(GGEventManager.GetCurrentEvent().GetLevelId());
                 Component_NGUI_EventBar bar = InLevel_UIEventHandler.Instance.EventBar;
@@ -54,13 +122,13 @@ namespace MergeDragons.Tests
                 LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), free);
                 Assert.True(save.m_eventProgress > 150);
                 Assert.True(TestGame.Until(() => bar.progressLabel.text == (save.m_eventProgress - 100) + "/100"));
-            });
+            }));
         }
 
         [Fact]
         public void AfterTheEventTheWorldMapOffersTheNextTierThenDoubleItemsForTheEventsTiers()
         {
-            WithEventSave(450, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, save =>
+            WithEventSave(450, save => At(DateTimeOffset.FromUnixTimeSeconds(save.m_timeOfEventEnd).AddMinutes(1), () =>
             {
                 LevelPlayTests.Enter(GGEventManager.GetCurrentEvent().GetLevelId());
                 Game.Instance.Request_LoadWorldMap();
@@ -99,7 +167,7 @@ namespace MergeDragons.Tests
                 UICamera.Notify(spin, "OnClick", null);                 // 40 gems wanted, 10 there
                 Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Premium));
                 slots.Hide();
-            });
+            }));
         }
     }
 }

@@ -10,10 +10,10 @@ namespace MergeDragons.Tests
     /// or sends a selected one to a tapped cell; a one-finger drag on empty land pans the camera, two fingers zoom it.
     public class PlayerInputTests
     {
-        static Vector3 OnScreen(Vector2 world) { return CameraManager.Camera.WorldToScreenPoint(new Vector3(world.x, world.y, 0f)); }
+        internal static Vector3 OnScreen(Vector2 world) { return CameraManager.Camera.WorldToScreenPoint(new Vector3(world.x, world.y, 0f)); }
 
         /// A cell well inside the screen (MasterObjectMover takes no press near the screen's edges).
-        static bool Visible(Cell c)
+        internal static bool Visible(Cell c)
         {
             Vector3 p = OnScreen(c.Center);
             return p.x > 0.1f * Screen.width && p.x < 0.9f * Screen.width && p.y > 0.1f * Screen.height && p.y < 0.9f * Screen.height;
@@ -23,7 +23,7 @@ namespace MergeDragons.Tests
 
         /// Entered, and the popups that the servers' answers opened on the way in put away: a popup showing holds the
         /// board's input (MasterObjectMover waits while a modal pauses the level).
-        static void EnterWithNothingShowing(string levelID)
+        internal static void EnterWithNothingShowing(string levelID)
         {
             LevelPlayTests.Enter(levelID);
             TestGame.Until(() => GGServices.GetDB().GetString("crm_request_queue", "[]") == "[]");
@@ -33,7 +33,7 @@ namespace MergeDragons.Tests
         }
 
         /// Nothing pressed or touched, for the tests that follow.
-        static void LetGo()
+        internal static void LetGo()
         {
             Input.SetMouseButton(0, false);
             Input.SetTouches();
@@ -88,7 +88,7 @@ namespace MergeDragons.Tests
         }
 
         /// A finger down and lifted on the spot (the lifted finger is reported once more, in its Ended phase).
-        static void Tap(Vector2 at)
+        internal static void Tap(Vector2 at)
         {
             Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
             FrameDriver.Run(2);

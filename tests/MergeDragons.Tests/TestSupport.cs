@@ -84,6 +84,9 @@ namespace MergeDragons.Tests
                 // data sheets, the save store, the currencies, the asset map are there for every test.
                 if (!FrameDriver.RunUntil(() => Game.GameState == GameStateID.WorldMap || Game.GameState == GameStateID.InLevel, 200000, 0.25f))
                     throw new Exception("the load did not reach the world map: " + Game.GameState);
+                // The coming event's teaser seen, as it would cover the first camp that a test enters with 7 dragon
+                // power (LiveEventTests shows it).
+                if (Until(() => GGEventManager.IsEventLoaded())) GGEventManager.SetLevelToTeaserShown(GGEventManager.GetCurrentEvent());
                 s_Booted = new Dictionary<Type, IService>(Registered);
                 s_BootRoots = new HashSet<GameObject>(LiveObjects().FindAll(g => g.transform.parent == null));
                 s_SyncManager = GGSyncManager.Instance;

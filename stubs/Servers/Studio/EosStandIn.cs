@@ -8,7 +8,8 @@
 // ZID (the live event key, an offer), or, with "by_attribute", looks up the variant named by one of the request's
 // attributes (the event data for request.custom.eventkey). "platforms" limits an experiment to some values of
 // the attribute request.custom.platform (else PLATFORM_NOT_FOUND, which the game reads as "no event");
-// "require" lists attribute values that must match (else the player gets the "holdout" variant).
+// "require" lists attribute values that must match (else the player gets the "holdout" variant). "{cdn}" in the data
+// stands for the address of the asset CDN beside this service (an event's teaser image).
 using System;
 using System.Linq;
 using Newtonsoft.Json;
@@ -34,12 +35,13 @@ namespace Stubs.Servers
             string zid = (string)body["userId"];
             var attributes = body["attributes"] as JObject ?? new JObject();
             var experiments = m_Data["experiments"] as JObject ?? new JObject();
+            string cdn = "http://" + request.Header("Host") + "/cdn";
             var data = new JArray();
             foreach (JObject wanted in ((JArray)body["assignments"]).OfType<JObject>())
             {
                 string name = (string)wanted["experiment"];
                 var experiment = name == null ? null : experiments[name] as JObject;
-                data.Add(experiment == null ? Failure(name, "EXPERIMENT_NOT_FOUND") : Assign(name, experiment, zid, attributes));
+                data.Add(experiment == null ? Failure(name, "EXPERIMENT_NOT_FOUND") : Assign(name, experiment, zid, attributes, cdn));
             }
             return StudioRest.Ok(new JObject { { "environment", (string)body["environment"] ?? (string)m_Data["environment"] ?? "standin" }, { "data", data } });
         }
@@ -49,7 +51,7 @@ namespace Stubs.Servers
             return new JObject { { "experiment", experiment }, { "error", new JObject { { "code", code }, { "message", code } } } };
         }
 
-        static JObject Assign(string name, JObject experiment, string zid, JObject attributes)
+        static JObject Assign(string name, JObject experiment, string zid, JObject attributes, string cdn)
         {
             var platforms = experiment["platforms"] as JArray;
             if (platforms != null && !platforms.Any(p => string.Equals((string)p, (string)attributes["request.custom.platform"], StringComparison.OrdinalIgnoreCase)))
@@ -78,7 +80,7 @@ namespace Stubs.Servers
             }
             JToken payload = variant["data"];
             var variables = new JObject();
-            if (payload != null) variables["data"] = payload.Type == JTokenType.String ? (string)payload : payload.ToString(Formatting.None);
+            if (payload != null) variables["data"] = (payload.Type == JTokenType.String ? (string)payload : payload.ToString(Formatting.None)).Replace("{cdn}", cdn);
             return new JObject { { "experiment", name }, { "variant", (string)variant["variant"] }, { "variables", variables } };
         }
 
