@@ -88,7 +88,7 @@ namespace MergeDragons.Tests
         }
 
         /// A finger down and lifted on the spot (the lifted finger is reported once more, in its Ended phase).
-        static void Tap(Vector2 at)
+        internal static void Tap(Vector2 at)
         {
             Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
             FrameDriver.Run(2);

@@ -76,7 +76,18 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Click(PopupModalsTests.Open<Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem>(null), "buttonBuy");
                 Assert.Equal(0, Currencies.CurrencyAmounts[CurrencyID.Premium]);
                 Assert.Equal(VictoryChestState.Empty, VictoryChestManager.chestsInventory[0].GetState());
-                Assert.Single(LevelPlayTests.OnBoard().Except(before), o => o.Definition.PrefabName == "Chest_Victory_T1");
+                // It stands where it lands (not back on the cell it first swooped to): a tap there (Input) opens it, a coin of its loot out.
+                DrawnObject opened = LevelPlayTests.OnBoard().Except(before).Single(o => o.Definition.PrefabName == "Chest_Victory_T1");
+                int coins = LevelPlayTests.Count("Coin_1") + LevelPlayTests.Count("Coin_2");
+                // The player first puts away what the 9 gems brought: the notice, then the gem store it opens.
+                LevelPlayTests.Click(PopupModalsTests.Open<Component_NGUI_ModalDialog1ButtonPlain>(null), "CloseBox");
+                Assert.True(TestGame.Until(() => InLevel_UIEventHandler.Instance.PremiumMenu_Menu.activeInHierarchy));
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance.PremiumMenu_Menu.transform, "CloseButton");
+                FrameDriver.Run(30);
+                Assert.False(Game.IsModalShowingInLevel, string.Join(", ", Game.Instance.CurrentLevel.ActivePausers.Select(p => p.name)));
+                PlayerInputTests.Tap(CameraManager.Camera.WorldToScreenPoint(opened.transform.position));
+                Assert.Equal(coins + 1, LevelPlayTests.Count("Coin_1") + LevelPlayTests.Count("Coin_2"));
+                Assert.Equal(2, opened.m_tapsLeft);
             }
             finally
             {

@@ -198,6 +198,7 @@ public class DrawnObject : MonoBehaviour
         }
         if( State == MatchStateID.SwoopingToCell )
         {
+            if( m_swoopTargetIsCell && m_metaCell != null ) m_swoopTarget = m_metaCell.Center;   // the cell it holds now (a jump may have moved it)
             MoveRootTowardAtSpeed( m_swoopTarget, k_swoopSpeed );
             if( ( Position2D - m_swoopTarget ).sqrMagnitude < 0.0001f )
             {
