@@ -17,6 +17,7 @@ namespace MergeDragons.Tests
         readonly Level m_Camp;
         readonly DrawnObject m_Chest;
         readonly TimerData m_Timer;
+        readonly int m_State = GGServices.GetDB().GetInt("premium_timed_bundle_chests_state", 0);
 
         public TimedBundleOfferTests()
         {
@@ -36,7 +37,7 @@ namespace MergeDragons.Tests
             GGServices.GetBundleService().StopBundleTimer(k_Bundle);
             // (TestGame.DB would boot, putting the game state back to the world map while the camp is open)
             GGServices.GetDB().Remove(k_Bundle);
-            GGServices.GetDB().Remove("premium_timed_bundle_chests_state");
+            GGServices.GetDB().SetInt("premium_timed_bundle_chests_state", m_State);
             GGABTestUtils.ReadPersistedABTestConfigToContext();
             LevelPlayTests.Leave();
         }

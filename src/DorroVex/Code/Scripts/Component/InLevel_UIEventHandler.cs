@@ -132,6 +132,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	#endregion
 
 	const float k_goalProgressHideDelay = 1.5f;
+	int m_goalInfoIndex;
 
 	public bool IsAnyShopShowing
 	{
@@ -267,8 +268,21 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
 	void ShowGoalInfoPanel(int goalIndex)
 	{
+		m_goalInfoIndex = goalIndex;
 		GoalManager.SetGoalInfoPanelTextAndState(goalIndex);
 		Universal_Goals_InfoPanel.GetComponent<Component_NGUI_UITransition>().Show();
+	}
+
+	/// <summary>The goal info panel's next goal button (shown for a met goal whose chain has more): each chain's next
+	/// goal takes its star, and the panel shows the one that follows the met goal.</summary>
+	public void NextGoalButton_Pressed()
+	{
+		LevelData data = Game.Instance.CurrentLevel.Data;
+		GoalChainID chain = data.ActiveStarGoals[m_goalInfoIndex].ChainID;
+		data.TryUpdateActiveGoalSetIfChainsExist();
+		for (int i = data.ActiveStarGoals.Count; i < GoalButtons_Empty.Length; i++) { GoalButtons_Empty[i].SetActive(false); GoalButtons_Full[i].SetActive(false); }
+		GoalManager.SetLevelGoalsTextAndState(data.ActiveStarGoals, data.LevelID);
+		ShowGoalInfoPanel(data.ActiveStarGoals.FindIndex(g => g.ChainID == chain));
 	}
 
 	static IEnumerator HideAfter(Component_NGUI_UITransition transition, float seconds)
