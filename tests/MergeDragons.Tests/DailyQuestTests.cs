@@ -51,7 +51,8 @@ namespace MergeDragons.Tests
                 Assert.True(quest.HasQuest());
                 Assert.Equal("LifeFlower_2", quest.GetRequestItemPrefab());
                 Assert.Equal(4, Component_NGUI_TimedShopMenu.smartTimedShopIds.Count);
-                DrawnObject ship = LevelPlayTests.OnBoard().Single(o => o.Definition.PrefabName == "Kala_Ship");
+                DrawnObject[] before = LevelPlayTests.OnBoard();
+                DrawnObject ship = before.Single(o => o.Definition.PrefabName == "Kala_Ship");
 
                 ship.Tapped();
                 var modal = Object.FindObjectOfType<Modal_DailyQuest>();
@@ -77,6 +78,7 @@ namespace MergeDragons.Tests
                 Assert.Equal(helped + 1, quest.GetNumOfHelp());
                 Assert.True(LevelPlayTests.Count("Coin_2") > coins);
                 ship.DestroyDrawnObject();
+                LevelPlayTests.TakeDownNew(before);                         // (the flowers and the rewards)
             });
         }
     }
