@@ -14,11 +14,12 @@ namespace MergeDragons.Tests
         [Fact]
         public void TheCampSavesItsObjectsAndLoadsThemAgain()
         {
-            ulong dragon = 0;
+            ulong dragon = 0, coinId = 0;
             try
             {
                 LevelPlayTests.Enter(k_Camp);
                 DrawnObject coin = DrawnObject.CreateInFreeCell("Coin_2");
+                coinId = coin.GUID;
                 // A dragon is saved with the camp's objects and with the player's dragons: it comes back once.
                 dragon = DrawnObject.CreateInFreeCell("Dragon_Fire_1").GUID;
                 Assert.True(TestGame.Until(() => coin.State == MatchStateID.InLevel && DrawnObject.GuidMap[dragon].State == MatchStateID.InLevel));
@@ -34,6 +35,7 @@ namespace MergeDragons.Tests
             finally
             {
                 if (DrawnObject.GuidMap.TryGetValue(dragon, out DrawnObject left) && left != null) left.DestroyDrawnObject();
+                if (DrawnObject.GuidMap.TryGetValue(coinId, out DrawnObject coinLeft) && coinLeft != null) coinLeft.DestroyDrawnObject();
                 LevelPlayTests.Leave();
             }
         }
