@@ -56,7 +56,9 @@ namespace MergeDragons.Tests
                 LevelPlayTests.Click(Shown().GetItem(dragons[0].GUID), "mergeButton");
                 LevelPlayTests.Click(SettingsScreenTests.Shown<Component_NGUI_ModalDialog2ButtonPlain>(), "ActionButton");
 
-                Assert.True(TestGame.Until(() => LevelPlayTests.Count("Dragon_Fire_1") == whelps - 3 && LevelPlayTests.Count("Dragon_Fire_2") > 0));
+                // (three or, with two more whelps about, five merge)
+                Assert.True(TestGame.Until(() => LevelPlayTests.Count("Dragon_Fire_1") <= whelps - 3 && LevelPlayTests.Count("Dragon_Fire_2") > 0),
+                    "whelps " + whelps + ", now " + LevelPlayTests.Count("Dragon_Fire_1") + " and " + LevelPlayTests.Count("Dragon_Fire_2") + " grown");
             }
             finally
             {
