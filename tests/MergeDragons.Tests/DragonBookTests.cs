@@ -50,14 +50,14 @@ namespace MergeDragons.Tests
                 before = LevelPlayTests.OnBoard();
                 DrawnObject[] dragons = Enumerable.Range(0, 3).Select(_ => DrawnObject.CreateInFreeCell("Dragon_Fire_1")).ToArray();
                 Assert.True(TestGame.Until(() => dragons.All(d => d.State == MatchStateID.InLevel)));
-                int whelps = LevelPlayTests.Count("Dragon_Fire_1");
+                int whelps = LevelPlayTests.Count("Dragon_Fire_1"), grown = LevelPlayTests.Count("Dragon_Fire_2");
 
                 LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "Obj_DragonBookButton");
                 LevelPlayTests.Click(Shown().GetItem(dragons[0].GUID), "mergeButton");
                 LevelPlayTests.Click(SettingsScreenTests.Shown<Component_NGUI_ModalDialog2ButtonPlain>(), "ActionButton");
 
-                // (three or, with two more whelps about, five merge)
-                Assert.True(TestGame.Until(() => LevelPlayTests.Count("Dragon_Fire_1") <= whelps - 3 && LevelPlayTests.Count("Dragon_Fire_2") > 0),
+                // That dragon is merged away into a grown one (the count of whelps also moves as the camp's own whelp sleeps or wakes).
+                Assert.True(TestGame.Until(() => !dragons[0] && LevelPlayTests.Count("Dragon_Fire_2") > grown),
                     "whelps " + whelps + ", now " + LevelPlayTests.Count("Dragon_Fire_1") + " and " + LevelPlayTests.Count("Dragon_Fire_2") + " grown");
             }
             finally
