@@ -102,7 +102,7 @@ namespace MergeDragons.Tests
             Component_NGUI_ModalDialog2ButtonPlain dialog = null;
             Assert.True(TestGame.Until(() => (dialog = Object.FindObjectOfType<Component_NGUI_ModalDialog2ButtonPlain>()) != null
                 && dialog.gameObject.activeInHierarchy && dialog.Header.text == header), header + " not asked");
-            Click(dialog.transform.Find("ConfirmButton").gameObject);
+            Click(dialog.transform.Find("ActionButton").gameObject);
         }
 
         /// The first device connects (its game goes up), the second, with other gems and a camp of its own, connects and

@@ -26,6 +26,7 @@ namespace MergeDragons.Tests
                 Assert.True(TestGame.Until(() => menu.activeInHierarchy));
                 var items = Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems;
                 Assert.Equal(PremiumCurrencyPackDefinition.Definitions.Count(p => p.IsCurrencyPack), items.Count);
+                Assert.All(items, i => Assert.True(i.m_mainIcon.HasDrawnObject));
 
                 items.First(i => !i.m_premiumCurrencyAmount_small.gameObject.activeSelf).Event_Pressed();     // a gem pack
                 Assert.True(TestGame.Until(() => StandInStore.Purchases.Count > purchases));

@@ -52,6 +52,7 @@ namespace MergeDragons.Tests
                 Component_NGUI_ModalRateApp rate = SettingsScreenTests.Shown<Component_NGUI_ModalRateApp>();
                 FrameDriver.Run(2);
                 Assert.Equal("+55", rate.m_rewardAmountLabel.text);
+                Assert.True(rate.m_dragonIcon.HasDrawnObject);
 
                 SettingsScreenTests.Click(rate.transform.Find("NoButton").gameObject);
 
