@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public class Component_NGUI_ChallengeUIHolder_v2 : MonoBehaviour
 {
-    public UILabel[] Label_TimeTargets = new UILabel[3];
-    public GameObject[] CompletedMarks = new GameObject[3];
+    public UILabel[] Label_TimeTargets;
+    public GameObject[] CompletedMarks;
 
     public void Init(LevelData levelData)
     {

@@ -25,6 +25,31 @@ namespace MergeDragons.Tests
             return Singleton<GGChallengeLevelController>.Instance;
         }
 
+        /// Won by play (the Life Flower it asks for), its tally to its end and back to the map by its Done button.
+        static void WinByPlay()
+        {
+            Level level = Game.Instance.CurrentLevel;
+            LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), Board.Instance.LivingCells.First(c => !c.Occupied));
+            Cell free = Board.Instance.LivingCells.First(c => !c.Occupied && LevelPlayTests.Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_2"));
+            LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_2"), free);     // the Life Flower it asks for
+            Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally, 0.25f));
+            FrameDriver.Run(60, 0.25f);     // the tally to its end
+            Input.SetMouseButton(0, true);
+            Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
+            Input.SetMouseButton(0, false);
+            LevelPlayTests.Click(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform, "DoneButton");
+            Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+        }
+
+        /// Its place on the map tapped: its level panel, with the challenge's stages.
+        static Component_NGUI_ChallengeUIHolder_v2 Panel()
+        {
+            WorldMapManager.Instance.OnWorldFinishedLoading();
+            UICamera.Notify(WorldMapManager.Instance.GetLocationForLevelID(k_Level).gameObject, "OnClick", null);
+            Assert.True(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.IsShowingFor(k_Level));
+            return WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.ChallengeLevelUI_v2;
+        }
+
         static void Leave()
         {
             PopupManager.SceneExitCleanup();
@@ -64,17 +89,7 @@ namespace MergeDragons.Tests
             try
             {
                 Enter();
-                Level level = Game.Instance.CurrentLevel;
-                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_1"), Board.Instance.LivingCells.First(c => !c.Occupied));
-                Cell free = Board.Instance.LivingCells.First(c => !c.Occupied && LevelPlayTests.Neighbors(c).Any(n => n != null && n.Occupied && n.Occupant.Definition.PrefabName == "LifeFlower_2"));
-                LevelPlayTests.DragOnto(DrawnObject.Create("LifeFlower_2"), free);     // the Life Flower it asks for
-                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.PointsTally, 0.25f));
-                FrameDriver.Run(60, 0.25f);     // the tally to its end
-                Input.SetMouseButton(0, true);
-                Assert.True(TestGame.Until(() => level.CompletedState == LevelCompleteStateID.BringHomeMenu));
-                Input.SetMouseButton(0, false);
-                LevelPlayTests.Click(InLevel_UIEventHandler.Instance.BringHomeMenu_Container.transform, "DoneButton");
-                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+                WinByPlay();
 
                 LevelPlayTests.Enter(k_Level);
 
@@ -92,6 +107,43 @@ namespace MergeDragons.Tests
                 GGSaveLoad.SaveLevelStats(kept, k_Level);
                 data.LoadSaveFileData();
                 if (bringHome != null) GGSaveLoad.SaveBringHomeData(bringHome); else GGSaveLoad.ClearBringHomeData();  // (the eggs the win chose)
+            }
+        }
+
+        /// The challenge's level panel: its name, its three stages' times (its Good, Great and Epic times) and, once a
+        /// stage is won by play (LevelData.TimesWon, kept in its stats), that stage's mark; its close button hides it.
+        [Fact]
+        public void TheChallengesPanelShowsItsNameItsStagesTimesAndTheWonStagesMark()
+        {
+            LevelData data = LevelDataManager.LevelData[k_Level];
+            SaveData_LevelStats kept = data.GetSaveDataObject();
+            SaveData_BringHome bringHome = GGSaveLoad.LoadBringHomeData();
+            using var errors = new LoggedErrors();
+            try
+            {
+                TestGame.Boot();
+                FrameDriver.Run(1);        // (a world map loaded again by Boot starts in the frame)
+                Component_NGUI_ChallengeUIHolder_v2 stages = Panel();
+                Component_NGUI_LevelInfoPanel panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
+                Assert.Equal("Challenge 1", panel.Label_LevelName.text);
+                Assert.Equal(new[] { "1:00", "0:45", "0:30" }, stages.Label_TimeTargets.Select(l => l.text));
+                Assert.DoesNotContain(stages.CompletedMarks, m => m.activeSelf);
+                LevelPlayTests.Click(panel, "Transitioner/CloseButton");
+                Assert.False(panel.IsShowingFor(k_Level));
+
+                Enter();
+                WinByPlay();
+                data.LoadSaveFileData();        // (the stats as its save keeps them, as the next start reads them)
+
+                Assert.Equal(new[] { true, false, false }, Panel().CompletedMarks.Select(m => m.activeSelf));
+                Assert.Empty(errors.Messages);
+            }
+            finally
+            {
+                Leave();
+                GGSaveLoad.SaveLevelStats(kept, k_Level);
+                data.LoadSaveFileData();
+                if (bringHome != null) GGSaveLoad.SaveBringHomeData(bringHome); else GGSaveLoad.ClearBringHomeData();
             }
         }
 
