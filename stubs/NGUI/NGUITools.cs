@@ -43,12 +43,12 @@ public static class NGUITools
         if (go != null) go.SetActive(state);
     }
 
-    /// <summary>Destroys the object; a transform or GameObject is first taken out of its parent, as NGUI does.</summary>
+    /// <summary>Destroys the object; a transform or GameObject is first deactivated and taken out of its parent, as NGUI does.</summary>
     public static void Destroy(Object obj)
     {
         if (obj == null) return;
         if (obj is Transform t) obj = t.gameObject;
-        if (obj is GameObject go) go.transform.SetParent(null, false);
+        if (obj is GameObject go) { go.SetActive(false); go.transform.SetParent(null, false); }
         Object.Destroy(obj);
     }
 

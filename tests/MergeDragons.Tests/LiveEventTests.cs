@@ -167,6 +167,23 @@ namespace MergeDragons.Tests
                 UICamera.Notify(spin, "OnClick", null);                 // 40 gems wanted, 10 there
                 Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Premium));
                 slots.Hide();
+
+                // The upsell again, in the camp: bought by its button for 8 gems, its reward's popup closed by
+                // its button, the upsell doesn't come back (with the progress past the last tier now).
+                save.m_hasUserSeenEventUpSellPopup = false;
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                Assert.True(TestGame.Until(() => (upsell = UnityEngine.Object.FindObjectOfType<Component_NGUI_ModalLiveEvent_Upsell>()) != null && upsell.transitioner.IsShowing));
+                using var errors = new LoggedErrors();
+                Currencies.CurrencyAmounts[CurrencyID.Premium] = 8;
+                LevelPlayTests.Click(upsell, "PurchaseButton");
+                Assert.Equal(0, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+                Component_NGUI_ModalDialog1ButtonPlain reward = null;
+                Assert.True(TestGame.Until(() => (reward = UnityEngine.Object.FindObjectOfType<Component_NGUI_ModalDialog1ButtonPlain>()) != null && reward.m_uiTransitioner.IsShowing));
+                LevelPlayTests.Click(reward, "MainButton");
+                FrameDriver.Run(120);
+                Assert.Null(UnityEngine.Object.FindObjectOfType<Component_NGUI_ModalLiveEvent_Upsell>());
+                Assert.Empty(errors.Messages);
+                UnityEngine.Object.FindObjectsOfType<LootOrb>().Single(o => o.HasCustomLoot && o.CustomLootBundle.InstanceLoot.Any(l => l.m_prefabName == "Egg_Fire")).DestroyDrawnObject();
             }));
         }
     }
