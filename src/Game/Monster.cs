@@ -1052,6 +1052,7 @@ public class Monster : Being
 
 		if ( !Mathf.Approximately( _meter.ProgressBarSlider.value, progress ) )
 		{
+			_meter.ProgressBarSlider.gameObject.SetActive( true );
 			_meter.ProgressBarSlider.value = progress;
 		}
 	}

@@ -26,6 +26,7 @@ namespace MergeDragons.Tests
                 dragon.PlayerDroppedFromDrag();
 
                 Assert.Equal(MonsterStateID.Harvest, dragon.MonsterState);
+                Assert.True(TestGame.Until(() => dragon.GetProgressBar() && dragon.GetProgressBar().gameObject.activeInHierarchy && dragon.GetProgressBar().ProgressBarSlider.value > 0.5f, 0.25f));   // its meter shows and fills
                 // what it gave, carried off and dropped (on the board or, with no free cell, in a loot bubble)
                 Assert.True(TestGame.Until(() => Object.FindObjectsOfType<DrawnObject>().Any(o => o.Definition != null && o.Definition.PrefabName == "Coin_1"), 0.25f));
                 Assert.True(flower.Verify());                   // a flower gives again and again

@@ -64,6 +64,7 @@ public class DrawnObject : MonoBehaviour
     protected bool m_claimedByEnemy;
     protected bool m_isLocked;
     protected Component_ProgressMeter m_progressMeter;
+    private GameObject m_localPositionAnimTarget;   // the prefab's own first child, not what is attached later (a meter, a carried object)
     protected string m_label;
     protected Vector2 m_dragTargetPosition;
     protected Vector2 m_swoopTarget;
@@ -82,7 +83,7 @@ public class DrawnObject : MonoBehaviour
     #region Accessors
 
     public GameObject Root { get { return m_root != null ? m_root : gameObject; } }
-    public GameObject LocalPositionAnimTarget { get { return Root.transform.childCount > 0 ? Root.transform.GetChild( 0 ).gameObject : Root; } }
+    public GameObject LocalPositionAnimTarget { get { return m_localPositionAnimTarget != null ? m_localPositionAnimTarget : Root; } }
     public Renderer Renderer { get { return Root.GetComponentInChildren<Renderer>(); } }
     public MatchStateID MatchState { get { return State; } set { State = value; } }
 
@@ -149,6 +150,7 @@ public class DrawnObject : MonoBehaviour
         {
             m_root = gameObject;
         }
+        m_localPositionAnimTarget = Root.transform.childCount > 0 ? Root.transform.GetChild( 0 ).gameObject : Root;
     }
 
     protected virtual void Start()
