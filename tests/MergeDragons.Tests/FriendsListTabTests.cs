@@ -77,6 +77,52 @@ namespace MergeDragons.Tests
             }
         }
 
+        [Fact]
+        public void TheInboxAcceptsAFriendRequestAndCollectsTheFriendsGiftWhichReachesTheCamp()
+        {
+            // "frostfang", a player on another device, asks to be the player's friend
+            var url = new Uri(Environment.GetEnvironmentVariable("MD_NAKAMA_URL"));
+            var client = new Client(url.Scheme, url.Host, url.Port, Environment.GetEnvironmentVariable("MD_NAKAMA_SERVER_KEY"));
+            ISession frost = client.AuthenticateDeviceAsync("device-of-frostfang", "frostfang").Result;
+            ISocialModuleFriendService friends = GGServices.GetFriendService();
+            Component_NGUI_FriendHub hub = OpenHub();
+            client.AddFriendsAsync(frost, new[] { friends.GetMyUserModel().Id }).Wait();
+            int interval = GGServices.GetDB().GetInt(MDConsts.FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_FIELD, 60);
+            GGServices.GetDB().SetInt(MDConsts.FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_FIELD, -1); // no wait for the polling interval
+            LootOrb orb = null;
+            try
+            {
+                LevelPlayTests.Click(hub, "InboxTabButton");
+                Assert.True(TestGame.Until(() => InboxRow(hub, frost.UserId) != null));
+                LevelPlayTests.Click(InboxRow(hub, frost.UserId), "InboxFriendContainer/AcceptButton");
+                Assert.True(TestGame.Until(() => InboxRow(hub, frost.UserId) == null));
+                LevelPlayTests.Click(hub, "FriendsTabButton");
+                Assert.True(TestGame.Until(() => hub.FriendsTab.ScrollViewParent.GetComponentsInChildren<Component_NGUI_FriendScrollItem>().Any(r => r.User?.Id == frost.UserId)));
+
+                // The new friend sends a gift; the inbox's collect keeps it for the next camp visit and closes the hub
+                client.RpcAsync(frost, "send_gift", "{\"user_id\":\"" + friends.GetMyUserModel().Id + "\",\"gift_id\":\"Magic_Coin_1_Root\"}").Wait();
+                LevelPlayTests.Click(hub, "InboxTabButton");
+                Assert.True(TestGame.Until(() => InboxRow(hub, frost.UserId)?.IsGift == true));
+                LevelPlayTests.Click(InboxRow(hub, frost.UserId), "InboxGiftContainer/CollectButton");
+                Assert.True(TestGame.Until(() => !hub.gameObject.activeSelf));
+                LevelPlayTests.Enter(HomeCampTests.k_Camp);
+                orb = UnityEngine.Object.FindObjectsOfType<LootOrb>().Single(o => o.CustomLootBundle.InstanceLoot.Any(l => l.m_prefabName == "Magic_Coin_1_Root"));
+            }
+            finally
+            {
+                GGServices.GetDB().SetInt(MDConsts.FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_FIELD, interval);
+                if (hub) CloseHub(hub);
+                GGSaveLoad.ClearBringHomeData();
+                if (orb) orb.DestroyDrawnObject_Immediate();
+                LevelPlayTests.Leave();
+            }
+        }
+
+        static Component_NGUI_FriendScrollItem InboxRow(Component_NGUI_FriendHub hub, string userId)
+        {
+            return hub.InboxTab.Grid.GetComponentsInChildren<Component_NGUI_FriendScrollItem>().FirstOrDefault(r => r.User?.Id == userId);
+        }
+
         /// The world map HUD's friends button, clicked once the player is signed in to the friends service: the
         /// friends hub shows, on its friends tab.
         internal static Component_NGUI_FriendHub OpenHub()
