@@ -130,7 +130,14 @@ namespace MergeDragons.Tests
             WithAHome(home =>
             {
                 ConsoleCommands.RelaxAll(true);
-                Assert.True(TestGame.Until(() => home.Relaxers.Count > 0));
+                // A relaxer may be let out by chance (Component_MonsterHome.Update_Relaxers) in the frame it went in; the
+                // "Dragons Chill" tip its going in brings then holds the camp still until the player closes it by its button.
+                TomeTipWindowComponent tip = InLevel_UIEventHandler.Instance.TomeTipWindowComponent;
+                Assert.True(TestGame.Until(() =>
+                {
+                    if (home.Relaxers.Count == 0 && tip.IsShowing) LevelPlayTests.Click(tip, "m_doneButton");
+                    return home.Relaxers.Count > 0;
+                }));
                 Monster relaxer = home.Relaxers[0];
                 Assert.False(relaxer.Root.activeSelf);
 
