@@ -1,6 +1,7 @@
 // Stand-in for I2 Localization's LocalizationManager: the term table is src/Resources/I2Languages.csv
 // (first column the term "Category/Name", then one column per language headed "Name [code]").
-// A term missing from the table, or a cell left empty, falls back to the first language, then to the key.
+// A term missing from the table, or a cell left empty, falls back to the first language, then to the key
+// (GetTermTranslation: to an empty text).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,7 +53,12 @@ namespace I2.Loc
             return TryGetTranslation(Term, out text) ? text : Term;
         }
 
-        public static string GetTermTranslation(string Term) { return GetTranslation(Term); }
+        /// <summary>The term's text in the current language; empty where the table lacks it (its callers then fall back).</summary>
+        public static string GetTermTranslation(string Term)
+        {
+            string text;
+            return TryGetTranslation(Term, out text) ? text : string.Empty;
+        }
 
         public static bool TryGetTranslation(string Term, out string Translation)
         {

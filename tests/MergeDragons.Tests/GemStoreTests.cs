@@ -7,18 +7,20 @@ using Xunit;
 namespace MergeDragons.Tests
 {
     /// The gem store (Component_NGUI_PremiumCurrencyMenu): the premium currency packs of the sheet listed on the world
-    /// map's menu, and a pack pressed bought through Billing from the store stand-in, which answers unpaid. The daily
+    /// map's menu, and a pack pressed bought through Billing from the store stand-in, which answers unpaid unless
+    /// approved: a paid pack credits its gems and shows the bought-gems popup, closed by its button. The daily
     /// gems pass is listed with them while the player has none, and asks to confirm before it is bought.
     public class GemStoreTests
     {
         [Fact]
-        public void ThePacksAreListedAndAnUnpaidPurchaseAddsNoGems()
+        public void ThePacksAreListedAndOnlyAPaidPurchaseAddsGems()
         {
             TestGame.ResetScene();
             TestGame.Boot();
             Assert.Equal(BillingStateID.Ready, Billing.State);
             int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
             int purchases = StandInStore.Purchases.Count;
+            Wallet wallet = Wallet.Take();
             try
             {
                 Component_NGUI_PremiumCurrencyMenu.TriggerMenu();
@@ -35,8 +37,24 @@ namespace MergeDragons.Tests
                 Assert.False(StandInStore.Purchases.Last().Paid);
                 Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
                 Assert.False(menu.GetComponent<Component_NGUI_UITransition>().IsShowing);
+
+                StandInStore.ApproveNextPurchase();
+                OpenStoreOnPass();
+                SettingsScreenTests.Click(Component_NGUI_PremiumCurrencyMenu.NGUI_MenuItems.First(i => !i.m_premiumCurrencyAmount_small.gameObject.activeSelf).gameObject);
+                Component_NGUI_ModalBoughtGems bought = SettingsScreenTests.Shown<Component_NGUI_ModalBoughtGems>();
+                FrameDriver.Run(5);
+                Assert.Equal(gems + 100, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+                Assert.Single(Object.FindObjectsOfType<Component_NGUI_ModalBoughtGems>());    // shown once, not again each frame
+                Assert.Equal("You bought 100 gems!", bought.BodyText.text);
+                Assert.True(bought.IconContainer.HasDrawnObject);
+                SettingsScreenTests.Click(bought.transform.Find("OkayButton").gameObject);
+                Assert.True(TestGame.Until(() => !bought || !bought.gameObject.activeInHierarchy));
             }
-            finally { CloseStore(); }
+            finally
+            {
+                wallet.Put();
+                CloseStore();
+            }
         }
 
         [Fact]
