@@ -98,6 +98,34 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ARedeemAnswerThatIsNotJsonShowsTheError()
+        {
+            TestGame.Boot();
+            // A proxy on the way answers the redeem with a page of its own, under a success status.
+            TestGame.Servers.Studio.Http.OnExchange = (request, response) =>
+            {
+                if (!request.Path.EndsWith("/v1/redeem/code")) return;
+                response.Status = 200;
+                response.Body = System.Text.Encoding.UTF8.GetBytes("<html>Service Unavailable</html>");
+            };
+            Modal_CRMCodeRedeemPopup popup = WorldMap_UIEventHandler.Instance.ModalCRMCodeRedeem;
+            try
+            {
+                WorldMap_UIEventHandler.Instance.ShowCRMCodeRedeemPopup();
+                popup.CodeInputField.value = "STONES50";
+                UICamera.Notify(popup.OKButton.gameObject, "OnClick", null);
+                Assert.True(TestGame.Until(() => popup.StatusLabel.gameObject.activeSelf));
+
+                Assert.Equal(I2.Loc.ScriptLocalization.Script.Dialog_Purchase_Fail_Title, popup.StatusLabel.text);
+            }
+            finally
+            {
+                TestGame.Servers.Studio.Http.OnExchange = null;
+                UICamera.Notify(popup.CloseButton.gameObject, "OnClick", null);
+            }
+        }
+
+        [Fact]
         public void GiftRedeemAtLoadCreditsTheWaitingGifts()
         {
             TestGame.Boot();

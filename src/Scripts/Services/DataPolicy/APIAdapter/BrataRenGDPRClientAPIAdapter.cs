@@ -59,7 +59,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 AcceptToSRESTResponse ToSAcceptedResponse =
-                    JsonConvert.DeserializeObject<AcceptToSRESTResponse>(responseAsText);
+                    tryDeserialize<AcceptToSRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ToSAcceptedResponse,
                     responseAsText);
@@ -97,7 +97,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 AcceptConsentRESTResponse AcceptConsentResponse =
-                    JsonConvert.DeserializeObject<AcceptConsentRESTResponse>(responseAsText);
+                    tryDeserialize<AcceptConsentRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, AcceptConsentResponse,
                     responseAsText);
@@ -135,7 +135,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 DenyConsentRESTResponse DenyConsentResponse =
-                    JsonConvert.DeserializeObject<DenyConsentRESTResponse>(responseAsText);
+                    tryDeserialize<DenyConsentRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, DenyConsentResponse,
                     responseAsText);
@@ -173,7 +173,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 ShowPersonalDataRequestRESTResponse ShowPersonalDataResponse =
-                    JsonConvert.DeserializeObject<ShowPersonalDataRequestRESTResponse>(responseAsText);
+                    tryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ShowPersonalDataResponse,
                     responseAsText);
@@ -211,7 +211,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 ShowPersonalDataRequestRESTResponse ShowPersonalDataResponse =
-                    JsonConvert.DeserializeObject<ShowPersonalDataRequestRESTResponse>(responseAsText);
+                    tryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ShowPersonalDataResponse,
                     responseAsText);
@@ -249,7 +249,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 ShowPersonalDataRequestRESTResponse ShowPersonalDataResponse =
-                    JsonConvert.DeserializeObject<ShowPersonalDataRequestRESTResponse>(responseAsText);
+                    tryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ShowPersonalDataResponse,
                     responseAsText);
@@ -289,7 +289,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 GetTextRESTResponse textResponse =
-                    JsonConvert.DeserializeObject<GetTextRESTResponse>(responseAsText);
+                    tryDeserialize<GetTextRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, textResponse,
                     responseAsText);
@@ -329,7 +329,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 GetLanguageContentRESTResponse languageContentResponse =
-                    JsonConvert.DeserializeObject<GetLanguageContentRESTResponse>(responseAsText);
+                    tryDeserialize<GetLanguageContentRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, languageContentResponse,
                     responseAsText, true);
@@ -367,7 +367,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 GetUserDataRESTResponse getUserDataResponse =
-                    JsonConvert.DeserializeObject<GetUserDataRESTResponse>(responseAsText);
+                    tryDeserialize<GetUserDataRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, getUserDataResponse,
                     responseAsText);
@@ -498,10 +498,22 @@ namespace BrataRen.Framework.Services.DataPolicy
             }
         }
 
+        static T tryDeserialize<T>(string i_text)
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(i_text);
+            }
+            catch (JsonException)
+            {
+                return default(T);
+            }
+        }
+
         void processSuccessAPIResponse(GDPRClientServiceConsts.InternalPostStatusSuccessHandler i_successResponseHandler, GDPRClientServiceConsts.InternalPostStatusErrorHandler i_errorResponseHandler,
             GGRESTBaseResponse i_successResponse, string i_responseAsText, bool i_skipValidation = false)
         {
-            if (!i_skipValidation && !validateAPIResponse(i_successResponse, sharedS))
+            if (i_successResponse == null || !i_skipValidation && !validateAPIResponse(i_successResponse, sharedS))
             {
                 i_errorResponseHandler.Invoke(GGRESTUtils.CreateGenericResponseParseError(i_responseAsText), i_responseAsText);
             }

@@ -127,7 +127,15 @@ namespace BrataRen.Framework.Services.ID
         {
             if(string.IsNullOrEmpty(text) == false)
             {
-                Dictionary<string, Dictionary<string, string>> deserializeObject = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(text);
+                Dictionary<string, Dictionary<string, string>> deserializeObject;
+                try
+                {
+                    deserializeObject = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(text);
+                }
+                catch (JsonException)
+                {
+                    return false;
+                }
 
                 if (deserializeObject.ContainsKey(userService.GetUserID()))
                 {
