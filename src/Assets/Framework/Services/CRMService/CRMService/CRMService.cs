@@ -139,6 +139,10 @@ namespace BrataRen.Framework.Services.CRMService
 							i_errorCallback();
 						}
 					}
+					else
+					{
+						i_errorCallback();
+					}
 				}, (GGRESTErrorResponse i_errorResponse, string i_rawResponse) =>
 				{
 					i_errorCallback();
