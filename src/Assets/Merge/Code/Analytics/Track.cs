@@ -147,27 +147,32 @@ public static class Track
 
     public static void SpendGems_UnlockChest(int amountSpent)
     {
-        UnityCustomEventSender.MatchDragons_SpendGems(k_SpendLocation_UnlockChest, amountSpent);
+        if (Enabled)
+            UnityCustomEventSender.MatchDragons_SpendGems(k_SpendLocation_UnlockChest, amountSpent);
     }
 
     public static void SpendGems_RefillChalices(int amountSpent)
     {
-        UnityCustomEventSender.MatchDragons_SpendGems(k_SpendLocation_RefillChalices, amountSpent);
+        if (Enabled)
+            UnityCustomEventSender.MatchDragons_SpendGems(k_SpendLocation_RefillChalices, amountSpent);
     }
 
     public static void SpendGems_SpeedUpSleep(int amountSpent)
     {
-        UnityCustomEventSender.MatchDragons_SpendGems("Speed Up - Sleep", amountSpent);
+        if (Enabled)
+            UnityCustomEventSender.MatchDragons_SpendGems("Speed Up - Sleep", amountSpent);
     }
 
     public static void SpendGems_SpeedUpBuild(int amountSpent)
     {
-        UnityCustomEventSender.MatchDragons_SpendGems("Speed Up - Build", amountSpent);
+        if (Enabled)
+            UnityCustomEventSender.MatchDragons_SpendGems("Speed Up - Build", amountSpent);
     }
 
     public static void SpendGems_TakeHome(int amountSpent)
     {
-        UnityCustomEventSender.MatchDragons_SpendGems(k_SpendLocation_BringHome, amountSpent);
+        if (Enabled)
+            UnityCustomEventSender.MatchDragons_SpendGems(k_SpendLocation_BringHome, amountSpent);
     }
 
     public static void PurchasedStoreOrBuildItem(string thingPurchased, int amountSpent, CurrencyID currencyType)
