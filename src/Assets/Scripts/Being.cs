@@ -88,12 +88,12 @@ public class Being : DrawnObject
             return;
         }
 		
-        FlipController.FlipTarget = target;
+        if( FlipController != null ) FlipController.FlipTarget = target;
     }
 
     public void ClearFlipTarget()
     {
-        FlipController.FlipTarget = null;
+        if( FlipController != null ) FlipController.FlipTarget = null;
     }
 
     protected override void Awake()
@@ -264,6 +264,12 @@ public class Being : DrawnObject
         }
         else
         {
+            if( objToDrop == null )
+            {
+                SetToIdle();
+                return;
+            }
+
             int width = 1;
             int height = 1;
 
@@ -368,7 +374,7 @@ public class Being : DrawnObject
         range = Globals.RandomSignFlip( range );
         verticalRange = Globals.RandomSignFlip( verticalRange );
 
-        if( Board.Instance.InBounds_WorldSpace( range, verticalRange, false ) == false )
+        if( Board.Instance.InBounds_WorldSpace( m_actionTarget.Position2D.x + range, m_actionTarget.Position2D.y + verticalRange, false ) == false )
         {
             // flip us to the other side
             range = -range;
