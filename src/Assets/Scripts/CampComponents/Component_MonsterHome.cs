@@ -418,6 +418,7 @@ public class Component_MonsterHome : MonoBehaviour
 
 			Sleepers.Remove( dragon );
 			ExitHome( dragon, spreadOut, setToWander );
+			UpdateProgressMeterPresence();
 		}
 		else
 		{
@@ -541,6 +542,7 @@ public class Component_MonsterHome : MonoBehaviour
 
 
 		currentSleeper = (Sleepers.Count > 0) ? Sleepers[0] : null;
+		UpdateProgressMeterPresence();
 
 
 		return monsters;
@@ -822,6 +824,8 @@ public class Component_MonsterHome : MonoBehaviour
 
 		Sleepers.Clear();
 		currentSleeper = null;
+
+		UpdateProgressMeterPresence();
 
 		foreach (Monster monster in Relaxers)
 		{
