@@ -85,11 +85,11 @@ public class SaveData_FogMap : ISyncObject
     {
         w.Write(Format);
 
-        int mapWidth = m_fogGroupIDMap.Length;
-        int mapHeight = m_fogGroupIDMap[0].Length;
+        int mapWidth = m_fogGroupIDMap != null ? m_fogGroupIDMap.Length : 0;
+        int mapHeight = mapWidth > 0 ? m_fogGroupIDMap[0].Length : 0;
         w.Write(mapWidth);
         w.Write(mapHeight);
-        List<string> fogIDs = GetStringListOfFogMapIDs();
+        List<string> fogIDs = mapWidth > 0 ? GetStringListOfFogMapIDs() : new List<string>();
         w.Write(fogIDs);
     }
 
