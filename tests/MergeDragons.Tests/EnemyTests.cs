@@ -94,6 +94,23 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheDirectorSpawnsNoZomblinWhileMoreThanTheScenariosMostAreAbout()
+        {
+            try
+            {
+                Enter();
+                for (int i = 0; i < 3; i++) ConsoleCommands.ForceAnEnemy();     // the scenario's most at once is 2
+                FrameDriver.Run(3);
+                ConsoleCommands.SpawnNextEnemy();
+                Seconds(1.5f);
+
+                Assert.Equal(0, EnemyDirector.Instance.GetSaveDataObject().m_totalSpawned_Normal);
+                Assert.Equal(3, Enemy.Enemies.Count);
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
         public void TheDirectorAndItsZomblinsAreKeptWithTheLevelsSave()
         {
             try

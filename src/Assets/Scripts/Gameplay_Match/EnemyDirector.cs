@@ -129,7 +129,10 @@ public class EnemyDirector : Singleton<EnemyDirector>
         if (m_rapidSpawnTimer.Going == false)
         {
             if (Enemy.GetNumLivingEnemies() > Scenario.MaxConcurrentEnemies)
+            {
                 SetUpNextSpawnInterval();
+                return;
+            }
             if (TrySpawnAnEnemy())
                 m_totalSpawned_Normal++;
             m_numSpawnedThisInterval++;
