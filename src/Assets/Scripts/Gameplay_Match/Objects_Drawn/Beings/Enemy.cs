@@ -309,11 +309,13 @@ public class Enemy : Being
     {
         if (!m_actionTarget.TryClaimForEnemyAction())
         {
+            m_projectileLauncher.StopShootingAt(m_actionTarget);
             SetToIdle();//somebody else claimed it.
             return;
         }
         if (Board.Instance.BoardTooFullForBeingToMakeNewObjects)
         {
+            BreakObject_StopAndCleanUp();
             SetToIdle();//no room on the board to create new things.
             return;
         }
