@@ -186,7 +186,7 @@ public class DrawnObject : MonoBehaviour
             OnBecomeAlive?.Invoke( this );
         }
         // A progression dupe's glass case (on the board or on its way there) starts or picks up its offer's timer; a bought one cracks open.
-        if( State == MatchStateID.DrawOnly || Definition == null ) return;
+        if( State == MatchStateID.DrawOnly || IsIcon || Definition == null ) return;
         if( Definition.PrefabName.StartsWith( "ProgressionDupe_Case_Purchased_" ) ) Singleton<GGProgressionDupeController>.Instance.OnProgressionDupeCasePurchasedCreation( this );
         else if( Definition.PrefabName.StartsWith( "ProgressionDupe_Case_" ) ) Singleton<GGProgressionDupeController>.Instance.OnProgressionDupeCaseCreation( this );
     }
