@@ -171,7 +171,9 @@ public class Board : Singleton<Board> {
         }
 
         foreach(SaveData_Cell cellData in SaveData_Level.CurrentLoadedData.m_boardData.m_cellsData) {
-            CellsThatHadSaveDataWithLastLoad[cellData.m_xIndex][cellData.m_yIndex] = true;
+            if(InBounds(cellData.m_xIndex, cellData.m_yIndex, false)) {
+                CellsThatHadSaveDataWithLastLoad[cellData.m_xIndex][cellData.m_yIndex] = true;
+            }
         }
     }
 
@@ -1782,7 +1784,7 @@ public class Board : Singleton<Board> {
             catch(System.Exception e) {
                 GuiManager.ErrorMessage(e, "ERROR Initializing object from save data. " +
                     "The data loaded fine from the save file, but creating the object failed: " +
-                    loadedDrawnObjectData.Definition.PrefabName);
+                    loadedDrawnObjectData.m_prefabName);
             }
         }        
 
