@@ -126,6 +126,22 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ANewRunOfTheEventOnItsLevelStartsFromNoPoints()
+        {
+            WithEventSave(300, save =>
+            {
+                long end = save.m_timeOfEventEnd;
+                bool started = save.m_hasUserStartedEvent, promoted = save.m_hasEventStartedBeenShown;
+                save.m_timeOfEventEnd = end - 365L * 24 * 3600;        // the points were of last year's run
+                GGEventManager.LoadEvent();
+                Assert.True(TestGame.Until(() => GGEventManager.IsEventLoaded() && save.m_timeOfEventEnd == end));
+                Assert.Equal(0, save.m_eventProgress);
+                save.m_hasUserStartedEvent = started;
+                save.m_hasEventStartedBeenShown = promoted;
+            });
+        }
+
+        [Fact]
         public void AfterTheEventTheWorldMapOffersTheNextTierThenDoubleItemsForTheEventsTiers()
         {
             WithEventSave(450, save => At(DateTimeOffset.FromUnixTimeSeconds(save.m_timeOfEventEnd).AddMinutes(1), () =>

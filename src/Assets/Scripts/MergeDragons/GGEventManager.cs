@@ -182,6 +182,13 @@ namespace BrataRen.MergeDragons
 
                 userSavedEvent.m_eventName = i_eventDefinition.GetEventName();
                 userSavedEvent.m_timeOfEventEnd = i_liveEventRO.EndDateTimestamp;
+                userSavedEvent.m_eventProgress = 0;
+                userSavedEvent.m_hasUserStartedEvent = false;
+                userSavedEvent.m_timeOfLastFreeGacha = 0;
+                userSavedEvent.m_hasTeaserBeenShown = false;
+                userSavedEvent.m_hasEventStartedBeenShown = false;
+                userSavedEvent.m_hasUserSeenEventUpSellPopup = false;
+                userSavedEvent.m_hasUserSeenDoubleOffer = false;
                 userSavedEvent.m_eventAtlasName = i_customEventData.event_atlas_name;
                 userSavedEvent.m_eventIconName = i_customEventData.event_icon_sprite_name;
 
