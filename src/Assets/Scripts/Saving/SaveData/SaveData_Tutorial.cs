@@ -62,10 +62,13 @@ public class SaveData_Tutorial : IBinarySerialization, ISyncObject
         // format 1: Initial.
         w.Write(Format);
         {
-            w.Write(m_tipsShownBefore.Count);
-            foreach (string tip in m_tipsShownBefore)
+            w.Write(m_tipsShownBefore != null ? m_tipsShownBefore.Count : 0);
+            if (m_tipsShownBefore != null)
             {
-                w.Write(tip);
+                foreach (string tip in m_tipsShownBefore)
+                {
+                    w.Write(tip);
+                }
             }
         }
     }
