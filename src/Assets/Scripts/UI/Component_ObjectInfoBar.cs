@@ -225,6 +225,8 @@ public class Component_ObjectInfoBar : MonoBehaviour
 
         ObjectDesc.text = definition.DescriptionShort_Base;
 
+        m_activeInfoObject = null;
+        Button_Action.gameObject.SetActive(false);
         UpdateActionButtonState();
 
         TrashIcon.gameObject.SetActive(false);
