@@ -47,5 +47,14 @@ namespace MergeDragons.Tests
                 GGServices.GetDB().SetBool("asset_bundle_enabled", enabledSetting);
             }
         }
+
+        [Fact]
+        public void ABundleTheAssetMapDoesNotNameIsAnsweredWithAnError()
+        {
+            string answer = null;
+            GGServices.GetAssetBundleService().LoadAssetBundlesAsync(new System.Collections.Generic.List<string> { "no_such_bundle" }, null,
+                (bundles, error) => answer = error);
+            Assert.Equal("requested unknown bundles", answer);
+        }
     }
 }

@@ -83,7 +83,9 @@ namespace BrataRen.Framework.Services.AssetBundles
             foreach (string bundleName in bundleNames)
             {
                 // Load dependencies too
-                foreach (string depBundleName in AssetMap.GetBundleInfo(bundleName).deps)
+                AssetMapBundle bundleInfo = AssetMap.GetBundleInfo(bundleName);
+                if (bundleInfo != null)
+                foreach (string depBundleName in bundleInfo.deps)
                 {
                     if (!recursiveBundleNames.Contains(depBundleName))
                     {
