@@ -501,7 +501,8 @@ public class SaveData_LootBundle : ISyncObject
 	{
 		w.Write( Format );
         w.Write(m_lootPrefabNames);
-        w.Write(m_instanceLoot.Count);
+        w.Write(m_instanceLoot != null ? m_instanceLoot.Count : 0);
+        if (m_instanceLoot != null)
         foreach (SaveData_DrawnObject obj in m_instanceLoot)
         {
             obj.Write( w );
