@@ -82,6 +82,7 @@ public class Modal_CloudSaveVersionIncompatible : MonoBehaviour
     public void Event_ButtonPress_KeepLocalSave()
     {
         GGAnalyticsHelper.SendCloudSaveEvent("keep_current", "cloud_save_found");
+        Hide();
 
         // Offer upload options
         PopupManager.Show(new CloudSaveMismatchPopupDefinition(CloudSaveMismatchPopupDefinition.Type.LOCAL_CHOICE, mismatchData));
