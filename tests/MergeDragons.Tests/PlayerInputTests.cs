@@ -234,6 +234,22 @@ namespace MergeDragons.Tests
             }
         }
 
+        [Fact]
+        public void ASwoopTowardAPointPastTheBoardsEdgeEndsAtTheEdge()
+        {
+            try
+            {
+                LevelPlayTests.Enter(LevelPlayTests.k_Level);
+                Vector3 at = CameraManager.Camera.transform.position;
+                bool arrived = false;
+                CameraManager.Instance.SwoopTo(at.x + 1000f, at.y, () => arrived = true);
+                FrameDriver.Run(200);
+
+                Assert.True(arrived);       // its callback runs, and the camera is no longer held by it
+            }
+            finally { LevelPlayTests.Leave(); }
+        }
+
         /// One finger down on the land and moved, each frame's move handed on as a pan (a finger lifted ends it).
         static float Pan(Vector2 at)
         {

@@ -188,7 +188,10 @@ public class CameraManager : MonoBehaviour
             Vector3 p = Position;
             Vector2 next = Vector2.Lerp( new Vector2( p.x, p.y ), m_swoopTarget - m_centerOffset, m_swoopSpeed );
             Position = new Vector3( next.x, next.y, p.z );
-            if( ( next - ( m_swoopTarget - m_centerOffset ) ).magnitude < 0.01f )
+            StayInBounds();
+            Vector2 clamped = new Vector2( Position.x, Position.y );
+            bool stuck = ( clamped - next ).sqrMagnitude > 0f && ( clamped - new Vector2( p.x, p.y ) ).sqrMagnitude < 1e-8f;
+            if( stuck || ( next - ( m_swoopTarget - m_centerOffset ) ).magnitude < 0.01f )
             {
                 m_swooping = false;
                 Action done = m_swoopComplete;
