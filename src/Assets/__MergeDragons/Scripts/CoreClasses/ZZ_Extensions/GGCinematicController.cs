@@ -212,6 +212,13 @@ public class GGCinematicController : MonoBehaviour
         InputManager.IsZoomDisabled = false;
         ReturnToInitialZoom();
 
+        if (_onCinematicComplete != null)
+        {
+            System.Action onComplete = _onCinematicComplete;
+            _onCinematicComplete = null;
+            onComplete();
+        }
+
     }
 
     public void StartCustomAnimation(string id)
