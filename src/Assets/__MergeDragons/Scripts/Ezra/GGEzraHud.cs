@@ -61,6 +61,7 @@ public class GGEzraHud : MonoBehaviour
 
     void OnDisable()
     {
+        isAnimating = false;
         HideGenericBubble();
     }
 
