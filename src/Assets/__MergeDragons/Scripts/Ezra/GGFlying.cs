@@ -44,7 +44,7 @@ public class GGFlying : MonoBehaviour
                                                fromPosition.y + displacementY,
                                                animationDuration)
                                    .setEase(LeanTweenType.easeInOutQuad)
-                                   .setLoopPingPong();
+                                   .setLoopPingPong(1);
 
         yield return lTDescr.Wait();
     }
