@@ -33,7 +33,7 @@ namespace BrataRen.Framework.Services.SQLite
         {
             name = copyField.name.ToString();
             type = copyField.type;
-            switch (copyField.type)
+            switch (copyField.value == null ? SqliteFieldType.Undefined : copyField.type)
             {
                 case SqliteFieldType.String:
                     value = copyField.GetStringValue();
