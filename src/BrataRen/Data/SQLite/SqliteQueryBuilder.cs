@@ -153,7 +153,7 @@ namespace BrataRen.Framework.Services.SQLite
         {
             foreach (var expression in expressions)
             {
-                _havingTokens.Add(expression);
+                _havingTokens.Add("AND " + expression);
             }
             return this;
         }
