@@ -28,7 +28,8 @@ namespace BrataRen.Framework.Services.SQLite
             nullables = new List<string>();
             foreach (var field in copyTable.fields)
             {
-                AddField(field.name, field.type, false);
+                if (field.name != copyTable.primaryKey.name)
+                    AddField(field.name, field.type, copyTable.nullables.Contains(field.name));
             }
         }
 
