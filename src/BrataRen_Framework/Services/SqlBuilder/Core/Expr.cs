@@ -163,7 +163,7 @@ namespace BrataRen.Framework.Services.SQLite
         
         public ISubSelect<T> In()
         {
-            return new SqliteSubQueryBuilder<T>(_parent,"IN",_fieldName,_fieldAlias);
+            return new SqliteSubQueryBuilder<T>(_parent,_notToken ? "NOT IN" : "IN",_fieldName,_fieldAlias);
         }
 
 
