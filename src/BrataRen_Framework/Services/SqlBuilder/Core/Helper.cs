@@ -5,6 +5,7 @@ namespace BrataRen.Framework.Services.SQLite
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
     public static class Helper
@@ -42,7 +43,7 @@ using System.Text.RegularExpressions;
                 return (bool)(object)value ? "1" : "0";
             }
 
-            return value.ToString();
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         public static string[] ApplyLiteralList<T>(IEnumerable<T> value)
