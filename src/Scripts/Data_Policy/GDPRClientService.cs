@@ -175,7 +175,8 @@ namespace BrataRen.Framework.Services.DataPolicy
             if (applicationPauseNotifier == null)
             {
                 GameObject unityObject = GameObject.Find(APPLICATION_PAUSE_NOTIFIER_NAME) ?? new GameObject(APPLICATION_PAUSE_NOTIFIER_NAME);
-                applicationPauseNotifier = unityObject.GetComponent<ApplicationPauseNotifier>() ?? unityObject.AddComponent<ApplicationPauseNotifier>();
+                applicationPauseNotifier = unityObject.GetComponent<ApplicationPauseNotifier>();
+                if (applicationPauseNotifier == null) applicationPauseNotifier = unityObject.AddComponent<ApplicationPauseNotifier>();
             }
 
             return applicationPauseNotifier;

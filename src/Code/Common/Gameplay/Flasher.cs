@@ -16,7 +16,8 @@ public class Flasher : MonoBehaviour
         {
             return;
         }
-        Flasher flasher = obj.Root.GetComponent<Flasher>() ?? obj.Root.AddComponent<Flasher>();
+        Flasher flasher = obj.Root.GetComponent<Flasher>();
+        if( flasher == null ) flasher = obj.Root.AddComponent<Flasher>();
         flasher.Flash( Color.white, k_flashSeconds );
     }
 

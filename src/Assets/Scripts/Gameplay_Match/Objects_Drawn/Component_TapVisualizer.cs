@@ -7,7 +7,8 @@ public class Component_TapVisualizer : MonoBehaviour
 
     void Awake()
     {
-        m_owner = GetComponent<DrawnObject>() ?? GetComponentInParent<DrawnObject>();
+        m_owner = GetComponent<DrawnObject>();
+        if( m_owner == null ) m_owner = GetComponentInParent<DrawnObject>();
         if( m_owner != null )
         {
             m_owner.m_tapVisualizer = this;

@@ -362,7 +362,8 @@ public class DrawnObject : MonoBehaviour
             GuiManager.ErrorMessage( "DrawnObject.Create could not create prefab: " + prefabName );
             return null;
         }
-        DrawnObject obj = go.GetComponent<DrawnObject>() ?? go.AddComponent<DrawnObject>();
+        DrawnObject obj = go.GetComponent<DrawnObject>();
+        if( obj == null ) obj = go.AddComponent<DrawnObject>();
         if( obj.Definition == null && MatchObjectDefinition.Definitions.ContainsKey( prefabName ) )
         {
             obj.Definition = MatchObjectDefinition.Definitions[prefabName];
@@ -390,7 +391,8 @@ public class DrawnObject : MonoBehaviour
         {
             return null;
         }
-        DrawnObject obj = go.GetComponent<DrawnObject>() ?? go.AddComponent<DrawnObject>();
+        DrawnObject obj = go.GetComponent<DrawnObject>();
+        if( obj == null ) obj = go.AddComponent<DrawnObject>();
         obj.State = MatchStateID.Icon;
         if( obj.Definition == null && MatchObjectDefinition.Definitions.ContainsKey( prefabName ) )
         {
@@ -1271,7 +1273,8 @@ public class DrawnObject : MonoBehaviour
         go.transform.position = attachTo != null ? parent.position + new Vector3( 0f, yOffset, 0f )
                                                  : PositionTopCenter + new Vector3( 0f, yOffset, 0f );
         go.SetActive( showImmediately );
-        m_progressMeter = go.GetComponent<Component_ProgressMeter>() ?? go.AddComponent<Component_ProgressMeter>();
+        m_progressMeter = go.GetComponent<Component_ProgressMeter>();
+        if( m_progressMeter == null ) m_progressMeter = go.AddComponent<Component_ProgressMeter>();
         return m_progressMeter;
     }
 

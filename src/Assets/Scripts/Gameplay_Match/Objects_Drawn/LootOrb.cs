@@ -16,7 +16,8 @@ public class LootOrb : DrawnObject
         {
             return null;
         }
-        LootOrb orb = created as LootOrb ?? created.GetComponent<LootOrb>() ?? created.gameObject.AddComponent<LootOrb>();
+        LootOrb orb = created as LootOrb ?? created.GetComponent<LootOrb>();
+        if( orb == null ) orb = created.gameObject.AddComponent<LootOrb>();
         if( orb != created )
         {
             orb.Definition = created.Definition;
