@@ -44,5 +44,44 @@ namespace MergeDragons.Tests
             }
             finally { FriendsListTabTests.CloseHub(hub); }
         }
+
+        [Fact]
+        public void APlayerSearchedAfterTheSuggestionsFailedIsShown()
+        {
+            TestGame.Boot();
+            WorldMap_UIEventHandler map = WorldMap_UIEventHandler.Instance;
+            Game.Instance.Request_LoadWorldMap(false);          // the world map anew: its find friends tab never filled
+            Assert.True(TestGame.Until(() => !map && Game.GameState == GameStateID.WorldMap));
+            TestGame.Boot();
+            Assert.True(TestGame.Until(() => GGServices.GetFriendService().GetMyUserModel() != null));
+            string tag = "S4F" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var url = new Uri(Environment.GetEnvironmentVariable("MD_NAKAMA_URL"));
+            Task<ISession> other = new Client(url.Scheme, url.Host, url.Port, Environment.GetEnvironmentVariable("MD_NAKAMA_SERVER_KEY"))
+                .AuthenticateDeviceAsync("s4-" + tag, tag);
+            Assert.True(TestGame.Until(() => other.IsCompleted));
+            string cache = PlayerPrefs.GetString("__friends_cache_timestamp", "");
+            PlayerPrefs.SetString("__friends_cache_timestamp", "0");     // the suggestions asked of the server, which fails
+            TestGame.Servers.Nakama.Http.OnExchange = (request, response) => { if (request.Path.EndsWith("find_random_suggestions")) response.Status = 400; };
+
+            Component_NGUI_FriendHub hub = FriendsListTabTests.OpenHub();
+            try
+            {
+                LevelPlayTests.Click(hub, "FindFriendsTabButton");
+                var tab = hub.FindFriendsTab;
+                Assert.True(TestGame.Until(() => tab.ErrorMessage.activeSelf));
+                PlayerPrefs.SetString("__friends_cache_timestamp", DateTime.UtcNow.AddHours(4).Ticks.ToString());  // not asked again
+
+                tab.FriendTagInput.value = tag;
+                LevelPlayTests.Click(tab, "SearchButton");
+                Assert.True(TestGame.Until(() => Array.Exists(tab.ScrollView.GetComponentsInChildren<Component_NGUI_FriendScrollItem>(), r => r.User != null && r.User.Tag == tag)));
+                Assert.True(tab.SearchResultsLabel.activeSelf);
+            }
+            finally
+            {
+                TestGame.Servers.Nakama.Http.OnExchange = null;
+                FriendsListTabTests.CloseHub(hub);
+                PlayerPrefs.SetString("__friends_cache_timestamp", cache);
+            }
+        }
     }
 }

@@ -26,6 +26,8 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 	private Coroutine _displayCoroutine;
 	private Coroutine _depletedCoroutine;
 
+	private ScrollViewState _scrollViewState;
+
 	private void Awake()
 	{
 		SetScrollViewState(ScrollViewState.None);
@@ -146,6 +148,14 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 				}
 				else
 				{
+					if (InvitedFriendScrollItem == null)
+					{
+						InvitedFriendScrollItem = Instantiate(FriendScrollItemPrefab);
+						InvitedFriendScrollItem.gameObject.transform.parent = ScrollView.transform;
+						InvitedFriendScrollItem.transform.localPosition = new Vector3(0, 155, 0);
+						InvitedFriendScrollItem.transform.localScale = Vector3.one * 1.0f;
+					}
+
 					if (user.Tag == GGServices.GetFriendService().GetMyUserModel().Tag)
 					{
 						InvitedFriendScrollItem.Init(user);
@@ -259,7 +269,7 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 
 	private void CheckForFindFriendListDepleted()
 	{
-		if (_friendScrollItems.Count == 0)
+		if (_friendScrollItems.Count == 0 || _scrollViewState != ScrollViewState.Normal)
 		{
 			return;
 		}
@@ -312,6 +322,8 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 
 	private void SetScrollViewState(ScrollViewState state)
 	{
+		_scrollViewState = state;
+
 		if (state == ScrollViewState.InvitedFriend)
 		{
 			SetNormalScrollItemsActive(false);
