@@ -512,7 +512,7 @@ namespace BrataRen.MergeDragons
 				// The user has sent all his possible gifts AND his cooldown has passed.
 				// He can send new gifts
 				_giftsSent = 0; 
-				ownPlayer.GiftRecipients.Clear();
+				ownPlayer?.GiftRecipients.Clear();
 
 				if (this.giftSentDuringCooldownUserIDLocalPersistedList == null)
 				{
