@@ -66,5 +66,21 @@ namespace MergeDragons.Tests
                 Assert.Equal(5, Currencies.GetCurrencyAmount(CurrencyID.Premium));
             });
         }
+
+        [Fact]
+        public void TheEggShopOpenedAgainAfterItsGridWasClearedShowsEachItemOnce()
+        {
+            InCamp(() =>
+            {
+                Transform grid = InLevel_UIEventHandler.Instance.EggMenu_Grid.transform;
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "EggShopButton");
+                int shown = grid.childCount;
+                Component_NGUI_ShopMenu.Hide();
+                Component_NGUI_ShopMenu.ClearGrid();        // as the challenge level does once its shop tutorial is over
+
+                LevelPlayTests.Click(InLevel_UIEventHandler.Instance, "EggShopButton");
+                Assert.Equal(shown, grid.childCount);
+            });
+        }
     }
 }

@@ -335,6 +335,12 @@ public class Component_NGUI_ShopMenu
 			NGUITools.Destroy( transform.GetChild(0).gameObject );
 
 		Singleton<InLevel_UIEventHandler>.Instance.ShopMenu_Grid.repositionNow = true;
+
+		transform = Singleton<InLevel_UIEventHandler>.Instance.EggMenu_Grid.transform;
+		while ( transform.childCount > 0 )
+			NGUITools.Destroy( transform.GetChild(0).gameObject );
+
+		Singleton<InLevel_UIEventHandler>.Instance.EggMenu_Grid.repositionNow = true;
 		SceneChangeCleanup();
 	}
 }
