@@ -91,7 +91,7 @@ public class GGRotator : MonoBehaviour
 
 	private void	SetYRotation( float newDegrees )
 	{
-		transform.Rotate( m_unflippedRotation.eulerAngles.x, newDegrees, m_unflippedRotation.eulerAngles.z );
+		transform.eulerAngles	= new Vector3( m_unflippedRotation.eulerAngles.x, transform.eulerAngles.y + newDegrees, m_unflippedRotation.eulerAngles.z );
 	}
 
 

@@ -106,7 +106,7 @@ public class Component_RotatesWithMovement : MonoBehaviour {
 	}
 	
 	void SetYRotation( float newDegrees ) {
-		m_drawnObject.transform.Rotate( m_unflippedRotation.eulerAngles.x, newDegrees, m_unflippedRotation.eulerAngles.z );
+		m_drawnObject.transform.eulerAngles = new Vector3( m_unflippedRotation.eulerAngles.x, m_drawnObject.transform.eulerAngles.y + newDegrees, m_unflippedRotation.eulerAngles.z );
 	}
 
 	void LateUpdate() {	
