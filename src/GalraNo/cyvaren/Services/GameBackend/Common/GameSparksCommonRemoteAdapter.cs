@@ -38,7 +38,7 @@ namespace BrataRen.Framework.Services.GameBackend.Common {
             new GameSparks.Api.Requests.LogEventRequest().SetEventKey("getClientIP")
                 .Send((GameSparks.Api.Responses.LogEventResponse response) => {
                     if (!response.HasErrors){
-                        string callbackPayload = response.ScriptData.GetGSData("result").GetGSData("data").GetString("callbackPayload");
+                        string callbackPayload = i_callbackPayload;
                         string clientIp = response.ScriptData.GetGSData("result").GetGSData("data").GetString("clientIP");
                         i_onSuccess(callbackPayload, clientIp);
                     }
