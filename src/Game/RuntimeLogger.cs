@@ -169,6 +169,7 @@ namespace BrataRen.MergeDragons
                     }
 
                     _logThread = new Thread(WriteLogToFile);
+                    _logThread.IsBackground = true;
                     _logThread.Start();
                     Application.logMessageReceivedThreaded += AppendToLog;
                     Debug.Log(string.Format("[MD v{0} - {1:yy/MM/dd}]", Application.version, DateTime.UtcNow));
@@ -193,6 +194,7 @@ namespace BrataRen.MergeDragons
                         if (_logBuilder.Length > 0)
                         {
                             _logWriter.Write(_logBuilder.ToString());
+                            _logWriter.Flush();
                             _logBuilder.Length = 0;
                         }
                     }
