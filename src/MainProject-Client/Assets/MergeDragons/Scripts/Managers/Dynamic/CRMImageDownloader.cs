@@ -65,7 +65,7 @@ public class CRMImageDownloader
             string name = GetImageNameFromURL(url);
             SaveImageToDisk(GetImagePath(name), texture);
             AddToCache(url, texture);
-            success?.Invoke(texture);
+            success?.Invoke(textureCache[url]);
         };
 
         SceneAttachment.AttachCoroutine(DownloadImage(url, onDownload));
