@@ -92,6 +92,7 @@ namespace BrataRen.MergeDragons
 				if (bundleMap.ContainsKey(i_bundleID) && bundleStatusMap.ContainsKey(i_bundleID))
 				{
 					GGServices.GetDB().SetInt("bundlestatus/" + i_bundleID, (int)i_bundleStatus, false);
+					bundleStatusMap[i_bundleID] = i_bundleStatus;
 				}
 			}
 		}
