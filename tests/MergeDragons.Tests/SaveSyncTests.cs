@@ -145,6 +145,25 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void OldBinarySavesAreKeptWhenTheStoreFailsToWriteTheirMigration()
+        {
+            using (new TempLocalSaves())
+            {
+                GGSyncManager.SetEnabled(false); // saved as binary files, before the store
+                GGSaveLoad.SaveSettings(new SaveData_Settings { m_playerName = "Ember" });
+                GGSyncManager.SetEnabled(true);
+                var database = (BrataRen.Framework.Services.SQLite.SqliteDatabase)typeof(GGSyncManagerSQLite).GetField("_database", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GGSyncManager.Instance);
+                database.CloseConnectionImmediately(); // the store's write fails
+
+                bool? migrated = null;
+                GGSaveLoad.MigrateAllSaveFilesToSyncManager(ok => migrated = ok);
+
+                Assert.False(migrated);
+                Assert.Equal(1, GGSaveLoad.localManager.GetBinaryFileCount());
+            }
+        }
+
+        [Fact]
         public void OwnedMonstersCountAsDataOnlyWithAtLeastOneMonster()
         {
             Assert.False(SyncData_OwnedMonsters.HasData(new GGSyncObject()));

@@ -163,7 +163,7 @@ namespace BrataRen.MergeDragons
 
         public static void SaveAllSyncObjects(Dictionary<string, GGSyncObject> syncData, Action<bool> callback)
         {
-            var syncAction = new GGSyncAction(SyncType.Synchronous);
+            var syncAction = new GGSyncAction(SyncType.Asynchronous);
             foreach (var pair in syncData)
             {
                 syncAction.Add(new SyncAction_ReplaceFile(pair.Key, pair.Value));
@@ -672,9 +672,10 @@ namespace BrataRen.MergeDragons
             GGSyncManager.Instance.ClearAllData();
 
             //Save all Sync Objects
-            SaveAllSyncObjects(dataSyncObject, (bool success) => { });
+            bool restored = true;
+            SaveAllSyncObjects(dataSyncObject, (bool success) => { restored = success; });
 
-            return true;
+            return restored;
         }
         
         //Player data
