@@ -84,6 +84,21 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ALoginAskedBeforeTheSdkIsReadyLogsInOnceItIs()
+        {
+            FBStandIn.SetUser("10", "Ada");
+            typeof(FB).GetProperty("IsInitialized").SetValue(null, false);      // as at launch, before FB.Init completes
+            bool succeeded = false, failed = false;
+            facebook.Login(() => succeeded = true, readPermission => failed = true);
+            FrameDriver.Run(3);
+
+            Assert.True(succeeded);
+            Assert.False(failed);
+            Assert.True(TestGame.DB.GetBool("facebookBound", false));
+            Assert.Equal(new List<string> { "in" }, events);
+        }
+
+        [Fact]
         public void AppRequestReportsItsRecipientsOrFailsWithoutAny()
         {
             LogIn();

@@ -84,10 +84,10 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
             if (!FB.IsInitialized)
             {
                 Debug.Log("[FB] Not yet initialized. Will init again!");
-                FB.Init(OnInitComplete);
+                FB.Init(delegate { TriggerListeners(FacebookEvent.INIT_COMPLETE); Login(success, failure); });
                 return;
             }
-            new LoginWithReadPermissions(READ_PERMISSIONS, OnLoginCompleted, delegate { failure(false); });
+            new LoginWithReadPermissions(READ_PERMISSIONS, delegate { OnLoginCompleted(); if (success != null) success(); }, delegate { failure(false); });
         }
 
         public void Logout(Action success, Action failure)
@@ -125,7 +125,7 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
 
         public FBUser GetFriend(string id)
         {
-            for (int i = 0; i < _friends.Length; i++)
+            for (int i = 0; _friends != null && i < _friends.Length; i++)
             {
                 if (_friends[i].Id == id)
                 {
@@ -256,7 +256,7 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
                 if (GetDataService().GetBool(FACEBOOK_BOUND_KEY) && Application.internetReachability != NetworkReachability.NotReachable)
                 {
                     Debug.Log("[FB] Will login");
-                    Login(OnLoginCompleted, delegate (bool hasReadPerm) {
+                    Login(null, delegate (bool hasReadPerm) {
                         Debug.LogError("[FB] Facebook failed to log in. Has read permissions: " + hasReadPerm);
                         OnError();
                     });
