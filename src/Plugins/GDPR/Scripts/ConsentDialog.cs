@@ -72,9 +72,7 @@ public class ConsentDialog : MonoBehaviour, IGDPRControllerAware {
                 && (bool) options[DialogOptions.SHOW_WITH_ALLOW_DENY];
         consentStatus = options != null && options.ContainsKey(DialogOptions.CONSENT_STATUS) ? (ConsentStatus) options[DialogOptions.CONSENT_STATUS] : default(ConsentStatus);
         setConsentStatusText(consentStatus);
-        if(consentStatus == ConsentStatus.ACCEPT) {
-            consentChangeStatusButton.GetComponent<SwitchButton>().IsChecked = true;
-        }
+        consentChangeStatusButton.GetComponent<SwitchButton>().IsChecked = consentStatus == ConsentStatus.ACCEPT;
         wipConsentStatus = null;
         footerAllowDeny.SetActive(showWithAllowDenyFooter);
         footerOk.SetActive(!showWithAllowDenyFooter);
