@@ -438,20 +438,21 @@ namespace BrataRen.MergeDragons
                 listServerActions.Add(sequenceServerAction);
             }
 
+            var returnCode = ReturnCode.WaitingForResponse;
             for (var i = 0; i < listServerActions.Count; ++i)
             {
                 var serverAction = listServerActions[i];
 
                 var pushTime = Time.time;
                 var isTimeoutWarning = false;
-                _returnCode = ReturnCode.WaitingForResponse;
+                returnCode = ReturnCode.WaitingForResponse;
                 _returnResponse = string.Empty;
                 ExecuteSyncCommand(serverAction, (ResponseStatus response, ErrorStatus error) =>
                 {
-                    _returnCode = response.returnCode;
+                    returnCode = response.returnCode;
                     _returnResponse = response.response;
 
-                    if (_returnCode != ReturnCode.Success)
+                    if (returnCode != ReturnCode.Success)
                     {
                         _errorStatus = error;
                     }
@@ -459,14 +460,14 @@ namespace BrataRen.MergeDragons
 
                 if (syncType == SyncType.Synchronous)
                 {
-                    if (_returnCode != ReturnCode.Success)
+                    if (returnCode != ReturnCode.Success)
                     {
                         _updateStatus = UpdateStatus.Error;
                         break;
                     }
                 }
 
-                while (_returnCode == ReturnCode.WaitingForResponse)
+                while (returnCode == ReturnCode.WaitingForResponse)
                 {
                     if (!isTimeoutWarning)
                     {
@@ -479,7 +480,7 @@ namespace BrataRen.MergeDragons
                     }
                     else if (Time.time > pushTime + CONNECTION_TIMEOUT_ERROR)
                     {
-                        _returnCode = ReturnCode.TIMEOUT;
+                        returnCode = ReturnCode.TIMEOUT;
                         _errorStatus.code = "TIMEOUT";
                         _errorStatus.message = $"Timed out waiting for response to action: {serverAction.ActionID}";
                         break;
@@ -493,7 +494,7 @@ namespace BrataRen.MergeDragons
                     OnConnectionWarningEvent?.Invoke(false);
                 }
 
-                if (_returnCode == ReturnCode.TIMEOUT)
+                if (returnCode == ReturnCode.TIMEOUT)
                 {
                     _isConnected = false;
                     _disconnectionTime = Time.time;
@@ -523,14 +524,15 @@ namespace BrataRen.MergeDragons
                     i--;
                     Debug.LogWarning("[GGSyncManager] Trying to sync last action again...");
                 }
-                else if (_returnCode != ReturnCode.Success)
+                else if (returnCode != ReturnCode.Success)
                 {
                     _updateStatus = UpdateStatus.Error;
                     break;
                 }
             }
 
-            flushRequest?.Invoke(_returnCode == ReturnCode.Success);
+            _returnCode = returnCode;
+            flushRequest?.Invoke(returnCode == ReturnCode.Success);
         }
 
         private void ResetUpdateTimer()
