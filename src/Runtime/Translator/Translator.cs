@@ -76,18 +76,20 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
             var langData =
                 JsonConvert.DeserializeObject<Dictionary<string, string>>(dictResult["languageText"].ToString());
             string langStr = langData["language"];
+            var targetMap = phraseMap;
             if (currentSystemLanguage.ToString() != langStr)
             {
                 SwitchTranslationViaSystemLanguageString(langStr);
+                targetMap = Instance.phraseMap;
             }
             
             foreach (KeyValuePair<string, string> pair in langData)
             {
                 if (pair.Key != "language")
                 {
-                    if (phraseMap.ContainsKey(pair.Key))
+                    if (targetMap.ContainsKey(pair.Key))
                     {
-                        phraseMap[pair.Key] = pair.Value;
+                        targetMap[pair.Key] = pair.Value;
                     }
                     else
                     {
