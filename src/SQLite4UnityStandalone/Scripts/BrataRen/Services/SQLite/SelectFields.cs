@@ -287,7 +287,7 @@ namespace BrataRen.Framework.Services.SQLite
 
         private void Apply(string command, string fieldName, string fieldAlias, string asAlias)
         {
-            _tokens.Add(Helper.ApplyAsAlias(command + "(" + Helper.ApplyAsAlias(fieldName, fieldAlias) + ")", asAlias));
+            _tokens.Add(Helper.ApplyAsAlias(command + "(" + Helper.ApplyFieldAlias(fieldName, fieldAlias) + ")", asAlias));
         }
 
         public void ApplyCaseWhenThen(Type sender, string token, string asAlias)
