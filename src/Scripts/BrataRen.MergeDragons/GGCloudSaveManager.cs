@@ -163,6 +163,7 @@ namespace BrataRen.MergeDragons
             else
             {
                 Log("[CloudSave] Enabling cloud save failed! GameBackend Authentication module is not ready!");
+                callback?.Invoke();
             }
 
         }
