@@ -257,7 +257,7 @@ namespace BrataRen.MergeDragons
 			List<SavedTimer> saved = new List<SavedTimer>();
 			foreach (TimerData timer in timers.Values)
 			{
-				saved.Add(new SavedTimer { ID = timer.ID, ActivationTime = timer.ActivationTime.ToUniversalTime(), Duration = timer.Duration, RemainingTime = timer.RemainingTime, Status = timer.Status, RemoteSyncFlag = timer.RemoteSyncFlag, StoppedByCall = stoppedByCall.Contains(timer.ID) });
+				saved.Add(new SavedTimer { ID = timer.ID, ActivationTime = timer.ActivationTime.Kind == DateTimeKind.Local ? timer.ActivationTime.ToUniversalTime() : timer.ActivationTime, Duration = timer.Duration, RemainingTime = timer.RemainingTime, Status = timer.Status, RemoteSyncFlag = timer.RemoteSyncFlag, StoppedByCall = stoppedByCall.Contains(timer.ID) });
 			}
 			persistencyService.SetString(KEY_TIMERS, JsonConvert.SerializeObject(saved), true);
 		}
