@@ -200,6 +200,28 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void EnterCodeWithTheEmailAlreadyVerifiedShowsSuccess()
+        {
+            Returning(ConsentStatus.ACCEPT);
+            Launch();
+            const string email = "verified@player.com";
+            Canvas.ShowDialog(Dialog.ShowMyData);
+            Enter("showMyDataDialog/emailInputField", email);
+            Press("showMyDataDialog/submitButton");
+            Assert.True(Shows(Dialog.Confirmation));
+            Enter("confirmationDialog/codeInputField", TestGame.Servers.Studio.Gdpr.VerificationCodeSentTo(email));
+            Press("confirmationDialog/submitButton");
+            Assert.True(Shows(Dialog.Success));
+            Press("successDialog/okButton");
+
+            Canvas.ShowDialog(Dialog.ShowMyData);
+            Press("showMyDataDialog/enterCodeButton");
+
+            Assert.True(ServiceBoot.RunUntil(() => Canvas.CurrentDialogType == Dialog.Success || Canvas.CurrentDialogType == Dialog.Confirmation));
+            Assert.Equal(Dialog.Success, Canvas.CurrentDialogType);
+        }
+
+        [Fact]
         public void DeleteMyDataAsksTwiceThenTheServerAndTheDeviceForgetThePlayer()
         {
             // The game quits 10 s after a deletion (a delayed call on the SceneAttachment host): this test's delayed

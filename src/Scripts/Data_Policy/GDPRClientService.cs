@@ -335,7 +335,8 @@ namespace BrataRen.Framework.Services.DataPolicy
         #region Internal Management
         private void completeProcess()
         {
-            this.dialogController.OnQueueCompleted -= completeProcess;
+            if (this.dialogController != null)
+                this.dialogController.OnQueueCompleted -= completeProcess;
 
             // Check any network problems
             if (isInternetReachable())
@@ -641,6 +642,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                         {
                             dialogController.ShowDialog(GDPRDialogController.DialogType.Success);
                             dialogController.HideLoading();
+                            return;
                         }
 
                         dialogController.ShowDialog(GDPRDialogController.DialogType.Confirmation, new Dictionary<DialogOptions, object>
