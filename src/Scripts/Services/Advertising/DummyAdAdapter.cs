@@ -147,7 +147,7 @@ namespace BrataRen.Framework.Services.Advertising
         void FireListeners(AdEvent eventType, AdEventData eventData)
         {
             while (_oneTimeListeners[eventType].Count > 0) _oneTimeListeners[eventType].Dequeue().Invoke(eventType, eventData);
-            foreach (Action<AdEvent, AdEventData> action in _listeners[eventType])
+            foreach (Action<AdEvent, AdEventData> action in _listeners[eventType].ToArray())
                 action.Invoke(eventType, eventData);
         }
 

@@ -1047,7 +1047,7 @@ namespace BrataRen.Framework.Services.Advertising
                 _oneTimeListeners[eventType].Dequeue().Invoke(eventType, eventData);
             }
 
-            foreach (var action in _listeners[eventType])
+            foreach (var action in _listeners[eventType].ToArray())
             {
                 action.Invoke(eventType, eventData);
             }
