@@ -226,6 +226,7 @@ public class GoalManager : Singleton<GoalManager>
         if (goalIndex < 0 || goalIndex >= Game.Instance.CurrentLevel.Data.ActiveStarGoals.Count)
         {
             GuiManager.ErrorMessage("Trying to set data for goals in the UI, but the index is out of bounds for the number of star goals that are active. Index: " + goalIndex);
+            return false;
         }
 
         return true;
