@@ -81,5 +81,25 @@ namespace MergeDragons.Tests
                 LevelPlayTests.TakeDownNew(before);                         // (the flowers and the rewards)
             });
         }
+
+        [Fact]
+        public void ACompletedQuestIsNotDrawnAgainTheSameDay()
+        {
+            InCampWithKala(() =>
+            {
+                DailyQuestManager quest = Game.Instance.DailyQuestManager;
+                DrawnObject[] before = LevelPlayTests.OnBoard();
+                for (int i = 0; i < quest.GetRequestItemCount(); i++) DrawnObject.CreateInFreeCell("LifeFlower_2");
+                Assert.True(TestGame.Until(() => quest.GetCountOfRequestedItemAvailableInCamp() >= quest.GetRequestItemCount()));
+                quest.CollectAvailableItemsFromCamp();
+                quest.CompleteQuest();
+
+                quest.OnEnterCamp(false);                                   // the camp entered again the same day
+
+                Assert.False(quest.HasQuest());
+                before.Single(o => o.Definition.PrefabName == "Kala_Ship").DestroyDrawnObject();
+                LevelPlayTests.TakeDownNew(before);
+            });
+        }
     }
 }

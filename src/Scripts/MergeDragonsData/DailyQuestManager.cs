@@ -104,7 +104,7 @@ namespace BrataRen.MergeDragons
                 m_dailyQuest.isEnabled = true;
             if (!m_dailyQuest.isEnabled) return;
 
-            if (Active == null || GetTimeRemaining() <= TimeSpan.Zero)
+            if (GetTimeRemaining() <= TimeSpan.Zero)
             {
                 StartNewQuest();
                 Component_NGUI_TimedShopMenu.GenerateItemsForSmartTimedShop();
