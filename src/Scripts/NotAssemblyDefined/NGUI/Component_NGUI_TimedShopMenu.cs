@@ -271,6 +271,10 @@ public class Component_NGUI_TimedShopMenu
                 break;
             }
         }
+        if (tempChosenOne == null && tempItems.Count > 0)
+        {
+            tempChosenOne = tempItems[tempItems.Count - 1];
+        }
 
         // Check for loot id
         if (tempChosenOne.LootId != null)
