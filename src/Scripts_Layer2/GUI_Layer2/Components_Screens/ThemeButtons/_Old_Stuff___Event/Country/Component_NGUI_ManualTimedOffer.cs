@@ -17,7 +17,8 @@ public class Component_NGUI_ManualTimedOffer : MonoBehaviour
 
     public void Init()
     {
-        StartCoroutine(PeriodicallyCheckForBundles());
+        MonoBehaviour host = transform.parent != null ? transform.parent.GetComponentInParent<MonoBehaviour>() : null;
+        (host != null ? host : this).StartCoroutine(PeriodicallyCheckForBundles());
     }
 
     private IEnumerator PeriodicallyCheckForBundles()
