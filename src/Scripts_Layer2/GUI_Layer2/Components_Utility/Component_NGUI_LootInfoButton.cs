@@ -244,7 +244,7 @@ public class Component_NGUI_LootInfoButton : MonoBehaviour
         foreach (var pair in loot.GetAllLootPairs())
         {
             var probability = pair.DropChanceModifiedByABTest * invertedProbabilitySoFar * baseProbability;
-            invertedProbabilitySoFar *= 1 - probability;
+            invertedProbabilitySoFar *= 1 - pair.DropChanceModifiedByABTest;
 
             if (pair.m_subLootTable != null)
             {
