@@ -76,7 +76,14 @@ namespace BrataRen.MergeDragons
             var query = new SqliteQuery(DB_TABLE_NAME);
             var result = _database.QueryTable(query);
 
-            if (result == null || result.rows.Count == 0)
+            if (result == null)
+            {
+                Debug.LogError("[GGSyncManager] LOAD GAME STATE: query failed!");
+                callback(false);
+                return;
+            }
+
+            if (result.rows.Count == 0)
             {
                 Debug.LogWarning("[GGSyncManager] LOAD GAME STATE: no data found in database! Is this a new user?");
                 LoadNewUserGameState(callback);
