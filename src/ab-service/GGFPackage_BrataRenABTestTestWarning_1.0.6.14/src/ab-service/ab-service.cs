@@ -260,6 +260,8 @@ namespace BrataRen.Framework.Services.ABTest
                                 this.abTestUserData.currentInstance.TestInstanceStatus = i_response.TestData.TestInstanceStatus;
                                 this.persistLocalCurrentABTestInstanceData();
 
+                                this.runCurrentTestClientImplementationRegisterSuccess(this.abTestUserData.currentInstance);
+
                                 this.setABTestDataToAnalyticsPayload();
 
                                 this.finishWithSuccess();
