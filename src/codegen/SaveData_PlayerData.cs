@@ -328,7 +328,7 @@ public class SaveData_PlayerData : BrataRen.MergeDragons.IBinarySerialization, B
 		}
 		else
 		{
-			victoryChestsInventory = null;
+			victoryChestsInventory = new List<SaveData_VictoryChest>();
 		}
 
 
@@ -393,7 +393,7 @@ public class SaveData_PlayerData : BrataRen.MergeDragons.IBinarySerialization, B
 		w.Write(m_premium);
 		w.Write(m_energy);
 
-		m_saveDataNextEnergyTimestamp.Write(w);
+		(m_saveDataNextEnergyTimestamp ?? new SaveData_TimeStamp()).Write(w);
 
 		w.Write(m_earnedAdditionalConcurrentHarvesters);
 
@@ -487,11 +487,11 @@ public class SaveData_PlayerData : BrataRen.MergeDragons.IBinarySerialization, B
 
 		w.Write(m_socialDragonClaimed);
 		w.Write(m_invitesSent);
-		m_inviteResetTimestamp.Write(w);
+		(m_inviteResetTimestamp ?? new SaveData_TimeStamp()).Write(w);
 		w.Write(m_giftsSent);
-		m_giftResetTimestamp.Write(w);
+		(m_giftResetTimestamp ?? new SaveData_TimeStamp()).Write(w);
 
-		m_findFriendsResetTimestamp.Write(w);
+		(m_findFriendsResetTimestamp ?? new SaveData_TimeStamp()).Write(w);
 		w.Write(m_cachedFindFriendsIds.Count);
 		foreach (var fa in m_cachedFindFriendsIds)
 		{
