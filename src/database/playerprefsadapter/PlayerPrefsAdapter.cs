@@ -454,6 +454,17 @@ namespace BrataRen.Framework.Services.Database
 
     public void DeleteAll()
     {
+      foreach (object storedKey in GetKeys())
+      {
+        if (storedKey != null)
+        {
+          PlayerPrefs.DeleteKey(_prefix + ConvertObjectToString(storedKey));
+        }
+      }
+      foreach (string storageKey in KEYSTORAGE_KEYS.Values)
+      {
+        PlayerPrefs.DeleteKey(_prefix + storageKey);
+      }
       keys.Clear();
       keys[typeof(int)] = new List<string>();
       keys[typeof(long)] = new List<string>();
@@ -461,7 +472,6 @@ namespace BrataRen.Framework.Services.Database
       keys[typeof(string)] = new List<string>();
       keys[typeof(bool)] = new List<string>();
       _typeLookupTable = new Dictionary<string, Type>();
-      PlayerPrefs.DeleteAll();
     }
 
     public bool HasKey(object key)
