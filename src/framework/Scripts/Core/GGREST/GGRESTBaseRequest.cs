@@ -32,6 +32,11 @@ namespace BrataRen.Framework.Core {
 
 		protected GGRESTBaseRequest(string i_appID, string i_appVersion, string i_userID, string i_platform, string i_segments) {
 			RequestTimestamp = TimeUtils.GetEpochTimestamp();
+			AppID = i_appID;
+			AppVersion = i_appVersion;
+			UserID = i_userID;
+			Platform = i_platform;
+			Segments = i_segments;
 		}
 
 		public virtual bool Validate() => (!string.IsNullOrEmpty(AppID) && !string.IsNullOrEmpty(AppVersion) && !string.IsNullOrEmpty(UserID)
