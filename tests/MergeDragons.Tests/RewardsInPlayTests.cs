@@ -81,6 +81,30 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void AJeweledEggTappedWithTheBankFullBouncesOffItsButton()
+        {
+            GGEggBankManager.CollectedEggs.Clear();
+            try
+            {
+                InCamp(before =>
+                {
+                    for (int i = 0; i < 6; i++) GGEggBankManager.AddEgg(true);
+                    DrawnObject egg = DrawnObject.CreateInFreeCell("JeweledEggNormal");
+                    FrameDriver.Run(2);
+                    var errors = new LoggedErrors();
+                    using (errors)
+                    {
+                        egg.Tapped();
+                        FrameDriver.Run(120);
+                    }
+                    Assert.Empty(errors.Messages);
+                    Assert.Equal(6, GGEggBankManager.GetCollectedEggsCount());
+                });
+            }
+            finally { GGEggBankManager.CollectedEggs.Clear(); }
+        }
+
+        [Fact]
         public void TheCampsTempleIsUpgradedForItsGems()
         {
             int gems = Currencies.CurrencyAmounts[CurrencyID.Premium];
