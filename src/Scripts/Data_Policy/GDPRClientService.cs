@@ -175,7 +175,8 @@ namespace BrataRen.Framework.Services.DataPolicy
             if (applicationPauseNotifier == null)
             {
                 GameObject unityObject = GameObject.Find(APPLICATION_PAUSE_NOTIFIER_NAME) ?? new GameObject(APPLICATION_PAUSE_NOTIFIER_NAME);
-                applicationPauseNotifier = unityObject.GetComponent<ApplicationPauseNotifier>() ?? unityObject.AddComponent<ApplicationPauseNotifier>();
+                applicationPauseNotifier = unityObject.GetComponent<ApplicationPauseNotifier>();
+                if (applicationPauseNotifier == null) applicationPauseNotifier = unityObject.AddComponent<ApplicationPauseNotifier>();
             }
 
             return applicationPauseNotifier;
@@ -334,7 +335,8 @@ namespace BrataRen.Framework.Services.DataPolicy
         #region Internal Management
         private void completeProcess()
         {
-            this.dialogController.OnQueueCompleted -= completeProcess;
+            if (this.dialogController != null)
+                this.dialogController.OnQueueCompleted -= completeProcess;
 
             // Check any network problems
             if (isInternetReachable())
@@ -640,6 +642,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                         {
                             dialogController.ShowDialog(GDPRDialogController.DialogType.Success);
                             dialogController.HideLoading();
+                            return;
                         }
 
                         dialogController.ShowDialog(GDPRDialogController.DialogType.Confirmation, new Dictionary<DialogOptions, object>
