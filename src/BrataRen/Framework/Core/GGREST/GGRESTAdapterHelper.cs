@@ -32,13 +32,7 @@ namespace BrataRen.Framework.Core.GGREST {
 					return;
 				}
 
-				RESPONSE_TYPE response = default(RESPONSE_TYPE);
-				try {
-					response = JsonConvert.DeserializeObject<RESPONSE_TYPE>(i_responseAsText);
-				}
-				catch(JsonException) {
-					response = default(RESPONSE_TYPE);
-				}
+				RESPONSE_TYPE response = GGRESTUtils.TryDeserialize<RESPONSE_TYPE>(i_responseAsText);
 				if(!validateAPIResponse(response, i_adapterConfig.SharedS)) {
 					//In this case the response is not an error response but a successfulresponse type.
 					//If the validation is not passed is like the header validation has failed so this request won't succeed.

@@ -59,7 +59,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 AcceptToSRESTResponse ToSAcceptedResponse =
-                    tryDeserialize<AcceptToSRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<AcceptToSRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ToSAcceptedResponse,
                     responseAsText);
@@ -97,7 +97,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 AcceptConsentRESTResponse AcceptConsentResponse =
-                    tryDeserialize<AcceptConsentRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<AcceptConsentRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, AcceptConsentResponse,
                     responseAsText);
@@ -135,7 +135,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 DenyConsentRESTResponse DenyConsentResponse =
-                    tryDeserialize<DenyConsentRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<DenyConsentRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, DenyConsentResponse,
                     responseAsText);
@@ -173,7 +173,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 ShowPersonalDataRequestRESTResponse ShowPersonalDataResponse =
-                    tryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ShowPersonalDataResponse,
                     responseAsText);
@@ -211,7 +211,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 ShowPersonalDataRequestRESTResponse ShowPersonalDataResponse =
-                    tryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ShowPersonalDataResponse,
                     responseAsText);
@@ -249,7 +249,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 ShowPersonalDataRequestRESTResponse ShowPersonalDataResponse =
-                    tryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<ShowPersonalDataRequestRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, ShowPersonalDataResponse,
                     responseAsText);
@@ -289,7 +289,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 GetTextRESTResponse textResponse =
-                    tryDeserialize<GetTextRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<GetTextRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, textResponse,
                     responseAsText);
@@ -329,7 +329,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 GetLanguageContentRESTResponse languageContentResponse =
-                    tryDeserialize<GetLanguageContentRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<GetLanguageContentRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, languageContentResponse,
                     responseAsText, true);
@@ -367,7 +367,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
 
                 GetUserDataRESTResponse getUserDataResponse =
-                    tryDeserialize<GetUserDataRESTResponse>(responseAsText);
+                    GGRESTUtils.TryDeserialize<GetUserDataRESTResponse>(responseAsText);
                 // handle regular response
                 processSuccessAPIResponse(i_successResponseHandler, i_errorResponseHandler, getUserDataResponse,
                     responseAsText);
@@ -495,18 +495,6 @@ namespace BrataRen.Framework.Services.DataPolicy
             else
             {
                 i_errorResponseHandler.Invoke(GGRESTUtils.CreateGenericResponseParseError(i_responseAsText), i_responseAsText);
-            }
-        }
-
-        static T tryDeserialize<T>(string i_text)
-        {
-            try
-            {
-                return JsonConvert.DeserializeObject<T>(i_text);
-            }
-            catch (JsonException)
-            {
-                return default(T);
             }
         }
 

@@ -37,6 +37,15 @@ namespace BrataRen.Framework.Core {
 			return errorResponse;
 		}
 
+		public static T TryDeserialize<T>(string i_responseText) {
+			try {
+				return JsonConvert.DeserializeObject<T>(i_responseText);
+			}
+			catch(JsonException) {
+				return default(T);
+			}
+		}
+
 		public static GGRESTErrorResponse CreateGenericResponseParseError(string i_responseText) {
 			GGRESTErrorResponse errorResponse = new GGRESTErrorResponse {
 				Header = null,

@@ -59,7 +59,7 @@ namespace BrataRen.Framework.Services.CRMService
                 }
                 else
                 {
-                    RedeemCodeRESTResponse response = tryDeserialize<RedeemCodeRESTResponse>(i_responseAsText);
+                    RedeemCodeRESTResponse response = GGRESTUtils.TryDeserialize<RedeemCodeRESTResponse>(i_responseAsText);
                     if (!validateCRMAPIResponse(response, sharedS))
                     {
                         i_errorResponseHandler(GGRESTUtils.CreateGenericResponseParseError(i_responseAsText), i_responseAsText);
@@ -111,7 +111,7 @@ namespace BrataRen.Framework.Services.CRMService
                 }
                 else
                 {
-                    RedeemGiftRESTResponse response = tryDeserialize<RedeemGiftRESTResponse>(i_responseAsText);
+                    RedeemGiftRESTResponse response = GGRESTUtils.TryDeserialize<RedeemGiftRESTResponse>(i_responseAsText);
                     if (!validateCRMAPIResponse(response, sharedS))
                     {
                         i_errorResponseHandler(GGRESTUtils.CreateGenericResponseParseError(i_responseAsText), i_responseAsText);
@@ -165,7 +165,7 @@ namespace BrataRen.Framework.Services.CRMService
                 }
                 else
                 {
-                    FetchUserSegmentsRESTResponse response = tryDeserialize<FetchUserSegmentsRESTResponse>(i_responseAsText);
+                    FetchUserSegmentsRESTResponse response = GGRESTUtils.TryDeserialize<FetchUserSegmentsRESTResponse>(i_responseAsText);
                     if (!validateCRMAPIResponse(response, sharedS))
                     {
                         i_errorResponseHandler(GGRESTUtils.CreateGenericResponseParseError(i_responseAsText), i_responseAsText);
@@ -219,7 +219,7 @@ namespace BrataRen.Framework.Services.CRMService
                 }
                 else
                 {
-                    GetUserAttributesRESTResponse response = tryDeserialize<GetUserAttributesRESTResponse>(i_responseAsText);
+                    GetUserAttributesRESTResponse response = GGRESTUtils.TryDeserialize<GetUserAttributesRESTResponse>(i_responseAsText);
                     if (!validateCRMAPIResponse(response, sharedS))
                     {
                         i_errorResponseHandler(GGRESTUtils.CreateGenericResponseParseError(i_responseAsText), i_responseAsText);
@@ -261,18 +261,6 @@ namespace BrataRen.Framework.Services.CRMService
             }
 
             return responseValid;
-        }
-
-        private static T tryDeserialize<T>(string i_text)
-        {
-            try
-            {
-                return JsonConvert.DeserializeObject<T>(i_text);
-            }
-            catch (JsonException)
-            {
-                return default(T);
-            }
         }
 
         #region Private Methods
