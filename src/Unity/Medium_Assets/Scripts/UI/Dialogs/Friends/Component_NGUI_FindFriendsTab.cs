@@ -87,14 +87,19 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 			}
 		}
 
-		InvitedFriendScrollItem = Instantiate(FriendScrollItemPrefab);
-		InvitedFriendScrollItem.gameObject.transform.parent = ScrollView.transform;
-		InvitedFriendScrollItem.transform.localPosition = new Vector3(0, 155, 0);
-		InvitedFriendScrollItem.transform.localScale = Vector3.one * 1.0f;
+		CreateInvitedFriendScrollItem();
 		InvitedFriendScrollItem.gameObject.SetActive(false);
 
 		LayoutScrollItems();
 		SetRefreshTime();
+	}
+
+	private void CreateInvitedFriendScrollItem()
+	{
+		InvitedFriendScrollItem = Instantiate(FriendScrollItemPrefab);
+		InvitedFriendScrollItem.gameObject.transform.parent = ScrollView.transform;
+		InvitedFriendScrollItem.transform.localPosition = new Vector3(0, 155, 0);
+		InvitedFriendScrollItem.transform.localScale = Vector3.one * 1.0f;
 	}
 
 	private void LayoutScrollItems(bool tweenIntoPosition = false)
@@ -150,10 +155,7 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 				{
 					if (InvitedFriendScrollItem == null)
 					{
-						InvitedFriendScrollItem = Instantiate(FriendScrollItemPrefab);
-						InvitedFriendScrollItem.gameObject.transform.parent = ScrollView.transform;
-						InvitedFriendScrollItem.transform.localPosition = new Vector3(0, 155, 0);
-						InvitedFriendScrollItem.transform.localScale = Vector3.one * 1.0f;
+						CreateInvitedFriendScrollItem();
 					}
 
 					if (user.Tag == GGServices.GetFriendService().GetMyUserModel().Tag)
