@@ -71,14 +71,33 @@ namespace MergeDragons.Tests
         [Fact]
         public void ARedeemAnswerWithABadHeaderShowsTheError()
         {
-            TestGame.Boot();
-            int before = Currencies.Stone;
             // The CRM's answer to this code altered on its way: its check value no longer matches.
-            TestGame.Servers.Studio.Http.OnExchange = (request, response) =>
+            RedeemShowsTheErrorWhenTheAnswerIs((request, response) =>
             {
                 if (request.Path.EndsWith("/v1/redeem/code"))
                     response.Body = System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetString(response.Body).Replace("\"header\":\"", "\"header\":\"x"));
-            };
+            });
+        }
+
+        [Fact]
+        public void ARedeemAnswerThatIsNotJsonShowsTheError()
+        {
+            // A proxy on the way answers the redeem with a page of its own, under a success status.
+            RedeemShowsTheErrorWhenTheAnswerIs((request, response) =>
+            {
+                if (!request.Path.EndsWith("/v1/redeem/code")) return;
+                response.Status = 200;
+                response.Body = System.Text.Encoding.UTF8.GetBytes("<html>Service Unavailable</html>");
+            });
+        }
+
+        /// The code STONES50 redeemed in the world map's popup, the CRM's answer changed on its way: the popup shows
+        /// the failure and no stones are given.
+        static void RedeemShowsTheErrorWhenTheAnswerIs(System.Action<HttpRequestData, HttpResponseData> change)
+        {
+            TestGame.Boot();
+            int before = Currencies.Stone;
+            TestGame.Servers.Studio.Http.OnExchange = change;
             Modal_CRMCodeRedeemPopup popup = WorldMap_UIEventHandler.Instance.ModalCRMCodeRedeem;
             try
             {
@@ -89,34 +108,6 @@ namespace MergeDragons.Tests
 
                 Assert.Equal(I2.Loc.ScriptLocalization.Script.Dialog_Purchase_Fail_Title, popup.StatusLabel.text);
                 Assert.Equal(before, Currencies.Stone);
-            }
-            finally
-            {
-                TestGame.Servers.Studio.Http.OnExchange = null;
-                UICamera.Notify(popup.CloseButton.gameObject, "OnClick", null);
-            }
-        }
-
-        [Fact]
-        public void ARedeemAnswerThatIsNotJsonShowsTheError()
-        {
-            TestGame.Boot();
-            // A proxy on the way answers the redeem with a page of its own, under a success status.
-            TestGame.Servers.Studio.Http.OnExchange = (request, response) =>
-            {
-                if (!request.Path.EndsWith("/v1/redeem/code")) return;
-                response.Status = 200;
-                response.Body = System.Text.Encoding.UTF8.GetBytes("<html>Service Unavailable</html>");
-            };
-            Modal_CRMCodeRedeemPopup popup = WorldMap_UIEventHandler.Instance.ModalCRMCodeRedeem;
-            try
-            {
-                WorldMap_UIEventHandler.Instance.ShowCRMCodeRedeemPopup();
-                popup.CodeInputField.value = "STONES50";
-                UICamera.Notify(popup.OKButton.gameObject, "OnClick", null);
-                Assert.True(TestGame.Until(() => popup.StatusLabel.gameObject.activeSelf));
-
-                Assert.Equal(I2.Loc.ScriptLocalization.Script.Dialog_Purchase_Fail_Title, popup.StatusLabel.text);
             }
             finally
             {

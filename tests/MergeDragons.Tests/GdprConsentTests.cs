@@ -90,6 +90,18 @@ namespace MergeDragons.Tests
             return ServiceBoot.RunUntil(() => Canvas.CurrentDialogType == dialog);
         }
 
+        /// The email entered in the show-my-data dialog, then the code the server mailed to it: the success dialog, closed by its button.
+        void VerifyEmail(string email)
+        {
+            Enter("showMyDataDialog/emailInputField", email);
+            Press("showMyDataDialog/submitButton");
+            Assert.True(Shows(Dialog.Confirmation));
+            Enter("confirmationDialog/codeInputField", TestGame.Servers.Studio.Gdpr.VerificationCodeSentTo(email));
+            Press("confirmationDialog/submitButton");
+            Assert.True(Shows(Dialog.Success));
+            Press("successDialog/okButton");
+        }
+
         bool Synced()
         {
             return ServiceBoot.RunUntil(() => m_DB.GetBool("consent_status_synced", false) && m_DB.GetBool("terms_of_services_status_synced", false));
@@ -185,13 +197,7 @@ namespace MergeDragons.Tests
             Assert.True(m_Service.ShowPrivacyPolicySettings());
             Press("privacySettingsDialog/showMyDataButton");
             Assert.True(Shows(Dialog.ShowMyData));
-            Enter("showMyDataDialog/emailInputField", email);
-            Press("showMyDataDialog/submitButton");
-            Assert.True(Shows(Dialog.Confirmation));
-            Enter("confirmationDialog/codeInputField", TestGame.Servers.Studio.Gdpr.VerificationCodeSentTo(email));
-            Press("confirmationDialog/submitButton");
-            Assert.True(Shows(Dialog.Success));
-            Press("successDialog/okButton");
+            VerifyEmail(email);
 
             Assert.False(Canvas.gameObject.activeSelf);
             Dictionary<string, object> server = ServerUserData();
@@ -206,13 +212,7 @@ namespace MergeDragons.Tests
             Launch();
             const string email = "verified@player.com";
             Canvas.ShowDialog(Dialog.ShowMyData);
-            Enter("showMyDataDialog/emailInputField", email);
-            Press("showMyDataDialog/submitButton");
-            Assert.True(Shows(Dialog.Confirmation));
-            Enter("confirmationDialog/codeInputField", TestGame.Servers.Studio.Gdpr.VerificationCodeSentTo(email));
-            Press("confirmationDialog/submitButton");
-            Assert.True(Shows(Dialog.Success));
-            Press("successDialog/okButton");
+            VerifyEmail(email);
 
             Canvas.ShowDialog(Dialog.ShowMyData);
             Press("showMyDataDialog/enterCodeButton");
