@@ -152,7 +152,14 @@ public class LevelDataManager
 		string bestHomeId = "MonsterHouse_1";
 		if (Game.InAHomeArea || Game.GameState == GameStateID.InLevel)
 		{
-			return GetIdOfBestHome();
+			foreach (Component_MonsterHome home in Component_MonsterHome.GetAllMonsterHomes() ?? new List<Component_MonsterHome>())
+			{
+				if (home.m_drawnObject.Definition.ItemLevel > MatchObjectDefinition.Definitions[bestHomeId].ItemLevel)
+				{
+					bestHomeId = home.m_drawnObject.Definition.PrefabName;
+				}
+			}
+			return bestHomeId;
 		}
 		foreach (LevelData level in LevelData.Values)
 		{

@@ -47,6 +47,16 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheCampsBestHomeIsOnItsBoardAndGivesThatHomesSleepDiscount()
+        {
+            WithAHome(home =>
+            {
+                Assert.Equal("MonsterHouse_1", LevelDataManager.GetIdOfBestHome());
+                Assert.Equal((int)MatchObjectDefinition.Definitions["MonsterHouse_1"].FloatRegister3, LevelDataManager.GetBestHomeDiscount());
+            });
+        }
+
+        [Fact]
         public void ATiredDragonGoesHomeAndSleepsUntilItsSleepIsDone()
         {
             WithAHome(home =>
