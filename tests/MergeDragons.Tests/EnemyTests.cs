@@ -134,6 +134,24 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void ALevelLeftBeforeItsDirectorIsSetUpIsSavedAndPlaysOnWhenEnteredAgain()
+        {
+            try
+            {
+                LevelPlayTests.Enter(k_Level);                          // left in its first frames
+                Game.Instance.Request_LoadWorldMap();
+                Assert.True(TestGame.Until(() => Game.GameState == GameStateID.WorldMap));
+                Assert.True(Level.LevelSaveFileExists(k_Level));
+
+                Enter();
+                ConsoleCommands.SpawnNextEnemy();
+                Seconds(1.5f);
+                Assert.Equal(1, EnemyDirector.Instance.GetSaveDataObject().m_totalSpawned_Normal);
+            }
+            finally { Leave(); }
+        }
+
+        [Fact]
         public void EnemiesOffTakesTheZomblinsAndTheirSpawnsAwayUntilEnemiesOn()
         {
             try

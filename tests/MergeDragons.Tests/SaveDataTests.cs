@@ -71,6 +71,14 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void AnEnemyDirectorRecordWithoutItsTimersSurvivesTheBinaryForm()
+        {
+            var director = new SaveData_EnemyDirector { m_totalSpawned_Normal = 2 };     // as a director not yet set up saves
+            var fromBinary = new SaveData_EnemyDirector(WrittenBy(director.Write));
+            Assert.Equal(2, fromBinary.m_totalSpawned_Normal);
+        }
+
+        [Fact]
         public void ChallengeGoalAndFogMapRecordsSurviveTheSyncForm()
         {
             var challenge = new SaveData_Event_Challenge { m_leaderboardKey = "brawl_1", m_hasPlayerEnteredEvent = true, m_timeOfEventEnd = 1893456000L, m_rawJson = "{}", m_cumulativeScore = 950 };

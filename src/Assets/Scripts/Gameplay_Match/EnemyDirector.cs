@@ -282,16 +282,16 @@ public class EnemyDirector : Singleton<EnemyDirector>
         saveData.m_numSpawnedThisInterval = m_numSpawnedThisInterval;
         saveData.m_onslaughtWave = m_onslaughtWave;
         saveData.m_numToSpawnThisOnslaught = m_numToSpawnThisOnslaught;
-        saveData.m_onslaughtTimeRange = m_onslaughtTimeRange.GetSaveDataObject();
-        saveData.m_spawnTimer = m_spawnTimer.GetSaveDataObject();
-        saveData.m_onslaughtTimer = m_onslaughtTimer.GetSaveDataObject();
-        saveData.m_onslaughtRapidSpawnTimer = m_onslaughtRapidSpawnTimer.GetSaveDataObject();
+        saveData.m_onslaughtTimeRange = m_onslaughtTimeRange?.GetSaveDataObject();
+        saveData.m_spawnTimer = m_spawnTimer?.GetSaveDataObject();
+        saveData.m_onslaughtTimer = m_onslaughtTimer?.GetSaveDataObject();
+        saveData.m_onslaughtRapidSpawnTimer = m_onslaughtRapidSpawnTimer?.GetSaveDataObject();
         saveData.m_initialSpawnPointItemLevelTotal = m_initialSpawnPointItemLevelTotal;
         return saveData;
     }
     public void InitFromSaveData(SaveData_EnemyDirector data)
     {
-        m_loadedFromSave = true;
+        m_loadedFromSave = data.m_spawnTimer != null; // (none when saved before its setup, which then runs as for a new level)
         m_spawnState = data.m_spawnState;
         m_onslaughtState = data.m_onslaughtState;
         m_normalSpawnIntervalSeconds = data.m_normalSpawnIntervalSeconds;
@@ -301,7 +301,7 @@ public class EnemyDirector : Singleton<EnemyDirector>
         m_numSpawnedThisInterval = data.m_numSpawnedThisInterval;
         m_onslaughtWave = data.m_onslaughtWave;
         m_numToSpawnThisOnslaught = data.m_numToSpawnThisOnslaught;
-        m_onslaughtTimeRange = new RangeF(data.m_onslaughtTimeRange);
+        m_onslaughtTimeRange = data.m_onslaughtTimeRange == null ? null : new RangeF(data.m_onslaughtTimeRange);
         m_spawnTimer = new Timer(data.m_spawnTimer);
         m_onslaughtTimer = new Timer(data.m_onslaughtTimer);
         m_onslaughtRapidSpawnTimer = new Timer(data.m_onslaughtRapidSpawnTimer);

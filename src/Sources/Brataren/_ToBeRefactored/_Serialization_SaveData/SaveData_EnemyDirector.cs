@@ -93,10 +93,10 @@ public class SaveData_EnemyDirector : BrataRen.MergeDragons.ISyncObject
         w.Write(m_numSpawnedThisInterval);
         w.Write(m_onslaughtWave);
         w.Write(m_numToSpawnThisOnslaught);
-        m_onslaughtTimeRange.Write(w);
-        m_spawnTimer.Write(w);
-        m_onslaughtTimer.Write(w);
-        m_onslaughtRapidSpawnTimer.Write(w);
+        (m_onslaughtTimeRange ?? new SaveData_RangeF()).Write(w);
+        (m_spawnTimer ?? new SaveData_Timer()).Write(w);
+        (m_onslaughtTimer ?? new SaveData_Timer()).Write(w);
+        (m_onslaughtRapidSpawnTimer ?? new SaveData_Timer()).Write(w);
         w.Write(m_initialSpawnPointItemLevelTotal);
     }
     public void Read(GGBinaryReader r)
