@@ -136,6 +136,28 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void TheSocialModuleSendsTheGiftKeysOfABulkAnswer()
+        {
+            GameSparks.Core.GSRequestHandler inProcess = GameSparks.Core.GS.Handler;
+            string sent = null;
+            GameSparks.Core.GS.Handler = (request, respond) =>
+            {
+                if (request.GetString("eventKey") != "ADHOC_mdSocialRespondGiftRequestBulk") { inProcess(request, respond); return; }
+                sent = request.GetString("requestData");
+                var result = new Dictionary<string, object> { { "status", "ok" }, { "type", "ok" }, { "data", new Dictionary<string, object>() } };
+                respond(new GameSparks.Core.GSData(new Dictionary<string, object> { { "@class", ".LogEventResponse" }, { "scriptData", new Dictionary<string, object> { { "result", result } } } }));
+            };
+            try
+            {
+                bool answered = false;
+                new GGSocialFriendsService().RespondGiftRequestBulk(new List<string> { "gift1", "gift2" }, 1, keys => answered = true, () => { });
+                Assert.True(TestGame.Until(() => answered));
+                Assert.Equal(new[] { "gift1", "gift2" }, Newtonsoft.Json.Linq.JObject.Parse(sent)["giftKeys"].ToObject<string[]>());
+            }
+            finally { GameSparks.Core.GS.Handler = inProcess; }
+        }
+
+        [Fact]
         public void MockPersistencyAdapterPrefixesKeysWithItsNamespace()
         {
             IPersistencyRemoteAdapter mock = PersistencyRemoteAdapterFactory.GetPersistencyAdapter(null);

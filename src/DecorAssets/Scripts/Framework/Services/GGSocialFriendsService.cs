@@ -659,7 +659,7 @@ namespace BrataRen.MergeDragons
 	/// <param name="i_errorCallback">Error callback.</param>
 	public void RespondGiftRequestBulk(List<string> i_giftKeys, int i_responseType, Action<List<string>> i_successCallback, Action i_errorCallback)
 	{
-		RespondGiftRequestBulkRequest request = new RespondGiftRequestBulkRequest(i_responseType,
+		RespondGiftRequestBulkRequest request = new RespondGiftRequestBulkRequest(i_giftKeys, i_responseType,
 			delegate(RespondGiftRequestBulkResponse response)
 			{
 				i_successCallback(new List<string>());

@@ -111,6 +111,9 @@ namespace BrataRen.MergeDragons {
     public class RespondGiftRequestBulkRequest : BaseMDGBSRequest {
         #region Request
 
+        [Newtonsoft.Json.JsonProperty(PropertyName = "giftKeys")]
+        public System.Collections.Generic.List<string> GiftKeys;
+
         [Newtonsoft.Json.JsonProperty(PropertyName = "responseType")]
         public int ResponseType;
 
@@ -119,7 +122,8 @@ namespace BrataRen.MergeDragons {
 
         #endregion
         
-        public RespondGiftRequestBulkRequest(int i_responseType, System.Action<RespondGiftRequestBulkResponse> i_successCallback, System.Action<global::BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
+        public RespondGiftRequestBulkRequest(System.Collections.Generic.List<string> i_giftKeys, int i_responseType, System.Action<RespondGiftRequestBulkResponse> i_successCallback, System.Action<global::BrataRen.Framework.Services.GameBackend.GameBackendServiceException> i_errorCallback) : base(i_errorCallback) {
+            GiftKeys = i_giftKeys;
             ResponseType = i_responseType;
             SuccessCallback = i_successCallback;
         }
