@@ -66,6 +66,37 @@ namespace MergeDragons.Tests
         }
 
         [Fact]
+        public void AnObjectPutInALootBubbleComesOutOfItAsItWas()
+        {
+            DrawnObject chest = null, orb = null, dropped = null;
+            try
+            {
+                LevelPlayTests.Enter(k_Camp);
+                chest = DrawnObject.CreateInFreeCell("Chest_Coin_1");
+                FrameDriver.Run(2);
+                chest.m_tapsLeft = 1;                                   // tapped twice before
+                DrawnObject[] before = Object.FindObjectsOfType<DrawnObject>();
+                orb = LootOrb.CreateFromInstance(chest);                // as the board does with an object it has no room for
+                chest.DestroyDrawnObject_Immediate();
+                Globals.SwoopDropToFreeMetaCell(orb);
+                FrameDriver.Run(2);
+
+                orb.Tapped();
+                FrameDriver.Run(2);
+
+                dropped = Object.FindObjectsOfType<DrawnObject>().Except(before).Single(o => o.Definition?.PrefabName == "Chest_Coin_1");
+                Assert.Equal(1, dropped.m_tapsLeft);
+            }
+            finally
+            {
+                if (dropped) dropped.DestroyDrawnObject_Immediate();
+                if (orb) orb.DestroyDrawnObject_Immediate();
+                if (chest) chest.DestroyDrawnObject_Immediate();
+                LevelPlayTests.Leave();
+            }
+        }
+
+        [Fact]
         public void TappingTheMonumentAsksToSendTheDragonsToWorkOnIt()
         {
             DrawnObject monument = null, dragon = null;

@@ -84,7 +84,7 @@ public class LootBundle
         {
             SaveData_DrawnObject instance = InstanceLoot[0];
             InstanceLoot.RemoveAt(0);
-            return DrawnObject.Create(instance.m_prefabName);
+            return DrawnObject.LoadFromSave_Entity(instance, false) ?? DrawnObject.Create(instance.m_prefabName);
         }
         return DropPrefabLoot();
     }
