@@ -622,7 +622,7 @@ namespace BrataRen.Framework.Services.ABTest
             _eventPayload.Add("errorCode", i_errorCode);
             _eventPayload.Add("errorMessage", i_errorMessage);
 
-            EventDispatcher.DispatchEvent("ab-register-test-success", _eventPayload);
+            EventDispatcher.DispatchEvent("ab-register-test-error", _eventPayload);
 
             this.onABTestBootFlowCompletedExternalHandler();
 
