@@ -46,6 +46,8 @@ namespace MergeDragons.Tests
             Assert.Equal(12, db.GetInt("coins", 0));
             Assert.True(db.GetBool("music", false));
             Assert.False(db.GetBool("sound", true));
+            Assert.Equal(12, db["coins", null]);
+            Assert.Equal(true, db["music", null]);
 
             foreach (object key in db.GetKeys()) db.Remove(key);
             db.PersistData();

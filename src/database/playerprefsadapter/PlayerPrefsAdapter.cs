@@ -340,7 +340,7 @@ namespace BrataRen.Framework.Services.Database
     {
       if (_onlyUseStrings)
       {
-        AddKey(typeof(string), key);
+        AddKey(typeof(float), key);
         PlayerPrefs.SetString(_prefix + ConvertObjectToString(key), ConvertObjectToString(valueToSet));
       }
       else
@@ -364,7 +364,7 @@ namespace BrataRen.Framework.Services.Database
     {
       if (_onlyUseStrings)
       {
-        AddKey(typeof(string), key);
+        AddKey(typeof(int), key);
         PlayerPrefs.SetString(_prefix + ConvertObjectToString(key), ConvertObjectToString(valueToSet));
       }
       else
@@ -394,7 +394,7 @@ namespace BrataRen.Framework.Services.Database
     {
       if (_onlyUseStrings)
       {
-        AddKey(typeof(string), key);
+        AddKey(typeof(bool), key);
         PlayerPrefs.SetString(_prefix + ConvertObjectToString(key), ConvertObjectToString(valueToSet ? 1 : 0));
       }
       else
