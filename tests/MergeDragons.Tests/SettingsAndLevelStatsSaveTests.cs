@@ -104,6 +104,7 @@ namespace MergeDragons.Tests
                 Assert.Equal(330f, level.TimeTarget_Good);
                 Assert.Equal(1000, level.ScoreTarget_Good);
                 Assert.Equal(0, level.TimesWon);
+                Assert.Equal(660f, level.BestTime);         // no stats yet: twice its good time (the globals' default best time)
 
                 level.TimesWon = 2;
                 level.HighScore = 1500;

@@ -715,8 +715,8 @@ public class LevelData {
 		TimesExitedWithoutEnd = data.m_timesExitedWithoutEnd;
 	}
 	private void NoSaveFile_SetDefaults() {
-		this.BestTime = k_goodTimeMultForDefaultBestTime * TimeTarget_Good;
 		InitWithSaveFileData( new SaveData_LevelStats() );
+		this.BestTime = k_goodTimeMultForDefaultBestTime * TimeTarget_Good;
 	}
 
 	// -------------- LEVEL PROGRESS-----
