@@ -69,6 +69,13 @@ namespace MergeDragons.Tests
             Assert.Contains("NOT_FOUND", error.Message);
         }
 
+        /// A LogEvent answer in the shape of the game's cloud code: scriptData.result = { status ok, type ok, data }.
+        static GameSparks.Core.GSData OkAnswer(Dictionary<string, object> data)
+        {
+            var result = new Dictionary<string, object> { { "status", "ok" }, { "type", "ok" }, { "data", data } };
+            return new GameSparks.Core.GSData(new Dictionary<string, object> { { "@class", ".LogEventResponse" }, { "scriptData", new Dictionary<string, object> { { "result", result } } } });
+        }
+
         [Fact]
         public void TimerServiceKeepsTheServerClockLessTheLocalOne()
         {
@@ -78,8 +85,7 @@ namespace MergeDragons.Tests
             {
                 if (request.GetString("eventKey") != "getCurrentServerUTC") { inProcess(request, respond); return; }
                 double hourAhead = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + 3600;     // a server clock an hour ahead
-                var result = new Dictionary<string, object> { { "status", "ok" }, { "type", "ok" }, { "data", new Dictionary<string, object> { { "serverUTCAsS", hourAhead }, { "serverUTCAsMS", hourAhead * 1000 } } } };
-                respond(new GameSparks.Core.GSData(new Dictionary<string, object> { { "@class", ".LogEventResponse" }, { "scriptData", new Dictionary<string, object> { { "result", result } } } }));
+                respond(OkAnswer(new Dictionary<string, object> { { "serverUTCAsS", hourAhead }, { "serverUTCAsMS", hourAhead * 1000 } }));
             };
             try
             {
@@ -144,8 +150,7 @@ namespace MergeDragons.Tests
             {
                 if (request.GetString("eventKey") != "ADHOC_mdSocialRespondGiftRequestBulk") { inProcess(request, respond); return; }
                 sent = request.GetString("requestData");
-                var result = new Dictionary<string, object> { { "status", "ok" }, { "type", "ok" }, { "data", new Dictionary<string, object>() } };
-                respond(new GameSparks.Core.GSData(new Dictionary<string, object> { { "@class", ".LogEventResponse" }, { "scriptData", new Dictionary<string, object> { { "result", result } } } }));
+                respond(OkAnswer(new Dictionary<string, object>()));
             };
             try
             {
